@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ICount
+{
+    public int count;
+    public bool isGiftPage=false;
+}

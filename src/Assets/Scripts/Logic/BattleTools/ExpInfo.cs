@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ExpInfo
+{
+    public int curLv;
+    public int curExp;
+    public int maxExp;
+}

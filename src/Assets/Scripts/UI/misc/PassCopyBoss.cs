@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PassCopyBoss
+{
+    public static PassCopyBoss Instance { get; private set; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MoveButtonVal : MonoBehaviour
+{
+    public MBtnVal btnVal;
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+
+
+public class SuperEvolutionDataMGR : ScriptableObject
+{
+    [SerializeField]
+    private List<SuperEvolution> dataList;
+
+    public List<SuperEvolution> GetData()
+    {
+        return dataList;
+    }
+}

@@ -1,0 +1,9 @@
+public class Incubator:Item
+{
+	public enum Enums
+	{
+		Normal
+	}
+
+	public Enums type;
+}

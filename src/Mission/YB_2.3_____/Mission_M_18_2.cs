@@ -1,0 +1,37 @@
+using LitJson;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using DG.Tweening;
+using UnityEngine;
+
+public class Mission_M_18_2 : Mission
+{
+    private NPCBase billy;
+    private PlayerControl player;
+
+    public override void HandleParam(MissionParam mp)
+    {
+        player = PlayerControl.Instance;
+        GameUIControl.Instance.NotAllowControl();
+        billy = (mp as BattleMissionParam).npc;
+        Procedure01();
+        billy.RemoveTaskSign();
+    }
+
+    private void Procedure01()
+    {
+        billy.TowardToRole(player);
+        MonoSingleton<UIDialogMenu>.Instance.Open(pickUpDialogId, Procedure02);
+    }
+
+    private void Procedure02()
+    {
+        var k10015LoadData = billy.loadData;
+        k10015LoadData.missionId = GetNextMainMissionId();
+        k10015LoadData.battleState = NPCBattleState.BattleAndSendMissionParam;
+        billy.AddTaskSign(TaskSignType.AcceptM);
+        SetState(MissionState.WaitingForSubmit);
+        GameUIControl.Instance.AllowControl();
+    }
+
+}

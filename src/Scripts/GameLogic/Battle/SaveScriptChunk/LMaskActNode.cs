@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class LMaskActNode
+{
+    public bool isActLMask;
+    public float lmScale;
+    public float lmPow;
+    
+    public int areaType;
+}

@@ -1,0 +1,2 @@
+public class Mission_S_29_1 : Mission {
+}
