@@ -35,7 +35,7 @@ public class FruitSeed:Item
 				return;
 			}
 			FruitLandData.State state = landData.state;
-			if (state != FruitLandData.State.Fallow)
+			if (state != FruitLandData.State.Nothing)
 			{
 				MonoSingleton<GetAwardsManager>.Instance.SetMallTips(Localization.Get("k229"));
 			}

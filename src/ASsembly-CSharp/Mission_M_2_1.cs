@@ -1,4 +1,3 @@
-using ChatStory;
 using System;
 
 public class Mission_M_2_1 : Mission

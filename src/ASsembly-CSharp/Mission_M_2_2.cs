@@ -1,4 +1,3 @@
-using ChatStory;
 using System;
 using System.Collections.Generic;
 

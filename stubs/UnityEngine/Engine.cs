@@ -31,6 +31,9 @@ namespace UnityEngine
             roots.Clear(); coroutines.Clear(); invocations.Clear(); toDestroy.Clear(); endOfFrame.Clear(); operations.Clear();
             quitRequested = false;
             Time.Reset();
+            Network.Reset();
+            Resources.Reset();
+            Input.Reset();
         }
 
         internal static IEnumerable<GameObject> AllObjects()
@@ -73,6 +76,10 @@ namespace UnityEngine
             for (Transform t = g.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
             return path;
         }
+
+        /// <summary>Builds the objects of a text in the plain prefab format (Prefab.cs) into the scene and wakes them:
+        /// the host's scenes. Returns the top-level objects.</summary>
+        public static List<GameObject> Build(string text) { return Prefab.Build(text, true).OfType<GameObject>().ToList(); }
 
         /// <summary>Every root object, for the host's `show`.</summary>
         public static IList<GameObject> Roots { get { return roots.ToArray(); } }
@@ -225,7 +232,7 @@ namespace UnityEngine
             return dst;
         }
 
-        static void Wake(GameObject g)
+        internal static void Wake(GameObject g)
         {
             if (!g.activeInHierarchy) return;
             foreach (Component c in g.components.ToArray()) Awaken(c);

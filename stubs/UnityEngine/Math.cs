@@ -170,6 +170,7 @@ namespace UnityEngine
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
         public static Color grey { get { return gray; } }
+        public static Color cyan { get { return new Color(0, 1, 1); } }
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public static Color Lerp(Color a, Color b, float t)
         {

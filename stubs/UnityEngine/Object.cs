@@ -64,12 +64,15 @@ namespace UnityEngine
 
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
+    public enum Space { World, Self }
+
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool keep;
+        internal readonly Network.Peer peer = Network.current;
         bool active = true;
 
         public GameObject() : this("New Game Object") { }
@@ -121,6 +124,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) { return transform.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
+        public Component[] GetComponentsInChildren(Type type) { return transform.GetComponentsInChildren<Component>().Where(type.IsInstanceOfType).ToArray(); }
         public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
 
         public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
@@ -286,6 +290,11 @@ namespace UnityEngine
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) Rotate(axis, angle);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
     }

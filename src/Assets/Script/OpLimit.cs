@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using instance.ui;
 using UnityEngine;
 
 public class OpLimitBean

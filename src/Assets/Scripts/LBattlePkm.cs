@@ -574,7 +574,7 @@ public class LBattlePkm : BattlePkmBase {
     }
     List<BattleBuff> oldBuffs;
     bool isTheSame = IsInBuffs(buffId, out oldBuffs);
-    if (isTheSame && newBattleBuff.attachType != BattleBuff.Attach.None) {
+    if (isTheSame && newBattleBuff.attachType != BattleBuff.Attach.Repeat) {
       if (newBattleBuff.attachType == BattleBuff.Attach.Refresh) {
         for (int i = 0, count = oldBuffs.Count; i < count; i++) {
           newBattleBuff.LRefresh(oldBuffs[i]);

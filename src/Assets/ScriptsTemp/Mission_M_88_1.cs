@@ -58,8 +58,8 @@ public class Mission_M_88_1 : Mission
             ldk16003.battleState = NPCBattleState.DoNotBattle;
             ldk16003.missionId = GetNextMainMissionId();
             ldk16003.loadState = LoadState.LoadAndActive;
-            ldk16003.areaType = (int)GameAreaType.FT_T1_H8_L6;
-            ldk16003.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16003.areaType = GameAreaType.FT_T1_H8_L6;
+            ldk16003.mapType = MapAreaType.TM_Fighting;
             ldk16003.taskSignType = TaskSignType.FinishM;
         }
 
@@ -102,7 +102,7 @@ public class Mission_M_88_1 : Mission
                 ldk16003.battleState = NPCBattleState.DoNotBattle;
                 ldk16003.missionId = GetNextMainMissionId();
                 ldk16003.loadState = LoadState.LoadAndActive;
-                ldk16003.areaType = (int)GameAreaType.FT_T1_H8_L6;
+                ldk16003.areaType = GameAreaType.FT_T1_H8_L6;
                 SetState(3);
             }
 
@@ -140,8 +140,8 @@ public class Mission_M_88_1 : Mission
             ldk14038.battleState = NPCBattleState.DoNotBattle;
             ldk14038.missionId = GetNextMainMissionId();
             ldk14038.loadState = LoadState.LoadAndInactive;
-            ldk14038.areaType = (int)GameAreaType.FT_T1_H8_L4;
-            ldk14038.mapType = (int)MapAreaType.TM_Fighting;
+            ldk14038.areaType = GameAreaType.FT_T1_H8_L4;
+            ldk14038.mapType = MapAreaType.TM_Fighting;
         }
 
         if (ldk16004 != null)
@@ -149,8 +149,8 @@ public class Mission_M_88_1 : Mission
             ldk16004.battleState = NPCBattleState.DoNotBattle;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L4;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L4;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.ContinueM;
             SetState(2);
             ldk16004.usePositionSettings = true;

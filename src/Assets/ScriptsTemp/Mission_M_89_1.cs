@@ -65,8 +65,8 @@ public class Mission_M_89_1 : Mission
             ldk16004.battleState = NPCBattleState.DoNotBattle;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L1;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L1;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.FinishM;
         }
 
@@ -157,8 +157,8 @@ public class Mission_M_89_1 : Mission
             ldk16004.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L4;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L4;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.ContinueM;
 
 

@@ -31,8 +31,8 @@ public class Mission_M_90_1 : Mission
             ldk10004.battleState = NPCBattleState.DoNotBattle;
             ldk10004.missionId = GetNextMainMissionId();
             ldk10004.loadState = LoadState.LoadAndActive;
-            ldk10004.areaType = (int)GameAreaType.FT_T1_H8_L4;
-            ldk10004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk10004.areaType = GameAreaType.FT_T1_H8_L4;
+            ldk10004.mapType = MapAreaType.TM_Fighting;
         }
 
         m_FightMan.TowardToRole(player);
@@ -56,8 +56,8 @@ public class Mission_M_90_1 : Mission
             ldk14038.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk14038.missionId = GetNextMainMissionId();
             ldk14038.loadState = LoadState.LoadAndActive;
-            ldk14038.areaType = (int)GameAreaType.FT_T1_H8_L5;
-            ldk14038.mapType = (int)MapAreaType.TM_Fighting;
+            ldk14038.areaType = GameAreaType.FT_T1_H8_L5;
+            ldk14038.mapType = MapAreaType.TM_Fighting;
             ldk14038.taskSignType = TaskSignType.ContinueM;
             SetState(3);
         }
@@ -68,8 +68,8 @@ public class Mission_M_90_1 : Mission
             ldk16004.battleState = NPCBattleState.DoNotBattle;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndInactive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L5;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L5;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.usePositionSettings = true;
             ldk16004.x = 139;
             ldk16004.y = 25;

@@ -41,8 +41,8 @@ public class Mission_M_90_2 : Mission
             ldk10004.battleState = NPCBattleState.DoNotBattle;
             ldk10004.missionId = GetNextMainMissionId();
             ldk10004.loadState = LoadState.LoadAndActive;
-            ldk10004.areaType = (int)GameAreaType.FT_T1_H8_L4;
-            ldk10004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk10004.areaType = GameAreaType.FT_T1_H8_L4;
+            ldk10004.mapType = MapAreaType.TM_Fighting;
         }
         
         Procedure01();
@@ -105,8 +105,8 @@ public class Mission_M_90_2 : Mission
             ldk16004.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L5;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L5;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.ContinueM;
 
             SetState(3);

@@ -65,7 +65,7 @@ public class Mission_M_91_1 : Mission
         {
             ldk14038.battleState = NPCBattleState.DoNotBattle;
             ldk14038.loadState = LoadState.DoNotLoad;
-            ldk14038.areaType = (int)GameAreaType.FT_T1_H8_L5;
+            ldk14038.areaType = GameAreaType.FT_T1_H8_L5;
             ldk14038.taskSignType = TaskSignType.FinishM;
         }
 
@@ -77,8 +77,8 @@ public class Mission_M_91_1 : Mission
             ldk16005.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16005.missionId = GetNextMainMissionId();
             ldk16005.loadState = LoadState.LoadAndActive;
-            ldk16005.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16005.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16005.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16005.mapType = MapAreaType.TM_Fighting;
             ldk16005.taskSignType = TaskSignType.ContinueM;
 
             SetState(3);
@@ -89,8 +89,8 @@ public class Mission_M_91_1 : Mission
         {
             ldk16004.battleState = NPCBattleState.DoNotBattle;
             ldk16004.loadState = LoadState.LoadAndInactive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.usePositionSettings = true;
             ldk16004.x = 191;
             ldk16004.y = 34;
@@ -102,8 +102,8 @@ public class Mission_M_91_1 : Mission
             ldk16107.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16107.missionId = 2181;
             ldk16107.loadState = LoadState.LoadAndActive;
-            ldk16107.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16107.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16107.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16107.mapType = MapAreaType.TM_Fighting;
         }
 
         NPCLoadData ldk16108 = DataManager.I.currData.GetTaskNPCLoadData("k16108");
@@ -112,8 +112,8 @@ public class Mission_M_91_1 : Mission
             ldk16108.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16108.missionId = 2181;
             ldk16108.loadState = LoadState.LoadAndActive;
-            ldk16108.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16108.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16108.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16108.mapType = MapAreaType.TM_Fighting;
         }
 
 
@@ -124,8 +124,8 @@ public class Mission_M_91_1 : Mission
             ldk16109.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16109.missionId = 2181;
             ldk16109.loadState = LoadState.LoadAndActive;
-            ldk16109.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16109.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16109.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16109.mapType = MapAreaType.TM_Fighting;
 
             SetState(3);
         }

@@ -129,8 +129,8 @@ public class Mission_M_91_2 : Mission
             ldk16005.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16005.missionId = GetNextMainMissionId();
             ldk16005.loadState = LoadState.DoNotLoad;
-            ldk16005.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16005.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16005.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16005.mapType = MapAreaType.TM_Fighting;
             ldk16005.taskSignType = TaskSignType.ContinueM;
 
             SetState(3);

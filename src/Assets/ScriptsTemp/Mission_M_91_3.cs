@@ -48,8 +48,8 @@ public class Mission_M_91_3 : Mission
         {
             ldk16005.battleState = NPCBattleState.DoNotBattle;
             ldk16005.missionId = GetNextMainMissionId();
-            ldk16005.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16005.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16005.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16005.mapType = MapAreaType.TM_Fighting;
             ldk16005.taskSignType = TaskSignType.FinishM;
             SetState(3);
         }
@@ -61,8 +61,8 @@ public class Mission_M_91_3 : Mission
             ldk16004.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.ContinueM;
 
             SetState(2);
@@ -96,8 +96,8 @@ public class Mission_M_91_3 : Mission
             ldk16004.battleState = NPCBattleState.BattleAndSendMissionParam;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.ContinueM;
             SetState(3);
         }
@@ -115,8 +115,8 @@ public class Mission_M_91_3 : Mission
             ldk16004.battleState = NPCBattleState.DoNotBattle;
             ldk16004.missionId = GetNextMainMissionId();
             ldk16004.loadState = LoadState.LoadAndActive;
-            ldk16004.areaType = (int)GameAreaType.FT_T1_H8_L7;
-            ldk16004.mapType = (int)MapAreaType.TM_Fighting;
+            ldk16004.areaType = GameAreaType.FT_T1_H8_L7;
+            ldk16004.mapType = MapAreaType.TM_Fighting;
             ldk16004.taskSignType = TaskSignType.ContinueM;
             SetState(2);
         }

@@ -1507,7 +1507,7 @@ public class BattleMgr : MonoSingleton<BattleMgr>
                     for (int j = ms.Count - 1; j >= 0; j--)
                     {
                         var m = ms[j];
-                        if (m.state != MissionState.Finished || m == null)
+                        if (m.state != (int)MissionState.UnFinished || m == null)
                         {
                             ms.RemoveAt(j);
                             continue;

@@ -30,7 +30,7 @@ public class Mission_M_60_1 : Mission
         var mcn = new MoveCtrlNode();
         mcn.moveDatas.Add(new MoveCtrlData(RoleDir.right, fisher.tX - player.tX + 1));
         mcn.moveDatas.Add(new MoveCtrlData(RoleDir.up, fisher.tY - player.tY));
-        mcn.moveDatas.Add(new MoveCtrlData(RoleDir.left));
+        mcn.moveDatas.Add(new MoveCtrlData(RoleDir.left, 0));
         player.StartMove(mcn, Procedure02);
     }
 

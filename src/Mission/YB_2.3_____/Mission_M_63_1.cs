@@ -36,7 +36,7 @@ public class Mission_M_63_1 : Mission
             mcn.moveDatas.Add(new MoveCtrlData(RoleDir.left, 1));
         }
         
-        mcn.moveDatas.Add(new MoveCtrlData(RoleDir.down));
+        mcn.moveDatas.Add(new MoveCtrlData(RoleDir.down, 0));
         butler.StartMove(mcn, Procedure03);
     }
 

@@ -1,4 +1,3 @@
-using Logic.Core;
 
 public class Mission_M_79_1 : Mission
 { //任务开始，第一步

@@ -1,4 +1,3 @@
-using Logic.Core;
 using UnityEngine;
 
 public class Mission_M_80_1 : Mission

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Logic.Core;
 using UnityEngine;
 
 [System.Serializable]
@@ -127,7 +126,7 @@ public class NPCPairLoadData
 			var npc = RoleManager.Instance.GetNPCByNameKey( npcKey );
 			if( npc != null )
 			{
-				if( toTaskSign == TaskSignType.None )
+				if( toTaskSign == TaskSignType.nullSign )
 				{
 					npc.RemoveTaskSign();
 				}

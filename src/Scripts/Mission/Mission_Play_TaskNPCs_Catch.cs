@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Logic.Core;
 
 public class CatchMission : Mission
 {

@@ -1,4 +1,3 @@
-using Logic.Core;
 using UnityEngine;
 
 public class DialogMission : Mission

@@ -148,7 +148,7 @@ public class GameUIControl : MonoBehaviour
         });
     }
 
-    public void LoadUINP(GameUIType type, Action<GameObject> fl)
+    public void LoadUINP(GameUIType type, Action<GameObject> fl = null)
     {
         string uiName = type.ToString();
         if (CheckHavePanel(uiName, fl))
@@ -476,9 +476,9 @@ public class GameUIControl : MonoBehaviour
         return fonts[(int)type];
     }
 
-    public void ShowTips(bool state, string s = "")
+    public void ShowTips(bool state, string text = "")
     {
-        labTips.text = s;
+        labTips.text = text;
         pnlTips.SetActive(state);
         if (!state)
         {

@@ -55,7 +55,7 @@ public class UICapturedTip : UISingleton<UICapturedTip>
     /// <summary>
     /// 打开窗口。
     /// </summary>
-    public void Open(CapturedTitle title, PokemonData captured, Action onAccept,bool tip=true)
+    public void Open(CapturedTitle title, PokemonData captured, Action onAccept = null,bool tip=true)
     {
         if (opening)
         {

@@ -61,7 +61,7 @@ public class UIConfirmationBox : UISingleton<UIConfirmationBox>
     /// </summary>
     /// <param name="body">提示正文</param>
     /// <param name="onAccept">确定回调</param>
-    public void Show(string body, Action onAccept)
+    public void Show(string body, Action onAccept = null)
     {
         _onAccept = onAccept;
         labBody.text = body;
@@ -107,7 +107,7 @@ public class UIConfirmationBox : UISingleton<UIConfirmationBox>
     /// <param name="onAccept">确定回调</param>
     /// <param name="onCancel">取消回调</param>
     public void Show(string body, string accept, string cancel,
-                     Action onAccept, Action onCancel)
+                     Action onAccept, Action onCancel = null)
     {
         _onCancel = onCancel;
         _onAccept = onAccept;

@@ -163,7 +163,7 @@ public class GameData
     //Player Data
     public int x = 0;
     public int y = 0;
-    public RoleDir direction = RoleDir.Down;
+    public RoleDir direction = RoleDir.down;
 
     //characterType loads from GameProcess(a widget) 通过脚本（单例制度）
     public PlayerType mType = PlayerType.Undefined;

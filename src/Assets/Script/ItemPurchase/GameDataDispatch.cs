@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using instance;
 using UnityEngine;
 
 public class GameDataDispatch : MonoBehaviour

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using instance;
-using instance.ui;
 using UnityEngine;
 
 public class ItemPurchaseDispatcher : MonoBehaviour

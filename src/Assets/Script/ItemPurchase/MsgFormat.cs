@@ -9,6 +9,7 @@ public class HeartBeatFormat{
 
 [ProtoContract]
 public class MsgFormart{
+    public enum MainType { User = 1 }
     [ProtoMember(1)]
     string uuid;
 

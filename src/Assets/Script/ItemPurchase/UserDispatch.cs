@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using instance;
 using ProtoBuf;
 using UnityEngine;
 

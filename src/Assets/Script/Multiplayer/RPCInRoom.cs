@@ -517,7 +517,7 @@ public class RPCInRoom : MonoSingleton<RPCInRoom> {
     /// </summary>
     /// <param name="id"></param>
     /// <param name="error"></param>
-    public void TryReceiveGiftFailed(NetworkPlayer id, int error) {
+    public void TryReceiveGiftFailed(NetworkPlayer id, int error = 1) {
         MonoSingleton<RoomMgr>.Instance.SetState(0, true);
         GetComponent<NetworkView>().RPC("ReceiveGiftFailed", id, 1);
     }

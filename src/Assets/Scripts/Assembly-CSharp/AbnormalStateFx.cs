@@ -67,7 +67,7 @@ public static class AbnormalStateUtils
         return string.Empty;
     }
 
-    public static string GetName(AbnormalState abn)
+    public static string GetName(this AbnormalState abn)
     {
         switch(abn)
         {

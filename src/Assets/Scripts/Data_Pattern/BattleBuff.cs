@@ -18,7 +18,8 @@ public abstract class BattleBuff
         Refresh,
 
         /** 强制重叠, 增加剩余时间  包括 寄生 持续时间*/
-        Overlap
+        Overlap,
+        Repeat
     }
 
     public Attach attachType

@@ -589,7 +589,7 @@ public class Panel_Fighting : MonoBehaviour{
 		});
 	}
 	
-	public void UpdateSkillList(BattlePkm ba, List<SkillData> skillArr, List<int> defenceAttribute){
+	public void UpdateSkillList(BattlePkm ba, List<SkillData> skillArr, List<int> defenceAttribute = null){
 		this.skillDataList = skillArr;
 		int nodeCount = skillList.Count, skillCount = skillArr.Count;
 		for(int i=0;i<nodeCount;i++){
@@ -604,7 +604,7 @@ public class Panel_Fighting : MonoBehaviour{
 		}
 	}
 
-	public void UpdateSkillList(LBattlePkm ba, List<SkillData> skillArr, List<int> defenceAttribute)
+	public void UpdateSkillList(LBattlePkm ba, List<SkillData> skillArr, List<int> defenceAttribute = null)
 	{
 		this.skillDataList = skillArr;
 		int nodeCount = skillList.Count, skillCount = skillArr.Count;

@@ -112,7 +112,7 @@ public class Panel_Money : UISingleton<Panel_Money>
             }
         });
     }
-    public void Show(bool bShow, float localH = 0)
+    public void Show(bool bShow = true, float localH = 0)
     {
         root.SetActive(bShow);
         root.transform.localPosition = new Vector3(0, localH, 0);

@@ -1,4 +1,4 @@
-using Mall;
+using static Mall;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;

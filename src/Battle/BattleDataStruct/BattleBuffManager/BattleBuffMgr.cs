@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using TeldaZa;
 
 public class BattleBuffMgr : MonoSingleton<BattleBuffMgr>{
     private BattleBuffDataMgr dataMgr;

@@ -769,7 +769,7 @@ public class PokemonData
         }
         var exp = PokemonMgr.Instance.GetExp(GetDatabase().expRare, lv, MAX_LEVEL);
         var exp2 = DataManager.I.currData.exp2;
-        return exp >= exp2 ? exp2 : exp;
+        return exp >= exp2 ? (int)exp2 : exp;
     }
 
     /// <summary>

@@ -239,7 +239,7 @@ public class Panel_Handbook : MonoBehaviour {
             sprite.gameObject.name = att.ToString();
 
             icon = sprite.transform.GetChild(0).GetComponent<UISprite>();
-            icon.spriteName = AttIconName.names[att];
+            icon.spriteName = BattleAttributeUtil.GetIconName(att);
             icon.width = 50;
             icon.height = 50;
 
@@ -253,7 +253,7 @@ public class Panel_Handbook : MonoBehaviour {
             sprite.gameObject.name = att.ToString();
 
             icon = sprite.transform.GetChild(0).GetComponent<UISprite>();
-            icon.spriteName = AttIconName.names[att];
+            icon.spriteName = BattleAttributeUtil.GetIconName(att);
             icon.width = 50;
             icon.height = 50;
 

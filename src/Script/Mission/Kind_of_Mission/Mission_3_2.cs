@@ -64,7 +64,7 @@ public class Mission_M_3_2 : Mission
     {
         GameUIControl.Instance.LoadUINP(GameUIType.pnl_AddHP_tutorial, (gu) =>
         {
-            Panel_Control.Instance.ShowUI();
+            Panel_Control.Instance.ShowUI(true);
             MonoSingleton<AddHPTutorial>.Instance.isOpen = true;
             MonoSingleton<AddHPTutorial>.Instance.callback = ProcedureForAddHP02;
             UISingleton<UIAddHPTutorial>.Instance.ShowTip(1);
@@ -98,7 +98,7 @@ public class Mission_M_3_2 : Mission
 
         assistant.AddTaskSign(TaskSignType.AcceptM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

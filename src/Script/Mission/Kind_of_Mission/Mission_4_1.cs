@@ -41,7 +41,7 @@ public class Mission_M_4_1 : Mission
         NPCBase finishNpc = RoleManager.Instance.GetNPCByNameKey("k10005");
         finishNpc.AddTaskSign(TaskSignType.FinishM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

@@ -35,7 +35,7 @@ public class Mission_M_4_2 : Mission
 
         RoleManager.Instance.GetNPCByNameKey("k10003").AddTaskSign(TaskSignType.AcceptM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

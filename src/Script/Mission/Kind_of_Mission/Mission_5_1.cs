@@ -66,7 +66,7 @@ public class Mission_M_5_1 : Mission
         assistantNpcLoad.loadState = LoadState.LoadAndActive;
         assistantNpcLoad.areaType = (GameAreaType)nextAreaID;
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

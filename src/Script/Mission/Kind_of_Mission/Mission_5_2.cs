@@ -99,7 +99,7 @@ public class Mission_M_5_2 : Mission
         npcLoad.missionId = GetNextMainMissionId();
         npcLoad.taskSignType = TaskSignType.AcceptM;
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         MapManager.Instance.StartCoroutine(Procedur08N());
     }
 

@@ -31,7 +31,7 @@ public class Mission_M_6_1 : Mission
 
         sister.AddTaskSign(TaskSignType.ContinueM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
         //开启跑鞋按钮
         Panel_Control.Instance.ActionRunShoes(true);

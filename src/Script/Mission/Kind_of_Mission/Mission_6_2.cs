@@ -48,7 +48,7 @@ public class Mission_M_6_2 : Mission
 
     void Procedure03()
     {
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

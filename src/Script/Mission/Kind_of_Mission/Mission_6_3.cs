@@ -31,7 +31,7 @@ public class Mission_M_6_3 : Mission
         finishNpcLoad.missionId = GetNextMainMissionId();
         rival.AddTaskSign(TaskSignType.AcceptM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

@@ -76,7 +76,7 @@ public class Mission_M_7_1 : Mission
         henchman.gameArea = TransferManager.Instance.currGameArea;
         gameData.henchmanData = henchman;
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

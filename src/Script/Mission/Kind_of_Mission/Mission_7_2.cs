@@ -69,7 +69,7 @@ public class Mission_M_7_2 : Mission
         npcLoad.areaType = TransferManager.Instance.currGameArea;
         npcLoad.loadState = LoadState.LoadAndActive;
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

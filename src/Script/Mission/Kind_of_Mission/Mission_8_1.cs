@@ -71,7 +71,7 @@ public class Mission_M_8_1 : Mission
 
         rival.AddTaskSign(TaskSignType.FinishM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

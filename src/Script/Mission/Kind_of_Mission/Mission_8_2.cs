@@ -131,7 +131,7 @@ public class Mission_M_8_2 : Mission
 
         rival.AddTaskSign(TaskSignType.AcceptM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

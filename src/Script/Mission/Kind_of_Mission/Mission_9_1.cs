@@ -72,7 +72,7 @@ public class Mission_M_9_1 : Mission
         npcLoad.y = rival.tY;
         npcLoad.dir = rival.roleDir;
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
 
 

@@ -86,7 +86,7 @@ public class Mission_M_9_2 : Mission
 
         rival.AddTaskSign(TaskSignType.AcceptM);
 
-        SetState(State.Handled);
+        SetState(MissionState.Handled);
         GameUIControl.Instance.AllowControl();
     }
 }

@@ -26,7 +26,7 @@ public class Mission_S_30_2 : Mission {
         npc_data.areaType = GameAreaType.WA_T1;
         npc_data.loadState = LoadState.LoadAndActive;
         npc_data.battleState = NPCBattleState.DoNotBattle;
-        npc_data.taskSignType = TaskSignType.None;
+        npc_data.taskSignType = TaskSignType.nullSign;
         npc_data.x = YaLi.tX;
         npc_data.y = YaLi.tY;
         npc_data.dir = YaLi.roleDir;

@@ -62,7 +62,7 @@ public class Panel_GetAwards : MonoBehaviour {
     /// <summary>
     /// 显示奖励物品
     /// </summary>
-    public void Show(int count,string icon,string name,Action callBack) {
+    public void Show(int count,string icon,string name,Action callBack = null) {
         if(this.callBack == null) {
             this.callBack = callBack;
         }

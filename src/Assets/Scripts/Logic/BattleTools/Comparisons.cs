@@ -73,7 +73,7 @@ public static class Comparisons
         }
         else if (xMainAction == yMainAction)
         {
-            if (x.mainAction == BattleAction.MainAction.Skill)
+            if (x.mainAction == MainAction.Skill)
             {
                 if (x.actioner != null && y.actioner != null)
                 {
@@ -155,7 +155,7 @@ public static class Comparisons
         }
         else if (xMainAction == yMainAction)
         {
-            if (x.mainAction == BattleAction.MainAction.Skill)
+            if (x.mainAction == MainAction.Skill)
             {
                 if (x.actioner != null && y.actioner != null)
                 {

@@ -399,7 +399,7 @@ public class BattlePkm : BattlePkmBase
     /// <param name="inBag">是否已经结束展示返回到背包</param>
     /// <param name="deaded">是否已经死亡了</param>
     /// <returns>个数</returns>
-    public static int GetPkmSize(bool teamLeft, bool inBag, bool deaded)
+    public static int GetPkmSize(bool teamLeft, bool inBag = false, bool deaded = false)
     {
         int num = 0;
         for (int i = 0, count = BattlePkm.allPkms.Count; i < count; i++)
@@ -1261,21 +1261,21 @@ public class BattlePkm : BattlePkmBase
         switch (abn)
         {
             case AbnormalState.Poisoning:
-                if (attribute == (int)Type.Poison)
+                if (attribute == (int)BattleAttribute.MACROMOLECULE)
                 {
                     BattleMsg.Log(teamLeft, string.Format(Localization.Get("k5090"), pkmName));
                     return false;
                 }
                 break;
             case AbnormalState.Burn:
-                if (attribute == (int)Type.Fire)
+                if (attribute == (int)BattleAttribute.FIRE)
                 {
                     BattleMsg.Log(teamLeft, string.Format(Localization.Get("k5091"), pkmName));
                     return false;
                 }
                 break;
             case AbnormalState.Frozen:
-                if (attribute == (int)Type.Ice)
+                if (attribute == (int)BattleAttribute.WATER)
                 {
                     BattleMsg.Log(teamLeft, string.Format(Localization.Get("k5092"), pkmName));
                     return false;
@@ -1738,7 +1738,7 @@ public class BattlePkm : BattlePkmBase
     /// </summary>
     /// <param name="dmgAmount">伤害信息</param>
     /// <returns>是否死亡</returns>
-    private bool ApplyDamage(DmgInfo d)
+    public bool ApplyDamage(DmgInfo d)
     {
         if (health > 0)
         {
@@ -1746,7 +1746,7 @@ public class BattlePkm : BattlePkmBase
             bool restraint = d.dmgTypes.Contains(DmgType.Restraint);
             bool critical = d.dmgTypes.Contains(DmgType.Critical) || d.dmgTypes.Contains(DmgType.ForceCritical);
             bool attWeak = d.dmgTypes.Contains(DmgType.AttWeak);
-            Vector3 pos = controller.GetElvesPos();
+            Vector3 pos = this.controller.GetElvesPos();
             if (restraint)
             {
                 p.PlayRiseText(pos, 2);
@@ -1802,7 +1802,7 @@ public class BattlePkm : BattlePkmBase
     /// 应用应用死亡动画
     /// </summary>
     /// <param name="onDeadAnimEnd">回调</param>
-    public void ApplyDead(System.Action onDeadAnimEnd)
+    public void ApplyDead(System.Action onDeadAnimEnd = null)
     {
         if (MonoSingleton<BattleMgr>.Instance.battling)
             MonoSingleton<BattleMgr>.Instance.AddDefeatInfo(this);

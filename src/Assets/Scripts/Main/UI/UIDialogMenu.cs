@@ -138,13 +138,13 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
         );
     }
 
-    public void Open(int _dialogId, Action _callback)
+    public void Open(int _dialogId, Action _callback = null)
     {
         Open(DialogMgr.Instance.GetDialogDataInDB(_dialogId), _callback);
     }
 
     // 这个_callback是当前NPC特有的，这个对话结束后会自动关闭对话UI，然后根据_callback参数来决定是否重置NPC状态（遭遇战打完后NPC状态？）
-    public void Open(NPCBase _npc, Action<bool> _callback)
+    public void Open(NPCBase _npc, Action<bool> _callback = null)
     {
         NPCCData npcCData = null;
         if (_npc.fixedData != null)
@@ -166,7 +166,7 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
                     Mission task = MissionManager.Instance.GetMission(taskId);
                     DialogDataInDB _dialog = null;
                     bool dialogTask = false;
-                    switch (task.state)
+                    switch ((MissionState)task.state)
                     {
                         // 对话：接取任务
                         case MissionState.UnAccepted:
@@ -226,7 +226,7 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
                     // 把该对话对应的任务状态转换放到回调
                     Action callback = () =>
                     {
-                        switch (task.state)
+                        switch ((MissionState)task.state)
                         {
                             case MissionState.UnAccepted:
                                 task.SetState(MissionState.UnFinished);
@@ -243,7 +243,7 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
                                     if (task.HasChildMissions())
                                     {
                                         // 大任务已完成
-                                        if (task.state == MissionState.Awarded)
+                                        if (task.state == (int)MissionState.Awarded)
                                         {
                                             PlayTaskTips(false);
                                         }
@@ -251,7 +251,7 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
                                     else
                                     {
                                         // 所有任务已完成
-                                        if (task.parent != null && task.parent.state == MissionState.Awarded)
+                                        if (task.parent != null && task.parent.state == (int)MissionState.Awarded)
                                         {
                                             PlayTaskTips(false);
                                         }
@@ -305,7 +305,7 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
 
                                 Mission mission = MissionManager.Instance.GetMission(data.undoneMissionId);
                                 // 任务过滤（进行中，并且添加了任务视图）
-                                if (mission != null && mission.state == MissionState.UnFinished)
+                                if (mission != null && mission.state == (int)MissionState.UnFinished)
                                 {
                                     DialogDataInDB _dialog = DialogMgr.Instance.GetDialogDataInDB(data.undoneDialogId);
                                     if (_dialog != null)
@@ -495,7 +495,7 @@ public class UIDialogMenu : MonoSingleton<UIDialogMenu>
                                 for (int i = 0; i < afterTaskDats.Count; i++)
                                 {
                                     Mission mission = MissionManager.Instance.GetMission(afterTaskDats[i].hdID);
-                                    if (mission.state == MissionState.Awarded)
+                                    if (mission.state == (int)MissionState.Awarded)
                                     {
                                         openTask = afterTaskDats[i].hdDat;
                                     }

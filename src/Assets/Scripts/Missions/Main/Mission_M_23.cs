@@ -10,7 +10,7 @@ public class Mission_M_23_1 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         monika = ((BattleMissionParam)mp).npc;
         Procedure01();
 
@@ -38,7 +38,7 @@ public class Mission_M_23_1 : Mission
         m1Data.taskSignType = TaskSignType.FinishM;
         
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -49,7 +49,7 @@ public class Mission_M_23_2 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         miranda = ((BattleMissionParam)mp).npc;
         Procedure01();
 
@@ -71,7 +71,7 @@ public class Mission_M_23_2 : Mission
         miranda.AddTaskSign(TaskSignType.AcceptM);
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -83,7 +83,7 @@ public class Mission_M_24_1 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         miranda = ((BattleMissionParam)mp).npc;
         Procedure01();
         
@@ -147,7 +147,7 @@ public class Mission_M_24_1 : Mission
         load3Data.taskSignType = TaskSignType.ContinueM;
         
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -159,7 +159,7 @@ public class Mission_M_24_2 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         target2 = ((BattleMissionParam)mp).npc;
         target2.RemoveTaskSign();
         
@@ -179,7 +179,7 @@ public class Mission_M_24_2 : Mission
             }
             else
             {
-                UI.GameUIControl.Instance.AllowControl();
+                GameUIControl.Instance.AllowControl();
             }
         },()=>
         {
@@ -199,7 +199,7 @@ public class Mission_M_24_2 : Mission
         monika.AddTaskSign(TaskSignType.FinishM);
         
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -211,7 +211,7 @@ public class Mission_M_24_3 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         miranda = ((BattleMissionParam)mp).npc as NPCBase;
         Procedure01();
 
@@ -271,7 +271,7 @@ public class Mission_M_24_3 : Mission
         monika.taskSignType = TaskSignType.AcceptM;   
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 public class Mission_M_25_1 : Mission
@@ -281,7 +281,7 @@ public class Mission_M_25_1 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         rival = ((BattleMissionParam)mp).npc;
         rival.RemoveTaskSign();
         
@@ -319,7 +319,7 @@ public class Mission_M_25_1 : Mission
         target1Data.taskSignType = TaskSignType.FinishM;
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 public class Mission_M_25_2 : Mission
@@ -329,7 +329,7 @@ public class Mission_M_25_2 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         clineDoctor = ((BattleMissionParam)mp).npc;
         clineDoctor.RemoveTaskSign();
 
@@ -353,7 +353,7 @@ public class Mission_M_25_2 : Mission
         monikaLoadData.loadState = LoadState.DoNotLoad;
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -366,7 +366,7 @@ public class Mission_M_26_1 : Mission
     {
         Debug.Log("HandleParam");
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         clineDoctor = ((BattleMissionParam)mp).npc;
         clineDoctor.RemoveTaskSign();
 
@@ -416,7 +416,7 @@ public class Mission_M_26_1 : Mission
         List<GameAreaType> list = TransferManager.Instance.GetGameAreas(new int[]{0, 1, 2, 3, 4, 6}, new int[]{0,1,2,4,6,7});
         MapManager.Instance.ResetRestrictArea(list);
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 public class Mission_M_26_2 : Mission
@@ -426,7 +426,7 @@ public class Mission_M_26_2 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         betsy = ((BattleMissionParam)mp).npc;
         betsy.RemoveTaskSign();
 
@@ -460,7 +460,7 @@ public class Mission_M_26_2 : Mission
             vicky.areaType = GameAreaType.WI_T1;
             vicky.loadState = LoadState.LoadAndActive;
         }
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -472,7 +472,7 @@ public class Mission_M_27_1 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         betsy = ((BattleMissionParam)mp).npc;
         betsy.RemoveTaskSign();
 
@@ -523,7 +523,7 @@ public class Mission_M_27_1 : Mission
         martha.loadData.loadState = LoadState.LoadAndActive;
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 public class Mission_M_27_2 : Mission
@@ -536,7 +536,7 @@ public class Mission_M_27_2 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         FindNPCInCurrArea((npc1)=>
         {
             betsy = npc1;
@@ -632,7 +632,7 @@ public class Mission_M_27_2 : Mission
         marthaData.loadState = LoadState.DoNotLoad;
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
         
         player.TowardToRole(betsy);
         betsy.TowardToRole(player);
@@ -648,7 +648,7 @@ public class Mission_M_27_3 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         betsy = ((BattleMissionParam)mp).npc;
         Procedure01();
     }
@@ -685,7 +685,7 @@ public class Mission_M_27_3 : Mission
         MapManager.Instance.ResetRestrictArea(list);
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }
 
@@ -696,7 +696,7 @@ public class Mission_M_28_1 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         gena = ((BattleMissionParam)mp).npc;
         gena.RemoveTaskSign();
         Procedure01();
@@ -731,7 +731,7 @@ void Procedure04()
         gena.AddTaskSign(TaskSignType.FinishM);
         
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
 
     }
 }
@@ -744,7 +744,7 @@ public class Mission_M_28_2 : Mission
     public override void HandleParam(MissionParam mp)
     {
         player = PlayerControl.Instance;
-        UI.GameUIControl.Instance.NotAllowControl();
+        GameUIControl.Instance.NotAllowControl();
         gena = ((BattleMissionParam)mp).npc;
         gena.RemoveTaskSign();
         Procedure01();
@@ -823,6 +823,6 @@ public class Mission_M_28_2 : Mission
         MapManager.Instance.ResetRestrictArea(list);
 
         SetState(3);
-        UI.GameUIControl.Instance.AllowControl();
+        GameUIControl.Instance.AllowControl();
     }
 }

@@ -893,7 +893,7 @@ public class MapManager : MonoBehaviour
                 {
                     if (!MonoSingleton<BattleMgr>.Instance.battling)
                     {
-                        FightSceneType st = fcType == 3 ? FightSceneType.sand : FightSceneType.normal;
+                        FightSceneType st = fcType == 3 ? FightSceneType.sand : FightSceneType.Default;
                         CheckAreaBattle(fcType, st);
                     }
                 }
@@ -1645,7 +1645,7 @@ public class MapManager : MonoBehaviour
         return ftp;
     }
 
-    public void FastTravel(FastTravelPoint ftp, System.Action handle, System.Action fl)
+    public void FastTravel(FastTravelPoint ftp, System.Action handle, System.Action fl = null)
     {
         Panel_Main.Instance.HideMenuQuick(false);
         uiControl.NotAllowControl();
@@ -2035,7 +2035,7 @@ public class MapManager : MonoBehaviour
         {
             int id = 0;
             id = mgr.GetPokemonAIInArea(gArea, rare, fcType);
-            PokemonBaseAI pAI = mgr.GetPokemonAISettings(id);
+            PokemonAISettings pAI = mgr.GetPokemonAISettings(id);
             if (pAI != null)
             {
                 BattleMgr battleMgr = MonoSingleton<BattleMgr>.Instance;

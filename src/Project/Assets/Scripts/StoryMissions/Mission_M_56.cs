@@ -129,7 +129,7 @@ public class Mission_M_56_2 : Mission
                     data.y = 103;
                     data.dir = RoleDir.down;
                     data.missionId = -1;
-                    data.taskSignType = TaskSignType.None;
+                    data.taskSignType = TaskSignType.nullSign;
                     data.battleState = NPCBattleState.DoNotBattle;
 
                     SetState(3);

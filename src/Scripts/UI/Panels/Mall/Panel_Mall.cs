@@ -296,7 +296,7 @@ public class Panel_Mall : MonoBehaviour {
 		//买的时候每项检测。。。
 		if(ConfirmBuyGoods() == true)
 		{
-			if(currentBuyMallItem.buyType == Mall.TypeForBuy.None || currentBuyMallItem.group == Mall.GroupType.DiamondRecharge || currentBuyMallItem.group == Mall.GroupType.GiftPackage)
+			if(currentBuyMallItem.buyType == Mall.TypeForBuy.RMB || currentBuyMallItem.group == Mall.GroupType.DiamondRecharge || currentBuyMallItem.group == Mall.GroupType.GiftPackage)
 			{
 				return;
 			}
@@ -305,7 +305,7 @@ public class Panel_Mall : MonoBehaviour {
 		}
 		else
 		{
-			if(currentBuyMallItem.buyType == Mall.TypeForBuy.None)
+			if(currentBuyMallItem.buyType == Mall.TypeForBuy.RMB)
 			{
 				return;
 			}
@@ -1124,7 +1124,7 @@ public class Panel_Mall : MonoBehaviour {
 					notEnough = NotEnoughType.Gold;
 				}
 			}
-			else if(Mall.TypeForBuy.None == currentBuyMallItem.buyType)
+			else if(Mall.TypeForBuy.RMB == currentBuyMallItem.buyType)
 			{
 				ShowPanel_Buy(currentBuyMallItem,item);
 			}
@@ -1148,7 +1148,7 @@ public class Panel_Mall : MonoBehaviour {
 		labTipsBuy_Des.transform.parent.parent.GetComponent<UIScrollView>().ResetPosition();
 		labTipsBuy_Des.text = Localization.Get ("k8268") + '\n' +  currentMall.GetItem ().GetDescInfo ();
 
-		if(currentMall.buyType == Mall.TypeForBuy.None){
+		if(currentMall.buyType == Mall.TypeForBuy.RMB){
 			lab_num.gameObject.SetActive(false);
 			lab_DiamondBuy.gameObject.SetActive(true);
 			labTipBuy_payCount.gameObject.SetActive(false);

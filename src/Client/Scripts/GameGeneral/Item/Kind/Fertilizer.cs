@@ -22,8 +22,8 @@ public class Fertilizer : Item
         {
             Debug.Log("landData == null");
             GameUIControl.Instance.DeletePanel(GameUIType.Panel_Backpack);
-            UISingleton<Panel_Money>.Instance.Show();
-            Panel_Main.Instance.TryFolding();
+            UISingleton<Panel_Money>.Instance.Show(false, 0);
+            Panel_Main.Instance.TryFolding(true);
             MonoSingleton<UIDialogMenu>.Instance.Open(6007);
             return;
         }
@@ -34,9 +34,9 @@ public class Fertilizer : Item
         }
         Action<bool> callback = networkError =>
         {
-            GameUIControl.Instance.ShowTips();
+            GameUIControl.Instance.ShowTips(false, string.Empty);
             if (networkError) return;
-            if (data.state == FruitLandData.State.NONE)
+            if (data.state == FruitLandData.State.Nothing)
             {
                 MonoSingleton<GetAwardsManager>.Instance.SetMallTips(Localization.Get("k247"));
                 return;

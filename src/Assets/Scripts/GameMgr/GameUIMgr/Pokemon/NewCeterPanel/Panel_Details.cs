@@ -634,8 +634,8 @@ public class Panel_Details : MonoBehaviour
         elvesName.text = p.GetDatabase().GetName();
         levelVal.text = p.lv.ToString();
         levelImg.fillAmount = p.GetExpRate();
-        attIcon.spriteName = AttIconName.names[p.GetDatabase().battleAttribute];
-        attIcon2.spriteName = AttIconName.names[p.battleAttribute2];
+        attIcon.spriteName = BattleAttributeUtil.GetIconName(p.GetDatabase().battleAttribute);
+        attIcon2.spriteName = BattleAttributeUtil.GetIconName(p.battleAttribute2);
         natureBGColor.color = NGUIText.ParseColor24("27cbb5", 0);
         natureBGVal.text = p.GetTemperName();
 
@@ -719,7 +719,7 @@ public class Panel_Details : MonoBehaviour
             elvesState.gameObject.SetActive(false);
         }
         elvesNameE.text = elvesName.text;
-        expAttIcon.spriteName = AttIconName.names[p.GetDatabase().battleAttribute];
+        expAttIcon.spriteName = BattleAttributeUtil.GetIconName(p.GetDatabase().battleAttribute);
         levelValE.text = p.lv.ToString();
         haveExp.text = DataManager.I.currData.exp2.ToString();
         allotExpVal = 0;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using StoryActions;
 using UnityEngine;
 public class Mission_M_49_1 : Mission
 {
@@ -455,7 +454,7 @@ public class Mission_M_52_2 : Mission
                     if (ld != null)
                     {
                         ld.missionId = -1;
-                        ld.taskSignType = TaskSignType.None;
+                        ld.taskSignType = TaskSignType.nullSign;
                         ld.battleState = NPCBattleState.DoNotBattle;
                         ld.loadState = LoadState.DoNotLoad;
                     }

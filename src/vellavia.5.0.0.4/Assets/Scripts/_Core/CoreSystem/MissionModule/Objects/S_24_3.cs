@@ -52,7 +52,7 @@ public class Mission_S_24_3 : Mission {
         npc_data.areaType = GameAreaType.FI_T2;
         npc_data.loadState = LoadState.LoadAndActive;
         npc_data.battleState = NPCBattleState.DoNotBattle;
-        npc_data.taskSignType = TaskSignType.None;
+        npc_data.taskSignType = TaskSignType.nullSign;
         GameUIControl.Instance.AllowControl();
     }
 }

@@ -65,7 +65,7 @@ public class Mission_S_31_1 : Mission {
 
                                 pair = new IdPairState();
                                 pair.id = 30107;
-                                pair.toState = State.UnLocked;
+                                pair.toState = MissionState.UnLocked;
                                 MissionManager.Instance.AddCacheState(pair);
 
                                 NPCLoadData shuMaiData = DataManager.I.currData.GetTaskNPCLoadData("k12005");
@@ -86,7 +86,7 @@ public class Mission_S_31_1 : Mission {
                                 IdPairState pair = new IdPairState();
                                 pair = new IdPairState();
                                 pair.id = 30105;
-                                pair.toState = State.UnLocked;
+                                pair.toState = MissionState.UnLocked;
                                 MissionManager.Instance.AddCacheState(pair);
 
                                 NPCLoadData gloriaData = DataManager.I.currData.GetTaskNPCLoadData("k14043");

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+// A row of the ST exchange: the reward, its price in ST (item 3101), and the exchange on click.
+public class ST_Exchange_Element : MonoBehaviour
+{
+    public const int TexGroupId = 6062;
+
+    [SerializeField]
+    UITexture tex_Award;
+    [SerializeField]
+    UILabel lab_Amount;
+    [SerializeField]
+    UILabel lab_Need;
+    [SerializeField]
+    GameObject btn_Exchange;
+
+    private int rewardId;
+    private int rewardAmount;
+
+    public int NeedAmount { get; private set; }
+
+    void Awake()
+    {
+        UIEventListener.Get(btn_Exchange).onClick = ClickExchange;
+    }
+
+    public void SetTexture(string icon)
+    {
+        TextureMgr tmgr = ResourceMgr<Texture, TextureMgr>.Instance;
+        tmgr.LoadUncompressed(icon, TexGroupId, () =>
+        {
+            tex_Award.mainTexture = tmgr.Get(icon, TexGroupId);
+        });
+    }
+
+    public void SetInfomation(int rewardId, int rewardAmount, int needAmount)
+    {
+        this.rewardId = rewardId;
+        this.rewardAmount = rewardAmount;
+        NeedAmount = needAmount;
+        lab_Amount.text = "x" + rewardAmount;
+        lab_Need.text = needAmount.ToString();
+    }
+
+    public void SetColor(bool enough)
+    {
+        lab_Need.color = enough ? Color.white : Color.red;
+    }
+
+    void ClickExchange(GameObject go)
+    {
+        int coin = Panel_ST_Exchange.ST_Item;
+        GameData gd = DataManager.I.currData;
+        if (gd.GetItemAmount(coin, false) < NeedAmount)
+        {
+            ResourceMgr<AudioClip, AudioManager>.Instance.PlaySound(SoundType.UnClick);
+            return;
+        }
+        ResourceMgr<AudioClip, AudioManager>.Instance.PlaySound(SoundType.Click);
+        gd.UpdateItemAmount(coin, -NeedAmount);
+        MissionManager missionMgr = MonoSingleton<MissionManager>.Instance;
+        if (missionMgr.ApplyAwards(rewardId, rewardAmount))
+        {
+            MissionAward award = missionMgr.GetAward(rewardId);
+            MonoSingleton<GetAwardsManager>.Instance.SetAwardsItem(rewardAmount, award.icon, Localization.Get(award.titleKey));
+        }
+        Panel_ST_Exchange.Instance.ChangeShowAmount();
+    }
+}

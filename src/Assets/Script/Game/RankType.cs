@@ -1,0 +1,5 @@
+// The stat an item's rank boost raises (GameData.ItemModifyRanksFunction).
+public enum RankType
+{
+    AtkSatk, DefSdef, exp
+}

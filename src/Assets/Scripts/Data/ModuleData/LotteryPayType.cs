@@ -1,0 +1,5 @@
+// The currency a lottery box is paid with.
+public enum LotteryPayType
+{
+    Gold, Diamond
+}

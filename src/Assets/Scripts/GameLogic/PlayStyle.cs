@@ -1,0 +1,6 @@
+public enum PlayStyle
+{
+    Order,
+    Loop,
+    PingPong,
+}

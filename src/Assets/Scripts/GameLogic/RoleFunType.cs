@@ -1,0 +1,6 @@
+// What an NPC is for.
+public enum RoleFunType
+{
+    Task,
+    Fight
+}

@@ -1,0 +1,5 @@
+public enum MaskUVDir
+{
+    Top,
+    Bottom,
+}

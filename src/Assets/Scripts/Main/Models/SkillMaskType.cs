@@ -1,0 +1,5 @@
+public enum SkillMaskType
+{
+    AbilityUp,
+    AbilityDown,
+}

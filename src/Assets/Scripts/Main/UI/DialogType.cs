@@ -1,0 +1,7 @@
+// A mission's dialogs (Mission.GetDialog).
+public enum DialogType
+{
+    PickUp,
+    Undone,
+    Success
+}

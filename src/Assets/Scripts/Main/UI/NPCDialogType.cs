@@ -1,0 +1,6 @@
+// An NPC's own dialogs (NPCCData.GetDialog).
+public enum NPCDialogType
+{
+    Default,
+    beforePresented
+}

@@ -1,0 +1,5 @@
+// What PokemonAreaSettings.TimeToChange reads from a time stamp.
+public enum ToChangeType
+{
+	Week
+}

@@ -1,0 +1,4 @@
+// The value a move button stands for.
+public enum MBtnVal
+{
+}

@@ -1,0 +1,20 @@
+using System;
+
+// A tile between two game areas of one map: walking through it in data1's or data2's direction enters that area.
+[Serializable]
+public class PassCheckNode
+{
+	[Serializable]
+	public class Side
+	{
+		public RoleDir handleDir;
+
+		public GameAreaType gameArea;
+	}
+
+	public MapAreaType mapArea;
+
+	public Side data1;
+
+	public Side data2;
+}

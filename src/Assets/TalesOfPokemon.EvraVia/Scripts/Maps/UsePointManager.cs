@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The wind city tower's floors, from 1: points[floor - 1].
+public class UsePointManager : MonoBehaviour
+{
+	public static UsePointManager Instance { get; private set; }
+
+	public List<UsePoint> points = new List<UsePoint>();
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+		}
+	}
+
+	public int GetFloor(GameAreaType area)
+	{
+		return points.FindIndex(p => p.area == area) + 1;
+	}
+
+	public UsePoint GetPoint(int floor)
+	{
+		return points[floor - 1];
+	}
+}

@@ -1,0 +1,11 @@
+public enum BattleMode
+{
+    NotBattling,
+    FieldMonster,
+    Story,
+    NPC,
+    GodMonster,
+    CopyBoss,
+    SpaceTimeGate,
+    BigChaosFight,
+}

@@ -1,0 +1,7 @@
+public enum FightSceneType
+{
+    Default,
+    sand,
+    Wood,
+    Water,
+}

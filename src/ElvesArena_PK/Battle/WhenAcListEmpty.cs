@@ -1,0 +1,6 @@
+public enum WhenAcListEmpty
+{
+    ToPlayTurnCounterAnim,
+    ToTurnEnd,
+    ToNextTurn,
+}

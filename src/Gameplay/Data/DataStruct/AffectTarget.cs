@@ -1,0 +1,11 @@
+public enum AffectTarget
+{
+    Self,
+    Enemy,
+    RandomEnemy,
+    Enemies,
+    Member,
+    RandomMember,
+    Members,
+    All,
+}

@@ -1,0 +1,6 @@
+public enum DamageType
+{
+    Buff,
+    Physical,
+    Specific,
+}

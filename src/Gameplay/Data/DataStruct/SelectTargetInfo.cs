@@ -1,0 +1,5 @@
+public class SelectTargetInfo
+{
+    public bool needSelect;
+    public bool selectLeft;
+}

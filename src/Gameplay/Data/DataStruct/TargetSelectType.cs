@@ -1,0 +1,5 @@
+public enum TargetSelectType
+{
+    DamageTarget,
+    BuffTarget,
+}

@@ -1,0 +1,4 @@
+// How an item is paid for (ItemDataInDB.payType); no member is named by the code.
+public enum PayType
+{
+}

@@ -1,0 +1,4 @@
+/// <summary> 游戏里用的 UITable </summary>
+public class MyUITable : UITable
+{
+}

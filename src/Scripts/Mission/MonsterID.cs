@@ -1,0 +1,5 @@
+// A Pokemon was defeated or caught.
+public class MonsterID : MissionParam
+{
+    public int monsterId;
+}

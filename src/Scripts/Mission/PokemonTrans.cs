@@ -1,0 +1,5 @@
+// The Pokemon offered in a trade.
+public class PokemonTrans : MissionParam
+{
+    public PokemonData pokemon;
+}

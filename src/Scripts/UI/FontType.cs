@@ -1,0 +1,4 @@
+// Index into GameUIControl's font list.
+public enum FontType
+{
+}

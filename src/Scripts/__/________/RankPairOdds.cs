@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class RankPairOdds
+{
+    public int rank;
+    public float odds;
+}

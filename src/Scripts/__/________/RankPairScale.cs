@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class RankPairScale
+{
+    public int rank;
+    public float scale;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class TrunsPairValues
+{
+    public int index;
+    public float values;
+}

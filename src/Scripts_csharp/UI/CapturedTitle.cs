@@ -1,0 +1,6 @@
+public enum CapturedTitle
+{
+    GetANewPkm,
+    GetCeleMonster,
+    CapANewPkm,
+}

@@ -1,0 +1,6 @@
+public enum DirType
+{
+    None,
+    Left,
+    Right,
+}

@@ -1,0 +1,5 @@
+// Kinds of mutable map objects.
+public enum MutObjType
+{
+    Task, Push, EventNode, Treasure, Smash
+}

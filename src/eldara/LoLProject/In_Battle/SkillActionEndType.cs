@@ -1,0 +1,9 @@
+public enum SkillActionEndType
+{
+    None,
+    Damage,
+    Buff,
+    DodgeBuff,
+    DodgeDamage,
+    Skip,
+}

@@ -1,0 +1,49 @@
+// Stand-in for NGUI's input controls (UIInput, UIProgressBar, UISlider) and UILocalize: they keep their values; nothing is drawn.
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+    string mValue = "";
+    public string defaultText = "";
+
+    /// <summary>The typed text; the host's `input` command sets it.</summary>
+    public string value { get { return mValue; } set { mValue = value ?? ""; } }
+}
+
+public class UIProgressBar : MonoBehaviour
+{
+    float mValue = 1f;
+
+    public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+}
+
+public class UISlider : UIProgressBar
+{
+}
+
+/// <summary>Puts the text of its key, in the current language, on the label or sprite of its object.</summary>
+public class UILocalize : MonoBehaviour
+{
+    public string key;
+    bool mStarted;
+
+    void OnEnable() { if (mStarted) OnLocalize(); }
+    void Start()
+    {
+        mStarted = true;
+        UILabel label = GetComponent<UILabel>();
+        if (string.IsNullOrEmpty(key) && label != null) key = label.text;
+        OnLocalize();
+    }
+
+    /// <summary>Run when the object starts or is enabled again, and when Localization.language changes.</summary>
+    internal void OnLocalize()
+    {
+        if (string.IsNullOrEmpty(key)) return;
+        string text = Localization.Get(key);
+        UILabel label = GetComponent<UILabel>();
+        if (label != null) { label.text = text; return; }
+        UISprite sprite = GetComponent<UISprite>();
+        if (sprite != null) sprite.spriteName = text;
+    }
+}
