@@ -179,6 +179,12 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>What Unity's deserialization gives a loaded asset (a ScriptableObject read from JSON): no null
+        /// string, list, array or [Serializable] class field, in it and in the objects of its lists.</summary>
+        internal static void FillDefaults(object asset) { Wire(asset, null, new HashSet<Type> { asset.GetType() }); }
+
+        /// <summary>Fills the null fields of a built component or plain object; with no place `at` (an asset read
+        /// from JSON), fields of GameObject and Component types are left alone.</summary>
         static void Wire(object target, Func<Transform> at, HashSet<Type> path)
         {
             foreach (FieldInfo f in SerializedFields(target.GetType()))
@@ -188,20 +194,26 @@ namespace UnityEngine
                 Type ft = f.FieldType;
                 if (IsObjectType(ft))
                 {
-                    if (!(value as Object) && !path.Contains(ft) && CanAdd(ft)) f.SetValue(target, Child(at(), f.Name, ft, path));
+                    if (at != null && !(value as Object) && !path.Contains(ft) && CanAdd(ft)) f.SetValue(target, Child(at(), f.Name, ft, path));
                 }
                 else if (IsBlankAsset(ft))
                 {
                     if (!(value as Object)) f.SetValue(target, Blank(ft, f.Name));
                 }
-                else if (value != null) continue;
+                else if (value != null)
+                {
+                    if (at == null && value is IList list && ElementType(ft) != null && IsPlainClass(ElementType(ft)))
+                        foreach (object item in list) if (item != null) Wire(item, null, path);
+                }
                 else if (ft == typeof(string)) f.SetValue(target, "");
                 else if (ElementType(ft) != null) f.SetValue(target, MakeList(ft, ElementType(ft), new List<object>()));
                 else if (IsPlainClass(ft) && !path.Contains(ft))
                 {
                     object plain = Activator.CreateInstance(ft, true);
                     f.SetValue(target, plain);
-                    Wire(plain, () => Child(at(), f.Name, typeof(Transform), path) as Transform, new HashSet<Type>(path) { ft });
+                    Func<Transform> place = null;
+                    if (at != null) place = () => Child(at(), f.Name, typeof(Transform), path) as Transform;
+                    Wire(plain, place, new HashSet<Type>(path) { ft });
                 }
             }
         }

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources and the engine's asset types (TextAsset, Font, Texture, RenderTexture,
 // AudioClip, Material, Shader, Graphics). Resources.Load reads the folder of the setting UNITY_RESOURCES_PATH
 // (default Assets/Resources under the working folder):
-// - a ScriptableObject or plain type T: `<path>.json`, its public and [SerializeField] fields filled by Newtonsoft.Json;
+// - a ScriptableObject or plain type T: `<path>.json`, its public and [SerializeField] fields filled by Newtonsoft.Json,
+//   then, as Unity's deserialization leaves them, no string, list, array or [Serializable] class field null;
 // - TextAsset: `<path>.txt`, `.bytes`, `.json`, `.xml` or `.csv`;
 // - GameObject or a component: `<path>.prefab` in the plain-text prefab format (Prefab.cs);
 // - any other engine asset type (Font, Texture, AudioClip, Material, Shader): a blank one named after the path;
@@ -34,7 +35,7 @@ namespace UnityEngine
         };
 
         /// <summary>The Resources folder: setting UNITY_RESOURCES_PATH, default Assets/Resources under the working folder.</summary>
-        public static string folder { get { return Path.GetFullPath(Settings.Get("UNITY_RESOURCES_PATH", "Assets/Resources")); } }
+        internal static string folder { get { return Path.GetFullPath(Settings.Get("UNITY_RESOURCES_PATH", "Assets/Resources")); } }
 
         public static T Load<T>(string path) { return (T)(object)Load(path, typeof(T)); }
         public static Object Load(string path) { return Load(path, typeof(Object)) as Object; }
@@ -76,6 +77,7 @@ namespace UnityEngine
             if (!File.Exists(file + ".json")) return null;
             object data = type.IsSubclassOf(typeof(ScriptableObject)) ? ScriptableObject.CreateInstance(type) : Activator.CreateInstance(type, true);
             JsonConvert.PopulateObject(File.ReadAllText(file + ".json"), data, UnityFields.Settings);
+            Prefab.FillDefaults(data);
             if (data is Object o) o.name = name;
             return data;
         }

@@ -12,6 +12,9 @@ public class PassCheckNode
 		public GameAreaType gameArea;
 	}
 
+	// the map tile event (100..124) that marks it
+	public int eventID;
+
 	public MapAreaType mapArea;
 
 	public Side data1;

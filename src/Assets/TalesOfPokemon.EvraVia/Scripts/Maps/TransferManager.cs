@@ -10,6 +10,19 @@ public class TransferManager : MonoBehaviour
     public MapAreaType currMapArea { get; private set; }
     public GameAreaType currGameArea { get; private set; }
 
+    /// <summary>The world map's towns and roads (Panel_Map.GetAreas / GetRoads).</summary>
+    public List<MapAreaNodeData> areaNodes = new List<MapAreaNodeData>();
+    public List<MapAreaNodeData> roadNodes = new List<MapAreaNodeData>();
+    public List<FastTravelPoint> fastTravelPoints = new List<FastTravelPoint>();
+    public List<TransferPoint> transferPoints = new List<TransferPoint>();
+    public List<TransferPointX> transferPointXs = new List<TransferPointX>();
+    public List<PassCheckNode> passCheckNodes = new List<PassCheckNode>();
+    public List<TaskEventData> taskEventDatas = new List<TaskEventData>();
+    public List<GameAreaType> noBicycleAreas = new List<GameAreaType>();
+    public List<GameAreaType> noFlyAreas = new List<GameAreaType>();
+    /// <summary>The dark areas (LightMaskCtrl).</summary>
+    public List<GameAreaType> lightMaskAreas = new List<GameAreaType>();
+
     void Awake()
     {
         Instance = this;
@@ -29,6 +42,7 @@ public class TransferManager : MonoBehaviour
         currMapArea = mapArea;
         currGameArea = gameArea;
         EventManager.TriggerEvent("MOE_CHANGE_AREA", this, old, gameArea);
+        MapManager.Instance.ShowAreaName(gameArea);
     }
 
     public void SetArea(TransferPoint tp)
@@ -36,63 +50,95 @@ public class TransferManager : MonoBehaviour
         SetArea(tp.mapArea, tp.gameArea);
     }
 
-    /// <summary>After a save is loaded: what the hero may do where he stands.</summary>
+    /// <summary>After a save is loaded: a bicycle ride saved where bicycles are not allowed ends.</summary>
     public void CheckPlayerPermission()
     {
-        throw new NotImplementedException();
+        GameData data = DataManager.I.currData;
+        if (!IsAllowBicycle() && (data.playState == PlayState.bicycle || data.playState == PlayState.bicycle_idle))
+        {
+            data.playState = PlayState.idle;
+        }
     }
 
-    /// <summary>The areas of the given towns and fields (indexes into the map's lists), for area restrictions.</summary>
+    /// <summary>The areas of the given towns and roads (kIDs on the world map), for area restrictions.</summary>
     public List<GameAreaType> GetGameAreas(int[] towns, int[] fields)
     {
-        throw new NotImplementedException();
+        List<GameAreaType> list = new List<GameAreaType>();
+        AddGameAreas(list, areaNodes, towns);
+        AddGameAreas(list, roadNodes, fields);
+        return list;
+    }
+
+    void AddGameAreas(List<GameAreaType> list, List<MapAreaNodeData> nodes, int[] ids)
+    {
+        if (ids == null)
+        {
+            return;
+        }
+        foreach (int id in ids)
+        {
+            MapAreaNodeData node = nodes.Find(n => n.kID == id);
+            if (node != null)
+            {
+                list.AddRange(node.gameAreasList);
+            }
+        }
     }
 
     public bool CheckUseLMask(GameAreaType area)
     {
-        throw new NotImplementedException();
+        return lightMaskAreas.Contains(area);
     }
 
     public bool IsAllowBicycle()
     {
-        throw new NotImplementedException();
+        return !noBicycleAreas.Contains(currGameArea);
     }
 
     public bool IsAllowFly()
     {
-        throw new NotImplementedException();
+        return !noFlyAreas.Contains(currGameArea);
     }
 
-    /// <summary>The area is open to the hero (world map, quick travel).</summary>
+    /// <summary>The hero has been in the area (world map, quick travel).</summary>
     public bool CheckAreaAction(MapAreaType mapArea, GameAreaType gameArea)
     {
         throw new NotImplementedException();
     }
 
-    /// <summary>Whether the area is a town (else a road) and its index on the world map.</summary>
+    /// <summary>Whether the area is in a town (else on a road) of the world map, and that node's kID.</summary>
     public void GetAreaTypeAndID(GameAreaType area, ref bool isArea, ref int index)
     {
-        throw new NotImplementedException();
+        MapAreaNodeData node = areaNodes.Find(n => n.gameAreasList.Contains(area));
+        isArea = node != null;
+        if (node == null)
+        {
+            node = roadNodes.Find(n => n.gameAreasList.Contains(area));
+        }
+        if (node != null)
+        {
+            index = node.kID;
+        }
     }
 
     public string GetGameAreaName(GameAreaType area)
     {
-        throw new NotImplementedException();
+        return MonoSingleton<AreaItemManager>.Instance.GetAreaName(area);
     }
 
     public FastTravelPoint GetFastTravelPoint(MapAreaType mapArea, GameAreaType gameArea)
     {
-        throw new NotImplementedException();
+        return fastTravelPoints.Find(p => p.mapArea == mapArea && p.gameArea == gameArea);
     }
 
     public TransferPoint GetTPByPoint(int x, int y)
     {
-        throw new NotImplementedException();
+        return transferPoints.Find(tp => tp.mapArea == currMapArea && tp.mapPosList.Exists(p => p.x == x && p.y == y));
     }
 
     public TransferPointX GetTPByPointX(int x, int y)
     {
-        throw new NotImplementedException();
+        return transferPointXs.Find(tp => tp.mapArea == currMapArea && tp.mapPosList.Exists(p => p.x == x && p.y == y));
     }
 
     public PassCheckNode GetPCNodeByID(int eventID)
@@ -100,8 +146,10 @@ public class TransferManager : MonoBehaviour
         throw new NotImplementedException();
     }
 
+    /// <summary>The missions of the story tile eventID of the current map.</summary>
     public List<int> GetTaskEventData(int eventID)
     {
-        throw new NotImplementedException();
+        TaskEventData data = taskEventDatas.Find(d => d.mapArea == currMapArea && d.eventID == eventID);
+        return data != null ? data.missionIds : new List<int>();
     }
 }

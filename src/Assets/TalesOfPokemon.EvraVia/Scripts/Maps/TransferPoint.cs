@@ -15,8 +15,17 @@ public class TransferPoint
     public bool isQuickReturnPos;
     public TransferPoint correlationPoint;
 
+    /// <summary>The tile in front of the point, in mEnterDir: the door stays behind the hero.</summary>
     public MapPoint GetEnterPos()
     {
-        throw new NotImplementedException();
+        MapPoint p = mapPosList[0];
+        switch (mEnterDir)
+        {
+            case RoleDir.up: return new MapPoint(p.x, p.y + 1);
+            case RoleDir.down: return new MapPoint(p.x, p.y - 1);
+            case RoleDir.left: return new MapPoint(p.x - 1, p.y);
+            case RoleDir.right: return new MapPoint(p.x + 1, p.y);
+        }
+        return new MapPoint(p.x, p.y);
     }
 }

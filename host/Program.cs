@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace GameHost
+{
+    /// <summary>
+    /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
+    /// loads Logo, runs the player loop and reads commands from standard input, one a line:
+    /// click PATH, input PATH TEXT, wait FRAMES, show, quit. Each command is followed by one frame.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string root = FindRoot();
+            if (args.Length > 0 && args[0] == "--pack") return Pack(root);
+            string persistent = Path.GetFullPath(args.Length > 0 ? args[0] : "PersistentData");
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistent);
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(root, "Assets", "Resources"));
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(root, "Assets", "StreamingAssets"));
+            Directory.CreateDirectory(persistent);
+
+            System.Reflection.Assembly.Load("Assembly-CSharp");
+            string scenes = Path.Combine(root, "host", "Scenes");
+            SceneManager.sceneBuilder = name =>
+            {
+                string file = Path.Combine(scenes, name + ".txt");
+                if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
+            };
+            SceneManager.Load("Logo");
+            Engine.Step();
+
+            string line;
+            while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Run(line);
+            }
+            return 0;
+        }
+
+        static void Run(string line)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            string path = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "wait":
+                    int frames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+                    for (int i = 0; i < frames && !Engine.quitRequested; i++) Engine.Step();
+                    return;
+                case "show": Show(); return;
+                case "quit": Engine.quitRequested = true; return;
+                case "click":
+                    {
+                        GameObject go = Engine.Find(path);
+                        if (go == null) Console.WriteLine("no active object at " + path);
+                        else UICamera.Notify(go, "OnClick", null);
+                        break;
+                    }
+                case "input":
+                    {
+                        GameObject go = Engine.Find(path);
+                        UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+                        if (input == null) Console.WriteLine("no active input at " + path);
+                        else
+                        {
+                            input.value = parts.Length > 2 ? parts[2] : "";
+                            UICamera.Notify(go, "OnSelect", false);
+                        }
+                        break;
+                    }
+                default:
+                    Console.WriteLine("commands: click PATH | input PATH TEXT | wait FRAMES | show | quit");
+                    return;
+            }
+            Engine.Step();
+        }
+
+        /// <summary>Each active object that shows something or takes a click: its path, label text, sprite, input value.</summary>
+        static void Show()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject r in Engine.Roots.Where(g => g.activeInHierarchy))
+                foreach (Transform t in r.GetComponentsInChildren<Transform>())
+                {
+                    GameObject go = t.gameObject;
+                    string info = "";
+                    UIInput input = go.GetComponent<UIInput>();
+                    UILabel label = go.GetComponent<UILabel>();
+                    UISprite sprite = go.GetComponent<UISprite>();
+                    if (input != null) info += " input=\"" + input.value + "\"";
+                    else if (label != null) info += " label=\"" + label.text + "\"";
+                    if (sprite != null) info += " sprite=" + sprite.spriteName;
+                    UIButton button = go.GetComponent<UIButton>();
+                    if (button != null && !button.isEnabled) info += " disabled";
+                    if (info.Length > 0 || go.GetComponent<UIEventListener>() != null) sb.AppendLine(Engine.PathOf(go) + info);
+                }
+            Console.Write(sb.ToString());
+        }
+
+        /// <summary>
+        /// The data install's source: each Assets/Bundles/NAME__VERSION.txt (a prefab in the stand-in's plain text) is
+        /// compressed by the game's own ProjFileManager.CompressFileLZMA into Assets/StreamingAssets/NAME__VERSION.bytes,
+        /// and FileRecordT.dat lists NAME: VERSION for each.
+        /// </summary>
+        static int Pack(string root)
+        {
+            string streaming = Path.Combine(root, "Assets", "StreamingAssets");
+            var records = new System.Collections.Generic.SortedDictionary<string, string>(StringComparer.Ordinal);
+            foreach (string file in Directory.GetFiles(Path.Combine(root, "Assets", "Bundles"), "*__*.txt"))
+            {
+                string name = Path.GetFileNameWithoutExtension(file);
+                int cut = name.LastIndexOf("__", StringComparison.Ordinal);
+                records[name.Substring(0, cut)] = name.Substring(cut + 2);
+                ProjFileManager.CompressFileLZMA(file, Path.Combine(streaming, name + ".bytes"));
+            }
+            File.WriteAllText(Path.Combine(streaming, "FileRecordT.dat"), Newtonsoft.Json.JsonConvert.SerializeObject(records, Newtonsoft.Json.Formatting.Indented));
+            Console.WriteLine("packed " + records.Count + " bundles");
+            return 0;
+        }
+
+        static string FindRoot()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) return dir.FullName;
+            return Directory.GetCurrentDirectory();
+        }
+    }
+}
