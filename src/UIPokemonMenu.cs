@@ -2,16 +2,32 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The team menu (GameUIType.pnl_elves): one UIPokemonSlot per bag Pokemon; a tap opens Panel_Details, a drag swaps two.
+// The team menu (GameUIType.pnl_elves): one UIPokemonSlot per bag Pokemon; a tap opens Panel_Details, a drag swaps two;
+// close goes back to the map.
 public class UIPokemonMenu : UISingleton<UIPokemonMenu>
 {
 	public List<UIPokemonSlot> slots = new List<UIPokemonSlot>();
+
+	public GameObject closeBtn;
 
 	private Action tutorialEvent;
 
 	private UIPokemonSlot dragFrom;
 
 	private UIPokemonSlot dragOver;
+
+	void Start()
+	{
+		UIEventListener.Get(closeBtn).onClick = (go) =>
+		{
+			ResourceMgr<AudioClip, AudioManager>.Instance.ClickPlay(SoundType.Click);
+			if (UISingleton<Panel_Money>.Instance != null)
+			{
+				UISingleton<Panel_Money>.Instance.Show(false);
+			}
+			GameUIControl.Instance.DeletePanel(gameObject);
+		};
+	}
 
 	public void OpenMenu()
 	{

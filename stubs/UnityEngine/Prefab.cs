@@ -7,6 +7,10 @@
 //     Panel_Start.items = 3                a field of the object's component: a list or array gets 3 entries (child
 //                                           objects items0..items2 carrying the element type); another field the value
 //                                           (number, true/false, enum member name or text)
+//     Panel_Start.icon = Tips/Icon         a GameObject or Component field: the object at that path below this one;
+//     Panel_Map.areas = allArea/0, allArea/1    a list of them: comma-separated paths
+//     Panel_Map.nodes = [{"kID":0}]        a value starting with [ or {: JSON for the field's type (enums by name)
+//     GameObject.active = false            the object starts inactive
 //   icon_boy: Texture                      at the top level, an asset that is not a component (Texture, AudioClip,
 //     Texture.m_Width = 256                 Font, Material...): a blank one of that name, with its field lines
 // Each top-level line starts another asset of the file. Types are found by name (or full name) in every loaded assembly.
@@ -59,10 +63,11 @@ namespace UnityEngine
                 }
                 GameObject root = Make(n, null);
                 Apply(n);
+                bool startActive = root.activeSelf;
                 foreach (GameObject g in root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToArray())
                     foreach (Component c in g.GetComponents<Component>())
                         Wire(c, () => c.transform, new HashSet<Type> { c.GetType() });
-                root.SetActiveQuiet(true);
+                root.SetActiveQuiet(startActive || !n.fields.Any(f => f[0] == "GameObject"));
                 if (live)
                 {
                     Engine.roots.Add(root);
@@ -84,7 +89,8 @@ namespace UnityEngine
                 int indent = raw.Length - raw.TrimStart().Length;
                 while (stack.Count > 0 && stack.Peek().indent >= indent) stack.Pop();
                 Match m = fieldLine.Match(line);
-                if (m.Success && !line.Contains(":"))
+                int eq = line.IndexOf('='), colon0 = line.IndexOf(':');
+                if (m.Success && (colon0 < 0 || eq < colon0))
                 {
                     if (stack.Count > 0) stack.Peek().fields.Add(new[] { m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value.Trim() });
                     continue;
@@ -126,6 +132,7 @@ namespace UnityEngine
         {
             foreach (string[] f in n.fields)
             {
+                if (f[0] == "GameObject" && f[1] == "active") { n.built.SetActiveQuiet(bool.Parse(f[2])); continue; }
                 Type t = FindType(f[0]);
                 SetField(t == null ? null : n.built.GetComponent(t), f, n.built.transform, n.name);
             }
@@ -138,8 +145,23 @@ namespace UnityEngine
             FieldInfo field = target == null ? null : AllFields(target.GetType()).FirstOrDefault(x => x.Name == f[1]);
             if (field == null) { Debug.LogError("Prefab: " + where + ": no field " + f[0] + "." + f[1]); return; }
             Type elem = ElementType(field.FieldType);
+            if (f[2].StartsWith("[") || f[2].StartsWith("{"))
+            {
+                var settings = new Newtonsoft.Json.JsonSerializerSettings();
+                settings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
+                field.SetValue(target, Newtonsoft.Json.JsonConvert.DeserializeObject(f[2], field.FieldType, settings));
+                return;
+            }
+            if (IsObjectType(field.FieldType)) { field.SetValue(target, Find(at, f[2], field.FieldType, where)); return; }
             if (elem == null) { field.SetValue(target, Parse(f[2], field.FieldType)); return; }
-            int count = int.Parse(f[2], CultureInfo.InvariantCulture);
+            int count;
+            if (IsObjectType(elem) && !int.TryParse(f[2], out count))
+            {
+                var found = f[2].Split(',').Select(p => Find(at, p.Trim(), elem, where)).ToList();
+                field.SetValue(target, MakeList(field.FieldType, elem, found));
+                return;
+            }
+            count = int.Parse(f[2], CultureInfo.InvariantCulture);
             var items = new List<object>();
             for (int i = 0; i < count; i++) items.Add(Entry(elem, at, f[1] + i, new HashSet<Type> { target.GetType() }));
             field.SetValue(target, MakeList(field.FieldType, elem, items));
@@ -152,6 +174,14 @@ namespace UnityEngine
             if (type.IsEnum) return Enum.Parse(type, value);
             if (type == typeof(bool)) return value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase);
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The object at a path below `at`, as the wanted type.</summary>
+        static object Find(Transform at, string path, Type type, string where)
+        {
+            Transform t = at.Find(path);
+            if (t == null) { Debug.LogError("Prefab: " + where + ": no object at " + path); return null; }
+            return type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
         }
 
         static object Entry(Type elem, Transform at, string name, HashSet<Type> path)

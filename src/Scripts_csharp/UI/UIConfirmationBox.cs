@@ -146,11 +146,12 @@ public class UIConfirmationBox : UISingleton<UIConfirmationBox>
 
     void ClickBtnAccept(GameObject go)
     {
-        if (_onAccept != null)
-        {
-            _onAccept();
-        }
+        Action accept = _onAccept;
         ReleaseAndClose();
+        if (accept != null)
+        {
+            accept();
+        }
     }
 
     void ClickBtnCancel(GameObject go)

@@ -1,7 +1,9 @@
 using System;
 
-// A map area's activity record, kept in GameData.mapActAreas.
+// An area the hero has entered, kept in GameData.mapActAreas (TransferManager.SetArea adds it, CheckAreaAction reads it).
 [Serializable]
 public class MapActNode
 {
+    public MapAreaType mapArea;
+    public GameAreaType gameArea;
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 
 // Keeps the roles on the map (hero and NPCs): loads and destroys the NPCs of an area, finds them, checks collisions.
@@ -10,11 +12,19 @@ public class RoleManager : MonoBehaviour
     /// <summary>The next LoadAreaNPC restores NPCs from the save.</summary>
     public bool npcLoadSave;
 
+    /// <summary>The NPCs of each area (Resources "NPCAreaDatas": {"areaDatas": [...], "taskNpcLoadDatas": [...]}).</summary>
+    public List<NPCAreaData> areaDatas = new List<NPCAreaData>();
+    /// <summary>The story NPCs, which the missions move from area to area: where each is when a game begins.</summary>
+    public List<NPCLoadData> taskNpcLoadDatas = new List<NPCLoadData>();
+
     readonly List<RoleBase> roles = new List<RoleBase>();
+    /// <summary>The NPCs on the map as NPCs of an area (not the hero's follower), with their area.</summary>
+    readonly Dictionary<NPCBase, GameAreaType> rcNPCs = new Dictionary<NPCBase, GameAreaType>();
 
     void Awake()
     {
         Instance = this;
+        JsonConvert.PopulateObject(Resources.Load<TextAsset>("NPCAreaDatas").text, this);
     }
 
     void OnDestroy()
@@ -98,10 +108,10 @@ public class RoleManager : MonoBehaviour
     public List<NPCSavData> GetAreaNPCPoints(MapAreaType mapArea, GameAreaType gameArea)
     {
         List<NPCSavData> list = new List<NPCSavData>();
-        foreach (RoleBase r in roles)
+        foreach (KeyValuePair<NPCBase, GameAreaType> rc in rcNPCs)
         {
-            NPCBase npc = r as NPCBase;
-            if (npc != null && npc.loadData != null && npc.loadData.mapType == mapArea && npc.loadData.areaType == gameArea)
+            NPCBase npc = rc.Key;
+            if (npc != null && rc.Value == gameArea)
             {
                 list.Add(new NPCSavData { key = npc.nameKey, x = npc.tX, y = npc.tY, dir = npc.roleDir });
             }
@@ -109,13 +119,20 @@ public class RoleManager : MonoBehaviour
         return list;
     }
 
+    /// <summary>Destroys the NPCs of the area; the hero's follower stays.</summary>
     public void DestroyAreaNPC(MapAreaType mapArea, GameAreaType gameArea)
     {
-        foreach (RoleBase r in roles.ToArray())
+        PlayerControl player = PlayerControl.Instance;
+        foreach (KeyValuePair<NPCBase, GameAreaType> rc in new List<KeyValuePair<NPCBase, GameAreaType>>(rcNPCs))
         {
-            NPCBase npc = r as NPCBase;
-            if (npc != null && npc.loadData != null && npc.loadData.mapType == mapArea && npc.loadData.areaType == gameArea)
+            NPCBase npc = rc.Key;
+            if (npc == null)
             {
+                rcNPCs.Remove(npc);
+            }
+            else if (rc.Value == gameArea && (player == null || player.henchman != npc))
+            {
+                rcNPCs.Remove(npc);
                 roles.Remove(npc);
                 Destroy(npc.gameObject);
             }
@@ -127,27 +144,157 @@ public class RoleManager : MonoBehaviour
         DestroyAreaNPC(TransferManager.Instance.currMapArea, TransferManager.Instance.currGameArea);
     }
 
-    /// <summary>Loads the NPCs of the area ("NPC_" bundles) and places them; fl when all are in.</summary>
+    /// <summary>Loads the NPCs of the area ("NPC_" bundles) and places them; fl when all are in.
+    /// Their saved state (GameData) is made from the area's data the first time.</summary>
     public void LoadAreaNPC(MapAreaType mapArea, GameAreaType gameArea, Action fl)
     {
-        throw new NotImplementedException();
+        GameData gd = DataManager.I.currData;
+        foreach (NPCLoadData d in taskNpcLoadDatas)
+        {
+            if (gd.GetTaskNPCLoadData(d.key) == null)
+            {
+                gd.SetTaskNPCLoadData(Clone(d));
+            }
+        }
+        List<NPCLoadData> lds = new List<NPCLoadData>();
+        NPCAreaData area = GetAreaData(mapArea, gameArea);
+        if (area != null)
+        {
+            foreach (NPCLoadData d in area.loadDatas)
+            {
+                if (gd.GetTaskNPCLoadData(d.key) != null)
+                {
+                    continue;
+                }
+                NPCLoadData ld = gd.GetNPCLoadData(d.key, gameArea);
+                if (ld == null)
+                {
+                    ld = Clone(d);
+                    gd.SetNPCLoadData(ld);
+                }
+                lds.Add(ld);
+            }
+        }
+        lds.AddRange(gd.taskNpcLoadData.FindAll(ld => ld.areaType == gameArea));
+        lds.RemoveAll(ld => ld.loadState == LoadState.DoNotLoad || GetNPCByNameKey(ld.key) != null);
+        StartCoroutine(HandleNPCLoad(lds, mapArea, gameArea, fl));
     }
 
-    /// <summary>The NPC with that key in the area, loaded if it is not on the map.</summary>
+    IEnumerator HandleNPCLoad(List<NPCLoadData> lds, MapAreaType mapArea, GameAreaType gameArea, Action fl)
+    {
+        List<NPCBase> npcs = new List<NPCBase>();
+        foreach (NPCLoadData ld in lds)
+        {
+            LoadNPC(ld, mapArea, gameArea, npcs.Add);
+        }
+        while (npcs.Count < lds.Count)
+        {
+            yield return null;
+        }
+        yield return null;
+        GameData gd = DataManager.I.currData;
+        foreach (NPCBase npc in npcs)
+        {
+            PlaceNPC(npc, mapArea, gameArea);
+            NPCSavData sav = npcLoadSave ? gd.npcAreaPoints.Find(p => p.key == npc.nameKey) : null;
+            if (sav != null)
+            {
+                npc.SetRolePoint(sav.x, sav.y);
+                npc.SetDirection(sav.dir);
+            }
+            npc.gameObject.SetActive(npc.loadData.loadState == LoadState.LoadAndActive);
+            rcNPCs[npc] = gameArea;
+        }
+        npcLoadSave = false;
+        if (fl != null)
+        {
+            fl();
+        }
+    }
+
+    void LoadNPC(NPCLoadData ld, MapAreaType mapArea, GameAreaType gameArea, Action<NPCBase> fl)
+    {
+        NPCCData data = GetNPCDataInArea(ld.key, mapArea, gameArea);
+        LoadResourceManager.Instance.LoadNPC((NPCType)data.type, go =>
+        {
+            DontDestroyOnLoad(go);
+            NPCBase npc = go.GetComponent<NPCBase>();
+            npc.nameKey = ld.key;
+            npc.loadData = ld;
+            npc.fixedData = data;
+            fl(npc);
+        });
+    }
+
+    /// <summary>At its saved place if a mission set one, else where the area's data puts it; with its task sign.</summary>
+    void PlaceNPC(NPCBase npc, MapAreaType mapArea, GameAreaType gameArea)
+    {
+        NPCLoadData ld = npc.loadData;
+        NPCAreaData area = GetAreaData(mapArea, gameArea);
+        NPCLoadData d = ld.usePositionSettings || area == null ? null : area.loadDatas.Find(l => l.key == ld.key);
+        if (d == null)
+        {
+            d = ld;
+        }
+        npc.SetRolePoint(d.x, d.y);
+        npc.SetDirection(d.dir);
+        if (ld.taskSignType != TaskSignType.nullSign)
+        {
+            npc.AddTaskSign(ld.taskSignType);
+        }
+    }
+
+    static NPCLoadData Clone(NPCLoadData d)
+    {
+        return JsonConvert.DeserializeObject<NPCLoadData>(JsonConvert.SerializeObject(d));
+    }
+
+    NPCAreaData GetAreaData(MapAreaType mapArea, GameAreaType gameArea)
+    {
+        return areaDatas.Find(a => a.mapArea == mapArea && a.gameArea == gameArea);
+    }
+
+    /// <summary>The NPC with that key in the area, loaded if it is not on the map (then it is no area NPC).</summary>
     public void GetNpcInArea(string nameKey, MapAreaType mapArea, GameAreaType gameArea, Action<NPCBase> fl)
     {
-        throw new NotImplementedException();
+        NPCBase found = GetNPCByNameKey(nameKey);
+        if (found != null)
+        {
+            fl(found);
+            return;
+        }
+        GameData gd = DataManager.I.currData;
+        NPCLoadData ld = gd.GetTaskNPCLoadData(nameKey);
+        if (ld == null)
+        {
+            ld = gd.GetNPCLoadData(nameKey, gameArea);
+        }
+        if (ld == null)
+        {
+            ld = Clone(GetAreaData(mapArea, gameArea).loadDatas.Find(l => l.key == nameKey));
+            gd.SetNPCLoadData(ld);
+        }
+        LoadNPC(ld, mapArea, gameArea, npc => StartCoroutine(AfterStart(npc, mapArea, gameArea, fl)));
+    }
+
+    IEnumerator AfterStart(NPCBase npc, MapAreaType mapArea, GameAreaType gameArea, Action<NPCBase> fl)
+    {
+        yield return null;
+        PlaceNPC(npc, mapArea, gameArea);
+        fl(npc);
     }
 
     /// <summary>The fixed data of the NPCs of an area.</summary>
     public List<NPCCData> GetNPCCData(MapAreaType mapArea, GameAreaType gameArea)
     {
-        throw new NotImplementedException();
+        NPCAreaData area = GetAreaData(mapArea, gameArea);
+        return area != null ? area.npcs : null;
     }
 
     public NPCCData GetNPCDataInArea(string nameKey, MapAreaType mapArea, GameAreaType gameArea)
     {
-        throw new NotImplementedException();
+        NPCAreaData area = GetAreaData(mapArea, gameArea);
+        return area != null ? area.npcs.Find(n => n.nameKey == nameKey) : null;
     }
 
     public NPCCData GetNPCDataInCurrArea(string nameKey)
@@ -155,10 +302,11 @@ public class RoleManager : MonoBehaviour
         return GetNPCDataInArea(nameKey, TransferManager.Instance.currMapArea, TransferManager.Instance.currGameArea);
     }
 
-    /// <summary>Makes the role an area NPC with that fixed data.</summary>
+    /// <summary>Makes the role an NPC of the current area with that fixed data.</summary>
     public void SetToRCNPC(NPCCData data, NPCBase npc)
     {
-        throw new NotImplementedException();
+        npc.fixedData = data;
+        rcNPCs[npc] = TransferManager.Instance.currGameArea;
     }
 
     /// <summary>After a scene load: the story event of the tile the hero stands on, as after an area change.</summary>

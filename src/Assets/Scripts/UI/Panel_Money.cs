@@ -92,7 +92,7 @@ public class Panel_Money : UISingleton<Panel_Money>
                 DigTheChest.Instance.Release();
             }
 
-            if ((Panel_ExChangeReward.Instance != null) && (UIStoreSelectPkmInBag.Instance != null))
+            if ((UIStoreSelectPkmInBag.Instance != null) && (Panel_ExChangeReward.Instance != null))
             {
                 UIStoreSelectPkmInBag.Instance.ReleaseAndClose();
             }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 
-// Knows which map and area the hero is in, and the map's transfer points, pass checks and fast-travel points.
+// Knows which map and area the hero is in, and the map's transfer points, pass checks and fast-travel points
+// (Resources "TransferDatas": {"areaNodes": [...], "transferPoints": [...], ...}, one entry a list below).
 public class TransferManager : MonoBehaviour
 {
     public static TransferManager Instance { get; private set; }
@@ -26,6 +28,7 @@ public class TransferManager : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        JsonConvert.PopulateObject(Resources.Load<TextAsset>("TransferDatas").text, this);
     }
 
     void OnDestroy()
@@ -41,6 +44,10 @@ public class TransferManager : MonoBehaviour
         GameAreaType old = currGameArea;
         currMapArea = mapArea;
         currGameArea = gameArea;
+        if (!CheckAreaAction(mapArea, gameArea))
+        {
+            DataManager.I.currData.mapActAreas.Add(new MapActNode { mapArea = mapArea, gameArea = gameArea });
+        }
         EventManager.TriggerEvent("MOE_CHANGE_AREA", this, old, gameArea);
         MapManager.Instance.ShowAreaName(gameArea);
     }
@@ -103,7 +110,7 @@ public class TransferManager : MonoBehaviour
     /// <summary>The hero has been in the area (world map, quick travel).</summary>
     public bool CheckAreaAction(MapAreaType mapArea, GameAreaType gameArea)
     {
-        throw new NotImplementedException();
+        return DataManager.I.currData.mapActAreas.Exists(n => n.mapArea == mapArea && n.gameArea == gameArea);
     }
 
     /// <summary>Whether the area is in a town (else on a road) of the world map, and that node's kID.</summary>
@@ -143,7 +150,7 @@ public class TransferManager : MonoBehaviour
 
     public PassCheckNode GetPCNodeByID(int eventID)
     {
-        throw new NotImplementedException();
+        return passCheckNodes.Find(n => n.mapArea == currMapArea && n.eventID == eventID);
     }
 
     /// <summary>The missions of the story tile eventID of the current map.</summary>
