@@ -10,7 +10,8 @@ namespace GameHost
     /// <summary>
     /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
     /// loads Logo, runs the player loop and reads commands from standard input, one a line:
-    /// click PATH, input PATH TEXT, wait FRAMES, show, quit. Each command is followed by one frame.
+    /// click PATH, input PATH TEXT (a path without spaces: its end is enough), wait FRAMES, show, quit.
+    /// Each command is followed by one frame.
     /// </summary>
     public static class Program
     {
@@ -58,6 +59,7 @@ namespace GameHost
                 case "quit": Engine.quitRequested = true; return;
                 case "click":
                     {
+                        path = line.Substring(line.IndexOf(' ') + 1).Trim();
                         GameObject go = Engine.Find(path);
                         if (go == null) Console.WriteLine("no active object at " + path);
                         else UICamera.Notify(go, "OnClick", null);

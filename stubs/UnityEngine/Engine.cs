@@ -153,11 +153,13 @@ namespace UnityEngine
             GameObject g = obj as GameObject;
             if (g != null)
             {
-                foreach (Transform child in g.transform.children.ToArray()) DestroyNow(child.gameObject);
-                foreach (Component c in g.components.ToArray()) DestroyComponent(c);
+                // As in Unity, the whole hierarchy is still alive while its components get OnDisable and OnDestroy.
+                List<GameObject> tree = Subtree(g.transform).Select(t => t.gameObject).ToList();
+                foreach (GameObject x in tree) foreach (Component c in x.components.ToArray()) DestroyComponent(c, false);
+                foreach (GameObject x in tree) foreach (Component c in x.components) c.destroyed = true;
                 if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
                 roots.Remove(g);
-                g.destroyed = true;
+                foreach (GameObject x in tree) x.destroyed = true;
             }
             else if (obj is Component c)
             {
@@ -167,18 +169,19 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
-        static void DestroyComponent(Component c)
+        static void DestroyComponent(Component c, bool mark = true)
         {
             if (c.destroyed) return;
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null && mb.awoken)
             {
                 if (mb.enabled && mb.gameObject.activeInHierarchy) Send(mb, "OnDisable", null);
+                mb.awoken = false;
                 Send(mb, "OnDestroy", null);
             }
             coroutines.RemoveAll(r => r.owner == mb);
             invocations.RemoveAll(i => i.target == mb);
-            c.destroyed = true;
+            if (mark) c.destroyed = true;
         }
 
         /// <summary>Deep copy of a GameObject (or a component's GameObject) and its children; references inside the copy are remapped.</summary>

@@ -10,6 +10,9 @@ namespace GameTests
     public class NewGameTests
     {
         const string Guide = "UI Root/panels/Panel_NoviceGuide/";
+        const string Dialog = Guide + "Dialog/Dialog_Box";
+        const string Hero = Guide + "Choice/Choice_Character/";
+        const string Starter = Guide + "Choice/Choice_Pokemon/";
 
         static string Repo
         {
@@ -49,21 +52,25 @@ namespace GameTests
         {
             for (int i = 0; i < lines; i++)
             {
-                Click(player, Guide + "Dialog_Box");
-                Click(player, Guide + "Dialog_Box");
+                Click(player, Dialog);
+                Click(player, Dialog);
             }
         }
 
         static void Name(Player player, string name)
         {
-            Engine.Find(Guide + "Input_Name").GetComponent<UIInput>().value = name;
-            Click(player, Guide + "Name_Confirm_btn");
+            Engine.Find(Hero + "Input_Name").GetComponent<UIInput>().value = name;
+            Click(player, Hero + "Name_Confirm_btn");
         }
 
+        /// <summary>Until the scene behind the loading screen is in, the bar at 1 and the screen hidden.</summary>
         static void WaitLoading(Player player)
         {
             for (int i = 0; i < 200 && HandleLoadScene.bLoading; i++) player.Frames(1);
             player.Frames(2);
+            Panel_Loading loading = GameUIControl.Instance.ldPanel;
+            Assert.Equal(1f, loading.GetComponentInChildren<UISlider>(true).value);
+            Assert.False(loading.gameObject.activeSelf);
         }
 
         [Fact]
@@ -77,16 +84,20 @@ namespace GameTests
                 Assert.Equal("CreateRole", SceneManager.GetActiveScene().name);
 
                 Next(player, 4);
-                Click(player, Guide + "Character1");
+                Click(player, Hero + "MainCharacter/Character1");
+                UILabel nameTitle = Engine.Find(Hero + "Lab_Name").GetComponent<UILabel>();
                 Name(player, "Serena1");
-                Assert.Equal("", Engine.Find(Guide + "Input_Name").GetComponent<UIInput>().value);
-                Assert.Equal("k5202", Engine.Find(Guide + "Lab_Name").GetComponent<UILabel>().text);
+                Assert.True(Engine.Find(Hero + "lab_nametips") != null, "a name of 7 letters is refused");
+                Assert.Equal("k5202", nameTitle.text);
                 Name(player, "Serena");
-                Assert.Equal("k5203", Engine.Find(Guide + "Lab_Name").GetComponent<UILabel>().text);
+                Assert.Equal("k5203", nameTitle.text);
                 Next(player, 3);
                 Name(player, "Calem");
                 Next(player, 2);
-                Click(player, Guide + "Pokemon_Confirm_btn");
+                Click(player, Starter + "PokemonGroup2");
+                Click(player, Starter + "nextbtn");
+                Assert.Equal("pkm_10162", Engine.Find(Starter + "Pokemon_Name").GetComponent<UILabel>().text);
+                Click(player, Starter + "Pokemon_Confirm_btn");
                 Next(player, 1);
                 WaitLoading(player);
 
@@ -97,14 +108,17 @@ namespace GameTests
                 Assert.Equal("Serena", data.playerName);
                 Assert.Equal("Calem", data.rivalName);
                 PokemonData starter = Assert.Single(data.pokemons);
-                Assert.Equal(10007, starter.hashId);
+                Assert.Equal(10160, starter.hashId);
                 Assert.Equal(5, (int)starter.lv);
-                Assert.Equal(new[] { 1001, 1101 }, starter.skillEquiped.ConvertAll(s => s.hashId).ToArray());
+                Assert.Equal(new[] { 1001, 1103 }, starter.skillEquiped.ConvertAll(s => s.hashId).ToArray());
                 Assert.Equal(MapAreaType.TM_Wood, TransferManager.Instance.currMapArea);
                 Assert.Equal(GameAreaType.WO_T1_H4_L1, TransferManager.Instance.currGameArea);
                 Assert.Equal(new[] { 140, 33 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
                 Assert.Equal("Role_Girl(Clone)", PlayerControl.Instance.name);
+                NPCBase sister = RoleManager.Instance.GetNPCByNameKey("k10001");
+                Assert.Equal(new[] { 137, 31 }, new[] { sister.tX, sister.tY });
                 Assert.NotNull(Engine.Find("UI Root/panels/Panel_Control"));
+                Assert.NotNull(Engine.Find("UI Root/panels/pnl_opreation_tutorial"));
                 Assert.Null(Engine.Find("UI Root/panels/Panel_NoviceGuide"));
 
                 data.ChangeGold(500);
@@ -113,7 +127,7 @@ namespace GameTests
                 DataManager.I.LoadData(0);
                 GameData loaded = DataManager.I.currData;
                 Assert.Equal("Serena", loaded.playerName);
-                Assert.Equal(10007, Assert.Single(loaded.pokemons).hashId);
+                Assert.Equal(10160, Assert.Single(loaded.pokemons).hashId);
                 Assert.Equal(500, loaded.GetGold());
                 Assert.Equal(0, loaded.GetDiamond());
             }
@@ -152,6 +166,7 @@ namespace GameTests
                 Assert.False(loading.gameObject.activeSelf);
                 Assert.True(GameUIControl.Instance.panels.gameObject.activeSelf);
                 Assert.Equal("Role_Boy(Clone)", PlayerControl.Instance.name);
+                Assert.Null(Engine.Find("UI Root/panels/pnl_opreation_tutorial"));
 
                 LoadSceneManager.Instance.LoadSceneByName("CreateRole");
                 player.Frames(2);

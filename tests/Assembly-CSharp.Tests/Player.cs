@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
 
 namespace GameTests
 {
@@ -21,10 +23,53 @@ namespace GameTests
             UnityEngine.Debug.exceptions.Clear();
         }
 
+        /// <summary>The repository's root, where Assets/ and host/ are.</summary>
+        public static string Repo
+        {
+            get
+            {
+                for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                    if (File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) return dir.FullName;
+                throw new DirectoryNotFoundException("repo root");
+            }
+        }
+
         public void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
+
+        /// <summary>Starts the game as the host does: the repo's Resources and StreamingAssets, the host's scenes, Logo.</summary>
+        public void Boot(int frames = 60)
+        {
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo, "Assets", "Resources"));
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Repo, "Assets", "StreamingAssets"));
+            System.Reflection.Assembly.Load("Assembly-CSharp");
+            SceneManager.sceneBuilder = name =>
+            {
+                string file = Path.Combine(Repo, "host", "Scenes", name + ".txt");
+                if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
+            };
+            SceneManager.Load("Logo");
+            Frames(frames);
+        }
+
+        /// <summary>The host's click on the active object at that path (or path end), then some frames.</summary>
+        public void Click(string path, int frames = 5)
+        {
+            GameObject go = Engine.Find(path);
+            Assert.True(go != null, "no active " + path);
+            UICamera.Notify(go, "OnClick", null);
+            Frames(frames);
+        }
+
+        public static string Label(string path)
+        {
+            GameObject go = Engine.Find(path);
+            Assert.True(go != null, "no active " + path);
+            return go.GetComponent<UILabel>().text;
+        }
 
         public void Dispose()
         {
+            SceneManager.sceneBuilder = null;
             Engine.Reset();
             try { Directory.Delete(root, true); } catch (IOException) { }
         }

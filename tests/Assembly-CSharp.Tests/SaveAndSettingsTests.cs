@@ -29,6 +29,38 @@ namespace GameTests
             Engine.Build(File.ReadAllText(Path.Combine(Repo(), "Assets", "Bundles", name + "__1.txt")));
         }
 
+        const string SaveUI = "UI Root/panels/Panel_SaveOrLoad/";
+        const string Box = "UI Root/panels/pnl_confirmation/root/";
+
+        /// <summary>Boots as the host does (host/Scenes, the repo's data) to the title screen.</summary>
+        static void Boot(Player player)
+        {
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Repo(), "Assets", "StreamingAssets"));
+            SceneManager.sceneBuilder = name =>
+            {
+                string file = Path.Combine(Repo(), "host", "Scenes", name + ".txt");
+                if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
+            };
+            SceneManager.Load("Logo");
+            player.Frames(60);
+        }
+
+        static void WaitLoading(Player player)
+        {
+            player.Frames(2);
+            for (int i = 0; i < 200 && HandleLoadScene.bLoading; i++) player.Frames(1);
+            player.Frames(2);
+        }
+
+        /// <summary>The main menu's save/load button: unfold the menu, open the panel.</summary>
+        static void OpenSavePanel(Player player)
+        {
+            player.Frames(30);
+            Click(player, "UI Root/panels/Panel_Main/btnShow");
+            player.Frames(30);
+            Click(player, "UI Root/panels/Panel_Main/verList3");
+        }
+
         /// <summary>The Play scene: the Logo scene's kept managers and UI root, and the hero.</summary>
         static void PlayScene(Player player)
         {
@@ -57,48 +89,50 @@ namespace GameTests
         }
 
         [Fact]
-        public void D2_SaveLoadAndDeleteThroughTheSavePanel()
+        public void D2_ContinueLoadsASaveThenTheSavePanelDeletesSavesAndLoadsAgain()
         {
             using (var player = NewPlayer())
             {
-                PlayScene(player);
-                Bundle("pnl_confirmation");
-                Bundle("Panel_SaveOrLoad");
+                Boot(player);
                 DataManager dm = DataManager.I;
-                dm.currData.ChangeGold(1234);
-                player.Frames(2);
+                dm.SetDefaultData();
+                dm.InitConfig(PlayerType.Girl, "Serena", "Calem");
+                dm.SaveData("first");
+                string row = SaveUI + "root/sv/load_table/load_Item(Clone)/";
 
-                Click(player, "Panel_SaveOrLoad/btn_Save");
-                Click(player, "pnl_confirmation/btnAccept");
-                Engine.Find("Panel_SaveOrLoad/lab_Input").GetComponent<UIInput>().value = "hero";
-                Engine.Find("Panel_SaveOrLoad/lab_Input").GetComponent<UILabel>().text = "hero"; // TEMP until UIInput.label
-                Click(player, "Panel_SaveOrLoad/btn_InptuConfirm");
-                Assert.Equal(1, dm.Size());
+                Click(player, "UI Root/panels/Panel_Start/btnContinue");
+                Assert.Equal("first", Engine.Find(row + "labName").GetComponent<UILabel>().text);
+                Assert.Equal("k100001", Engine.Find(row + "labArea").GetComponent<UILabel>().text);
+                Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", Engine.Find(row + "labTime").GetComponent<UILabel>().text);
+                Click(player, row + "btnLoad");
+                Click(player, Box + "btnAccept");
+                WaitLoading(player);
+                Assert.Equal("Play", SceneManager.GetActiveScene().name);
+                Assert.Equal(new[] { 140, 33 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
+
+                OpenSavePanel(player);
+                Click(player, row + "btnDelete");
+                Click(player, Box + "btnAccept");
+                Assert.Equal("0/1", Engine.Find(SaveUI + "root/lab_count").GetComponent<UILabel>().text);
+                Assert.Empty(Directory.GetFiles(Path.Combine(player.Persistent, "Save")));
+
+                dm.currData.ChangeGold(1234);
+                Click(player, SaveUI + "root/btn_Save");
+                Click(player, Box + "btnAccept");
+                Engine.Find(SaveUI + "root/pnlInput/lab_Input").GetComponent<UIInput>().value = "hero";
+                Engine.Find(SaveUI + "root/pnlInput/lab_Input").GetComponent<UILabel>().text = "hero"; // TEMP until UIInput.label
+                Click(player, SaveUI + "root/pnlInput/btn_InptuConfirm");
                 Assert.Single(Directory.GetFiles(Path.Combine(player.Persistent, "Save")));
 
                 dm.currData.ChangeGold(-1000);
-                Bundle("Panel_SaveOrLoad");
-                player.Frames(1);
-                UISingleton<Panel_SaveOrLoad>.Instance.UpdatePanel();
-                player.Frames(2);
-                Assert.Equal("hero", Engine.Find("Panel_SaveOrLoad/load_table/load_Item(Clone)/labName").GetComponent<UILabel>().text);
-                Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", Engine.Find("Panel_SaveOrLoad/load_table/load_Item(Clone)/labTime").GetComponent<UILabel>().text);
-                Assert.Equal("1/1", Engine.Find("Panel_SaveOrLoad/lab_count").GetComponent<UILabel>().text);
-                Click(player, "Panel_SaveOrLoad/load_table/load_Item(Clone)/btnLoad");
-                Click(player, "pnl_confirmation/btnAccept");
+                PlayerControl.Instance.SetRolePoint(141, 30);
+                OpenSavePanel(player);
+                Assert.Equal("hero", Engine.Find(row + "labName").GetComponent<UILabel>().text);
+                Click(player, row + "btnLoad");
+                Click(player, Box + "btnAccept");
+                WaitLoading(player);
                 Assert.Equal(1234, dm.currData.GetGold());
-                Assert.True(HandleLoadScene.bLoadSave);
-                Assert.Equal("Loading", SceneManager.GetActiveScene().name);
-
-                Bundle("pnl_confirmation");
-                Bundle("Panel_SaveOrLoad");
-                player.Frames(2);
-                UISingleton<Panel_SaveOrLoad>.Instance.UpdatePanel();
-                player.Frames(2);
-                Click(player, "Panel_SaveOrLoad/load_table/load_Item(Clone)/btnDelete");
-                Click(player, "pnl_confirmation/btnAccept");
-                Assert.Equal(0, dm.Size());
-                Assert.Empty(Directory.GetFiles(Path.Combine(player.Persistent, "Save")));
+                Assert.Equal(new[] { 140, 33 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
                 Assert.Empty(UnityEngine.Debug.exceptions);
             }
         }
@@ -184,10 +218,10 @@ namespace GameTests
                 DataManager.I.currIndex = -1;
                 player.Frames(1);
 
-                Click(player, "Panel_SaveOrLoad/btn_Save");
-                Assert.Equal("k8283", Engine.Find("pnl_confirmation/labBody").GetComponent<UILabel>().text);
-                Click(player, "pnl_confirmation/btnAccept");
-                Click(player, "Panel_SaveOrLoad/btn_InptuConfirm");
+                Click(player, "Panel_SaveOrLoad/root/btn_Save");
+                Assert.Equal("k8283", Engine.Find("pnl_confirmation/root/labBody").GetComponent<UILabel>().text);
+                Click(player, "pnl_confirmation/root/btnAccept");
+                Assert.False(Shown("Panel_SaveOrLoad", "root/pnlInput"));
                 Assert.Equal(0, DataManager.I.Size());
             }
         }
@@ -210,11 +244,11 @@ namespace GameTests
                     Assert.False(Shown("Panel_SystemSetting", "btn_EN/sp_confirm"));
 
                     Click(player, "Panel_SystemSetting/btn_EN");
-                    Assert.Equal("k8372", Engine.Find("pnl_confirmation/labBody").GetComponent<UILabel>().text);
-                    Click(player, "pnl_confirmation/btnAccept");
+                    Assert.Equal("k8372", Engine.Find("pnl_confirmation/root/labBody").GetComponent<UILabel>().text);
+                    Click(player, "pnl_confirmation/root/btnAccept");
                     Assert.Equal("k8253", PlayerPrefs.GetString("Language_Key"));
-                    Assert.Equal("k8373", Engine.Find("pnl_confirmation/labBody").GetComponent<UILabel>().text);
-                    Click(player, "pnl_confirmation/btnAccept");
+                    Assert.Equal("k8373", Engine.Find("pnl_confirmation/root/labBody").GetComponent<UILabel>().text);
+                    Click(player, "pnl_confirmation/root/btnAccept");
                     Assert.True(Engine.quitRequested);
 
                     Engine.Reset();
@@ -273,14 +307,14 @@ namespace GameTests
                 gd.ChangeGold(1500);
                 gd.ChangeDiamond(30);
                 UISingleton<Panel_Money>.Instance.Show(true);
-                Assert.Equal("[b]1500[/b]", Engine.Find("Panel_Money/goldLabel").GetComponent<UILabel>().text);
-                Assert.Equal("[b]30[/b]", Engine.Find("Panel_Money/crystalLabel").GetComponent<UILabel>().text);
+                Assert.Equal("[b]1500[/b]", Engine.Find("Panel_Money/root/gold/goldLabel").GetComponent<UILabel>().text);
+                Assert.Equal("[b]30[/b]", Engine.Find("Panel_Money/root/diamond/crystalLabel").GetComponent<UILabel>().text);
 
                 gd.ChangeGold(-500);
                 player.Frames(31);
-                Assert.Equal("[b]1000[/b]", Engine.Find("Panel_Money/goldLabel").GetComponent<UILabel>().text);
+                Assert.Equal("[b]1000[/b]", Engine.Find("Panel_Money/root/gold/goldLabel").GetComponent<UILabel>().text);
 
-                Click(player, "Panel_Money/btnToBuyGold");
+                Click(player, "Panel_Money/root/gold/btnToBuyGold");
                 player.Frames(3);
                 Assert.Equal("a13", Engine.Find("panel_Mall/btn_SuperGiftPackage").GetComponent<UISprite>().spriteName);
                 Assert.Empty(UnityEngine.Debug.exceptions);
