@@ -14,53 +14,20 @@ namespace GameTests
         const string Hero = Guide + "Choice/Choice_Character/";
         const string Starter = Guide + "Choice/Choice_Pokemon/";
 
-        static string Repo
-        {
-            get
-            {
-                for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                    if (File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) return dir.FullName;
-                throw new DirectoryNotFoundException("repo root");
-            }
-        }
-
-        /// <summary>Boots as the host does, to the title screen.</summary>
-        static void Boot(Player player)
-        {
-            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo, "Assets", "Resources"));
-            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Repo, "Assets", "StreamingAssets"));
-            System.Reflection.Assembly.Load("Assembly-CSharp");
-            SceneManager.sceneBuilder = name =>
-            {
-                string file = Path.Combine(Repo, "host", "Scenes", name + ".txt");
-                if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
-            };
-            SceneManager.Load("Logo");
-            player.Frames(60);
-        }
-
-        static void Click(Player player, string path)
-        {
-            GameObject go = Engine.Find(path);
-            Assert.True(go != null, "no active " + path);
-            UICamera.Notify(go, "OnClick", null);
-            player.Frames(2);
-        }
-
         /// <summary>A click on the dialog box shows the whole line; the next one goes on.</summary>
         static void Next(Player player, int lines)
         {
             for (int i = 0; i < lines; i++)
             {
-                Click(player, Dialog);
-                Click(player, Dialog);
+                player.Click(Dialog, 2);
+                player.Click(Dialog, 2);
             }
         }
 
         static void Name(Player player, string name)
         {
             Engine.Find(Hero + "Input_Name").GetComponent<UIInput>().value = name;
-            Click(player, Hero + "Name_Confirm_btn");
+            player.Click(Hero + "Name_Confirm_btn", 2);
         }
 
         /// <summary>Until the scene behind the loading screen is in, the bar at 1 and the screen hidden.</summary>
@@ -78,13 +45,13 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Boot(player);
-                Click(player, "UI Root/panels/Panel_Start/btnStart");
+                player.Boot();
+                player.Click("btnStart", 2);
                 WaitLoading(player);
                 Assert.Equal("CreateRole", SceneManager.GetActiveScene().name);
 
                 Next(player, 4);
-                Click(player, Hero + "MainCharacter/Character1");
+                player.Click(Hero + "MainCharacter/Character1", 2);
                 UILabel nameTitle = Engine.Find(Hero + "Lab_Name").GetComponent<UILabel>();
                 Name(player, "Serena1");
                 Assert.True(Engine.Find(Hero + "lab_nametips") != null, "a name of 7 letters is refused");
@@ -94,10 +61,10 @@ namespace GameTests
                 Next(player, 3);
                 Name(player, "Calem");
                 Next(player, 2);
-                Click(player, Starter + "PokemonGroup2");
-                Click(player, Starter + "nextbtn");
-                Assert.Equal("pkm_10162", Engine.Find(Starter + "Pokemon_Name").GetComponent<UILabel>().text);
-                Click(player, Starter + "Pokemon_Confirm_btn");
+                player.Click(Starter + "PokemonGroup2", 2);
+                player.Click(Starter + "nextbtn", 2);
+                Assert.Equal("pkm_10162", Player.Label(Starter + "Pokemon_Name"));
+                player.Click(Starter + "Pokemon_Confirm_btn", 2);
                 Next(player, 1);
                 WaitLoading(player);
 
@@ -138,7 +105,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Boot(player);
+                player.Boot();
                 DataManager.I.SetDefaultData();
                 DataManager.I.InitConfig(PlayerType.Boy, "Ash", "Gary");
                 Panel_Loading loading = GameUIControl.Instance.ldPanel;
@@ -178,7 +145,7 @@ namespace GameTests
         [Fact]
         public void AStarterLearnsTheSkillsOfItsLineUpToItsLevel()
         {
-            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo, "Assets", "Resources"));
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Player.Repo, "Assets", "Resources"));
             PokemonDataInDB line = PokemonMgr.Instance.GetPokemonDataInDB(10004);
 
             PokemonData young = line.RandomPokemon(4);
