@@ -23,6 +23,7 @@ namespace GameHost
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistent);
             Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(root, "Assets", "Resources"));
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(root, "Assets", "StreamingAssets"));
+            if (Environment.GetEnvironmentVariable("UNITY_APP_VERSION") == null) Environment.SetEnvironmentVariable("UNITY_APP_VERSION", "2.2.2");
             Directory.CreateDirectory(persistent);
 
             System.Reflection.Assembly.Load("Assembly-CSharp");

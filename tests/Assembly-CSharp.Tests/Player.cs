@@ -41,6 +41,7 @@ namespace GameTests
         {
             Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo, "Assets", "Resources"));
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Repo, "Assets", "StreamingAssets"));
+            Environment.SetEnvironmentVariable("UNITY_APP_VERSION", "2.2.2");
             System.Reflection.Assembly.Load("Assembly-CSharp");
             SceneManager.sceneBuilder = name =>
             {

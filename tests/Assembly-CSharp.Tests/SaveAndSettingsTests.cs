@@ -100,7 +100,7 @@ namespace GameTests
                 dm.SaveData("first");
                 string row = SaveUI + "root/sv/load_table/load_Item(Clone)/";
 
-                Click(player, "UI Root/panels/Panel_Start/btnContinue");
+                Click(player, "UI Root/panels/Panel_Start/btnPanel/btnContinue");
                 Assert.Equal("first", Engine.Find(row + "labName").GetComponent<UILabel>().text);
                 Assert.Equal("k100001", Engine.Find(row + "labArea").GetComponent<UILabel>().text);
                 Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", Engine.Find(row + "labTime").GetComponent<UILabel>().text);
