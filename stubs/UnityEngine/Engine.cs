@@ -323,7 +323,8 @@ namespace UnityEngine
                 if (y is WaitForSecondsRealtime wr) { co.waitFor = new Until(Time.time + wr.waitTime); return; }
                 if (y is WaitForEndOfFrame || y is WaitForFixedUpdate) { co.waitFor = new NextFrame(Time.frameCount); return; }
                 co.waitFor = y;
-                if (!Finished(y)) return;
+                // A finished coroutine goes on at once; a web request or load resumes in a later frame, as in Unity.
+                if (!(y is Coroutine) || !Finished(y)) return;
                 co.waitFor = null;
             }
         }

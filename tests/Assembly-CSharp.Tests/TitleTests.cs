@@ -58,7 +58,7 @@ namespace GameTests
                 File.WriteAllText(panel, File.ReadAllText(panel).Replace("Panel_Start: Panel_Start, UIPanel, CheckVersion\n",
                     "Panel_Start: Panel_Start, UIPanel, CheckVersion\n  CheckVersion.newestVersion = 99.0\n  CheckVersion.releaseNote = notes\n"));
                 Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", player.Streaming);
-                player.Frames(60);
+                player.Frames(120);
 
                 Assert.False(TitleButtonsShown);
                 Assert.Equal("notes", Player.Label("UI Root/panels/Panel_UpdateTips/lab_body"));
