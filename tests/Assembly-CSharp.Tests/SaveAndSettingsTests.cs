@@ -9,40 +9,21 @@ namespace GameTests
     /// <summary>D2 save/load/delete, D3 old saves, D4 money bar, S3 language, S4 sound and control settings; the rules under them.</summary>
     public class SaveAndSettingsTests
     {
-        static string Repo()
-        {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                if (File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj"))) return dir.FullName;
-            throw new DirectoryNotFoundException();
-        }
+        const string Panels = "UI Root/panels/";
+        const string SaveUI = Panels + "Panel_SaveOrLoad/";
+        const string Box = Panels + "pnl_confirmation/root/";
+        const string Settings = Panels + "Panel_SystemSetting/";
 
         static Player NewPlayer()
         {
             var player = new Player();
-            SceneManager.sceneBuilder = null;
-            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo(), "Assets", "Resources"));
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Player.Repo, "Assets", "Resources"));
             return player;
         }
 
         static void Bundle(string name)
         {
-            Engine.Build(File.ReadAllText(Path.Combine(Repo(), "Assets", "Bundles", name + "__1.txt")));
-        }
-
-        const string SaveUI = "UI Root/panels/Panel_SaveOrLoad/";
-        const string Box = "UI Root/panels/pnl_confirmation/root/";
-
-        /// <summary>Boots as the host does (host/Scenes, the repo's data) to the title screen.</summary>
-        static void Boot(Player player)
-        {
-            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Repo(), "Assets", "StreamingAssets"));
-            SceneManager.sceneBuilder = name =>
-            {
-                string file = Path.Combine(Repo(), "host", "Scenes", name + ".txt");
-                if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
-            };
-            SceneManager.Load("Logo");
-            player.Frames(60);
+            Engine.Build(File.ReadAllText(Path.Combine(Player.Repo, "Assets", "Bundles", name + "__1.txt")));
         }
 
         static void WaitLoading(Player player)
@@ -52,40 +33,32 @@ namespace GameTests
             player.Frames(2);
         }
 
-        /// <summary>The main menu's save/load button: unfold the menu, open the panel.</summary>
-        static void OpenSavePanel(Player player)
+        /// <summary>From the title into the Play scene with a game saved before, as the save panel's load does.</summary>
+        static void EnterPlay(Player player)
+        {
+            player.Boot();
+            DataManager.I.SetDefaultData();
+            DataManager.I.InitConfig(PlayerType.Girl, "Serena", "Calem");
+            DataManager.I.SaveData("first");
+            DataManager.I.LoadData(0);
+            HandleLoadScene.bLoadSave = true;
+            LoadSceneManager.Instance.LoadSceneByName("Play");
+            WaitLoading(player);
+        }
+
+        /// <summary>Unfolds the main menu and clicks one of its buttons.</summary>
+        static void Menu(Player player, string button)
         {
             player.Frames(30);
-            Click(player, "UI Root/panels/Panel_Main/btnShow");
-            player.Frames(30);
-            Click(player, "UI Root/panels/Panel_Main/verList3");
+            player.Click(Panels + "Panel_Main/btnShow", 30);
+            player.Click(Panels + "Panel_Main/" + button);
         }
 
-        /// <summary>The Play scene: the Logo scene's kept managers and UI root, and the hero.</summary>
-        static void PlayScene(Player player)
+        /// <summary>Whether the object at that path (under an active root) is active itself, shown or hidden by its parent.</summary>
+        static bool Shown(string path)
         {
-            File.WriteAllText(Path.Combine(player.Streaming, "FileRecordT.dat"), "{\"panel_Mall\":\"1\"}");
-            Directory.CreateDirectory(Path.Combine(player.Persistent, "Data"));
-            File.Copy(Path.Combine(Repo(), "Assets", "Bundles", "panel_Mall__1.txt"), Path.Combine(player.Persistent, "Data", "panel_Mall__1.unity3d"));
-            SceneManager.Load("Play");
-            Engine.Build(File.ReadAllText(Path.Combine(Repo(), "host", "Scenes", "Logo.txt")));
-            Engine.Build("Hero: PlayerControl");
-            DataManager.I.currData = new GameData { e = "6412121C" };
-            DataManager.I.currIndex = -1;
-        }
-
-        /// <summary>Whether the object at a path under an active root object is active itself.</summary>
-        static bool Shown(string root, string path)
-        {
-            return Engine.Find(root).transform.Find(path).gameObject.activeSelf;
-        }
-
-        static void Click(Player player, string path)
-        {
-            GameObject go = Engine.Find(path);
-            Assert.True(go != null, "no active " + path);
-            UICamera.Notify(go, "OnClick", null);
-            player.Frames(3);
+            int cut = path.IndexOf('/');
+            return Engine.Find(path.Substring(0, cut)).transform.Find(path.Substring(cut + 1)).gameObject.activeSelf;
         }
 
         [Fact]
@@ -93,43 +66,43 @@ namespace GameTests
         {
             using (var player = NewPlayer())
             {
-                Boot(player);
+                player.Boot();
                 DataManager dm = DataManager.I;
                 dm.SetDefaultData();
                 dm.InitConfig(PlayerType.Girl, "Serena", "Calem");
                 dm.SaveData("first");
                 string row = SaveUI + "root/sv/load_table/load_Item(Clone)/";
 
-                Click(player, "UI Root/panels/Panel_Start/btnPanel/btnContinue");
-                Assert.Equal("first", Engine.Find(row + "labName").GetComponent<UILabel>().text);
-                Assert.Equal("k100001", Engine.Find(row + "labArea").GetComponent<UILabel>().text);
-                Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", Engine.Find(row + "labTime").GetComponent<UILabel>().text);
-                Click(player, row + "btnLoad");
-                Click(player, Box + "btnAccept");
+                player.Click("UI Root/panels/Panel_Start/btnPanel/btnContinue");
+                Assert.Equal("first", Player.Label(row + "labName"));
+                Assert.Equal("k100001", Player.Label(row + "labArea"));
+                Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", Player.Label(row + "labTime"));
+                player.Click(row + "btnLoad");
+                player.Click(Box + "btnAccept");
                 WaitLoading(player);
                 Assert.Equal("Play", SceneManager.GetActiveScene().name);
                 Assert.Equal(new[] { 140, 33 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
 
-                OpenSavePanel(player);
-                Click(player, row + "btnDelete");
-                Click(player, Box + "btnAccept");
-                Assert.Equal("0/1", Engine.Find(SaveUI + "root/lab_count").GetComponent<UILabel>().text);
+                Menu(player, "verList3");
+                player.Click(row + "btnDelete");
+                player.Click(Box + "btnAccept");
+                Assert.Equal("0/1", Player.Label(SaveUI + "root/lab_count"));
                 Assert.Empty(Directory.GetFiles(Path.Combine(player.Persistent, "Save")));
 
                 dm.currData.ChangeGold(1234);
-                Click(player, SaveUI + "root/btn_Save");
-                Click(player, Box + "btnAccept");
+                player.Click(SaveUI + "root/btn_Save");
+                player.Click(Box + "btnAccept");
                 Engine.Find(SaveUI + "root/pnlInput/lab_Input").GetComponent<UIInput>().value = "hero";
                 Engine.Find(SaveUI + "root/pnlInput/lab_Input").GetComponent<UILabel>().text = "hero"; // TEMP until UIInput.label
-                Click(player, SaveUI + "root/pnlInput/btn_InptuConfirm");
+                player.Click(SaveUI + "root/pnlInput/btn_InptuConfirm");
                 Assert.Single(Directory.GetFiles(Path.Combine(player.Persistent, "Save")));
 
                 dm.currData.ChangeGold(-1000);
                 PlayerControl.Instance.SetRolePoint(141, 30);
-                OpenSavePanel(player);
-                Assert.Equal("hero", Engine.Find(row + "labName").GetComponent<UILabel>().text);
-                Click(player, row + "btnLoad");
-                Click(player, Box + "btnAccept");
+                Menu(player, "verList3");
+                Assert.Equal("hero", Player.Label(row + "labName"));
+                player.Click(row + "btnLoad");
+                player.Click(Box + "btnAccept");
                 WaitLoading(player);
                 Assert.Equal(1234, dm.currData.GetGold());
                 Assert.Equal(new[] { 140, 33 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
@@ -218,42 +191,66 @@ namespace GameTests
                 DataManager.I.currIndex = -1;
                 player.Frames(1);
 
-                Click(player, "Panel_SaveOrLoad/root/btn_Save");
-                Assert.Equal("k8283", Engine.Find("pnl_confirmation/root/labBody").GetComponent<UILabel>().text);
-                Click(player, "pnl_confirmation/root/btnAccept");
-                Assert.False(Shown("Panel_SaveOrLoad", "root/pnlInput"));
+                player.Click("Panel_SaveOrLoad/root/btn_Save");
+                Assert.Equal("k8283", Player.Label("pnl_confirmation/root/labBody"));
+                player.Click("pnl_confirmation/root/btnAccept");
+                Assert.False(Shown("Panel_SaveOrLoad/root/pnlInput"));
                 Assert.Equal(0, DataManager.I.Size());
             }
         }
 
         [Fact]
-        public void S3_LanguageFromTheSystemThenSwitchedInTheSettings()
+        public void D4_MoneyBarShowsAndRefreshesGoldAndDiamondsAndPlusOpensTheMall()
+        {
+            using (var player = NewPlayer())
+            {
+                EnterPlay(player);
+                GameData gd = DataManager.I.currData;
+                gd.ChangeGold(1500);
+                gd.ChangeDiamond(30);
+                Menu(player, "verList1");
+                Assert.Equal("[b]1500[/b]", Player.Label(Panels + "Panel_Money/root/gold/goldLabel"));
+                Assert.Equal("[b]30[/b]", Player.Label(Panels + "Panel_Money/root/diamond/crystalLabel"));
+
+                gd.ChangeGold(-500);
+                player.Frames(31);
+                Assert.Equal("[b]1000[/b]", Player.Label(Panels + "Panel_Money/root/gold/goldLabel"));
+
+                player.Click(Panels + "Panel_Money/root/gold/btnToBuyGold");
+                Assert.Equal("a13", Engine.Find(Panels + "panel_Mall/btn_SuperGiftPackage").GetComponent<UISprite>().spriteName);
+                Assert.Empty(UnityEngine.Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void S3_LanguageFromTheSystemThenSwitchedInTheSettingsForTheNextStart()
         {
             using (var player = NewPlayer())
             {
                 Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "ChineseSimplified");
                 try
                 {
-                    Engine.Build("UI Root: GameUIControl");
+                    EnterPlay(player);
                     Assert.Equal("Chinese", Localization.language);
                     Assert.Equal("k8252", PlayerPrefs.GetString("Language_Key"));
-                    Bundle("pnl_confirmation");
-                    Bundle("Panel_SystemSetting");
-                    player.Frames(1);
-                    Assert.True(Shown("Panel_SystemSetting", "btn_CH/sp_confirm"));
-                    Assert.False(Shown("Panel_SystemSetting", "btn_EN/sp_confirm"));
+                    Menu(player, "horList0");
+                    player.Click(Panels + "Panel_PersonalInformation/btnSettings");
+                    Assert.True(Shown(Settings + "btn_CH/sp_confirm"));
+                    Assert.False(Shown(Settings + "btn_EN/sp_confirm"));
 
-                    Click(player, "Panel_SystemSetting/btn_EN");
-                    Assert.Equal("k8372", Engine.Find("pnl_confirmation/root/labBody").GetComponent<UILabel>().text);
-                    Click(player, "pnl_confirmation/root/btnAccept");
+                    player.Click(Settings + "btn_EN");
+                    Assert.Equal("k8372", Player.Label(Box + "labBody"));
+                    player.Click(Box + "btnAccept");
                     Assert.Equal("k8253", PlayerPrefs.GetString("Language_Key"));
-                    Assert.Equal("k8373", Engine.Find("pnl_confirmation/root/labBody").GetComponent<UILabel>().text);
-                    Click(player, "pnl_confirmation/root/btnAccept");
+                    Assert.Equal("k8373", Player.Label(Box + "labBody"));
+                    player.Click(Box + "btnAccept");
                     Assert.True(Engine.quitRequested);
 
                     Engine.Reset();
-                    Engine.Build("UI Root: GameUIControl");
+                    player.Boot();
                     Assert.Equal("English", Localization.language);
+                    Assert.Equal("Version 2.2.2", Player.Label(Panels + "Panel_Start/labVers"));
+                    Assert.Empty(UnityEngine.Debug.exceptions);
                 }
                 finally
                 {
@@ -267,56 +264,30 @@ namespace GameTests
         {
             using (var player = NewPlayer())
             {
-                PlayScene(player);
-                Bundle("Panel_Control");
-                Bundle("pnl_confirmation");
-                Bundle("Panel_SystemSetting");
-                player.Frames(2);
+                EnterPlay(player);
                 AudioManager audio = ResourceMgr<AudioClip, AudioManager>.Instance;
+                Assert.True(Shown(Panels + "Panel_Control/crosskey"));
+                Menu(player, "horList0");
+                player.Click(Panels + "Panel_PersonalInformation/btnSettings");
 
-                Engine.Find("Panel_SystemSetting/slider_Music").GetComponent<UISlider>().value = 0.2f;
+                Engine.Find(Settings + "slider_Music").GetComponent<UISlider>().value = 0.2f;
                 Panel_SystemSetting.Instance.OnSliderChangeForMusic(); // TEMP until UISlider.onChange
-                Click(player, "Panel_SystemSetting/btn_Sound");
-                Click(player, "Panel_SystemSetting/btn_Operate");
+                player.Click(Settings + "btn_Sound");
+                player.Click(Settings + "btn_Operate");
                 Assert.Equal(0.2f, audio.musicVolume);
                 Assert.False(audio.soundSwitch);
-                Assert.False(Shown("Panel_SystemSetting", "sp_Confirm_S"));
-                Assert.False(Shown("Panel_Control", "crosskey"));
+                Assert.False(Shown(Settings + "sp_Confirm_S"));
+                Assert.False(Shown(Panels + "Panel_Control/crosskey"));
+                player.Click(Settings + "btn_Return");
+                Assert.Null(Engine.Find(Settings));
 
-                Click(player, "Panel_SystemSetting/btn_Return");
-                Assert.True(Engine.Find("Panel_SystemSetting") == null);
-                var next = new GameObject("next").AddComponent<AudioManager>();
-                next.Init();
-                Assert.Equal(0.2f, next.musicVolume);
-                Assert.False(next.soundSwitch);
-                Assert.True(next.musicSwitch);
+                Engine.Reset();
+                player.Boot();
+                audio = ResourceMgr<AudioClip, AudioManager>.Instance;
+                Assert.Equal(0.2f, audio.musicVolume);
+                Assert.False(audio.soundSwitch);
+                Assert.True(audio.musicSwitch);
                 Assert.False(Panel_SystemSetting.GetIsOldOperate());
-                Assert.Empty(UnityEngine.Debug.exceptions);
-            }
-        }
-
-        [Fact]
-        public void D4_MoneyBarShowsAndRefreshesGoldAndDiamondsAndPlusOpensTheMall()
-        {
-            using (var player = NewPlayer())
-            {
-                PlayScene(player);
-                Bundle("Panel_Money");
-                player.Frames(2);
-                GameData gd = DataManager.I.currData;
-                gd.ChangeGold(1500);
-                gd.ChangeDiamond(30);
-                UISingleton<Panel_Money>.Instance.Show(true);
-                Assert.Equal("[b]1500[/b]", Engine.Find("Panel_Money/root/gold/goldLabel").GetComponent<UILabel>().text);
-                Assert.Equal("[b]30[/b]", Engine.Find("Panel_Money/root/diamond/crystalLabel").GetComponent<UILabel>().text);
-
-                gd.ChangeGold(-500);
-                player.Frames(31);
-                Assert.Equal("[b]1000[/b]", Engine.Find("Panel_Money/root/gold/goldLabel").GetComponent<UILabel>().text);
-
-                Click(player, "Panel_Money/root/gold/btnToBuyGold");
-                player.Frames(3);
-                Assert.Equal("a13", Engine.Find("panel_Mall/btn_SuperGiftPackage").GetComponent<UISprite>().spriteName);
                 Assert.Empty(UnityEngine.Debug.exceptions);
             }
         }
