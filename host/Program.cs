@@ -10,7 +10,7 @@ namespace GameHost
     /// <summary>
     /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
     /// loads Logo, runs the player loop and reads commands from standard input, one a line:
-    /// click PATH, input PATH TEXT (a path without spaces: its end is enough), wait FRAMES, show, quit.
+    /// click PATH, input PATH TEXT, slide PATH VALUE (paths without spaces: their end is enough), wait FRAMES, show, quit.
     /// Each command is followed by one frame.
     /// </summary>
     public static class Program
@@ -78,8 +78,16 @@ namespace GameHost
                         }
                         break;
                     }
+                case "slide":
+                    {
+                        GameObject go = Engine.Find(path);
+                        UIProgressBar bar = go != null ? go.GetComponent<UIProgressBar>() : null;
+                        if (bar == null) Console.WriteLine("no active slider at " + path);
+                        else bar.value = float.Parse(parts.Length > 2 ? parts[2] : "0", System.Globalization.CultureInfo.InvariantCulture);
+                        break;
+                    }
                 default:
-                    Console.WriteLine("commands: click PATH | input PATH TEXT | wait FRAMES | show | quit");
+                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | wait FRAMES | show | quit");
                     return;
             }
             Engine.Step();

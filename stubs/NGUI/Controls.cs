@@ -1,20 +1,44 @@
 // Stand-in for NGUI's input controls (UIInput, UIProgressBar, UISlider) and UILocalize: they keep their values; nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
     string mValue = "";
     public string defaultText = "";
+    /// <summary>The label that shows the text (the input's own label when not set).</summary>
+    public UILabel label;
 
-    /// <summary>The typed text; the host's `input` command sets it.</summary>
-    public string value { get { return mValue; } set { mValue = value ?? ""; } }
+    /// <summary>The typed text, also put on the label; the host's `input` command sets it.</summary>
+    public string value
+    {
+        get { return mValue; }
+        set
+        {
+            mValue = value ?? "";
+            if (label == null) label = GetComponent<UILabel>();
+            if (label != null) label.text = mValue;
+        }
+    }
 }
 
 public class UIProgressBar : MonoBehaviour
 {
     float mValue = 1f;
+    /// <summary>Run when the value changes (the host's `slide` command moves it).</summary>
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+    public float value
+    {
+        get { return mValue; }
+        set
+        {
+            float v = Mathf.Clamp01(value);
+            if (v == mValue) return;
+            mValue = v;
+            EventDelegate.Execute(onChange);
+        }
+    }
 }
 
 public class UISlider : UIProgressBar

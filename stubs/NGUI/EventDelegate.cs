@@ -1,19 +1,29 @@
 // Stand-in for NGUI's EventDelegate: a callback kept in a list (a tween's onFinished, a button's onClick) and run by Execute.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
     readonly Callback callback;
     public bool oneShot;
+    /// <summary>As a prefab wires it: a method with no parameter, by name, of a component.</summary>
+    public MonoBehaviour target;
+    public string methodName;
 
+    public EventDelegate() { }
     public EventDelegate(Callback call) { callback = call; }
+    public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 
     public bool Execute()
     {
-        if (callback == null) return false;
-        callback();
+        if (callback != null) { callback(); return true; }
+        if (target == null || string.IsNullOrEmpty(methodName)) return false;
+        target.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+            | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(target, null);
         return true;
     }
 

@@ -251,26 +251,47 @@ namespace UnityEngine
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
         }
 
-        static object CopyValue(object value, Dictionary<Object, Object> map)
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>As Unity's Instantiate: references into the copied hierarchy are remapped, and [Serializable] plain
+        /// objects and the lists holding them are copied by value (to Unity's depth limit).</summary>
+        static object CopyValue(object value, Dictionary<Object, Object> map, int depth = 0)
         {
             if (value is Object o)
             {
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : value;
             }
-            if (value is IList list && value.GetType().IsGenericType && list.Cast<object>().Any(x => x is Object))
+            if (value == null || depth > 10) return value;
+            Type type = value.GetType();
+            if (value is Array arr)
             {
-                var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object x in list) copy.Add(CopyValue(x, map));
+                if (!NeedsCopy(type.GetElementType())) return value;
+                var copy = Array.CreateInstance(type.GetElementType(), arr.Length);
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (value is Array arr && arr.GetType().GetElementType().IsSubclassOf(typeof(Object)))
+            if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
-                var copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
-                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map), i);
+                if (!NeedsCopy(type.GetGenericArguments()[0])) return value;
+                var copy = (IList)Activator.CreateInstance(type);
+                foreach (object x in list) copy.Add(CopyValue(x, map, depth + 1));
                 return copy;
             }
-            return value;
+            if (!IsSerializablePlain(type)) return value;
+            object plain = memberwiseClone.Invoke(value, null);
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(plain, CopyValue(f.GetValue(value), map, depth + 1));
+            return plain;
+        }
+
+        static bool NeedsCopy(Type elem) { return typeof(Object).IsAssignableFrom(elem) || IsSerializablePlain(elem) || elem == typeof(object); }
+
+        static bool IsSerializablePlain(Type t)
+        {
+            return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                && t.Assembly != typeof(object).Assembly && !typeof(IEnumerable).IsAssignableFrom(t);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)

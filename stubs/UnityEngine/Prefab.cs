@@ -11,6 +11,7 @@
 //     Panel_Map.areas = allArea/0, allArea/1    a list of them: comma-separated paths
 //     Panel_Map.nodes = [{"kID":0}]        a value starting with [ or {: JSON for the field's type (enums by name)
 //     GameObject.active = false            the object starts inactive
+//     UISlider.onChange = Panel_X.OnChange  a list of NGUI EventDelegates: methods of components on the object or a parent
 //   icon_boy: Texture                      at the top level, an asset that is not a component (Texture, AudioClip,
 //     Texture.m_Width = 256                 Font, Material...): a blank one of that name, with its field lines
 // Each top-level line starts another asset of the file. Types are found by name (or full name) in every loaded assembly.
@@ -155,6 +156,12 @@ namespace UnityEngine
             if (IsObjectType(field.FieldType)) { field.SetValue(target, Find(at, f[2], field.FieldType, where)); return; }
             if (elem == null) { field.SetValue(target, Parse(f[2], field.FieldType)); return; }
             int count;
+            if (elem == typeof(EventDelegate))
+            {
+                var calls = f[2].Split(',').Select(c => Delegate(at, c.Trim(), where)).ToList();
+                field.SetValue(target, MakeList(field.FieldType, elem, calls));
+                return;
+            }
             if (IsObjectType(elem) && !int.TryParse(f[2], out count))
             {
                 var found = f[2].Split(',').Select(p => Find(at, p.Trim(), elem, where)).ToList();
@@ -174,6 +181,20 @@ namespace UnityEngine
             if (type.IsEnum) return Enum.Parse(type, value);
             if (type == typeof(bool)) return value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase);
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>`Type.Method`: a call of that method of the component of that type on the object or a parent.</summary>
+        static object Delegate(Transform at, string call, string where)
+        {
+            int dot = call.LastIndexOf('.');
+            Type type = FindType(call.Substring(0, dot));
+            for (Transform t = at; t != null && type != null; t = t.parent)
+            {
+                Component c = t.GetComponent(type);
+                if (c != null) return new EventDelegate((MonoBehaviour)c, call.Substring(dot + 1));
+            }
+            Debug.LogError("Prefab: " + where + ": no component for " + call);
+            return null;
         }
 
         /// <summary>The object at a path below `at`, as the wanted type.</summary>
