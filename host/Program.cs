@@ -107,7 +107,7 @@ namespace GameHost
                     UISprite sprite = go.GetComponent<UISprite>();
                     if (input != null) info += " input=\"" + input.value + "\"";
                     else if (label != null) info += " label=\"" + label.text + "\"";
-                    if (sprite != null) info += " sprite=" + sprite.spriteName;
+                    if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) info += " sprite=" + sprite.spriteName;
                     UIButton button = go.GetComponent<UIButton>();
                     if (button != null && !button.isEnabled) info += " disabled";
                     if (info.Length > 0 || go.GetComponent<UIEventListener>() != null) sb.AppendLine(Engine.PathOf(go) + info);

@@ -73,7 +73,7 @@ namespace GameTests
                 dm.SaveData("first");
                 string row = SaveUI + "root/sv/load_table/load_Item(Clone)/";
 
-                player.Click("UI Root/panels/Panel_Start/btnPanel/btnContinue");
+                player.Click(Panels + "Panel_Start/btnPanel/btnContinue");
                 Assert.Equal("first", Player.Label(row + "labName"));
                 Assert.Equal("k100001", Player.Label(row + "labArea"));
                 Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", Player.Label(row + "labTime"));
@@ -93,7 +93,6 @@ namespace GameTests
                 player.Click(SaveUI + "root/btn_Save");
                 player.Click(Box + "btnAccept");
                 Engine.Find(SaveUI + "root/pnlInput/lab_Input").GetComponent<UIInput>().value = "hero";
-                Engine.Find(SaveUI + "root/pnlInput/lab_Input").GetComponent<UILabel>().text = "hero"; // TEMP until UIInput.label
                 player.Click(SaveUI + "root/pnlInput/btn_InptuConfirm");
                 Assert.Single(Directory.GetFiles(Path.Combine(player.Persistent, "Save")));
 
@@ -271,7 +270,6 @@ namespace GameTests
                 player.Click(Panels + "Panel_PersonalInformation/btnSettings");
 
                 Engine.Find(Settings + "slider_Music").GetComponent<UISlider>().value = 0.2f;
-                Panel_SystemSetting.Instance.OnSliderChangeForMusic(); // TEMP until UISlider.onChange
                 player.Click(Settings + "btn_Sound");
                 player.Click(Settings + "btn_Operate");
                 Assert.Equal(0.2f, audio.musicVolume);
