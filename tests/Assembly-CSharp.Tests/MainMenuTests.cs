@@ -12,25 +12,12 @@ namespace GameTests
         const string Panels = "UI Root/panels/";
         const string Menu = Panels + "Panel_Main/";
 
-        /// <summary>Boots to the title, then enters Play with a new hero's data, as the end of the new-game guide does.</summary>
-        static void Play(Player player, Action<GameData> data = null)
-        {
-            player.Boot();
-            DataManager.I.SetDefaultData();
-            DataManager.I.InitConfig(PlayerType.Boy, "Ash", "Gary");
-            if (data != null) data(DataManager.I.currData);
-            LoadSceneManager.Instance.LoadSceneByName("Play");
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Play"; i++) player.Frames(1);
-            player.Frames(10);
-            Assert.Equal("Play", SceneManager.GetActiveScene().name);
-        }
-
         [Fact]
         public void S7_TheMenuOpensEachPanelAndEachClosesBackToTheMap()
         {
             using (var player = new Player())
             {
-                Play(player);
+                player.Play();
                 player.Click(Menu + "btnActivities");
                 Assert.Equal("k900078", Player.Label(Panels + "pnl_activities/btn/Label"));
                 player.Click(Panels + "pnl_activities/btnAccept");
@@ -74,7 +61,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Play(player);
+                player.Play();
                 Panel_Main main = Panel_Main.Instance;
                 Assert.True(main.IsFolding());
                 player.Click(Menu + "verList1");
@@ -108,7 +95,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Play(player, d => d.GiftID.Add(1001));
+                player.Play(d => d.GiftID.Add(1001));
                 GameData data = DataManager.I.currData;
                 Assert.True(data.Compensation);
                 Assert.Equal(50000, data.GetGold());
@@ -131,7 +118,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Play(player);
+                player.Play();
                 player.Click(Menu + "btnShow", 30);
                 player.Click(Menu + "horList4");
                 Assert.Equal("k100001", Player.Label(Panels + "Panel_Map/areaName"));

@@ -52,6 +52,19 @@ namespace GameTests
             Frames(frames);
         }
 
+        /// <summary>Boots to the title, then enters Play with a new hero's data, as the end of the new-game guide does.</summary>
+        public void Play(Action<GameData> data = null)
+        {
+            Boot();
+            DataManager.I.SetDefaultData();
+            DataManager.I.InitConfig(PlayerType.Boy, "Ash", "Gary");
+            if (data != null) data(DataManager.I.currData);
+            LoadSceneManager.Instance.LoadSceneByName("Play");
+            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Play"; i++) Frames(1);
+            Frames(10);
+            Assert.Equal("Play", SceneManager.GetActiveScene().name);
+        }
+
         /// <summary>The host's click on the active object at that path (or path end), then some frames.</summary>
         public void Click(string path, int frames = 5)
         {
