@@ -10,7 +10,8 @@ namespace GameHost
     /// <summary>
     /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
     /// loads Logo, runs the player loop and reads commands from standard input, one a line:
-    /// click PATH, input PATH TEXT, slide PATH VALUE (paths without spaces: their end is enough), wait FRAMES, show, quit.
+    /// click PATH, input PATH TEXT, slide PATH VALUE, press PATH X Y, release PATH (paths without spaces: their end is
+    /// enough), wait FRAMES, show, quit.
     /// Each command is followed by one frame.
     /// </summary>
     public static class Program
@@ -24,6 +25,9 @@ namespace GameHost
             Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(root, "Assets", "Resources"));
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(root, "Assets", "StreamingAssets"));
             if (Environment.GetEnvironmentVariable("UNITY_APP_VERSION") == null) Environment.SetEnvironmentVariable("UNITY_APP_VERSION", "2.2.2");
+            // the server stand-in's default ports (stubs/Server): the account server, and the time server's host
+            if (Environment.GetEnvironmentVariable("ACCOUNT_SERVER") == null) Environment.SetEnvironmentVariable("ACCOUNT_SERVER", "127.0.0.1:8020");
+            if (Environment.GetEnvironmentVariable("UNITY_HOST_MAP") == null) Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:8021");
             Directory.CreateDirectory(persistent);
 
             System.Reflection.Assembly.Load("Assembly-CSharp");
@@ -73,6 +77,7 @@ namespace GameHost
                         if (input == null) Console.WriteLine("no active input at " + path);
                         else
                         {
+                            UICamera.Notify(go, "OnSelect", true);
                             input.value = parts.Length > 2 ? parts[2] : "";
                             UICamera.Notify(go, "OnSelect", false);
                         }
@@ -86,8 +91,25 @@ namespace GameHost
                         else bar.value = float.Parse(parts.Length > 2 ? parts[2] : "0", System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     }
+                case "press":
+                case "release":
+                    {
+                        GameObject go = Engine.Find(path);
+                        if (go == null) { Console.WriteLine("no active object at " + path); break; }
+                        string[] xy = parts.Length > 2 ? parts[2].Split(' ') : new string[0];
+                        Input.ReleaseTouches();
+                        if (parts[0] == "press")
+                        {
+                            // the finger lands on the object (NGUI's last press point), then stays at screen point X Y
+                            UICamera.lastWorldPosition = go.transform.position;
+                            Input.HoldTouch(new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture),
+                                float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture)));
+                        }
+                        UICamera.Notify(go, "OnPress", parts[0] == "press");
+                        break;
+                    }
                 default:
-                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | wait FRAMES | show | quit");
+                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | quit");
                     return;
             }
             Engine.Step();
@@ -112,6 +134,11 @@ namespace GameHost
                     if (button != null && !button.isEnabled) info += " disabled";
                     if (info.Length > 0 || go.GetComponent<UIEventListener>() != null) sb.AppendLine(Engine.PathOf(go) + info);
                 }
+            // the map as the screen shows it: where the hero stands
+            PlayerControl hero = PlayerControl.Instance;
+            if (hero != null && hero.gameObject.activeInHierarchy && TransferManager.Instance != null)
+                sb.AppendLine("hero: " + TransferManager.Instance.currMapArea + " " + TransferManager.Instance.currGameArea + " "
+                    + hero.tX + "," + hero.tY + " facing " + hero.roleDir + ", " + hero.playState);
             Console.Write(sb.ToString());
         }
 

@@ -49,7 +49,7 @@ public class FruitSeed:Item
 					GameUIControl.Instance.ShowTips(false, string.Empty);
 				};
 				GameUIControl.Instance.ShowTips(true, Localization.Get("k245"));
-				landData.TryPlant(base.database.hashId);
+				if (landData.TryPlant(base.database.hashId))
 				DataManager.I.currData.UpdateItemAmount(base.database.hashId, -1);
 				FruitLandMgr.OnUpdateObjOnly(false, onUpdateObjOnly);
 			}

@@ -44,7 +44,7 @@ public class HPFruit:Item
 			icount.count = 0;
 			return string.Format(Tips1, name);
 		}
-		icount.count = 1;
+		icount.count = -1;
 		PokemonAbility pokemonAbility = new PokemonAbility();
 		pokemonAbility.health = health;
 		int num = pkm.struggling.health;

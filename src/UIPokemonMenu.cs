@@ -3,12 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The team menu (GameUIType.pnl_elves): one UIPokemonSlot per bag Pokemon; a tap opens Panel_Details, a drag swaps two;
-// close goes back to the map.
+// the Pokedex button opens Panel_Handbook; close goes back to the map.
 public class UIPokemonMenu : UISingleton<UIPokemonMenu>
 {
 	public List<UIPokemonSlot> slots = new List<UIPokemonSlot>();
 
 	public GameObject closeBtn;
+
+	// the Pokedex (Panel_Handbook closes back to this menu)
+	public GameObject handbookBtn;
 
 	private Action tutorialEvent;
 
@@ -26,6 +29,15 @@ public class UIPokemonMenu : UISingleton<UIPokemonMenu>
 				UISingleton<Panel_Money>.Instance.Show(false);
 			}
 			GameUIControl.Instance.DeletePanel(gameObject);
+		};
+		UIEventListener.Get(handbookBtn).onClick = (go) =>
+		{
+			ResourceMgr<AudioClip, AudioManager>.Instance.ClickPlay(SoundType.Click);
+			GameUIControl.Instance.LoadUIToPoolNP(GameUIType.Panel_Handbook, (gu) =>
+			{
+				gu.GetComponent<Panel_Handbook>().Init(0, 0);
+				GameUIControl.Instance.DeletePanel(gameObject);
+			});
 		};
 	}
 

@@ -49,7 +49,7 @@ public class UISECompose : UISingleton<UISECompose>
             {
                 CompositionItemHadndle();
             }
-            else if (sideList[0].isFull && sideList[1].isFull)
+            else if (mgrData.ItemId3 == 0 && sideList[0].isFull && sideList[1].isFull)
             {
                 CompositionItemHadndle();
             }

@@ -3,8 +3,15 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>Pixel-perfect, as NGUI's: scales itself by 2 / screen height, so that one unit of the UI below it is one
+/// screen pixel seen through a UI camera of orthographic size 1.</summary>
 public class UIRoot : MonoBehaviour
 {
+    void Awake()
+    {
+        float s = 2f / int.Parse(Settings.Get("UNITY_SCREEN_HEIGHT", "720"));
+        transform.localScale = new Vector3(s, s, s);
+    }
 }
 
 public class UIPanel : UIRect
@@ -157,6 +164,21 @@ public class UITable : MonoBehaviour
 public class UICenterOnChild : MonoBehaviour
 {
     public GameObject centeredObject { get; private set; }
+
+    void OnEnable() { Recenter(); }
+
+    /// <summary>Centers on the active child nearest the scroll view's middle (the first, when none is nearer).</summary>
+    public void Recenter()
+    {
+        UIScrollView view = GetComponentInParent<UIScrollView>();
+        Vector3 middle = view != null ? (view.panel.worldCorners[0] + view.panel.worldCorners[2]) * 0.5f : transform.position;
+        Transform nearest = null;
+        foreach (Transform child in transform)
+        {
+            if (child.gameObject.activeInHierarchy && (nearest == null || (child.position - middle).sqrMagnitude < (nearest.position - middle).sqrMagnitude)) nearest = child;
+        }
+        if (nearest != null) CenterOn(nearest);
+    }
 
     public void CenterOn(Transform target)
     {

@@ -105,6 +105,13 @@ public class OpenIABEventManager : MonoBehaviour
 
     internal readonly Queue<Action> answers = new Queue<Action>();
 
+    /// <summary>As the plugin's manager does, it names itself for the native side and lives through scene loads.</summary>
+    void Awake()
+    {
+        gameObject.name = GetType().ToString();
+        DontDestroyOnLoad(gameObject);
+    }
+
     void Update()
     {
         while (answers.Count > 0) answers.Dequeue()();

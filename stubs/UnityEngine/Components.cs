@@ -130,16 +130,22 @@ namespace UnityEngine
             pending.Add(new KeyValuePair<int, Touch>(Time.frameCount + 1, new Touch { position = position }));
         }
 
+        static readonly List<Touch> held = new List<Touch>();
+
+        /// <summary>For the host: a finger held down at this screen point (in every frame) until ReleaseTouches.</summary>
+        public static void HoldTouch(Vector2 position) { held.Add(new Touch { position = position }); }
+        public static void ReleaseTouches() { held.Clear(); }
+
         public static Touch[] touches
         {
             get
             {
                 pending.RemoveAll(p => p.Key < Time.frameCount);
-                return pending.Where(p => p.Key == Time.frameCount).Select(p => p.Value).ToArray();
+                return pending.Where(p => p.Key == Time.frameCount).Select(p => p.Value).Concat(held).ToArray();
             }
         }
 
-        internal static void Reset() { pending.Clear(); }
+        internal static void Reset() { pending.Clear(); held.Clear(); }
     }
 
     public static class SystemInfo

@@ -7,10 +7,11 @@
 //     Panel_Start.items = 3                a field of the object's component: a list or array gets 3 entries (child
 //                                           objects items0..items2 carrying the element type); another field the value
 //                                           (number, true/false, enum member name or text)
-//     Panel_Start.icon = Tips/Icon         a GameObject or Component field: the object at that path below this one;
+//     Panel_Start.icon = Tips/Icon         a GameObject or Component field: the object at that path below this one (. itself);
 //     Panel_Map.areas = allArea/0, allArea/1    a list of them: comma-separated paths
 //     Panel_Map.nodes = [{"kID":0}]        a value starting with [ or {: JSON for the field's type (enums by name)
 //     GameObject.active = false            the object starts inactive
+//     Camera.orthographicSize = 1          a settable property of a plain type (number, bool, enum, text) likewise
 //     UISlider.onChange = Panel_X.OnChange  a list of NGUI EventDelegates: methods of components on the object or a parent
 //   icon_boy: Texture                      at the top level, an asset that is not a component (Texture, AudioClip,
 //     Texture.m_Width = 256                 Font, Material...): a blank one of that name, with its field lines
@@ -144,12 +145,22 @@ namespace UnityEngine
         static void SetField(object target, string[] f, Transform at, string where)
         {
             FieldInfo field = target == null ? null : AllFields(target.GetType()).FirstOrDefault(x => x.Name == f[1]);
+            PropertyInfo prop = field != null || target == null ? null : target.GetType().GetProperty(f[1]);
+            if (prop != null && prop.CanWrite && !IsObjectType(prop.PropertyType)) { prop.SetValue(target, Parse(f[2], prop.PropertyType)); return; }
             if (field == null) { Debug.LogError("Prefab: " + where + ": no field " + f[0] + "." + f[1]); return; }
             Type elem = ElementType(field.FieldType);
             if (f[2].StartsWith("[") || f[2].StartsWith("{"))
             {
                 var settings = new Newtonsoft.Json.JsonSerializerSettings();
                 settings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
+                if (field.FieldType.IsSubclassOf(typeof(ScriptableObject)))
+                {   // a table asset the inspector points at, written in place: filled as Resources fills one
+                    object asset = ScriptableObject.CreateInstance(field.FieldType);
+                    Newtonsoft.Json.JsonConvert.PopulateObject(f[2], asset, UnityFields.Settings);
+                    FillDefaults(asset);
+                    field.SetValue(target, asset);
+                    return;
+                }
                 field.SetValue(target, Newtonsoft.Json.JsonConvert.DeserializeObject(f[2], field.FieldType, settings));
                 return;
             }
@@ -200,7 +211,7 @@ namespace UnityEngine
         /// <summary>The object at a path below `at`, as the wanted type.</summary>
         static object Find(Transform at, string path, Type type, string where)
         {
-            Transform t = at.Find(path);
+            Transform t = path == "." ? at : at.Find(path);   // "." is the object itself
             if (t == null) { Debug.LogError("Prefab: " + where + ": no object at " + path); return null; }
             return type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
         }

@@ -110,6 +110,15 @@ namespace UnityEngine
             p.Readable = p.Writable = true;
             return p;
         }
+
+        /// <summary>As Unity's deserializer, a class with no parameterless constructor is made without running one.</summary>
+        protected override JsonObjectContract CreateObjectContract(Type objectType)
+        {
+            JsonObjectContract c = base.CreateObjectContract(objectType);
+            if (!objectType.IsValueType && !objectType.IsAbstract && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                c.DefaultCreator = () => System.Runtime.Serialization.FormatterServices.GetUninitializedObject(objectType);
+            return c;
+        }
     }
 
     public class TextAsset : Object

@@ -50,12 +50,16 @@ namespace GameTests
             };
             SceneManager.Load("Logo");
             Frames(frames);
+            // the first start's data install (a frame or so a bundle) ends with the title's buttons
+            for (int i = 0; frames > 0 && i < 900 && Engine.Find("btnPanel/btnStart") == null; i++) Frames(1);
         }
 
         /// <summary>Boots to the title, then enters Play with a new hero's data, as the end of the new-game guide does.</summary>
         public void Play(Action<GameData> data = null)
         {
             Boot();
+            // the data install ends with the title's buttons
+            for (int i = 0; i < 900 && Engine.Find("btnPanel/btnStart") == null; i++) Frames(1);
             DataManager.I.SetDefaultData();
             DataManager.I.InitConfig(PlayerType.Boy, "Ash", "Gary");
             if (data != null) data(DataManager.I.currData);
@@ -72,6 +76,22 @@ namespace GameTests
             Assert.True(go != null, "no active " + path);
             UICamera.Notify(go, "OnClick", null);
             Frames(frames);
+        }
+
+        /// <summary>The host's press: a finger lands on the object at that path and stays at screen point (x, y)
+        /// (the screen's centre is 640, 360) during some frames; then, with release, it is lifted.</summary>
+        public void Press(string path, float x, float y, int frames, bool release = true)
+        {
+            GameObject go = Engine.Find(path);
+            Assert.True(go != null, "no active " + path);
+            UICamera.lastWorldPosition = go.transform.position;
+            Input.HoldTouch(new Vector2(x, y));
+            UICamera.Notify(go, "OnPress", true);
+            Frames(frames);
+            if (!release) return;
+            Input.ReleaseTouches();
+            UICamera.Notify(go, "OnPress", false);
+            Frames(1);
         }
 
         public static string Label(string path)

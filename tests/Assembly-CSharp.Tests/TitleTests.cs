@@ -58,7 +58,8 @@ namespace GameTests
                 File.WriteAllText(panel, File.ReadAllText(panel).Replace("Panel_Start: Panel_Start, UIPanel, CheckVersion\n",
                     "Panel_Start: Panel_Start, UIPanel, CheckVersion\n  CheckVersion.newestVersion = 99.0\n  CheckVersion.releaseNote = notes\n"));
                 Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", player.Streaming);
-                player.Frames(120);
+                for (int i = 0; i < 900 && Engine.Find("UI Root/panels/Panel_UpdateTips/lab_body") == null; i++) player.Frames(1);
+                player.Frames(5);
 
                 Assert.False(TitleButtonsShown);
                 Assert.Equal("notes", Player.Label("UI Root/panels/Panel_UpdateTips/lab_body"));

@@ -127,7 +127,7 @@ public class TimeSpaceBattleData
             {
                 sum += aiIDOddsClone[j];
             }
-            int random = UnityEngine.Random.Range(1, sum);
+            int random = UnityEngine.Random.Range(1, sum + 1);
             for (int k = aiIDOddsClone.Count - 1; k >= 0; k--)
             {
                 int index = aiIDOddsClone[k];

@@ -140,7 +140,7 @@ public class BattleMgr : MonoSingleton<BattleMgr>
             return;
         }
         GameData data = DataManager.I.currData;
-        List<BattlePkm> pkms = BattlePkm.GetAllPkms();
+        List<BattlePkm> pkms = BattlePkm.GetAllPkms(true);
         if (data.atkItemCount > 0)
         {
             for (int i = 0; i < pkms.Count; i++)

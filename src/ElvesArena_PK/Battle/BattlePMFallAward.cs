@@ -1,28 +1,15 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// 战斗胜利后被击败精灵的掉落 (Resources "BattlePMFallAward")
+/// 战斗胜利后被击败精灵的掉落: 金币与道具, 按敌方精灵的AI设定 (PokemonAISettings.goldFall / itemFallList)
 /// </summary>
-public class BattlePMFallAward : ScriptableObject
+public static class BattlePMFallAward
 {
-    [SerializeField]
-    private List<PMFallAward> awards = new List<PMFallAward>();
+    const int GoldId = 4001;
 
-    private static BattlePMFallAward _instance;
     private static List<int> fallIds = new List<int>();
     private static List<int> fallAmounts = new List<int>();
-
-    public static BattlePMFallAward Instance
-    {
-        get
-        {
-            if (_instance == null)
-                _instance = Resources.Load<BattlePMFallAward>("BattlePMFallAward");
-            return _instance;
-        }
-    }
 
     /// <summary> 按几率抽取被击败的敌方精灵的掉落 </summary>
     public static void GetPMAward(BattleResult result, List<BattlePkm> enemies)
@@ -30,35 +17,58 @@ public class BattlePMFallAward : ScriptableObject
         Roll(enemies, true);
     }
 
+    // itemFallType 1: each item rolls its own odds; otherwise one item is drawn by the odds as weights
     private static void Roll(List<BattlePkm> enemies, bool deadOnly)
     {
         fallIds.Clear();
         fallAmounts.Clear();
         foreach (BattlePkm pkm in enemies)
         {
-            if (deadOnly && !pkm.deaded)
+            PokemonAISettings ai = PokemonMgr.Instance.GetPokemonAISettings(pkm.pmAiSettingID);
+            if (ai == null || (deadOnly && !pkm.deaded))
                 continue;
-            foreach (PMFallAward a in Instance.awards)
+            if (ai.goldFall != null)
+                Add(GoldId, ai.goldFall.GetGold());
+            if (ai.itemFallList == null || ai.itemFallList.Count == 0)
+                continue;
+            if (ai.itemFallType == 1)
             {
-                if (a.pkmId == pkm.hashId && UnityEngine.Random.Range(0, 100) < a.odds)
-                {
-                    fallIds.Add(a.awardId);
-                    fallAmounts.Add(a.amount);
-                }
+                foreach (ItemFall f in ai.itemFallList)
+                    Add(f.itemID, f.GetItem());
+            }
+            else
+            {
+                ItemFall f = ItemFall.GetItem(ai.itemFallList);
+                if (f != null)
+                    Add(f.itemID, f.curRandomValue);
             }
         }
+    }
+
+    private static void Add(int id, int amount)
+    {
+        if (id == 0 || amount <= 0)
+            return;
+        fallIds.Add(id);
+        fallAmounts.Add(amount);
     }
 
     /// <summary> 发放抽到的掉落并弹出奖励提示 </summary>
     public static void PMFallAwards(BattleResult result)
     {
-        MissionManager mgr = MonoSingleton<MissionManager>.Instance;
-        mgr.ApplyAwards(fallIds, fallAmounts);
+        GameData data = DataManager.I.currData;
         for (int i = 0; i < fallIds.Count; i++)
         {
-            MissionAward award = mgr.GetAward(fallIds[i]);
-            if (award != null)
-                MonoSingleton<GetAwardsManager>.Instance.SetAwardsItem(fallAmounts[i], award.icon, Localization.Get(award.titleKey));
+            if (fallIds[i] == GoldId)
+            {
+                data.ChangeGold(fallAmounts[i]);
+                MonoSingleton<GetAwardsManager>.Instance.SetAwardsItem(fallAmounts[i], "icon_Resource_jinbi", Localization.Get("k80001"));
+                continue;
+            }
+            data.UpdateItemAmount(fallIds[i], fallAmounts[i]);
+            Item item = MonoSingleton<ItemMgr>.Instance.GetItem(fallIds[i]);
+            if (item != null)
+                MonoSingleton<GetAwardsManager>.Instance.SetAwardsItem(fallAmounts[i], item.database.icon, item.GetName(), fallIds[i]);
         }
         result.awardIds.AddRange(fallIds);
         result.awardAmounts.AddRange(fallAmounts);
@@ -75,7 +85,7 @@ public class BattlePMFallAward : ScriptableObject
                 continue;
             int id = boss.addAwardIdList[i];
             int count = boss.awardCountList[i];
-            if (id == 4001)
+            if (id == GoldId)
                 data.ChangeGold(count);
             else if (id == 4002)
                 data.exp2 += count;

@@ -22,6 +22,7 @@ public class FightManager : MonoSingleton<FightManager>
             Destroy(FightScenes.Instance.gameObject);
         ResourceMgr<AudioClip, AudioManager>.Instance.BattleBGMStop();
         GameUIControl.Instance.AllowControl();
+        MonoSingleton<AutoHPPPTool>.Instance.Process(); // the auto HP/PP/cure pools refill the team after a battle
         if (onExited != null) onExited();
     }
 }

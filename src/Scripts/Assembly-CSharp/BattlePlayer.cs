@@ -931,7 +931,7 @@ public class BattlePlayer
 					}
 					break;
 				case BattleMode.FieldMonster:
-					if (MapManager.Instance.rare && !RareElvesRunAway())
+					if (MapManager.Instance.rare && RareElvesRunAway())
 					{
 						flag4 = false;
 					}

@@ -214,13 +214,32 @@ public class MissionManager : MonoSingleton<MissionManager>
         return true;
     }
 
+    // Missions already reported done by DefeatedPkm/CollectItem, so the player is told once.
+    private HashSet<int> toldFinished = new HashSet<int>();
+
+    // After BattleMgr has told each accepted BattleMission of the defeat: true when a battle mission for this species
+    // has just reached its count (the "you completed a mission" tip).
     public bool DefeatedPkm(int pkmId)
     {
-        throw new NotImplementedException();
+        return NewlyFinished(m => m is BattleMission && ((BattleMission)m).monsterId == pkmId);
     }
 
+    // After MapManager has sent the picked item to its task: true when that made a mission reach its count.
     public bool CollectItem(int itemId)
     {
-        throw new NotImplementedException();
+        return NewlyFinished(m => m.mainType != Mission.MainType.Main && !(m is BattleMission) && !(m is CatchMission));
+    }
+
+    bool NewlyFinished(Predicate<Mission> kind)
+    {
+        bool done = false;
+        foreach (Mission m in missions.Values)
+        {
+            if (kind(m) && m.state == (int)MissionState.Finished && m.step >= m.maxStep && toldFinished.Add(m.hashId))
+            {
+                done = true;
+            }
+        }
+        return done;
     }
 }

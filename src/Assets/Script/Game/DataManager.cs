@@ -82,6 +82,15 @@ public class DataManager
         currData.x = 140;
         currData.y = 33;
         currData.direction = RoleDir.up;
+        // the map objects are placed from their fixed data; a task item waits for its mission (ActiveTaskMutObj)
+        foreach (MutableObjArea area in MapManager.Instance.GetAllMutObjArea())
+        {
+            foreach (MutableObjBase mo in area.mutObjList)
+            {
+                currData.SetItemLoadData(new ItemLoadData { hashId = mo.idInArea, mapType = area.mapArea, areaType = area.gameArea,
+                    x = mo.defX, y = mo.defY, loadState = mo.mType == MutObjType.Task ? LoadState.DoNotLoad : LoadState.LoadAndActive });
+            }
+        }
         currData.AfterCreate();
     }
 

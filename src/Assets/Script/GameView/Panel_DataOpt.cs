@@ -428,6 +428,11 @@ public class Panel_DataOpt : UISingleton<Panel_DataOpt>
 
     void UploadResultHandler(bool result)
     {
+        if (!result)
+        {
+            GameUIControl.Instance.ShowTips(false, string.Empty);
+            UISingleton<UIConfirmationBox>.Instance.Show(Localization.Get("k2135"), null);
+        }
     }
 
     void ClickNotice(GameObject go)

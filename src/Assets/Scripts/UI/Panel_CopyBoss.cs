@@ -62,7 +62,7 @@ public class Panel_CopyBoss : MonoBehaviour
         }
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         Instance = null;
     }
@@ -118,7 +118,7 @@ public class Panel_CopyBoss : MonoBehaviour
         FightSceneType fst = FightSceneType.Default;
         var startBattleAction = new System.Action(()=>{
             GameUIControl.Instance.ShowTips(false, string.Empty);
-            mgr.StartBattle(BattleMode.CopyBoss, fst, null);
+            mgr.StartBattle(BattleMode.CopyBoss, fst, r => { if (r.leftWinner) IsTheFirstPassToBattle(page); });
         });
         DataManager.I.currData.guanqia = page;
         GameUIControl.Instance.ShowTips(true, Localization.Get("k5016"));
@@ -349,7 +349,7 @@ public class Panel_CopyBoss : MonoBehaviour
         for (int i = 0; i < addAwardId.Count; i++)
         {
             float randomNum = UnityEngine.Random.Range(0, 100);
-            if (randomNum <= bm.GetAwardDataMgr()[curPage].awardGailvList[i]){
+            if (randomNum < bm.GetAwardDataMgr()[curPage].awardGailvList[i]){
                 int count = bm.GetAwardDataMgr()[curPage].awardCountList[i];
                 string icon = bm.GetAwardDataMgr()[curPage].awardIconList[i];
                 string name = bm.GetAwardDataMgr()[curPage].awardNameList[i];

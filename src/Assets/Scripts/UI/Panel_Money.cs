@@ -77,6 +77,7 @@ public class Panel_Money : UISingleton<Panel_Money>
             Panel_Mall.openbg = false;
             GameObject.Find("panel_Mall").SendMessage("activebg2");
 
+            if (SlotMachine.Instance != null || FiveColorBead.Instance != null || DigTheChest.Instance != null) uiControl.AllowControl();
             if (SlotMachine.Instance != null)
             {
                 SlotMachine.Instance.Release();

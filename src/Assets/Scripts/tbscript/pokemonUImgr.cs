@@ -121,6 +121,9 @@ public class pokemonUImgr : MonoBehaviour{
     public void Composition_btn(GameObject go)
     {   
         go.GetComponent<Collider>().enabled = false;
+        Stone3109 = gd.GetItemAmount(CompoStoneID, false);
+        Stone3113 = gd.GetItemAmount(CompoStoneID2, false);
+        Stone3112 = gd.GetItemAmount(LuckStoneID2, false);
 
         pnl.BanUpStone();
 

@@ -626,7 +626,6 @@ public class Panel_lottery : MonoBehaviour
                         {
                             if (awardList[j].boxAwardId==4)
                             {
-                                balanceWeight = 0;
                                 isImpor = true;
                                 if (awardList[j].hashId==5000)
                                 {
@@ -655,7 +654,11 @@ public class Panel_lottery : MonoBehaviour
                         break;
                     }
                 }
-                if (currpaytype ==LotteryPayType.Diamond&&!isImpor)
+                if (isImpor)
+                {
+                    balanceWeight = 0;
+                }
+                else if (currpaytype ==LotteryPayType.Diamond)
                 {
                     balanceWeight += 150;
                 }

@@ -23,6 +23,12 @@ public class PokemonFeedMgr : MonoSingleton<PokemonFeedMgr>
 		levels = JsonConvert.DeserializeObject<Levels>(Resources.Load<TextAsset>("PokemonFeedLevels").text);
 	}
 
+	// the table: who is fed, what each fruit gives and costs
+	public PokemonFeedDataMgr Data
+	{
+		get { return table; }
+	}
+
 	public bool CanFeed(int pkmId)
 	{
 		return table.CanFeed(pkmId);

@@ -335,11 +335,12 @@ public class FruitLandData {
             return;
         }
         long updateRemain = long.Parse(this.updateRemain);
-        int updateTimes = (int)(secondsPassed / FruitLandData.secondsOfOneHour);
+        int updateTimes = 0;
         if (secondsPassed >= updateRemain)
         {
             secondsPassed -= updateRemain;
-            updateRemain = FruitLandData.secondsOfOneHour;
+            updateTimes = (int)(secondsPassed / FruitLandData.secondsOfOneHour);
+            updateRemain = FruitLandData.secondsOfOneHour - secondsPassed % FruitLandData.secondsOfOneHour;
             ++updateTimes;
         }
         else

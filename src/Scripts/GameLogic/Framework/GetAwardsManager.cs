@@ -8,6 +8,12 @@ public class GetAwardsManager : MonoSingleton<GetAwardsManager>
     /// <summary>Prefab of the check-point effect put on the map at a gym puzzle.</summary>
     public GameObject CheckPoint;
 
+    void Awake()
+    {
+        // made while the Loading scene builds the Play scene's panels: it outlives that scene, as the panel does
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void SetAwardsItem(int count, string icon, string name, int hashId = 0)
     {
         pg.Show(count, icon, name, null);

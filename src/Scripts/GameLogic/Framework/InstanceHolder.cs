@@ -99,6 +99,9 @@ public class InstanceHolder : MonoSingleton<InstanceHolder>
         FightClubDataMgr fightCulpDataMgr = new GameObject("FightClubScriptMgr").AddComponent<FightClubDataMgr>();
         DontDestroyOnLoad(fightCulpDataMgr.gameObject);
         fightCulpDataMgr.Init();
+        PokemonChoasBattleMgr choasBattleMgr = new GameObject("PokemonChoasBattleMgr").AddComponent<PokemonChoasBattleMgr>();
+        DontDestroyOnLoad(choasBattleMgr.gameObject);
+        choasBattleMgr.Init();
 
         FunctionOpen funOpen = gameObject.AddComponent<FunctionOpen>();
         funOpen.Init();

@@ -340,13 +340,13 @@ public class TimeSpaceMgr : MonoBehaviour
                 }
                 else
                 {
-                    if (DataManager.I.currData.tsLayerData.reviveTimes < MaxReviveTimes &&
+                    if (DataManager.I.currData.tsLayerData.reviveTimes > 0 &&
                         DataManager.I.currData.GetDiamond() >= DiamondPay)
                     {
                         UpdateSceneObjs();
                         UISingleton<UIConfirmationBox>.Instance.Show(Localization.Get("k5193"), () => {
                             DataManager.I.currData.ChangeDiamond(-DiamondPay);
-                            ++ DataManager.I.currData.tsLayerData.reviveTimes;
+                            -- DataManager.I.currData.tsLayerData.reviveTimes;
                             DataManager.I.currData.ResetAllHpAndPP();
                         }, Exit);
                     }

@@ -91,7 +91,7 @@ public class Buff_SpeedChange : BattleBuff
 
     public override void Overlap(BattleBuff same)
     {
-        mNum++;
+        mNum = ((Buff_SpeedChange)same).mNum + 1;
         overSpeed = mNum * modifyRanks.SPE;
         
         Buff_SpeedChange bf = (Buff_SpeedChange)same;
@@ -158,7 +158,7 @@ public class Buff_SpeedChange : BattleBuff
     //多个相同技能叠加一起
     public override void LOverlap(BattleBuff same)
     {
-        mNum++;
+        mNum = ((Buff_SpeedChange)same).mNum + 1;
         overSpeed = mNum * modifyRanks.SPE;
         
         Buff_SpeedChange bf = (Buff_SpeedChange)same;

@@ -1,19 +1,79 @@
+using System.Collections.Generic;
+
 // A trainer NPC's battle when talked to: beaten, it gives its awards (BattleMgr) and does not fight again.
+// In a fight-club run (UIFightClub.InfightClub: FightClub.InFight) a club trainer (a row of FightClubDataMgr) fights
+// with its club team, scaled by its row (BattlePlayer.GenerateNPCPlayer2); when the last of the day's trainers is
+// beaten the run is won: the level's trophy (FightClubDataMgr.GetFightItem/GetFightItemNum) is paid and the next
+// level opens.
 public class FightTalk : MonoSingleton<FightTalk>
 {
+    const int MaxLayer = 5;
+
     public void AfterFight(NPCBase npc)
     {
         GameUIControl.Instance.NotAllowControl();
         BattleMgr bMgr = MonoSingleton<BattleMgr>.Instance;
         bMgr.AddPlayer(BattlePlayer.GenerateSelfPlayer());
-        bMgr.AddPlayer(BattlePlayer.GenerateNPCPlayer(npc.nameKey));
+        int clubRow = GetFightClubRow(npc.nameKey);
+        if (clubRow >= 0)
+        {
+            List<int> team = MonoSingleton<FightClubDataMgr>.Instance.GetNpcPkm()[clubRow];
+            bMgr.AddPlayer(BattlePlayer.GenerateNPCPlayer2(npc.nameKey, team, clubRow));
+        }
+        else
+        {
+            bMgr.AddPlayer(BattlePlayer.GenerateNPCPlayer(npc.nameKey));
+        }
         bMgr.StartBattle(BattleMode.NPC, FightSceneType.Default, result =>
         {
             if (result.leftWinner)
             {
                 npc.loadData.battleState = NPCBattleState.DoNotBattle;
+                if (clubRow >= 0)
+                {
+                    TryFinishFightClub();
+                }
             }
             GameUIControl.Instance.AllowControl();
         });
+    }
+
+    /// <summary>The trainer's row in the fight-club table while a run is on, else -1.</summary>
+    static int GetFightClubRow(string key)
+    {
+        if (!DataManager.I.currData.FightClub.InFight)
+        {
+            return -1;
+        }
+        FightClubDataMgr fc = MonoSingleton<FightClubDataMgr>.Instance;
+        fc.InitList();
+        string[] keys = fc.GetNpcNamekey();
+        return keys == null ? -1 : System.Array.IndexOf(keys, key);
+    }
+
+    static void TryFinishFightClub()
+    {
+        GameData data = DataManager.I.currData;
+        FCLvdata club = data.FightClub;
+        for (int i = 0; i < club.npcList.Count; i++)
+        {
+            if (club.npcList[i].battleState != NPCBattleState.DoNotBattle)
+            {
+                return;
+            }
+        }
+        FightClubDataMgr fc = MonoSingleton<FightClubDataMgr>.Instance;
+        List<int> ids = fc.GetFightItem();
+        List<int> nums = fc.GetFightItemNum();
+        for (int i = 0; i < ids.Count; i++)
+        {
+            data.UpdateItemAmount(ids[i], nums[i]);
+        }
+        club.fightSucces = true;
+        club.InFight = false;
+        if (club.inLV >= club.maxLayer && club.maxLayer < MaxLayer)
+        {
+            club.maxLayer = club.inLV + 1;
+        }
     }
 }

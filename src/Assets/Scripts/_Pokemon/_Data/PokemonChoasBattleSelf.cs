@@ -19,7 +19,7 @@ public class PokemonChoasBattleSelf
     {
         List<SkillData> result = new List<SkillData>();
         List<int> indexs = GetRandomSkillList();
-        for (int i = 0, size = skillEquiped1.Count; i < size; i++)
+        for (int i = 0, size = indexs.Count; i < size; i++)
         {
             SkillDataInDB dataInDB = SkillDataMgr.Instance.GetData(indexs[i]);
             if (dataInDB != null)

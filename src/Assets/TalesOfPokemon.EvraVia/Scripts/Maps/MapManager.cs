@@ -2076,6 +2076,7 @@ public class MapManager : MonoBehaviour
 
     private void OpenGame(GameUIType type)
     {
+        GameUIControl.Instance.NotAllowControl();
         GameUIControl.Instance.LoadUINP(type, delegate (GameObject gu)
             {
                 UISingleton<Panel_Money>.Instance.Show(true);

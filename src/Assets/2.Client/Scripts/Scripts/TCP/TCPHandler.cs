@@ -31,6 +31,7 @@ public class TCPHandler : MonoBehaviour
     private TcpClient client;
     private NetworkStream stream;
     private readonly Queue<MsgFormart> received = new Queue<MsgFormart>();
+    private volatile NetworkStream lostStream;
 
     private UserDispatch userDispatch;
     private ItemPurchaseDispatcher itemPurchaseDispatcher;
@@ -47,6 +48,7 @@ public class TCPHandler : MonoBehaviour
 
     public void init()
     {
+        CloseScoket();
         try
         {
             client = new TcpClient();
@@ -57,7 +59,7 @@ public class TCPHandler : MonoBehaviour
         {
             Debug.LogWarning(ex.Message);
             CloseScoket();
-            GameUIControl.Instance.ShowTips(false, string.Empty);
+            ConnectionFailed();
             return;
         }
         Thread recThread = new Thread(Receive);
@@ -82,9 +84,16 @@ public class TCPHandler : MonoBehaviour
         catch (Exception ex)
         {
             Debug.LogWarning(ex.Message);
-            GameUIControl.Instance.ShowTips(false, string.Empty);
+            ConnectionFailed();
             return false;
         }
+    }
+
+    /// <summary>The game's network-failure tip.</summary>
+    private void ConnectionFailed()
+    {
+        GameUIControl.Instance.ShowTips(false, string.Empty);
+        UISingleton<UIConfirmationBox>.Instance.Show(Localization.Get("k900026"), null);
     }
 
     public void CloseScoket()
@@ -119,10 +128,20 @@ public class TCPHandler : MonoBehaviour
         {
             Debug.LogWarning(ex.Message);
         }
+        finally
+        {
+            lostStream = ns;
+        }
     }
 
     void Update()
     {
+        if (lostStream != null && lostStream == stream)
+        {
+            // the server closed the connection
+            CloseScoket();
+            ConnectionFailed();
+        }
         while (true)
         {
             MsgFormart msg;

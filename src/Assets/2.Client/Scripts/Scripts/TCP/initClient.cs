@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -19,8 +20,14 @@ public class initClient
         return instance;
     }
 
-    public const string Host = "127.0.0.1";
-    public const int Port = 8020;
+    /// <summary>The account server's "host:port": the setting (environment variable) ACCOUNT_SERVER; none set, no server.</summary>
+    private static string[] Address
+    {
+        get { return (Environment.GetEnvironmentVariable("ACCOUNT_SERVER") ?? string.Empty).Split(':'); }
+    }
+
+    public static string Host { get { return Address[0]; } }
+    public static int Port { get { return int.Parse(Address[Address.Length - 1]); } }
 
     private string uuid;
     private string zipEncryptCode;

@@ -39,7 +39,7 @@ public class ATKFruit : Item
             return string.Format(Tips1, name);
         }
 
-        icount.count = 1;
+        icount.count = -1;
         PokemonAbility data = new PokemonAbility();
         data.attack = attack;
         int oldValue = pkm.struggling.attack;

@@ -39,7 +39,7 @@ public class DEFFruit : Item
             return string.Format(Tips1, name);
         }
 
-        icount.count = 1;
+        icount.count = -1;
         PokemonAbility data = new PokemonAbility();
         data.defence = defence;
         int oldValue = pkm.struggling.defence;

@@ -93,6 +93,7 @@ public class Fertilizer : Item
             {
                 Panel_Backpack.Instance.Refresh(1);
             }
+            else DataManager.I.currData.UpdateItemAmount(database.hashId, -1);
             return;
         };
         GameUIControl.Instance.ShowTips(true, Localization.Get("k900024"));

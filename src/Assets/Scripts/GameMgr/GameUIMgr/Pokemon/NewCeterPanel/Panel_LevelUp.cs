@@ -43,8 +43,32 @@ public class Panel_LevelUp : MonoBehaviour
 		};
 	}
 
+	// The first of several level-ups in a row (Panel_Details): old level lv and stats of old against those of mid; the
+	// confirm button runs a, then b, which shows the next step on this same panel (so it is not closed here).
 	public void NewShowPanel(PokemonData old, PokemonData now, PokemonData mid, int lv, int exp, Action a, Action b)
 	{
-		throw new NotImplementedException();
+		labName.text = now.GetDatabase().GetName();
+		labOldLv.text = lv.ToString();
+		labNewLv.text = mid.lv.ToString();
+		labExp.text = exp.ToString();
+		PokemonAbility oldAbility = old.GetAbility();
+		PokemonAbility midAbility = mid.GetAbility();
+		for (int i = 0; i < labOldAbilities.Count; i++)
+		{
+			labOldAbilities[i].text = oldAbility.GetAbilityParam(i).ToString();
+			labNewAbilities[i].text = midAbility.GetAbilityParam(i).ToString();
+		}
+		UIEventListener.Get(btnConfirm).onClick = (go) =>
+		{
+			ResourceMgr<AudioClip, AudioManager>.Instance.ClickPlay(SoundType.Click);
+			if (a != null)
+			{
+				a();
+			}
+			if (b != null)
+			{
+				b();
+			}
+		};
 	}
 }

@@ -469,7 +469,7 @@ public class UIFightClub : UISingleton<UIFightClub>
         UIEventListener.Get(refreshBtn).onClick = go =>
         {
             refreshBtn.gameObject.SetActive(false);
-            StartCoroutine("GetTime");
+            GetTime1();
         };
     }
 }

@@ -72,7 +72,7 @@ public class UISuperEvolution : UISingleton<UISuperEvolution>
         {
             if (SuperEvolutionItem.JudgeCanEvo(curPMData , se))
             {
-                DataManager.I.currData.UpdateItemAmount(se.evoItemID, -1);
+                DataManager.I.currData.UpdateItemAmount(se.evoItemID, -se.itemNum);
             }
             else
             {

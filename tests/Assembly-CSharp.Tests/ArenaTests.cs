@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>B7-B10: the celestial monster, the chaos battle, the copy-boss dungeon and the fight club, opened as the
+    /// game opens them (main menu, map event, function NPC) and fought through BattleMgr to their results.</summary>
+    public class ArenaTests
+    {
+        const string Panels = "UI Root/panels/";
+        const string Menu = Panels + "Panel_Main/";
+        const string Boss = Panels + "Panel_CopyBoss/root/";
+        const string Fight = "Panel_Fighting/";
+
+        /// <summary>A hero with a strong Pokemon who has opened the first copy-boss stage.</summary>
+        static void Hero(GameData d)
+        {
+            d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(100));
+            d.kaiqiSuoyinList.Add(0);
+            d.isTheFirstEnterFuben = false;
+        }
+
+        /// <summary>A hero whose Pokemon burn grass: three of level 100 with a fire skill.</summary>
+        static void FireHero(GameData d)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                PokemonData pd = PokemonMgr.Instance.GetPokemonDataInDB(10006).RandomPokemon(100);
+                pd.skillEquiped = new List<SkillData> { SkillDataMgr.Instance.GetData(1102).GetSkillData() };
+                d.CapturePokemon(pd);
+            }
+        }
+
+        /// <summary>Clicks the first skill each turn, and sends in the next Pokemon after a faint, until the win or
+        /// lose panel (or the chaos battle's result) shows.</summary>
+        static void FightToTheEnd(Player player)
+        {
+            player.Frames(400);
+            int dead = 0;
+            for (int turn = 0; turn < 60; turn++)
+            {
+                if (Engine.Find(Fight + "winPanel") != null || Engine.Find(Fight + "losePanel") != null) return;
+                if (Engine.Find(Panels + "Panel_PokemonChoasBattleResult") != null) return;
+                List<BattlePkm> mine = BattlePkm.GetAllPkms(true);
+                if (mine.FindAll(p => p.deaded).Count > dead)
+                {
+                    dead++;
+                    player.Click(Fight + "selectPanel/selNodes1");
+                    player.Click(Fight + "selectPanel/elvesPanel/0", 300);
+                }
+                player.Click(Fight + "selectPanel/selNodes2");
+                player.Click(Fight + "selectPanel/skillPanel/0", 400);
+            }
+            Assert.Fail("the battle did not end");
+        }
+
+        static void OpenCopyBoss(Player player)
+        {
+            player.Click(Menu + "btnShow", 30);
+            player.Click(Menu + "verList7");
+            Assert.True(Engine.Find(Panels + "Panel_CopyBoss") != null);
+        }
+
+        [Fact]
+        public void B9_ACopyBossFightSpendsATicketAndTheWinPaysAndClearsTheStage()
+        {
+            using (var player = new Player())
+            {
+                player.Play(Hero);
+                GameData d = DataManager.I.currData;
+                OpenCopyBoss(player);
+                Assert.Equal("10/10", Player.Label(Boss + "lab_ruchang"));
+                Assert.Equal("pkm_10160", Player.Label(Boss + "lab_pokemonName"));
+                int gold = d.GetGold();
+                player.Click(Boss + "enterBtn", 10);
+                Assert.Equal(9, d.ruchangCount);
+                Assert.Equal(BattleMode.CopyBoss, MonoSingleton<BattleMgr>.Instance.mode);
+                FightToTheEnd(player);
+                player.Click(Fight + "winPanel/btnWin", 300);
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.Equal(gold + 500, d.GetGold());
+                Assert.Contains(0, d.isPassToBattleInBossCopyList);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void B7_BeatingTheWoodCelestialMonsterCatchesIt()
+        {
+            using (var player = new Player())
+            {
+                player.Play(FireHero);
+                GameData d = DataManager.I.currData;
+                MapManager.LoadCelestialMonsterChallangeUI("Wood");
+                player.Frames(10);
+                Assert.Equal("pkm_10073", Player.Label(Panels + "Panel_CelestialMonstersChallange/labName"));
+                player.Click(Panels + "Panel_CelestialMonstersChallange/btnChallange", 10);
+                Assert.Equal(BattleMode.GodMonster, MonoSingleton<BattleMgr>.Instance.mode);
+                Assert.Equal(2500, (int)BattlePkm.GetAllPkms(false)[0].health);
+                FightToTheEnd(player);
+                player.Click(Fight + "winPanel/btnWin", 300);
+                player.Click(Panels + "Panel_GetCeleMonsterData/root/btnAccept", 300);
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.True(d.isChallangeWoodCelestialMonster);
+                Assert.True(d.IsHavePkms(new[] { CeleMonCahllange.WoodId }));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>What the map's chaos-battle event (MapManager.OpenPokemonChoasBattle, event 80) does.</summary>
+        static void OpenChaosBattle(Player player)
+        {
+            GameUIControl.Instance.LoadUINP(GameUIType.Panel_PokemonChoasBattleStart, go =>
+                go.GetComponent<Panel_PokemonChoasBattleStart>().Show(true, false, false));
+            player.Frames(10);
+        }
+
+        const string Chaos = Panels + "Panel_PokemonChoasBattleStart/";
+
+        static void ThreeStrong(GameData d)
+        {
+            for (int i = 0; i < 3; i++) d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(60));
+        }
+
+        [Fact]
+        public void B8_AChaosBattleWinCountsTheStreakAndPaysItsReward()
+        {
+            using (var player = new Player())
+            {
+                player.Play(ThreeStrong);
+                GameData d = DataManager.I.currData;
+                OpenChaosBattle(player);
+                player.Click(Chaos + "UI1/gotoChoasbattleBtn", 90);
+                Assert.NotNull(Engine.Find(Chaos + "UI3/battleStartBtn"));
+                int gold = d.GetGold();
+                player.Click(Chaos + "UI3/battleStartBtn", 10);
+                Assert.Equal(BattleMode.BigChaosFight, MonoSingleton<BattleMgr>.Instance.mode);
+                FightToTheEnd(player);
+                Assert.Equal("1", Player.Label(Panels + "Panel_PokemonChoasBattleResult/winRoot/labVictory"));
+                player.Click(Panels + "Panel_PokemonChoasBattleResult/btnOK", 300);
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.Equal(1, MonoSingleton<PokemonChoasBattleMgr>.Instance.victory);
+                Assert.Equal(1, d.PokemonChoasBattleVictoried);
+                Assert.Equal(gold + 1000, d.GetGold());
+                Assert.NotNull(Engine.Find(Chaos + "UI3/battleStartBtn"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void B9_SweepNeedsAClearedStageATicketAndASweepTicket_DiamondsRefillTheTickets()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d =>
+                {
+                    Hero(d);
+                    d.isPassToBattleInBossCopyList.Add(0);
+                    d.UpdateItemAmount(3168, 1);
+                    d.ruchangCount = 1;
+                    d.ChangeDiamond(5);
+                });
+                GameData gd = DataManager.I.currData;
+                OpenCopyBoss(player);
+                Assert.Equal("1", Player.Label(Boss + "lab_saodang"));
+                int gold = gd.GetGold(), diamonds = gd.GetDiamond();
+                player.Click(Boss + "cleanBtn");
+                Assert.Equal(0, gd.ruchangCount);
+                Assert.Equal(0, gd.GetItemAmount(3168));
+                Assert.Equal(gold + 500, gd.GetGold());
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+
+                player.Click(Boss + "cleanBtn");
+                Assert.Equal("k1820", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                player.Click(Boss + "enterBtn");
+                Assert.Equal("k1817", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Equal(10, gd.ruchangCount);
+                Assert.Equal(diamonds - 5, gd.GetDiamond());
+                Assert.Equal("10/10", Player.Label(Boss + "lab_ruchang"));
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void B8_TheChaosBattleNeedsThreeLevel60_RerollsCostGoldByStreakOrDiamonds_QuittingEndsTheStreak()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => { ThreeStrong(d); d.GetPokemon(2).lv = 59; });
+                GameData gd = DataManager.I.currData;
+                MonoSingleton<PokemonChoasBattleMgr>.Instance.victory = 2;
+                OpenChaosBattle(player);
+                player.Click(Chaos + "UI1/gotoChoasbattleBtn", 90);
+                Assert.Equal("k5207", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+
+                gd.GetPokemon(2).lv = 60;
+                gd.ChangeGold(600);
+                gd.ChangeDiamond(10);
+                int gold = gd.GetGold(), diamonds = gd.GetDiamond();
+                player.Click(Chaos + "UI1/gotoChoasbattleBtn", 90);
+                Assert.Equal("600", Player.Label(Chaos + "UI3/goldRefreshBtn/labGold"));
+                player.Click(Chaos + "UI3/goldRefreshBtn");
+                Assert.Equal(gold - 600, gd.GetGold());
+                player.Click(Chaos + "UI3/diamondRefreshBtn");
+                Assert.Equal(diamonds - 10, gd.GetDiamond());
+                Assert.Equal(gold - 600, gd.GetGold());
+
+                player.Click(Chaos + "UI3/closeBtn");
+                Assert.Equal("k5208", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Equal(0, MonoSingleton<PokemonChoasBattleMgr>.Instance.victory);
+                Assert.Null(Engine.Find(Panels + "Panel_PokemonChoasBattleStart"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>The server stand-in's network time (the copy-boss tickets and the fight club read it).</summary>
+        sealed class TimeServer : IDisposable
+        {
+            readonly string folder = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+            readonly GameServer.Server server;
+
+            public TimeServer()
+            {
+                Directory.CreateDirectory(Path.Combine(folder, "zips"));
+                server = new GameServer.Server(folder, 0, 0, 3, new StringWriter());
+                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:" + server.HttpPort);
+            }
+
+            public void Dispose()
+            {
+                server.Dispose();
+                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>Frames with a little real time between them, for the answer of the time server.</summary>
+        static void Until(Player player, Func<bool> done, string what)
+        {
+            for (int i = 0; i < 400 && !done(); i++) { player.Frames(1); Thread.Sleep(5); }
+            Assert.True(done(), what);
+        }
+
+        const string Club = Panels + "pnl_fightClub/";
+
+        /// <summary>The clerk's "fight club" function (FunctionOpen), then the network time.</summary>
+        static void OpenFightClub(Player player)
+        {
+            UIDialogMenu.openFunctionUI(FunctionUIs.FightClub);
+            Until(player, () => MapManager.Instance.date != -1 && Engine.Find(Club + "connectOBJ") == null, "the fight club's network time");
+        }
+
+        [Fact]
+        public void B10_AFightClubRunBeatsTheDaysTrainersAndPaysTheTrophy()
+        {
+            using (new TimeServer())
+            using (var player = new Player())
+            {
+                player.Play(d =>
+                {
+                    Hero(d);
+                    d.mapType = MapAreaType.TM_Fighting; d.areaType = GameAreaType.FT_T1_H3_L1;
+                    d.x = 160; d.y = 202; d.direction = RoleDir.up;
+                    HandleLoadScene.bLoadSave = true;
+                });
+                GameData gd = DataManager.I.currData;
+                TimeSpaceMgr.Instance.EnterFightClub2();
+                player.Frames(200);
+                Assert.Equal(GameAreaType.FT_T1_H4_L1, TransferManager.Instance.currGameArea);
+                OpenFightClub(player);
+                Assert.Equal("[b]1[/b]", Player.Label(Club + "root/lvBtn1/labNum"));
+                Assert.Equal("lock2", Engine.Find(Club + "root/lvBtn2/spIcon").GetComponent<UISprite>().spriteName);
+                player.Click(Club + "root/lvBtn1");
+                Assert.Equal("k1824", Player.Label(Club + "cdTip/tipLabel"));
+                int gold = gd.GetGold();
+                player.Click(Club + "cdTip/tipClick", 200);
+                Assert.Equal(gold, gd.GetGold());
+                Assert.True(gd.FightClub.InFight);
+                Assert.Equal(1, gd.FightClub.inLV);
+                Assert.False(gd.FightClub.fightSucces);
+
+                // today's trainers (by the weekday of the network time) stand in the club; each is talked to and beaten
+                List<string> today = new List<string>();
+                FightClubDataMgr fc = MonoSingleton<FightClubDataMgr>.Instance;
+                for (int i = 0; i < 6; i++)
+                    if (fc.FightClubDatetime(i).Contains(MapManager.Instance.date)) today.Add("npc_fc_" + (i + 1));
+                Assert.Equal(today, gd.FightClub.npcList.ConvertAll(n => n.key));
+                foreach (string key in today)
+                {
+                    NPCBase npc = Array.Find(UnityEngine.Object.FindObjectsOfType<NPCBase>(), n => n.nameKey == key);
+                    Assert.True(npc != null, key + " stands in the club");
+                    FightTalk.Instance.AfterFight(npc);
+                    FightToTheEnd(player);
+                    player.Click(Fight + "winPanel/btnWin", 300);
+                    Assert.Equal(NPCBattleState.DoNotBattle, npc.loadData.battleState);
+                }
+                Assert.True(gd.FightClub.fightSucces);
+                Assert.Equal(2, gd.FightClub.maxLayer);
+                Assert.Equal(10, gd.GetItemAmount(3169));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+    }
+}

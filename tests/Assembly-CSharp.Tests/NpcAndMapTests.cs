@@ -1,0 +1,379 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>M2 NPC talk, M3 world map, M7 towers: played as the host plays them (host/Scenes, repo data).</summary>
+    public class NpcAndMapTests
+    {
+        const string Panels = "UI Root/panels/";
+        const string Dialog = Panels + "pnl_dialog/root/";
+
+        /// <summary>A saved game at that place, loaded: the hero stands there facing that way.</summary>
+        static void PlayAt(Player player, GameAreaType area, int x, int y, RoleDir dir, Action<GameData> more = null)
+        {
+            player.Play(d =>
+            {
+                string a = area.ToString();
+                d.mapType = a.StartsWith("MA_") ? MapAreaType.TM_Machinery : a.StartsWith("WZ_") ? MapAreaType.TM_Wind : MapAreaType.TM_Wood;
+                d.areaType = area; d.x = x; d.y = y; d.direction = dir;
+                if (more != null) more(d);
+                HandleLoadScene.bLoadSave = true;
+            });
+        }
+
+        /// <summary>The A button; the dialog's text typed out.</summary>
+        static void PressA(Player player) { player.Click(Panels + "Panel_Control/btnA", 60); }
+
+        static void ClickFunction(Player player, int index)
+        {
+            UIDialogFunc[] funcs = Engine.Find(Dialog + "tabLeft").GetComponentsInChildren<UIDialogFunc>();
+            UICamera.Notify(funcs[index].labTitle.gameObject, "OnClick", null);
+            player.Frames(40);
+        }
+
+        [Fact]
+        public void M2_ANpcTalksAndItsFunctionMenuOpensEachPanel()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1_H4_L1, 137, 30, RoleDir.up);
+                PressA(player);
+                Assert.Equal("k10001:", Player.Label(Dialog + "leftRoot/labLeftName"));
+                Assert.Contains("dlg_40001_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Assert.True(Engine.Find(Panels + "Panel_Control") == null, "the controls hide while she talks");
+                player.Click(Dialog + "btnNext");
+                Assert.Null(Engine.Find(Dialog));
+                Assert.True(Engine.Find(Panels + "Panel_Control") != null);
+            }
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 144, 58, RoleDir.right);
+                PressA(player);
+                Assert.Equal("npc_wo_clerk:", Player.Label(Dialog + "leftRoot/labLeftName"));
+                Assert.Equal("[u]func_OpenShop[/u]", Player.Label(Dialog + "tabLeft/funcPrefab(Clone)/labTitle"));
+                ClickFunction(player, 0);
+                Assert.Null(Engine.Find(Dialog));
+                Assert.True(Engine.Find(Panels + "panel_Mall") != null, "the shop opens");
+                player.Click(Panels + "panel_Mall/btn_back");
+
+                PressA(player);
+                ClickFunction(player, 5);
+                Assert.True(Engine.Find(Panels + "Panel_MonsterExchange/table/0") != null, "the monster exchange lists its offers");
+                player.Click(Panels + "Panel_MonsterExchange/btnClose");
+
+                PressA(player);
+                ClickFunction(player, 3);
+                Assert.Equal("k5017", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        static void Starter(GameData d)
+        {
+            d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+        }
+
+        [Fact]
+        public void TheHealFunctionRestoresThePartyAndSaysSo()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 144, 58, RoleDir.right, d => { Starter(d); d.GetPokemon(0).hp = 1; });
+                PressA(player);
+                ClickFunction(player, 1);
+                player.Frames(40);
+                Assert.Equal("k8012", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                PokemonData pd = DataManager.I.currData.GetPokemon(0);
+                Assert.Equal((int)pd.GetMaxHealth(), (int)pd.hp);
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheMonsterExchangeSellsAPokemonOnlyForEnoughMoney()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 144, 58, RoleDir.right, d => { Starter(d); d.ChangeGold(1500 - d.GetGold()); });
+                GameData data = DataManager.I.currData;
+                PressA(player);
+                ClickFunction(player, 5);
+                player.Click(Panels + "Panel_MonsterExchange/table/1");
+                Assert.Equal("k5037", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Single(data.pokemons);
+
+                player.Click(Panels + "Panel_MonsterExchange/table/0", 30);
+                Assert.Equal(500, data.GetGold());
+                Assert.Equal(10016, data.GetPokemon(1).hashId);
+                Assert.True(Engine.Find(Panels + "Panel_GetCeleMonsterData") != null, "the new Pokemon is shown");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void ATrainerFightsWhenTalkedToAndNotAfterLosing()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 160, 69, RoleDir.up, Starter);
+                PressA(player);
+                BattleMgr battle = MonoSingleton<BattleMgr>.Instance;
+                player.Frames(300);
+                Assert.True(battle.battling, "the trainer's battle starts");
+                Assert.Null(Engine.Find(Dialog));
+            }
+        }
+
+        const string Map = Panels + "Panel_Map/";
+        const string Box = Panels + "pnl_confirmation/root/";
+
+        /// <summary>A hero who has been to the Machinery town and its tower.</summary>
+        static void Travelled(GameData d)
+        {
+            d.mapActAreas.Add(new MapActNode { mapArea = MapAreaType.TM_Machinery, gameArea = GameAreaType.MA_T1 });
+            d.mapActAreas.Add(new MapActNode { mapArea = MapAreaType.TM_Machinery, gameArea = GameAreaType.MA_T1_H8_L1 });
+        }
+
+        static void OpenMap(Player player)
+        {
+            player.Click(Panels + "Panel_Main/btnShow", 30);
+            player.Click(Panels + "Panel_Main/horList4");
+        }
+
+        [Fact]
+        public void M3_TheWorldMapShowsAnAreaAndFliesThereWithTheFlyingItem()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 150, 60, RoleDir.down, d => { Travelled(d); d.UpdateItemAmount(3049, 1); });
+                OpenMap(player);
+                Assert.Equal("k100001", Player.Label(Map + "areaName"));
+                player.Click(Map + "allArea/1");
+                Assert.Equal("k100002", Player.Label(Map + "areaName"));
+                Assert.Equal("k102002", Player.Label(Map + "areaDes"));
+                player.Click(Map + "btnEnter");
+                Assert.Equal("k111006", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept", 200);
+                Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
+                PlayerControl hero = PlayerControl.Instance;
+                Assert.Equal(new[] { 139, 118 }, new[] { hero.tX, hero.tY });
+                Assert.Null(Engine.Find(Panels + "Panel_Map"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void FlyingNeedsItsItemAndQuickTravelIsBoughtOnceFor50Diamonds()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 150, 60, RoleDir.down, d => { Travelled(d); d.ChangeDiamond(60 - d.GetDiamond()); });
+                GameData data = DataManager.I.currData;
+                OpenMap(player);
+                player.Click(Map + "allArea/1");
+                player.Click(Map + "btnEnter");
+                Assert.Equal("k111018", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept");
+
+                player.Click(Map + "quickEnterSiteItem");
+                Assert.Equal("k1845", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept", 10);
+                Assert.True(data.isOpenQuickEnter);
+                Assert.Equal(10, data.GetDiamond());
+                player.Click(Map + "quickEnterSiteItem");
+                Assert.Equal("k111006", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept", 200);
+                Assert.Equal(GameAreaType.MA_T1_H8_L1, TransferManager.Instance.currGameArea);
+                Assert.Equal(10, data.GetDiamond());
+                Assert.Empty(Debug.exceptions);
+            }
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 150, 60, RoleDir.down, d => { Travelled(d); d.ChangeDiamond(49 - d.GetDiamond()); });
+                OpenMap(player);
+                player.Click(Map + "allArea/1");
+                player.Click(Map + "quickEnterSiteItem");
+                player.Click(Box + "btnAccept", 10);
+                Assert.Equal("k5037", Player.Label(Box + "labBody"));
+                Assert.False(DataManager.I.currData.isOpenQuickEnter);
+                Assert.Equal(49, DataManager.I.currData.GetDiamond());
+            }
+        }
+
+        const string Stick = Panels + "Panel_Control/btnMove";
+
+        /// <summary>Holds the stick (as the host's press) until the hero has taken that many steps, or stands still.</summary>
+        static void Steps(Player player, RoleDir dir, int steps)
+        {
+            float dx = dir == RoleDir.right ? 100 : dir == RoleDir.left ? -100 : 0;
+            float dy = dir == RoleDir.up ? 100 : dir == RoleDir.down ? -100 : 0;
+            GameObject stick = Engine.Find(Stick);
+            player.Press(Stick, 640 + dx, 360 + dy, 0, false);
+            PlayerControl hero = PlayerControl.Instance;
+            int x = hero.tX, y = hero.tY;
+            for (int idle = 0; steps > 0 && idle < 30; idle++)
+            {
+                player.Frames(1);
+                if (hero.tX != x || hero.tY != y) { steps--; idle = 0; x = hero.tX; y = hero.tY; }
+            }
+            // released as the host's press releases it, though a layer change may have hidden the controls
+            Input.ReleaseTouches();
+            UICamera.Notify(stick, "OnPress", false);
+            player.Frames(12);
+        }
+
+        [Fact]
+        public void M7_TheTimeSpaceTowerClimbsLayersWithAChestOnTheFifth()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.MA_T1, 137, 124, RoleDir.up, d => { Starter(d); d.tsLayerData.maxLayer = 5; });
+                GameData data = DataManager.I.currData;
+                PressA(player);
+                Assert.True(Engine.Find(Panels + "pnl_timespace/grid/5") != null, "the menu offers the layers reached");
+                Assert.Null(Engine.Find(Panels + "pnl_timespace/grid/6"));
+                player.Click(Panels + "pnl_timespace/grid/5", 200);
+                Assert.Equal(GameAreaType.MA_T1_H8_L1, TransferManager.Instance.currGameArea);
+                Assert.Equal("5", Player.Label(Panels + "pnl_timespace_layer/root/labLayer"));
+                Steps(player, RoleDir.up, 2);
+                int gold = data.GetGold();
+                PressA(player);
+                Assert.Equal("k5191", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept", 100);
+                Assert.True(data.GetGold() > gold, "the chest gives its gold");
+                Assert.True(data.tsLayerData.IsCleaned());
+
+                Steps(player, RoleDir.left, 3);
+                Steps(player, RoleDir.up, 2);
+                Assert.Equal(6, data.tsLayerData.inLayer);
+                player.Frames(200);
+                Assert.Equal(6, data.tsLayerData.maxLayer);
+                Assert.Equal("6", Player.Label(Panels + "pnl_timespace_layer/root/labLayer"));
+                Steps(player, RoleDir.up, 2);
+                Steps(player, RoleDir.left, 3);
+                Steps(player, RoleDir.up, 2);
+                Assert.Equal("k5195", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept");
+                Assert.Equal(6, data.tsLayerData.inLayer);
+                Steps(player, RoleDir.down, 1);
+                Steps(player, RoleDir.right, 3);
+                Steps(player, RoleDir.up, 1);
+                PressA(player);
+                Assert.Equal("k5190", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept", 300);
+                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the layer's battle starts");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        const string Wind = Panels + "Panel_WindCity/";
+
+        [Fact]
+        public void M7_TheWindCityTowerPicksAFloorAndMovesThere()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WZ_F1_A1, 30, 48, RoleDir.up);
+                Steps(player, RoleDir.up, 2);
+                Assert.Equal("1", Player.Label(Wind + "labCurrent"));
+                player.Click(Wind + "grid/3", 150);
+                Assert.Null(Engine.Find(Wind));
+                Assert.Equal(GameAreaType.WZ_F3_A1, TransferManager.Instance.currGameArea);
+                PlayerControl hero = PlayerControl.Instance;
+                Assert.Equal(new[] { 30, 108 }, new[] { hero.tX, hero.tY });
+                Assert.Equal(3, DataManager.I.currData.currentFloor_windCity);
+                Assert.True(DataManager.I.currData.isPassWindCity, "the top floor passes the wind city");
+                Assert.True(Engine.Find(Panels + "Panel_Control") != null);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheWindCityTowerKeepsTheFloorOnCloseAndStepsOffThePad()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WZ_F1_A1, 30, 48, RoleDir.up);
+                Steps(player, RoleDir.up, 2);
+                player.Click(Wind + "btnClose", 60);
+                Assert.Equal(GameAreaType.WZ_F1_A1, TransferManager.Instance.currGameArea);
+                Assert.Equal(49, PlayerControl.Instance.tY);
+                Assert.False(DataManager.I.currData.isPassWindCity);
+                Assert.True(Engine.Find(Panels + "Panel_Control") != null);
+            }
+        }
+
+        /// <summary>A hero saved in the tower's room at layer 6 below its middle spot, his Pokemon at 1 HP.</summary>
+        static void AtLayer6(Player player, int diamonds)
+        {
+            PlayAt(player, GameAreaType.MA_T1_H8_L1, 103, 209, RoleDir.up, d =>
+            {
+                Starter(d);
+                d.GetPokemon(0).hp = 1;
+                d.tsLayerData.inLayer = 6;
+                d.tsLayerData.maxLayer = 6;
+                d.ChangeDiamond(diamonds - d.GetDiamond());
+            });
+            player.Frames(60);
+        }
+
+        /// <summary>Talks to the spot, fights with the first skill, and loses.</summary>
+        static void LoseTheLayersBattle(Player player)
+        {
+            PressA(player);
+            player.Click(Box + "btnAccept", 300);
+            player.Click("Panel_Fighting/selectPanel/selNodes2");
+            player.Click("Panel_Fighting/selectPanel/skillPanel/0", 400);
+            player.Click("Panel_Fighting/losePanel/btnLose", 300);
+        }
+
+        [Fact]
+        public void ALostTowerBattleOffersARevivalFor20DiamondsElseLeavesTheTower()
+        {
+            using (var player = new Player())
+            {
+                AtLayer6(player, 30);
+                GameData data = DataManager.I.currData;
+                LoseTheLayersBattle(player);
+                Assert.Equal("k5193", Player.Label(Box + "labBody"));
+                player.Click(Box + "btnAccept", 30);
+                Assert.Equal(10, data.GetDiamond());
+                Assert.Equal(2, data.tsLayerData.reviveTimes);
+                Assert.Equal(6, data.tsLayerData.inLayer);
+                Assert.Equal((int)data.GetPokemon(0).GetMaxHealth(), (int)data.GetPokemon(0).hp);
+                Assert.Empty(Debug.exceptions);
+            }
+            using (var player = new Player())
+            {
+                AtLayer6(player, 10);
+                LoseTheLayersBattle(player);
+                player.Frames(200);
+                GameData data = DataManager.I.currData;
+                Assert.Equal(0, data.tsLayerData.inLayer);
+                Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
+                Assert.Equal(10, data.GetDiamond());
+            }
+        }
+
+        [Fact]
+        public void TheTowersWeightedPickCanChooseEachMonster()
+        {
+            var seen = new System.Collections.Generic.HashSet<int>();
+            var data = new TimeSpaceBattleData { aiIDOdds = new[] { 1, 1, 1, 1 } };
+            data.SetAiID(new[] { 1, 2, 3, 4 });
+            for (int seed = 0; seed < 20; seed++)
+            {
+                UnityEngine.Random.InitState(seed);
+                data.FirstRandomAI();
+                Assert.Equal(3, new System.Collections.Generic.HashSet<int>(data.aiIDAfter).Count);
+                seen.UnionWith(data.aiIDAfter);
+            }
+            Assert.Contains(4, seen);
+        }
+    }
+}
