@@ -8,6 +8,8 @@ public class UIInput : MonoBehaviour
     public string defaultText = "";
     /// <summary>The label that shows the text (the input's own label when not set).</summary>
     public UILabel label;
+    /// <summary>Run when the text changes.</summary>
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     /// <summary>The typed text, also put on the label; the host's `input` command sets it.</summary>
     public string value
@@ -15,9 +17,12 @@ public class UIInput : MonoBehaviour
         get { return mValue; }
         set
         {
-            mValue = value ?? "";
+            string v = value ?? "";
+            bool changed = v != mValue;
+            mValue = v;
             if (label == null) label = GetComponent<UILabel>();
             if (label != null) label.text = mValue;
+            if (changed) EventDelegate.Execute(onChange);
         }
     }
 }

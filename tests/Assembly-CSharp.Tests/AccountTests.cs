@@ -261,7 +261,11 @@ namespace GameTests
 
                     Start(player);
                     Assert.Equal("k900054", Player.Label(Panels + "Panel_Start/lab_start"));
-                    Assert.Equal("hero", DataManager.I.GetSave_Name(0));
+                    player.Click(Panels + "Panel_Start/btnPanel/btnContinue");
+                    player.Click("load_Item(Clone)/btnLoad");
+                    Accept(player, "k8281");
+                    Until(player, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Play", "Play scene");
+                    Assert.Equal("Serena", DataManager.I.currData.playerName);
                     Assert.Empty(UnityEngine.Debug.exceptions);
                 }
             }

@@ -19,6 +19,7 @@ namespace GameTests
         /// <summary>A hero with a strong Pokemon who has opened the first copy-boss stage.</summary>
         static void Hero(GameData d)
         {
+            BattlePkm.Clear(); // static: an earlier test's battle Pokemon would stay
             d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(100));
             d.kaiqiSuoyinList.Add(0);
             d.isTheFirstEnterFuben = false;
@@ -27,6 +28,7 @@ namespace GameTests
         /// <summary>A hero whose Pokemon burn grass: three of level 100 with a fire skill.</summary>
         static void FireHero(GameData d)
         {
+            BattlePkm.Clear(); // static: an earlier test's battle Pokemon would stay
             for (int i = 0; i < 3; i++)
             {
                 PokemonData pd = PokemonMgr.Instance.GetPokemonDataInDB(10006).RandomPokemon(100);
@@ -123,6 +125,7 @@ namespace GameTests
 
         static void ThreeStrong(GameData d)
         {
+            BattlePkm.Clear(); // static: an earlier test's battle Pokemon would stay
             for (int i = 0; i < 3; i++) d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(60));
         }
 
@@ -306,6 +309,67 @@ namespace GameTests
                 Assert.True(gd.FightClub.fightSucces);
                 Assert.Equal(2, gd.FightClub.maxLayer);
                 Assert.Equal(10, gd.GetItemAmount(3169));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void B9_TicketsComeBackOneEach600SecondsOfNetworkTimeUpToTen()
+        {
+            using (new TimeServer())
+            using (var player = new Player())
+            {
+                player.Play(d => { Hero(d); d.isPassToBattleInBossCopyList.Add(0); d.UpdateItemAmount(3168, 3); });
+                GameData gd = DataManager.I.currData;
+                OpenCopyBoss(player);
+                for (int i = 0; i < 3; i++) player.Click(Boss + "cleanBtn");
+                Assert.Equal(7, gd.ruchangCount);
+                Until(player, () => !gd.isTheFirstUseRuchang, "the network time starts the count");
+                player.Frames(60);
+                Assert.Equal(7, gd.ruchangCount);
+
+                gd.timeAtuoRuchang -= 1250;   // the network clock is 1250 s later than the last ticket
+                player.Frames(31);
+                Assert.Equal(9, gd.ruchangCount);
+                Assert.Equal("9/10", Player.Label(Boss + "lab_ruchang"));
+                gd.timeAtuoRuchang -= 6000;
+                player.Frames(31);
+                Assert.Equal(10, gd.ruchangCount);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void B10_ANewDayResetsTheEntries_OverThreeTheFeeIsAThousandEachUpTo5000()
+        {
+            using (new TimeServer())
+            using (var player = new Player())
+            {
+                long today = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() * 10000;
+                player.Play(d => { Hero(d); d.FightClubCount = 9; d.FightClubTime = (today - TimeSpan.TicksPerDay).ToString(); });
+                GameData gd = DataManager.I.currData;
+                OpenFightClub(player);
+                Assert.Equal(0, gd.FightClubCount);   // a new day
+
+                gd.FightClubCount = 9;
+                player.Click(Club + "root/lvBtn1");
+                Assert.Contains("5000", Player.Label(Club + "cdTip/tipLabel"));
+                player.Click(Club + "cdTip/closeTip");
+                gd.FightClubCount = 5;
+                gd.ChangeGold(1000 - gd.GetGold());
+                player.Click(Club + "root/lvBtn1");
+                Assert.Contains("2000", Player.Label(Club + "cdTip/tipLabel"));
+                player.Click(Club + "cdTip/tipClick");
+                Assert.Equal("k4005", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Equal(1000, gd.GetGold());
+                Assert.False(gd.FightClub.InFight);
+
+                gd.ChangeGold(2000);
+                player.Click(Club + "root/lvBtn1");
+                player.Click(Club + "cdTip/tipClick", 200);
+                Assert.Equal(1000, gd.GetGold());
+                Assert.True(gd.FightClub.InFight);
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -169,6 +169,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void B5_ARareWildPokemonFightsOrFlees()
+        {
+            using (var player = new Player())
+            {
+                player.Play(Starter());
+                MapManager.Instance.rare = true;
+                StartWild(player);
+                BattleDataMgr.runAWayNum = -1f; // from the next turn its flee roll fails (failed balls raise this)
+                UseSkill(player, 0);
+                int myHp = Mine.health;
+                UseSkill(player, 0);
+                Console.WriteLine(myHp + " " + (int)Mine.health + " " + (int)Wild.health + " " + Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg"));
+                Assert.True(Mine.health < myHp, "it stayed and fought");
+                BattleDataMgr.runAWayNum = 2f; // the wild side chooses at a turn's start: it flees the turn after next
+                UseSkill(player, 0);
+                UseSkill(player, 0);
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling, "it fled");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void B1_LosingShowsTheLosePanel()
         {
             using (var player = new Player())

@@ -70,8 +70,13 @@ namespace GameTests
                 player.Click(Bag + "nodesParent/0");
                 int gold = Data.GetGold();
                 player.Click(Bag + "btnSell");
+                Assert.Equal("100", Player.Label(Bag + "sellPanel/gainL"));
+                player.Click(Bag + "sellPanel/btn_SellConfirm");
+                Assert.Equal(gold + 100, Data.GetGold());
+                Assert.Equal("4", Player.Label(Bag + "itemNumber"));
+                player.Click(Bag + "btnSell");
                 player.Click(Bag + "sellPanel/btnMax");
-                Assert.Equal("500", Player.Label(Bag + "sellPanel/gainL"));
+                Assert.Equal("400", Player.Label(Bag + "sellPanel/gainL"));
                 player.Click(Bag + "sellPanel/btn_SellConfirm");
                 Assert.Equal(gold + 500, Data.GetGold());
                 Assert.Equal(0, Data.GetItemAmount(3005));

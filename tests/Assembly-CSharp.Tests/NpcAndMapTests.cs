@@ -64,9 +64,20 @@ namespace GameTests
                 player.Click(Panels + "Panel_MonsterExchange/btnClose");
 
                 PressA(player);
+                ClickFunction(player, 2);
+                Assert.True(Engine.Find(Panels + "Panel_ExChangeReward") != null, "the ticket exchange opens");
+                player.Click(Panels + "Panel_ExChangeReward/closeBtn");
+
+                PressA(player);
                 ClickFunction(player, 3);
                 Assert.Equal("k5017", Player.Label(Panels + "pnl_confirmation/root/labBody"));
                 player.Click(Panels + "pnl_confirmation/root/btnAccept");
+
+                PressA(player);
+                ClickFunction(player, 4);
+                Assert.True(Engine.Find(Panels + "pnl_fightClub") != null, "the fight club opens");
+                player.Click(Panels + "pnl_fightClub/btnBack");
+                Assert.True(Engine.Find(Panels + "Panel_Control") != null);
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -74,6 +85,28 @@ namespace GameTests
         static void Starter(GameData d)
         {
             d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+        }
+
+        [Fact]
+        public void ANpcGivesItsGiftOnceThenSaysItsDefaultDialog()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T1, 130, 56, RoleDir.down);
+                GameData data = DataManager.I.currData;
+                PressA(player);
+                Assert.Contains("dlg_40105_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                player.Click(Dialog + "btnNext", 30);
+                Assert.Equal(2, data.GetItemAmount(3005));
+                PressA(player);
+                Assert.Contains("dlg_40102_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                player.Click(Dialog + "btnNext", 60);
+                Assert.Contains("dlg_40102_1", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                player.Click(Dialog + "btnNext");
+                Assert.Null(Engine.Find(Dialog));
+                Assert.Equal(2, data.GetItemAmount(3005));
+                Assert.Empty(Debug.exceptions);
+            }
         }
 
         [Fact]
@@ -116,17 +149,27 @@ namespace GameTests
         }
 
         [Fact]
-        public void ATrainerFightsWhenTalkedToAndNotAfterLosing()
+        public void ATrainerFightsWhenTalkedToAndStaysReadyToFightAfterBeatingTheHero()
         {
             using (var player = new Player())
             {
-                PlayAt(player, GameAreaType.WO_T1, 160, 69, RoleDir.up, Starter);
+                PlayAt(player, GameAreaType.WO_T1, 160, 69, RoleDir.up, d => { Starter(d); d.GetPokemon(0).hp = 1; });
                 PressA(player);
-                BattleMgr battle = MonoSingleton<BattleMgr>.Instance;
                 player.Frames(300);
-                Assert.True(battle.battling, "the trainer's battle starts");
+                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the trainer's battle starts");
                 Assert.Null(Engine.Find(Dialog));
+                Lose(player);
+                Assert.Equal(NPCBattleState.BattleAndGetAwards, DataManager.I.currData.GetNPCLoadData("npc_wo_trainer", GameAreaType.WO_T1).battleState);
+                Assert.Empty(Debug.exceptions);
             }
+        }
+
+        /// <summary>Fights with the first skill and loses (the hero's Pokemon at 1 HP).</summary>
+        static void Lose(Player player)
+        {
+            player.Click("Panel_Fighting/selectPanel/selNodes2");
+            player.Click("Panel_Fighting/selectPanel/skillPanel/0", 400);
+            player.Click("Panel_Fighting/losePanel/btnLose", 300);
         }
 
         const string Map = Panels + "Panel_Map/";
@@ -327,9 +370,7 @@ namespace GameTests
         {
             PressA(player);
             player.Click(Box + "btnAccept", 300);
-            player.Click("Panel_Fighting/selectPanel/selNodes2");
-            player.Click("Panel_Fighting/selectPanel/skillPanel/0", 400);
-            player.Click("Panel_Fighting/losePanel/btnLose", 300);
+            Lose(player);
         }
 
         [Fact]

@@ -331,5 +331,185 @@ namespace GameTests
                 Assert.Empty(Debug.exceptions);
             }
         }
+
+        [Fact]
+        public void E7_TheFreeGiftIsTakenOnceThePaidGiftEndsUnpaidAndTheFirstRechargeGiftLeadsToTheMall()
+        {
+            using (var player = new Player())
+            {
+                player.Play();
+                GameData data = DataManager.I.currData;
+                int gold = data.GetGold();
+                Debug.exceptions.Clear();
+                const string Act = Panels + "pnl_activities/";
+                player.Click(Menu + "btnActivities");
+                player.Click(Act + "root/Sprite/btns/btn3");
+                Assert.Equal("k900079", Player.Label(Act + "btn/Label"));
+                player.Click(Act + "btn");
+                Assert.Equal(5, data.GetItemAmount(3005, false));
+                Assert.Equal(1, data.GetItemAmount(3040, false));
+                Assert.Contains(1002, data.GiftID);
+                Assert.Equal("k900084", Player.Label(Act + "btn/Label"));
+                Assert.False(Engine.Find(Act + "btn").GetComponent<BoxCollider>().enabled);
+                Assert.Null(Engine.Find(Act + "root/Sprite/btns/btn3/gantanhao"));
+
+                // the paid gift: the store answers unpaid, so the failure shows and nothing is given
+                player.Click(Act + "root/Sprite/btns/btn2");
+                Assert.Equal("k4036", Player.Label(Act + "btn/Label"));
+                player.Click(Act + "btn", 0);
+                Assert.Equal("k900043", Player.Label(Act + "mask/mask_label"));
+                player.Frames(5);
+                Assert.Equal("User canceled.", Player.Label(Act + "mask/mask_label"));
+                player.Frames(40);
+                Assert.Null(Engine.Find(Act + "mask"));
+                Assert.DoesNotContain(1001, data.GiftID);
+                Assert.Equal(gold, data.GetGold());
+                Assert.Equal(5, data.GetItemAmount(3005, false));
+                Assert.False(data.recharged);
+
+                player.Click(Act + "btnAccept");
+                player.Click(Menu + "btnActivities");
+                player.Click(Act + "root/Sprite/btns/btn3");
+                Assert.Equal("k900084", Player.Label(Act + "btn/Label"));
+                // the first-recharge gift needs a recharge first: its button opens the mall's diamond packs
+                player.Click(Act + "root/Sprite/btns/btn1");
+                Assert.Equal("k900078", Player.Label(Act + "btn/Label"));
+                player.Click(Act + "btn", 10);
+                Assert.Null(Engine.Find(Panels + "pnl_activities"));
+                Assert.NotNull(Row(Mall + "item_table4").GetComponent<UIMallItem>());
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>Drags the match-3 block at (row, column) one place left or right, as the player's finger does.</summary>
+        static void Drag(Player player, int row, int column, int toColumn)
+        {
+            RemoveBlock block = Engine.Find(Panels + "Panel_RemovStar/blockParent").GetComponentsInChildren<RemoveBlock>().First(b => b.row == row && b.column == column);
+            UICamera.Notify(block.gameObject, "OnDrag", new Vector2(toColumn - column, 0));
+            player.Frames(60);
+        }
+
+        [Fact]
+        public void G1_TheWaterGymPuzzleIsSolvedInFourMovesOrShownForTenDiamondsAndACancelledResetLetsPlayOn()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeDiamond(10 - d.GetDiamond()));
+                GameData data = DataManager.I.currData;
+                Debug.exceptions.Clear();
+                const string Rem = Panels + "Panel_RemovStar/";
+                GameUIControl.Instance.LoadUINP(GameUIType.Panel_RemovStar, go => { });   // the water gym's puzzle tile
+                player.Frames(10);
+                Assert.Equal("4", Player.Label(Rem + "stepLabel"));
+                // reset, then cancel: the board still takes a move
+                player.Click(Rem + "resetBtn");
+                Assert.Equal("k5215", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnCancel");
+                Drag(player, 2, 1, 2);
+                Assert.Equal("3", Player.Label(Rem + "stepLabel"));
+                player.Click(Rem + "resetBtn");
+                player.Click(Panels + "pnl_confirmation/root/btnAccept", 10);
+                Assert.Equal("4", Player.Label(Rem + "stepLabel"));
+
+                // the quick pass: 10 diamonds, then the hint arrows lead through the four moves
+                player.Click(Rem + "quickPassBtn");
+                player.Click(Panels + "pnl_confirmation/root/btnAccept", 30);
+                Assert.Equal(0, data.GetDiamond());
+                Assert.NotNull(Engine.Find(Rem + "TipLeft"));
+                Drag(player, 2, 1, 2);
+                Drag(player, 1, 3, 4);
+                Drag(player, 0, 1, 2);
+                Assert.False(data.isPassRemoveGame);
+                Drag(player, 3, 1, 2);
+                Assert.True(data.isPassRemoveGame);
+                Assert.Equal("k5212", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                Assert.Null(Engine.Find(Panels + "Panel_RemovStar"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void G2_TheFireGymFrogJumpIsSolvedOrShownForTenDiamondsAndPassingGivesTheControlsBack()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeDiamond(10 - d.GetDiamond()));
+                GameData data = DataManager.I.currData;
+                Debug.exceptions.Clear();
+                const string Brain = Panels + "Panel_BrainGame/";
+                GameUIControl.Instance.NotAllowControl();   // the fire gym's puzzle tile, as MapManager opens it
+                GameUIControl.Instance.LoadUINP(GameUIType.Panel_BrainGame, go => { });
+                player.Frames(10);
+                Assert.Null(Engine.Find(Panels + "Panel_Main"));
+                // a stone that cannot jump stays; one next to the empty stone jumps onto it
+                player.Click(Brain + "blocks/b0");
+                Assert.Equal(DirType.None, data.brainGameData[3].dirtype);
+                player.Click(Brain + "blocks/b2");
+                Assert.Equal(DirType.None, data.brainGameData[2].dirtype);
+                Assert.Equal(DirType.Right, data.brainGameData[3].dirtype);
+
+                player.Click(Brain + "QuickPass_btn");
+                player.Click(Panels + "pnl_confirmation/root/btnAccept", 30);
+                Assert.Equal(0, data.GetDiamond());
+                foreach (int stone in new[] { 4, 2, 1, 3, 5, 6, 4, 2, 0, 1, 3, 5, 4, 2, 3 })
+                {
+                    Assert.Equal(Engine.Find(Brain + "blocks/b" + stone).transform.localPosition, Engine.Find(Brain + "Tips").transform.localPosition);
+                    player.Click(Brain + "blocks/b" + stone, 2);
+                }
+                Assert.True(data.isPassFireCity);
+                player.Frames(30);
+                Assert.Null(Engine.Find(Panels + "Panel_BrainGame"));
+                Assert.NotNull(Engine.Find(Menu + "btnShow"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void D8_TheAnimalLockAndTheNumberLockShowTheirAnswerForTenDiamondsAndOpenWhenSolved()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeDiamond(20 - d.GetDiamond()));
+                GameData data = DataManager.I.currData;
+                Debug.exceptions.Clear();
+                const string Lock = Panels + "Panel_AnimalLock/";
+                bool? opened = null;
+                GameUIControl.Instance.LoadUINP(GameUIType.Panel_AnimalLock, go => go.GetComponent<Panel_AnimalLock>().End = pass => opened = pass);   // as mission M45
+                player.Frames(5);
+                player.Click(Lock + "QuickPassBtn");
+                player.Click(Panels + "pnl_confirmation/root/btnAccept", 30);
+                Assert.Equal(10, data.GetDiamond());
+                Assert.True(data.AnimalLockPaid);
+                Assert.NotNull(Engine.Find(Lock + "TipsObj"));
+                Assert.False(Engine.Find(Lock + "QuickPassBtn").GetComponent<BoxCollider>().enabled);
+                for (int b = 0; b < 4; b++)   // Lion, Rabbit, Duck, Dog
+                    while (Engine.Find(Lock + "blocks/lock" + b + "/a" + b) == null) player.Click(Lock + "blocks/lock" + b, 15);
+                player.Click(Lock + "ConfirmBtn", 90);
+                Assert.True(opened);
+                Assert.Null(Engine.Find(Panels + "Panel_AnimalLock"));
+
+                const string Num = Panels + "Panel_Numerical_decryption/root/root2/";
+                bool? right = null;
+                GameUIControl.Instance.LoadUINP(GameUIType.Panel_Numerical_decryption, go => go.GetComponent<Panel_Numerical_decryption>().ShowUI("33412", ok => right = ok));   // as mission M47
+                player.Frames(5);
+                player.Click(Num + "n9");
+                player.Click(Num + "btnGuide");
+                Assert.Equal("k6080", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept", 30);
+                Assert.Equal(0, data.GetDiamond());
+                Assert.Null(Engine.Find(Num + "code/c0"));
+                foreach (char c in "33412")
+                {
+                    Assert.Equal(Engine.Find(Num + "numsParent/n" + c).transform.position, Engine.Find(Panels + "Panel_Numerical_decryption/root/guideMasker/center").transform.position);
+                    player.Click(Num + "numsParent/n" + c);
+                }
+                Assert.Null(Engine.Find(Panels + "Panel_Numerical_decryption/root/guideMasker"));
+                player.Click(Num + "btn_confrim", 60);
+                Assert.True(right);
+                Assert.Null(Engine.Find(Panels + "Panel_Numerical_decryption"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
     }
 }

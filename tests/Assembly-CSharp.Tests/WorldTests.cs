@@ -202,6 +202,7 @@ namespace GameTests
                 player.Click("UI Root/panels/Panel_Backpack/nodesParent/0");
                 player.Click("UI Root/panels/Panel_Backpack/btnUse");
                 Assert.Equal(100, DataManager.I.currData.noEncountCount);
+                Assert.Equal("No wild Pokemon will come near for 100 steps.", Player.Label(Confirm + "labBody"));
                 player.Click(Confirm + "btnAccept");
                 player.Click("UI Root/panels/Panel_Backpack/btnReturn");
                 player.Click("UI Root/panels/Panel_Main/btnShow", 30);
@@ -261,7 +262,7 @@ namespace GameTests
                 Assert.Equal(new[] { 155, 49 }, At());
                 int gold = DataManager.I.currData.GetGold();
                 player.Click(Control + "btnA", 60);
-                Assert.Equal("k111007", Player.Label(Confirm + "labBody"));
+                Assert.EndsWith(" x500!", Player.Label(Confirm + "labBody"));
                 player.Click(Confirm + "btnAccept");
                 Assert.Equal(gold + 500, DataManager.I.currData.GetGold());
                 Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 50));
@@ -365,6 +366,55 @@ namespace GameTests
                 Assert.Equal(RoleDir.down, PlayerControl.Instance.roleDir);
                 Assert.False(LightMaskCtrl.Instance.enabled);
                 Assert.True(pkm.IsFullHpAndPP());
+                Assert.NotNull(Engine.Find(Stick));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void M5_ATaskItemLiesThereOnlyOnceItsMissionAsksForItAndIsPickedOnce()
+        {
+            using (var player = new Player())
+            {
+                Continue(player, d => { d.areaType = GameAreaType.WO_T1; d.x = 130; d.y = 44; d.direction = RoleDir.up; });
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(130, 45));
+                MapManager.Instance.ActiveTaskMutObj(MapAreaType.TM_Wood, GameAreaType.WO_T1, 1);
+                player.Frames(30);
+                MutableObjControl item = MapManager.Instance.GetMutObjCtrlInPoint(130, 45);
+                Assert.Equal("Task1", item.mSprite.CurrentSprite.name);
+                Steps(player, RoleDir.up, 1);
+                Assert.Equal(new[] { 130, 44 }, At());
+                player.Click(Control + "btnA", 5);
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(130, 45));
+                Assert.Equal(LoadState.DoNotLoad, DataManager.I.currData.GetItemLoadData(5, MapAreaType.TM_Wood, GameAreaType.WO_T1).loadState);
+                SaveAndLoad(player);
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(130, 45));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void M4_TheRoadNorthLoadsTheMachineryMapBehindTheLoadingScreenAndLeadsBack()
+        {
+            using (var player = new Player())
+            {
+                Continue(player, d => { d.areaType = GameAreaType.WO_T1; d.x = 165; d.y = 79; d.direction = RoleDir.up; });
+                Steps(player, RoleDir.up, 1);
+                Assert.Equal(new[] { 165, 80 }, At());
+                Steps(player, RoleDir.up, 1);
+                player.Frames(90);
+                Assert.Equal(MapAreaType.TM_Machinery, TransferManager.Instance.currMapArea);
+                Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
+                Assert.Equal("TM_Machinery_Event(Clone)", MapManager.Instance.currMap.eventMap.name);
+                Assert.Equal(new[] { 130, 111 }, At());
+                Assert.Equal(RoleDir.up, PlayerControl.Instance.roleDir);
+                Assert.False(PlayerControl.Instance.bTransfer);
+
+                Steps(player, RoleDir.down, 1);
+                Steps(player, RoleDir.down, 1);
+                player.Frames(90);
+                Assert.Equal(GameAreaType.WO_T1, TransferManager.Instance.currGameArea);
+                Assert.Equal(new[] { 165, 79 }, At());
                 Assert.NotNull(Engine.Find(Stick));
                 Assert.Empty(Debug.exceptions);
             }

@@ -114,7 +114,7 @@ public class Panel_Main : MonoBehaviour
                         mDate.ChangeGold(50000);
                         Panel_GetAwards.Instance.Show(50000, "icon_Gift_jinbi01", Localization.Get("k80001"), null);
                         mDate.exp2 += 100000;
-                        Panel_GetAwards.Instance.Show(50000, "icon_Gift_jingyan03", Localization.Get("k80002"), null);
+                        Panel_GetAwards.Instance.Show(100000, "icon_Gift_jingyan03", Localization.Get("k80002"), null);
                         mDate.Compensation = true;
                         Debug.Log("补偿");
                     }

@@ -1472,8 +1472,8 @@ public class BattleMgr : MonoSingleton<BattleMgr>
                         result.awardAmounts.Add(Amount);
                     }
                 }
-                MonoSingleton<MissionManager>.Instance.ApplyAwards(result.awardIds, result.awardAmounts);
             }
+            MonoSingleton<MissionManager>.Instance.ApplyAwards(result.awardIds, result.awardAmounts);
 
             List<BattlePkm> struggleProvider = new List<BattlePkm>();//挣扎共享者
             List<BattlePkm> struggleReceiver = new List<BattlePkm>();//挣扎接受者

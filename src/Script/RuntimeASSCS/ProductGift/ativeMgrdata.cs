@@ -67,9 +67,9 @@ public class ativeMgrdata :MonoSingleton<ItemCompositionDataMgr>
             if (list[i].GiftID == itemID)
             {
                 data[0] = list[i].PokemonID1;
-                data[1] = list[i].PokemonID1;
-                data[2] = list[i].PokemonID1;
-                data[3] = list[i].PokemonID1;
+                data[1] = list[i].PokemonID2;
+                data[2] = list[i].PokemonID3;
+                data[3] = list[i].PokemonID4;
                 data[4] = Convert.ToInt32( list[i].ItemID1);
                 data[5] = Convert.ToInt32(list[i].ItemID2);
                 data[6] = Convert.ToInt32(list[i].ItemID3);

@@ -60,7 +60,7 @@ public class UIRemoveGame : MonoSingleton<UIRemoveGame>
 
     public void ClickReset(GameObject go)
     {
-        UISingleton<UIConfirmationBox>.Instance.Show(Localization.Get("k5215"), Localization.Get("k5214"), Localization.Get("k5216"), ResetGame, null);
+        UISingleton<UIConfirmationBox>.Instance.Show(Localization.Get("k5215"), Localization.Get("k5214"), Localization.Get("k5216"), ResetGame, () => MonoSingleton<RemoveGame>._instance.canDrag = true);
         MonoSingleton<RemoveGame>._instance.canDrag = false;
     }
 

@@ -1,0 +1,3 @@
+public class Item3169:Item
+{
+}
