@@ -11,7 +11,7 @@ namespace GameHost
     /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
     /// loads Logo, runs the player loop and reads commands from standard input, one a line:
     /// click PATH, input PATH TEXT, slide PATH VALUE, press PATH X Y, release PATH (paths without spaces: their end is
-    /// enough), wait FRAMES, show, quit.
+    /// enough), wait FRAMES, show, scene NAME (LoadSceneManager.LoadSceneByName), quit.
     /// Each command is followed by one frame.
     /// </summary>
     public static class Program
@@ -28,6 +28,8 @@ namespace GameHost
             // the server stand-in's default ports (stubs/Server): the account server, and the time server's host
             if (Environment.GetEnvironmentVariable("ACCOUNT_SERVER") == null) Environment.SetEnvironmentVariable("ACCOUNT_SERVER", "127.0.0.1:8020");
             if (Environment.GetEnvironmentVariable("UNITY_HOST_MAP") == null) Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:8021");
+            // the LAN room search (UDPSearch) asks this machine, not the network's broadcast address
+            if (Environment.GetEnvironmentVariable("UNITY_LAN_BROADCAST") == null) Environment.SetEnvironmentVariable("UNITY_LAN_BROADCAST", "127.0.0.1");
             Directory.CreateDirectory(persistent);
 
             System.Reflection.Assembly.Load("Assembly-CSharp");
@@ -61,11 +63,15 @@ namespace GameHost
                     for (int i = 0; i < frames && !Engine.quitRequested; i++) Engine.Step();
                     return;
                 case "show": Show(); return;
+                case "scene":
+                    // the game's own scene change (Play -> LanSys: the first commit's LAN machine only shows k500015)
+                    LoadSceneManager.Instance.LoadSceneByName(path);
+                    break;
                 case "quit": Engine.quitRequested = true; return;
                 case "click":
                     {
                         path = line.Substring(line.IndexOf(' ') + 1).Trim();
-                        GameObject go = Engine.Find(path);
+                        GameObject go = Nth(path);
                         if (go == null) Console.WriteLine("no active object at " + path);
                         else UICamera.Notify(go, "OnClick", null);
                         break;
@@ -109,10 +115,23 @@ namespace GameHost
                         break;
                     }
                 default:
-                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | quit");
+                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | scene NAME | quit");
                     return;
             }
             Engine.Step();
+        }
+
+        /// <summary>The object at the path; "path#n": the n-th (from 0) active object whose path ends so (rows of a
+        /// list made from one template share a name, e.g. the dialog's function rows funcPrefab(Clone)).</summary>
+        static GameObject Nth(string path)
+        {
+            int hash = path.LastIndexOf('#');
+            int n;
+            if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n)) return Engine.Find(path);
+            string end = "/" + path.Substring(0, hash);
+            return Engine.Roots.Where(g => g.activeInHierarchy)
+                .SelectMany(r => r.GetComponentsInChildren<Transform>().Select(t => t.gameObject))
+                .Where(g => g.activeInHierarchy && ("/" + Engine.PathOf(g)).EndsWith(end)).Skip(n).FirstOrDefault();
         }
 
         /// <summary>Each active object that shows something or takes a click: its path, label text, sprite, input value.</summary>

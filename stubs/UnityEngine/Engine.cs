@@ -374,6 +374,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance();
+            Network.Poll();
             foreach (MonoBehaviour mb in Behaviours().ToArray())
             {
                 if (mb.destroyed || mb.started || !mb.awoken || !mb.isActiveAndEnabled) continue;

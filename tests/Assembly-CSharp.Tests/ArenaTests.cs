@@ -187,6 +187,9 @@ namespace GameTests
                 Assert.Equal(diamonds - 5, gd.GetDiamond());
                 Assert.Equal("10/10", Player.Label(Boss + "lab_ruchang"));
                 Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                player.Click(Boss + "returnBtn");
+                Assert.Null(Engine.Find(Panels + "Panel_CopyBoss"));
+                Assert.Null(Panel_CopyBoss.Instance);
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -259,7 +262,8 @@ namespace GameTests
         static void OpenFightClub(Player player)
         {
             UIDialogMenu.openFunctionUI(FunctionUIs.FightClub);
-            Until(player, () => MapManager.Instance.date != -1 && Engine.Find(Club + "connectOBJ") == null, "the fight club's network time");
+            Until(player, () => MapManager.Instance.date != -1 && Engine.Find(Club + "btnBack") != null && Engine.Find(Club + "connectOBJ") == null,
+                "the fight club's network time");
         }
 
         [Fact]
@@ -340,7 +344,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void B10_ANewDayResetsTheEntries_OverThreeTheFeeIsAThousandEachUpTo5000()
+        public void B10_ANewDayResetsTheEntries_OverThreeTheFeeIsAThousandEachUpTo5000_GivingUpARunCounts()
         {
             using (new TimeServer())
             using (var player = new Player())
@@ -370,6 +374,13 @@ namespace GameTests
                 player.Click(Club + "cdTip/tipClick", 200);
                 Assert.Equal(1000, gd.GetGold());
                 Assert.True(gd.FightClub.InFight);
+
+                // the same day the unfinished run asks to go on; giving it up counts as an entry
+                OpenFightClub(player);
+                Assert.Equal("k1823", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnCancel");
+                Assert.Equal(6, gd.FightClubCount);
+                Assert.True(gd.FightClub.fightSucces);
                 Assert.Empty(Debug.exceptions);
             }
         }

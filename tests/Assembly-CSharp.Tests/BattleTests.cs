@@ -77,7 +77,7 @@ namespace GameTests
             using (var player = new Player())
             {
                 player.Play(Starter(1094, 1072));
-                StartWild(player);
+                StartWild(player, 1002); // its skill changes no stat stage
                 UseSkill(player, 0);
                 Assert.Equal(AbnormalState.Poisoning, Wild.abnormal);
                 UseSkill(player, 1);
@@ -100,6 +100,8 @@ namespace GameTests
                 Assert.Equal(1, gd.GetItemAmount(3004));
                 Assert.Equal(2, gd.GetPokemons().Count);
                 Assert.Equal(2, gd.GetPokemonOpen(species).flag);
+                player.Click("Panel_GetCeleMonsterData/root/btnAccept", 300); // the new Pokemon's card ends the battle
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -173,14 +175,13 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                player.Play(Starter());
-                MapManager.Instance.rare = true;
+                player.Play(Starter(1072)); // a skill that does no damage: the wild one does not faint
                 StartWild(player);
-                BattleDataMgr.runAWayNum = -1f; // from the next turn its flee roll fails (failed balls raise this)
+                MapManager.Instance.rare = true; // from the next turn on (the wild side chooses at a turn's start)
+                BattleDataMgr.runAWayNum = -1f; // its flee roll fails (failed balls raise this)
                 UseSkill(player, 0);
                 int myHp = Mine.health;
                 UseSkill(player, 0);
-                Console.WriteLine(myHp + " " + (int)Mine.health + " " + (int)Wild.health + " " + Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg"));
                 Assert.True(Mine.health < myHp, "it stayed and fought");
                 BattleDataMgr.runAWayNum = 2f; // the wild side chooses at a turn's start: it flees the turn after next
                 UseSkill(player, 0);

@@ -110,6 +110,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheMachineryTraderTakesOnlyItsSpeciesForItsTrade()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.MA_T1, 144, 118, RoleDir.right, Starter);
+                PressA(player);
+                ClickFunction(player, 0);
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item0");
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/btnConfirm", 30);
+                Assert.Equal("k5018", Player.Label(Panels + "Panel_GetAwards/root/prefTipsPanel(Clone)/lab_Content"));
+                Assert.Equal(10160, Assert.Single(DataManager.I.currData.pokemons).hashId);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void TheHealFunctionRestoresThePartyAndSaysSo()
         {
             using (var player = new Player())
@@ -348,6 +364,33 @@ namespace GameTests
                 Assert.Equal(49, PlayerControl.Instance.tY);
                 Assert.False(DataManager.I.currData.isPassWindCity);
                 Assert.True(Engine.Find(Panels + "Panel_Control") != null);
+            }
+        }
+
+        [Fact]
+        public void TheThirtiethLayerEndsTheRunAndItsGuardianComesOnce()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.MA_T1_H8_L1, 100, 210, RoleDir.up, d =>
+                {
+                    d.tsLayerData.inLayer = 30;
+                    d.tsLayerData.maxLayer = 30;
+                    d.tsLayerData.lockState = TimeSpaceMgr.Clean;
+                });
+                player.Frames(60);
+                GameData data = DataManager.I.currData;
+                Steps(player, RoleDir.up, 1);
+                player.Frames(300);
+                Assert.Equal(0, data.tsLayerData.inLayer);
+                Assert.Equal(30, data.tsLayerData.maxLayer);
+                Assert.Contains("dlg_40284_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                player.Click(Dialog + "btnNext", 60);
+                Assert.True(data.event_10128);
+                NPCBase guardian = RoleManager.Instance.GetNPCByNameKey("k13029");
+                Assert.Equal(new[] { 101, 207 }, new[] { guardian.tX, guardian.tY });
+                Assert.True(Engine.Find(Panels + "Panel_Control") != null);
+                Assert.Empty(Debug.exceptions);
             }
         }
 

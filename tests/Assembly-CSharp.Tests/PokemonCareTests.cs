@@ -124,6 +124,15 @@ namespace GameTests
                 Assert.Equal(1, Count(3122));
                 player.Click(Blend + "closeBtn", 10);
                 player.Click(Bag + "btnReturn");
+                // the first time, a tutorial shows the way back: the menu, then its blending button
+                const string Tutorial = Panels + "Panel_tutorial_Tiaohe/root/";
+                Assert.Equal("k1814", Player.Label(Tutorial + "sp_tipsBG/labTips"));
+                player.Click(Tutorial + "ClickPanel", 30);
+                Assert.Equal("k1815", Player.Label(Tutorial + "sp_tipsBG/labTips"));
+                player.Click(Tutorial + "ClickPanel", 10);
+                Assert.NotNull(Engine.Find(Bag + "root/BG2"));
+                player.Click(Bag + "btnReturn");
+                Assert.Null(Engine.Find(Panels + "Panel_tutorial_Tiaohe"));
                 Assert.False(Panel_Backpack.OpenBPrec);
                 Assert.Empty(Debug.exceptions);
             }
@@ -173,7 +182,7 @@ namespace GameTests
                 Assert.NotNull(evolved);
                 Assert.Equal(60, (int)evolved.lv);
                 player.Click(Panels + "Panel_GetCeleMonsterData/root/btnAccept", 10);
-                Assert.Equal("skill_1103", Player.Label(Panels + "Panel_GetSkill/root/newSkill/lab_SkillName").Substring(0, 10));
+                Assert.StartsWith("skill_1103", Player.Label(Panels + "Panel_GetSkill/root/newSkill/lab_SkillName"));
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -72,6 +72,31 @@ namespace GameTests
         }
 
         [Fact]
+        public void E1_APackThatWouldPassTheCapOf9999999IsRefusedAndGoldFromAGiftStopsAtTheCap()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => { d.ChangeDiamond(9999950 - d.GetDiamond()); d.ChangeGold(9995000 - d.GetGold()); });
+                GameData data = DataManager.I.currData;
+                Debug.exceptions.Clear();
+                UISingleton<Panel_Money>.Instance.Show(true);
+                player.Click(Panels + "Panel_Money/root/diamond/btnToBuyDiamond", 10);
+                Click(player, Row(Mall + "item_table4").GetComponent<UIMallItem>().btn_buy);
+                player.Click(Mall + "tipsPanel_Buy/tipsPanel_Buy_Confirm", 0);
+                Assert.Equal("k4002", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                Assert.Null(Engine.Find(Mall + "panel_Mask"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+
+                player.Click(Mall + "btn_SuperGiftPackage");
+                Click(player, Row(Mall + "item_table").GetComponent<UIMallItem>().btn_buy);
+                player.Click(Mall + "tipsPanel_Buy/tipsPanel_Buy_Confirm", 10);
+                Assert.Equal(9999999, data.GetGold());
+                Assert.Equal(9999850, data.GetDiamond());
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void E2_E3_ARealMoneyPackEndsUnpaidAndTimeLimitedGoodsAreOver()
         {
             using (var player = new Player())
@@ -94,12 +119,28 @@ namespace GameTests
                 Assert.Equal(150, data.GetDiamond());
                 Assert.False(data.recharged);
 
-                // the time-limited goods: their end (2018-10-11) has passed, so the buy button is disabled
-                player.Click(Mall + "btn_CheapGoods");
-                player.Click(Mall + "btn_Selected4", 60);
-                UIMallItem offer = Row(Mall + "item_table").GetComponent<UIMallItem>();
-                Assert.Equal("226", offer.btn_buy.GetComponent<UISprite>().spriteName);
-                Assert.False(offer.btn_buy.GetComponent<Collider>().enabled);
+                player.Click(Mall + "btn_back");
+
+                // the time-limited goods: by the network time (the server stand-in's, this machine's clock) their end,
+                // 2018-10-11, has passed, so the mall says so and their buy button is disabled
+                string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "zips"));
+                using (var server = new GameServer.Server(folder, 0, 0, 3, new System.IO.StringWriter()))
+                {
+                    Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:" + server.HttpPort);
+                    try
+                    {
+                        player.Click(Menu + "btnShow", 30);
+                        player.Click(Menu + "verList0", 60);
+                        player.Click(Mall + "btn_CheapGoods");
+                        player.Click(Mall + "btn_Selected4", 30);
+                        UIMallItem offer = Row(Mall + "item_table").GetComponent<UIMallItem>();
+                        Assert.Equal("[b]k900042[/b]", Player.Label(Mall + "timeLbel"));
+                        Assert.Equal("226", offer.btn_buy.GetComponent<UISprite>().spriteName);
+                        Assert.False(offer.btn_buy.GetComponent<Collider>().enabled);
+                    }
+                    finally { Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null); }
+                }
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -493,7 +534,7 @@ namespace GameTests
                 bool? right = null;
                 GameUIControl.Instance.LoadUINP(GameUIType.Panel_Numerical_decryption, go => go.GetComponent<Panel_Numerical_decryption>().ShowUI("33412", ok => right = ok));   // as mission M47
                 player.Frames(5);
-                player.Click(Num + "n9");
+                player.Click(Num + "numsParent/n9");
                 player.Click(Num + "btnGuide");
                 Assert.Equal("k6080", Player.Label(Panels + "pnl_confirmation/root/labBody"));
                 player.Click(Panels + "pnl_confirmation/root/btnAccept", 30);
@@ -508,6 +549,103 @@ namespace GameTests
                 player.Click(Num + "btn_confrim", 60);
                 Assert.True(right);
                 Assert.Null(Engine.Find(Panels + "Panel_Numerical_decryption"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void E5_TheMonsterLotteryGivesALegendaryFreeFirstThenFor500DiamondsAndRefusesLess()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeDiamond(800 - d.GetDiamond()));
+                GameData data = DataManager.I.currData;
+                int owned = data.GetPokemonSize() + data.GetStoreSize();
+                Debug.exceptions.Clear();
+                const string Mon = Panels + "Panel_MonsterLottery/";
+                GameUIControl.Instance.LoadUIToPoolNP(GameUIType.Panel_MonsterLottery, go => go.GetComponent<Panel_MonsterLottery>().Show());   // using item 3000
+                player.Frames(5);
+                Assert.NotNull(Engine.Find(Mon + "root/btn_buy/lab_first"));
+                player.Click(Mon + "root/btn_buy", 10);
+                Assert.Equal(800, data.GetDiamond());
+                Assert.False(data.isTheFirstLottery);
+                player.Click(Mon + "root2/btn_back");
+                Assert.Equal("500", Player.Label(Mon + "root/btn_buy/lab_diamond"));
+                player.Click(Mon + "root/btn_buy", 10);
+                Assert.Equal(300, data.GetDiamond());
+                Assert.All(data.pokemons.Concat(data.store).Skip(owned), p => Assert.Equal(100, (int)p.lv));   // a legendary at level 100
+                player.Click(Mon + "root2/btn_back");
+                player.Click(Mon + "root/btn_buy", 10);
+                Assert.Equal(300, data.GetDiamond());
+                Assert.Equal("k8229", Player.Label(Panels + "Panel_GetAwards/root/prefTipsPanel(Clone)/lab_Content"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void E9_TheFightClubCoinsBuyItsRewardsAndTheRowsShowWhatIsAffordable()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => { d.UpdateItemAmount((int)ItemSpecial.FC_ExchangeCoin, 6); d.ChangeGold(-d.GetGold()); });
+                GameData data = DataManager.I.currData;
+                int diamonds = data.GetDiamond();
+                Debug.exceptions.Clear();
+                const string Fc = Panels + "Panel_FC_Exchange/root/";
+                GameUIControl.Instance.LoadUINoMaskNP(GameUIType.Panel_FC_Exchange, go => go.GetComponent<Panel_FC_Exchange>().Show2());   // the club's exchange button
+                player.Frames(5);
+                Assert.Equal("[b]6", Player.Label(Fc + "lab_Amount"));
+                FC_Exchange_Element[] rows = Engine.Find(Fc + "table").GetComponentsInChildren<FC_Exchange_Element>();
+                Click(player, rows[1].transform.Find("btn_Exchange").gameObject);
+                Assert.Equal(diamonds + 20, data.GetDiamond());
+                Assert.Equal("[b]1", Player.Label(Fc + "lab_Amount"));
+                Assert.Equal(new[] { Color.red, Color.red }, rows.Select(r => r.transform.Find("lab_Need").GetComponent<UILabel>().color));
+                Click(player, rows[0].transform.Find("btn_Exchange").gameObject);
+                Assert.Equal(0, data.GetGold());
+                Assert.Equal(1, data.GetItemAmount((int)ItemSpecial.FC_ExchangeCoin, false));
+                player.Click(Fc + "btn_Return");
+                Assert.Null(Engine.Find(Panels + "Panel_FC_Exchange"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void E8_DigTheChestAndFiveColourBeadTake20GoldAPressAndAChestPaysTickets()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeGold(2000 - d.GetGold()));
+                GameData data = DataManager.I.currData;
+                int tickets = data.GetGameCenterTicket();
+                Debug.exceptions.Clear();
+                UnityEngine.Random.InitState(5);
+                const string Dig = Panels + "Panel_DigTheChest/";
+                OpenArcade(player, GameUIType.Panel_DigTheChest);
+                int digs = 0;
+                for (int g = 0; g < 66 && data.GetGameCenterTicket() == tickets; g++)
+                {
+                    player.Click(Dig + "ground/g" + g, 30);
+                    Assert.Equal(2000 - 20 * ++digs, data.GetGold());
+                    if (data.GetGameCenterTicket() == tickets) Assert.Matches("^\\d+$", Player.Label(Dig + "ground/g" + g + "/num"));
+                }
+                Assert.Contains(data.GetGameCenterTicket() - tickets, new[] { 5, 10, 15, 20 });
+                Assert.Equal(":1/3", Player.Label(Dig + "digChestCountlab"));
+                player.Click(Panels + "pnl_confirmation/root/btnAccept");
+                player.Click(Dig + "returnbtn");
+                Assert.NotNull(Engine.Find(Menu + "btnShow"));
+
+                const string Bead = Panels + "Panel_FiveColorBead/";
+                OpenArcade(player, GameUIType.Panel_FiveColorBead);
+                data.ChangeGold(30 - data.GetGold());
+                player.Click(Bead + "playgame/b0", 30);
+                Assert.Equal(10, data.GetGold());
+                Assert.Contains(Engine.Find(Bead + "playgame/b0").GetComponent<UISprite>().spriteName, new[] { "a", "b", "c", "d", "e" });
+                player.Click(Bead + "playgame/b1", 30);
+                Assert.Equal(10, data.GetGold());
+                Assert.Equal("k8184", Player.Label(Panels + "pnl_confirmation/root/labBody"));
+                player.Click(Panels + "pnl_confirmation/root/btnCancel");
+                player.Click(Bead + "playgame/returnbtn");
+                Assert.NotNull(Engine.Find(Menu + "btnShow"));
                 Assert.Empty(Debug.exceptions);
             }
         }

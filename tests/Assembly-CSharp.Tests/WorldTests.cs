@@ -19,12 +19,14 @@ namespace GameTests
             player.Frames(12);
         }
 
-        /// <summary>Play as a saved game continues it (Start to Play with a save): the hero stands where the data put him.</summary>
+        /// <summary>Play as a saved game continues it (Start to Play with a save): the hero stands where the data put him,
+        /// by default in the start house one tile below the start (140,33), the first mission's story tile.</summary>
         static void Continue(Player player, Action<GameData> data = null)
         {
             player.Play(d =>
             {
                 HandleLoadScene.bLoadSave = true;
+                d.y = 32;
                 if (data != null) data(d);
             });
         }
@@ -56,13 +58,32 @@ namespace GameTests
             using (var player = new Player())
             {
                 Continue(player);
-                Assert.Equal(new[] { 140, 33 }, At());
+                Assert.Equal(new[] { 140, 32 }, At());
                 Walk(player, RoleDir.left, 30);
                 Assert.Equal(RoleDir.left, PlayerControl.Instance.roleDir);
                 int x = PlayerControl.Instance.tX;
                 Assert.True(x < 140 && x > 134, "walked " + x);
                 Walk(player, RoleDir.left, 200);
-                Assert.Equal(new[] { 134, 33 }, At());
+                Assert.Equal(new[] { 134, 32 }, At());
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void M1_WithTheOldControlsTheCrossKeyWalksTheHeroAndLightsItsArrow()
+        {
+            using (var player = new Player())
+            {
+                PlayerPrefs.SetInt("oldOperation", 1);
+                Continue(player);
+                Assert.NotNull(Engine.Find(Control + "crosskey"));
+                player.Press(Control + "crosskey", 640, 260, 20, false);
+                Assert.Equal(RoleDir.down, PlayerControl.Instance.roleDir);
+                Assert.True(PlayerControl.Instance.tY < 32);
+                Assert.True(Panel_Control.Instance.btnDown.isPass);
+                Assert.False(Panel_Control.Instance.btnLeft.isPass);
+                player.Press(Control + "crosskey", 640, 260, 0);
+                Assert.False(Panel_Control.Instance.btnDown.isPass);
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -121,7 +142,7 @@ namespace GameTests
             using (var player = new Player())
             {
                 Continue(player);
-                Steps(player, RoleDir.down, 5);
+                Steps(player, RoleDir.down, 4);
                 Assert.Equal(new[] { 140, 28 }, At());
                 Assert.Equal(GameAreaType.WO_T1_H4_L1, TransferManager.Instance.currGameArea);
                 Walk(player, RoleDir.down, 3);
@@ -242,37 +263,37 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Continue(player, d => { d.areaType = GameAreaType.WO_T1; d.x = 148; d.y = 50; d.direction = RoleDir.right; });
-                Assert.NotNull(MapManager.Instance.GetMutObjCtrlInPoint(155, 49));
-                MutableObjControl block = MapManager.Instance.GetMutObjCtrlInPoint(150, 50);
+                Continue(player, d => { d.areaType = GameAreaType.WO_T1; d.x = 148; d.y = 45; d.direction = RoleDir.right; });
+                Assert.NotNull(MapManager.Instance.GetMutObjCtrlInPoint(155, 44));
+                MutableObjControl block = MapManager.Instance.GetMutObjCtrlInPoint(150, 45);
                 Assert.Equal(MutObjType.Push, block.fixedData.mType);
                 for (int i = 0; i < 8; i++) Steps(player, RoleDir.right, 1);
-                Assert.Equal(new[] { 153, 50 }, At());
+                Assert.Equal(new[] { 153, 45 }, At());
                 Assert.Equal(154, block.tX);
                 Steps(player, RoleDir.right, 1);
                 Assert.Equal(154, block.tX);
-                Assert.Equal(new[] { 153, 50 }, At());
+                Assert.Equal(new[] { 153, 45 }, At());
 
                 // the block passed over the plate, which opened the gate below the chest for good
-                MutableObjControl gate = MapManager.Instance.GetMutObjCtrlInPoint(155, 49);
+                MutableObjControl gate = MapManager.Instance.GetMutObjCtrlInPoint(155, 44);
                 Assert.Null(gate);
                 Steps(player, RoleDir.down, 1);
                 Steps(player, RoleDir.right, 2);
                 Steps(player, RoleDir.up, 1);
-                Assert.Equal(new[] { 155, 49 }, At());
+                Assert.Equal(new[] { 155, 44 }, At());
                 int gold = DataManager.I.currData.GetGold();
                 player.Click(Control + "btnA", 60);
                 Assert.EndsWith(" x500!", Player.Label(Confirm + "labBody"));
                 player.Click(Confirm + "btnAccept");
                 Assert.Equal(gold + 500, DataManager.I.currData.GetGold());
-                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 50));
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 45));
                 player.Click(Control + "btnA", 60);
                 Assert.Equal(gold + 500, DataManager.I.currData.GetGold());
 
                 SaveAndLoad(player);
-                Assert.Equal(154, MapManager.Instance.GetMutObjCtrlInPoint(154, 50).tX);
-                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 49));
-                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 50));
+                Assert.Equal(154, MapManager.Instance.GetMutObjCtrlInPoint(154, 45).tX);
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 44));
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(155, 45));
                 Assert.Empty(Debug.exceptions);
             }
         }

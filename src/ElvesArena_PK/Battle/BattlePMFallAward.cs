@@ -81,7 +81,7 @@ public static class BattlePMFallAward
         CopyBossData boss = CopyBossDataMgr.Instance.GetAwardDataMgr()[data.guanqia];
         for (int i = 0; i < boss.addAwardIdList.Count; i++)
         {
-            if (UnityEngine.Random.Range(0, 100) > boss.awardGailvList[i])
+            if (UnityEngine.Random.Range(0, 100) >= boss.awardGailvList[i])
                 continue;
             int id = boss.addAwardIdList[i];
             int count = boss.awardCountList[i];

@@ -50,7 +50,8 @@ public class UDPSearch : MonoBehaviour
         // 注册服务器初始化处理
         EventManager.AddEventListener((int)ET.ServerInited, HandleServerInited);
 
-        searchIPAddress = IPAddress.Broadcast;
+        // the stand-in's setting UNITY_LAN_BROADCAST points the search at this machine (the host sets 127.0.0.1)
+        searchIPAddress = IPAddress.Parse(Settings.Get("UNITY_LAN_BROADCAST", IPAddress.Broadcast.ToString()));
     }
 
     void OnDestroy()

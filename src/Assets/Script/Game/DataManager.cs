@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 /// <summary>
 /// 存档管理: the save slots under persistentDataPath/Save/ (AES-encrypted JSON of GameData) and the current data.
@@ -90,6 +91,18 @@ public class DataManager
                 currData.SetItemLoadData(new ItemLoadData { hashId = mo.idInArea, mapType = area.mapArea, areaType = area.gameArea,
                     x = mo.defX, y = mo.defY, loadState = mo.mType == MutObjType.Task ? LoadState.DoNotLoad : LoadState.LoadAndActive });
             }
+        }
+        // every area's NPCs and the story NPCs where a new game finds them: the missions read areas not visited yet
+        foreach (NPCAreaData area in RoleManager.Instance.areaDatas)
+        {
+            foreach (NPCLoadData d in area.loadDatas)
+            {
+                currData.SetNPCLoadData(JsonConvert.DeserializeObject<NPCLoadData>(JsonConvert.SerializeObject(d)));
+            }
+        }
+        foreach (NPCLoadData d in RoleManager.Instance.taskNpcLoadDatas)
+        {
+            currData.SetTaskNPCLoadData(JsonConvert.DeserializeObject<NPCLoadData>(JsonConvert.SerializeObject(d)));
         }
         currData.AfterCreate();
     }

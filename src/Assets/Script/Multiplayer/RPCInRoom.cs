@@ -471,6 +471,7 @@ public class RPCInRoom : MonoSingleton<RPCInRoom> {
             GetComponent<NetworkView>().RPC("ReceiveGiftFailed", other, 4);
             return;
         }
+        Debug.Log("LANDEBUG " + RoomMgr.state + " " + UISingleton<UIConfirmationBox>.Instance.root.activeSelf + " " + Engine.PathOf(UISingleton<UIConfirmationBox>.Instance.root));
         if (RoomMgr.state == 3 || RoomMgr.state == 2 || UISingleton<UIConfirmationBox>.Instance.root.activeSelf) {
             GetComponent<NetworkView>().RPC("ReceiveGiftFailed", other, 0);
             return;
@@ -519,7 +520,7 @@ public class RPCInRoom : MonoSingleton<RPCInRoom> {
     /// <param name="error"></param>
     public void TryReceiveGiftFailed(NetworkPlayer id, int error = 1) {
         MonoSingleton<RoomMgr>.Instance.SetState(0, true);
-        GetComponent<NetworkView>().RPC("ReceiveGiftFailed", id, 1);
+        GetComponent<NetworkView>().RPC("ReceiveGiftFailed", id, error);
     }
 
     /// <summary>

@@ -141,7 +141,7 @@ public class Panel_MonsterLottery : MonoBehaviour {
             currpaytype = type;
 
             int data = 0;
-            data = DataManager.I.currData.GetDiamond(); if (data > box.amount)
+            data = DataManager.I.currData.GetDiamond(); if (DataManager.I.currData.isTheFirstLottery || data >= cost_diamonds)
             {
                 ShowDiamond(lab_PayNum);
                 root.SetActive(false);
