@@ -87,6 +87,30 @@ namespace GameTests
         }
 
         [Fact]
+        public void B1_TheSpeedBuffLastsSixTurnsThenWearsOff()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d =>
+                {
+                    PokemonData pd = PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(20);
+                    pd.skillEquiped.Clear();
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1222).GetSkillData());
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
+                    d.CapturePokemon(pd);
+                });
+                StartWild(player, 1002);
+                UseSkill(player, 0);
+                Assert.Equal(2, Mine.GetModifyRanks().SPE);
+                for (int turn = 2; turn <= 5; turn++) UseSkill(player, 1);
+                Assert.Equal(2, Mine.GetModifyRanks().SPE);
+                UseSkill(player, 1);
+                Assert.Equal(0, Mine.GetModifyRanks().SPE);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void B2_ADiamondBallCatchesTheWildPokemonIntoTheParty()
         {
             using (var player = new Player())
@@ -102,6 +126,7 @@ namespace GameTests
                 Assert.Equal(2, gd.GetPokemonOpen(species).flag);
                 player.Click("Panel_GetCeleMonsterData/root/btnAccept", 300); // the new Pokemon's card ends the battle
                 Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.Equal("k8361", Player.Label("Panel_tutorial_Learner/root/sp_tipsBG/labTips")); // the first catch's tutorial
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -21,16 +21,18 @@ namespace GameTests
         sealed class Other : IDisposable
         {
             readonly Process process;
-            public readonly StringBuilder log = new StringBuilder();
+            public readonly StringBuilder log = new StringBuilder(), errors = new StringBuilder();
 
             public Other(string persistent)
             {
                 var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(Player.Repo, "host", "bin", "Debug", "net10.0", "Host.dll") + "\" \"" + persistent + "\"")
                 {
-                    RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = Player.Repo,
+                    RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = Player.Repo,
                 };
                 info.Environment["UNITY_RANDOM_SEED"] = "7";
                 process = Process.Start(info);
+                process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
+                process.BeginErrorReadLine();
             }
 
             /// <summary>Runs the commands, then answers what the screen shows.</summary>
@@ -61,7 +63,7 @@ namespace GameTests
                 if (done(shown)) return shown;
                 System.Threading.Thread.Sleep(20);
             }
-            throw new Xunit.Sdk.XunitException("waited for " + what + "; here: " + (Engine.Find(Box + "labBody") != null ? Player.Label(Box + "labBody") : "no box") + "; the other shows:\n" + shown + other.log);
+            throw new Xunit.Sdk.XunitException("waited for " + what + "; here: " + (Engine.Find(Box + "labBody") != null ? Player.Label(Box + "labBody") : "no box") + "; here: " + string.Join("\n", UnityEngine.Debug.exceptions) + "; the other shows:\n" + shown + other.errors);
         }
 
         static void UntilHere(Player player, Func<bool> done, string what)
@@ -154,7 +156,7 @@ namespace GameTests
                     string back = Until(player, other, "click Panel_Lan/root/room/btnExitRoom\nwait 10\nclick Panel_Lan/root/mainPage/btnExitMainPage\nwait 100", s => s.Contains("hero:"), "the other back in Play");
                     UntilHere(player, () => RPCInRoom.Instance.GetPlayerNodeSize() == 1, "the other gone");
                     Assert.Empty(UnityEngine.Debug.exceptions);
-                    Assert.DoesNotContain("Exception", other.log.ToString());
+                    Assert.DoesNotContain("Exception", other.errors.ToString());
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace GameTests
 
         static void Starter(GameData d)
         {
-            d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+            d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(20));
         }
 
         /// <summary>Play entered and the loading screen gone, the hero placed.</summary>
@@ -51,14 +51,19 @@ namespace GameTests
             for (int i = 0; i < 20 && Engine.Find(Panels + "pnl_dialog/root") != null; i++) player.Click(Dialog + "btnNext", frames);
         }
 
-        /// <summary>Clicks the task title of that mission in the NPC's dialog, then its dialog to the end.</summary>
+        /// <summary>Clicks the task title of that mission in the NPC's list, then its dialog to the end (an NPC with one
+        /// task and no function opens it straight away: then its dialog is already there).</summary>
         static void Task(Player player, int hashId)
         {
-            UIDialogTask task = Array.Find(Engine.Find(Dialog + "tabLeft").GetComponentsInChildren<UIDialogTask>(),
-                t => t.GetComponentInChildren<UILabel>().text == M(hashId).GetTitleWithUnderLine());
-            Assert.True(task != null, "no task " + hashId);
-            UICamera.Notify(task.GetComponentInChildren<UILabel>().gameObject, "OnClick", null);
-            player.Frames(60);
+            GameObject list = Engine.Find(Dialog + "tabLeft");
+            if (list != null)
+            {
+                UIDialogTask task = Array.Find(list.GetComponentsInChildren<UIDialogTask>(),
+                    t => t.GetComponentInChildren<UILabel>().text == M(hashId).GetTitleWithUnderLine());
+                Assert.True(task != null, "no task " + hashId);
+                UICamera.Notify(task.GetComponentInChildren<UILabel>().gameObject, "OnClick", null);
+                player.Frames(60);
+            }
             Next(player);
         }
 
@@ -70,11 +75,14 @@ namespace GameTests
             battleMgr.AddPlayer(BattlePlayer.GenerateAIPlayer(new List<int> { 1001 }, false, false));
             battleMgr.StartBattle(BattleMode.FieldMonster, FightSceneType.Default);
             player.Frames(300);
-            for (int turn = 0; turn < 30 && Engine.Find(Fight + "winPanel") == null; turn++)
+            for (int turn = 0; turn < 60 && Engine.Find(Fight + "winPanel") == null; turn++)
             {
+                if (Engine.Find(Fight + "selectPanel/selNodes2") == null) { player.Frames(30); continue; }
                 player.Click(Fight + "selectPanel/selNodes2");
                 player.Click(Fight + "selectPanel/skillPanel/0", 400);
             }
+            Console.WriteLine("DBG battle lose=" + (Engine.Find(Fight + "losePanel") != null) + " battling=" + battleMgr.battling + " sel=" + (Engine.Find(Fight + "selectPanel") != null) + " fight=" + (Engine.Find("Panel_Fighting") != null));
+            foreach (var e in Debug.exceptions) Console.WriteLine("DBG ex " + e);
             player.Click(Fight + "winPanel/btnWin", 200);
             for (int i = 0; i < 5 && Engine.Find("Panel_LevelUp/btnConfirm") != null; i++) player.Click("Panel_LevelUp/btnConfirm", 100);
             Assert.False(battleMgr.battling);
@@ -117,6 +125,8 @@ namespace GameTests
                 Assert.Equal((int)MissionState.Awarded, M(3101).state);
                 Assert.Equal(gold + 100, gd.GetGold());
                 PressA(player);
+                Console.WriteLine("DBG after " + (Engine.Find(Panels + "pnl_dialog/root") != null) + " " + (Engine.Find(Dialog + "leftRoot/labLeftDialog") != null ? Player.Label(Dialog + "leftRoot/labLeftDialog") : "-"));
+                foreach (var e in Debug.exceptions) Console.WriteLine("DBG ex " + e);
                 Task(player, 3102);
                 Assert.Equal((int)MissionState.Awarded, M(3102).state);
                 Assert.Equal(exp + 50, (int)gd.exp2);

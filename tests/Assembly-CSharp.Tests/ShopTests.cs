@@ -13,12 +13,6 @@ namespace GameTests
         const string Menu = Panels + "Panel_Main/";
         const string Mall = Panels + "panel_Mall/";
 
-        static void Dump(GameObject g, string indent = "")
-        {
-            Console.WriteLine(indent + g.name + (g.activeSelf ? "" : " (off)") + " " + string.Join(",", g.GetComponents<Component>().Select(c => c.GetType().Name)));
-            foreach (Transform t in g.transform) Dump(t.gameObject, indent + "  ");
-        }
-
         /// <summary>The active copy of a row template under a table (inactive copies of other groups share its name).</summary>
         static GameObject Row(string table, int index = 0)
         {

@@ -284,7 +284,7 @@ public class GameData
     public bool isPassRemoveGame;
 
 
-    public AreaRestrict areaRestrict;
+    public AreaRestrict areaRestrict = new AreaRestrict();
     public List<RankTypeCount> listRTC = new List<RankTypeCount>();
     public RankTypeCount
         Yatk = RankTypeCount.None,
