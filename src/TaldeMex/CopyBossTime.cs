@@ -54,7 +54,7 @@ public class CopyBossTime : MonoBehaviour
                     DataManager.I.currData.ruchangCount = 10;
                 }
                 //重新刷新UI
-                if (Panel_CopyBoss.Instance != null) Panel_CopyBoss.Instance.lab_ruchang.text = DataManager.I.currData.ruchangCount + "/10";
+                Panel_CopyBoss.Instance.lab_ruchang.text = DataManager.I.currData.ruchangCount + "/10";
                 DataManager.I.currData.timeAtuoRuchang = totalSeconds;
             }
         }

@@ -1,12 +1,9 @@
 // Stand-in for Unity's legacy networking (Network, NetworkView, NetworkPlayer, [RPC], RPCMode) over TCP on this
-// machine (127.0.0.1 only, whatever address is asked), so that games in separate processes (or peers of one process)
-// reach each other's [RPC] methods.
+// machine (127.0.0.1 only, whatever address is asked), so that games in separate processes reach each other's [RPC]
+// methods.
 //
 // The model:
-// - A peer is one player of the game. Every GameObject belongs to the peer that was current when it was created.
-//   `Network.local` is the peer of an ordinary run; a test or host makes more with `Network.NewPeer()` and runs code
-//   as one of them with `Network.RunAs(peer, action)` (objects made there are that peer's, and `Network.player`,
-//   `Network.isServer`, `InitializeServer`, `Connect`, `Disconnect` speak for it).
+// - This game is one peer; every GameObject belongs to it (GameObject.peer), and what arrives is handled as it.
 // - `InitializeServer(connections, port, _)` listens on 127.0.0.1:port; `Connect(ip, port)` joins the server on
 //   127.0.0.1:port unless it is full or asks an `incomingPassword`; the server's NetworkPlayer is 0, clients get
 //   1, 2, ... as they join. Messages are JSON lines; what arrives is handled on the player loop's thread (Engine.Step).
@@ -63,7 +60,7 @@ namespace UnityEngine
     public static class Network
     {
         /// <summary>One player of the game: its objects, and its place in a session once connected.</summary>
-        public sealed class Peer
+        internal sealed class Peer
         {
             internal int index = -1, port, maxConnections, nextIndex = 1;
             internal string password = "";
@@ -117,13 +114,10 @@ namespace UnityEngine
         static readonly ConcurrentQueue<KeyValuePair<Link, JObject>> inbox = new ConcurrentQueue<KeyValuePair<Link, JObject>>();
         static readonly List<Link> links = new List<Link>();
         static readonly List<TcpListener> listeners = new List<TcpListener>();
-        public static Peer local { get; private set; } = new Peer();
-        internal static Peer current = local;
+        internal static Peer current = new Peer();
 
-        public static Peer NewPeer() { return new Peer(); }
-
-        /// <summary>Runs code as another peer: what it creates is that peer's, and the Network calls speak for it.</summary>
-        public static void RunAs(Peer peer, Action action)
+        /// <summary>Runs code as the peer: what it creates is that peer's, and the Network calls speak for it.</summary>
+        internal static void RunAs(Peer peer, Action action)
         {
             Peer was = current;
             current = peer;
@@ -135,7 +129,6 @@ namespace UnityEngine
         /// <summary>The password this peer's server asks of clients ("" none); a client joining without it is refused.</summary>
         public static string incomingPassword { get { return current.password; } set { current.password = value ?? ""; } }
         public static bool isServer { get { return current.isServer; } }
-        public static bool isClient { get { return !current.isServer && current.connected; } }
         /// <summary>The server's clients, or a client's server.</summary>
         public static NetworkPlayer[] connections
         {
@@ -386,8 +379,7 @@ namespace UnityEngine
             foreach (Link l in links.ToArray()) l.Close();
             KeyValuePair<Link, JObject> drop;
             while (inbox.TryDequeue(out drop)) { }
-            local = new Peer();
-            current = local;
+            current = new Peer();
         }
     }
 

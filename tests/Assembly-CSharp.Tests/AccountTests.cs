@@ -23,48 +23,6 @@ namespace GameTests
         const string Cloud = Panels + "Panel_DataOpt/root/";
         const string Email = "ash@example.com";
 
-        /// <summary>The server stand-in in a folder of its own, on free ports, the game's settings pointed at it.</summary>
-        sealed class TestServer : IDisposable
-        {
-            public readonly string folder = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
-            public readonly StringWriter log = new StringWriter();
-            Server server;
-
-            public TestServer(int deviceLimit = 3, Store store = null)
-            {
-                Directory.CreateDirectory(Path.Combine(folder, "zips"));
-                if (store != null) File.WriteAllText(Path.Combine(folder, "store.json"), JsonSerializer.Serialize(store));
-                server = new Server(folder, 0, 0, deviceLimit, log);
-                Environment.SetEnvironmentVariable("ACCOUNT_SERVER", "127.0.0.1:" + server.TcpPort);
-                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:" + server.HttpPort);
-            }
-
-            public Store Store { get { return JsonSerializer.Deserialize<Store>(File.ReadAllText(Path.Combine(folder, "store.json"))); } }
-
-            /// <summary>The last code the server "mailed" (printed) with that text before it.</summary>
-            public string Code(string what)
-            {
-                MatchCollection all = Regex.Matches(log.ToString(), what + " for " + Regex.Escape(Email) + @": (\d{6})");
-                Assert.True(all.Count > 0, "no " + what + " in the server's log");
-                return all[all.Count - 1].Groups[1].Value;
-            }
-
-            public void Stop()
-            {
-                if (server != null) server.Dispose();
-                server = null;
-            }
-
-            public void Dispose()
-            {
-                Stop();
-                Environment.SetEnvironmentVariable("ACCOUNT_SERVER", null);
-                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", null);
-                try { Directory.Delete(folder, true); } catch (IOException) { }
-            }
-        }
-
         /// <summary>An activated account, its cloud backup activated, and (when device is given) a cloud save bound to that device.</summary>
         static Store Prepared(bool purchased, string device = null)
         {
@@ -181,7 +139,7 @@ namespace GameTests
                 Assert.False(Panel_SaveOrLoad.isOpenCloud);
                 Type(Activate + "inputEmail", Email);
                 Type(Activate + "InputPsw1", "abc123");
-                Type(Activate + "InputActiveCode", server.Code("activation code"));
+                Type(Activate + "InputActiveCode", server.Code("activation code", Email));
                 player.Click(Activate + "btnActiveUser");
                 Accept(player, "k2119");
 
@@ -192,7 +150,7 @@ namespace GameTests
                 Accept(player, "k2115");
                 Type(Reset + "InputPsw1", "xyz789");
                 Type(Reset + "InputPsw2", "xyz789");
-                Type(Reset + "InputPswCode", server.Code("password reset code"));
+                Type(Reset + "InputPswCode", server.Code("password reset code", Email));
                 player.Click(Reset + "btnResetPsw");
                 Accept(player, "k2118");
                 Until(player, () => Shown(Login + "btnLogin"), "log-in panel");

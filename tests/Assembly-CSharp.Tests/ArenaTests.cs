@@ -19,7 +19,6 @@ namespace GameTests
         /// <summary>A hero with a strong Pokemon who has opened the first copy-boss stage.</summary>
         static void Hero(GameData d)
         {
-            BattlePkm.Clear(); // static: an earlier test's battle Pokemon would stay
             d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(100));
             d.kaiqiSuoyinList.Add(0);
             d.isTheFirstEnterFuben = false;
@@ -28,7 +27,6 @@ namespace GameTests
         /// <summary>A hero whose Pokemon burn grass: three of level 100 with a fire skill.</summary>
         static void FireHero(GameData d)
         {
-            BattlePkm.Clear(); // static: an earlier test's battle Pokemon would stay
             for (int i = 0; i < 3; i++)
             {
                 PokemonData pd = PokemonMgr.Instance.GetPokemonDataInDB(10006).RandomPokemon(100);
@@ -95,10 +93,9 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                player.Play(FireHero);
+                player.Play(d => { FireHero(d); InTown(d, 128); });
                 GameData d = DataManager.I.currData;
-                MapManager.LoadCelestialMonsterChallangeUI("Wood");
-                player.Frames(10);
+                AtTile(player, 128);   // the town's tile 68
                 Assert.Equal("pkm_10073", Player.Label(Panels + "Panel_CelestialMonstersChallange/labName"));
                 player.Click(Panels + "Panel_CelestialMonstersChallange/btnChallange", 10);
                 Assert.Equal(BattleMode.GodMonster, MonoSingleton<BattleMgr>.Instance.mode);
@@ -113,19 +110,28 @@ namespace GameTests
             }
         }
 
-        /// <summary>What the map's chaos-battle event (MapManager.OpenPokemonChoasBattle, event 80) does.</summary>
-        static void OpenChaosBattle(Player player)
+        /// <summary>The hero in the town, just above the A-button tile at x, 76 (68 the celestial monster at 128,
+        /// 80 the chaos battle at 132), facing it.</summary>
+        static void InTown(GameData d, int x)
         {
-            GameUIControl.Instance.LoadUINP(GameUIType.Panel_PokemonChoasBattleStart, go =>
-                go.GetComponent<Panel_PokemonChoasBattleStart>().Show(true, false, false));
-            player.Frames(10);
+            d.areaType = GameAreaType.WO_T1; d.x = x; d.y = 77; d.direction = RoleDir.down;
+            HandleLoadScene.bLoadSave = true;
         }
+
+        /// <summary>The map's A button (Panel_Control) facing the tile.</summary>
+        static void AtTile(Player player, int x)
+        {
+            Assert.Equal(new[] { x, 77 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
+            player.Click(Panels + "Panel_Control/btnA", 10);
+        }
+
+        /// <summary>The chaos-battle event (MapManager.OpenPokemonChoasBattle, the town's tile 80).</summary>
+        static void OpenChaosBattle(Player player) { AtTile(player, 132); }
 
         const string Chaos = Panels + "Panel_PokemonChoasBattleStart/";
 
         static void ThreeStrong(GameData d)
         {
-            BattlePkm.Clear(); // static: an earlier test's battle Pokemon would stay
             for (int i = 0; i < 3; i++) d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(60));
         }
 
@@ -134,7 +140,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                player.Play(ThreeStrong);
+                player.Play(d => { ThreeStrong(d); InTown(d, 132); });
                 GameData d = DataManager.I.currData;
                 OpenChaosBattle(player);
                 player.Click(Chaos + "UI1/gotoChoasbattleBtn", 90);
@@ -199,7 +205,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                player.Play(d => { ThreeStrong(d); d.GetPokemon(2).lv = 59; });
+                player.Play(d => { ThreeStrong(d); d.GetPokemon(2).lv = 59; InTown(d, 132); });
                 GameData gd = DataManager.I.currData;
                 MonoSingleton<PokemonChoasBattleMgr>.Instance.victory = 2;
                 OpenChaosBattle(player);
@@ -228,27 +234,6 @@ namespace GameTests
             }
         }
 
-        /// <summary>The server stand-in's network time (the copy-boss tickets and the fight club read it).</summary>
-        sealed class TimeServer : IDisposable
-        {
-            readonly string folder = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
-            readonly GameServer.Server server;
-
-            public TimeServer()
-            {
-                Directory.CreateDirectory(Path.Combine(folder, "zips"));
-                server = new GameServer.Server(folder, 0, 0, 3, new StringWriter());
-                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:" + server.HttpPort);
-            }
-
-            public void Dispose()
-            {
-                server.Dispose();
-                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-                try { Directory.Delete(folder, true); } catch (IOException) { }
-            }
-        }
-
         /// <summary>Frames with a little real time between them, for the answer of the time server.</summary>
         static void Until(Player player, Func<bool> done, string what)
         {
@@ -269,20 +254,17 @@ namespace GameTests
         [Fact]
         public void B10_AFightClubRunBeatsTheDaysTrainersAndPaysTheTrophy()
         {
-            using (new TimeServer())
+            using (new TestServer())
             using (var player = new Player())
             {
                 player.Play(d =>
                 {
                     Hero(d);
-                    d.mapType = MapAreaType.TM_Fighting; d.areaType = GameAreaType.FT_T1_H3_L1;
-                    d.x = 160; d.y = 202; d.direction = RoleDir.up;
+                    d.mapType = MapAreaType.TM_Fighting; d.areaType = GameAreaType.FT_T1_H4_L1;   // the club's lobby
+                    d.x = 156; d.y = 185; d.direction = RoleDir.up;
                     HandleLoadScene.bLoadSave = true;
                 });
                 GameData gd = DataManager.I.currData;
-                TimeSpaceMgr.Instance.EnterFightClub2();
-                player.Frames(200);
-                Assert.Equal(GameAreaType.FT_T1_H4_L1, TransferManager.Instance.currGameArea);
                 OpenFightClub(player);
                 Assert.Equal("[b]1[/b]", Player.Label(Club + "root/lvBtn1/labNum"));
                 Assert.Equal("lock2", Engine.Find(Club + "root/lvBtn2/spIcon").GetComponent<UISprite>().spriteName);
@@ -313,6 +295,10 @@ namespace GameTests
                 Assert.True(gd.FightClub.fightSucces);
                 Assert.Equal(2, gd.FightClub.maxLayer);
                 Assert.Equal(10, gd.GetItemAmount(3169));
+                OpenFightClub(player);
+                Assert.Equal("[b]2[/b]", Player.Label(Club + "root/lvBtn2/labNum"));
+                player.Click(Club + "btnExchange", 30);
+                Assert.Equal("[b]10", Player.Label(Panels + "Panel_FC_Exchange/root/lab_Amount"));   // the coins buy the prizes
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -320,7 +306,7 @@ namespace GameTests
         [Fact]
         public void B9_TicketsComeBackOneEach600SecondsOfNetworkTimeUpToTen()
         {
-            using (new TimeServer())
+            using (new TestServer())
             using (var player = new Player())
             {
                 player.Play(d => { Hero(d); d.isPassToBattleInBossCopyList.Add(0); d.UpdateItemAmount(3168, 3); });
@@ -346,7 +332,7 @@ namespace GameTests
         [Fact]
         public void B10_ANewDayResetsTheEntries_OverThreeTheFeeIsAThousandEachUpTo5000_GivingUpARunCounts()
         {
-            using (new TimeServer())
+            using (new TestServer())
             using (var player = new Player())
             {
                 long today = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() * 10000;

@@ -28,7 +28,6 @@ namespace GameTests
         /// <summary>What the grass does when it rolls an encounter, then the frames the intro takes.</summary>
         static void StartWild(Player player, int aiId = WildAI)
         {
-            BattlePkm.Clear(); // the battle Pokemon list is static: a fresh process starts without an earlier test's
             BattleMgr battleMgr = MonoSingleton<BattleMgr>.Instance;
             battleMgr.AddPlayer(BattlePlayer.GenerateSelfPlayer());
             battleMgr.AddPlayer(BattlePlayer.GenerateAIPlayer(new List<int> { aiId }, false, false));
@@ -325,7 +324,6 @@ namespace GameTests
             using (var player = new Player())
             {
                 player.Play(d => { Starter()(d); d.atkItemCount = 1; d.atksatkUp = 10; });
-                BattlePkm.Clear();
                 BattleMgr mgr = MonoSingleton<BattleMgr>.Instance;
                 mgr.AddPlayer(BattlePlayer.GenerateSelfPlayer());
                 mgr.AddPlayer(BattlePlayer.GenerateAIPlayer(new List<int> { WildAI }, false, false));

@@ -315,27 +315,6 @@ namespace GameTests
             }
         }
 
-        /// <summary>The time server stand-in on a free port, the game's time host pointed at it.</summary>
-        sealed class TimeServer : IDisposable
-        {
-            readonly string folder = Path.Combine(Path.GetTempPath(), "game-time-" + Guid.NewGuid().ToString("N"));
-            readonly Server server;
-
-            public TimeServer()
-            {
-                Directory.CreateDirectory(folder);
-                server = new Server(folder, 0, 0, 3, TextWriter.Null);
-                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:" + server.HttpPort);
-            }
-
-            public void Dispose()
-            {
-                server.Dispose();
-                Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-                try { Directory.Delete(folder, true); } catch (IOException) { }
-            }
-        }
-
         /// <summary>Frames until the condition holds (a network-time request is answered).</summary>
         static void Until(Player player, Func<bool> done)
         {
@@ -344,14 +323,30 @@ namespace GameTests
             player.Frames(2);
         }
 
-        /// <summary>The hero in the fruit land (area 317), facing plot 1 (20, 30), as tile event 82 finds it.</summary>
-        static void FacePlot(Player player)
+        /// <summary>A saved game with the starter and these items, the hero in the town beside the fruit land's gate (111,60):
+        /// one step left through it he stands in the fruit land (area 317) facing plot 1 (20,30), where the A button finds it.</summary>
+        static void GoToPlot(Player player, params int[] idAmounts)
         {
-            TransferManager.Instance.SetArea(MapAreaType.TM_Wood, (GameAreaType)317);
-            PlayerControl.Instance.SetRolePoint(20, 29);
-            PlayerControl.Instance.SetDirection(RoleDir.up);
-            player.Frames(2);
+            player.Play(d =>
+            {
+                d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+                for (int i = 0; i < idAmounts.Length; i += 2) d.UpdateItemAmount(idAmounts[i], idAmounts[i + 1]);
+                d.areaType = GameAreaType.WO_T1; d.x = 112; d.y = 60; d.direction = RoleDir.left;
+                HandleLoadScene.bLoadSave = true;
+            });
+            const string Stick = Panels + "Panel_Control/btnMove";
+            player.Press(Stick, 540, 360, 0, false);
+            for (int i = 0; i < 60 && PlayerControl.Instance.tX == 112; i++) player.Frames(1);
+            Input.ReleaseTouches();
+            UICamera.Notify(Engine.Find(Stick), "OnPress", false);
+            player.Frames(60);
+            Assert.Equal(317, (int)TransferManager.Instance.currGameArea);
+            Assert.Equal(new[] { 20, 29 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
+            Assert.Equal(RoleDir.up, PlayerControl.Instance.roleDir);
         }
+
+        /// <summary>The A button on the map (Panel_Control), facing the plot: tile event 82.</summary>
+        static void PressA(Player player) { player.Click(Panels + "Panel_Control/btnA", 2); }
 
         /// <summary>The last update of the fruit land (and the auto-picking end it set) as if it was that many hours ago.</summary>
         static void HoursPass(int hours)
@@ -363,29 +358,27 @@ namespace GameTests
         [Fact]
         public void I6_APlotIsUnlockedPlantedFertilizedAndHarvestedAsTimePasses()
         {
-            using (var time = new TimeServer())
+            using (var time = new TestServer())
             using (var player = new Player())
             {
-                Play(player, 3132, 1, 3140, 1);
+                GoToPlot(player, 3132, 1, 3140, 1);
                 Data.ChangeGold(1500);
-                FacePlot(player);
                 FruitLandData land = Data.GetFruitLandData(1);
                 Assert.False(land.unlocked);
-                FruitLandMgr.TryClickFruitLand();
-                player.Frames(2);
+                PressA(player);
                 Assert.Equal(Localization.Format("k237", 1000), Player.Label(Box + "labBody"));
                 player.Click(Box + "btnAccept");
                 Until(player, () => Data.fruitLand_cd != null && Data.fruitLand_cd.Length > 0);
                 Assert.True(land.unlocked);
                 Assert.Equal(500, Data.GetGold());
 
-                FruitLandMgr.TryClickFruitLand();
+                PressA(player);
                 Until(player, () => Engine.Find(Panels + "Panel_UseItems") != null);
                 player.Click(Panels + "Panel_UseItems/btnItems0");
                 Until(player, () => land.state == FruitLandData.State.Planting);
                 Assert.Equal(0, Data.GetItemAmount(3132));
 
-                FruitLandMgr.TryClickFruitLand();
+                PressA(player);
                 Until(player, () => Engine.Find(Panels + "Panel_UseItems") != null);
                 player.Click(Panels + "Panel_UseItems/btnItems0");
                 Until(player, () => land.usedFertilizer);
@@ -393,12 +386,12 @@ namespace GameTests
 
                 // a 3 h seed, a quarter sooner with the ripener: not ready after an hour, ripe three hours on
                 HoursPass(1);
-                FruitLandMgr.TryClickFruitLand();
+                PressA(player);
                 Until(player, () => Engine.Find(Panels + "Panel_UseItems") != null);
                 Assert.Equal(FruitLandData.State.Planting, land.state);
                 GameUIControl.Instance.DeletePanel(GameUIType.Panel_UseItems);
                 HoursPass(2);
-                FruitLandMgr.TryClickFruitLand();
+                PressA(player);
                 Until(player, () => land.state == FruitLandData.State.Nothing);
                 Assert.Equal(2, Data.GetItemAmount(3850));
                 Assert.Empty(Debug.exceptions);
@@ -408,10 +401,10 @@ namespace GameTests
         [Fact]
         public void I6_AutoPickingGathersRipeFruitThatTheExchangeTradesForCoins()
         {
-            using (var time = new TimeServer())
+            using (var time = new TestServer())
             using (var player = new Player())
             {
-                Play(player, 3132, 1, 3850, 2);
+                GoToPlot(player, 3132, 1, 3850, 2);
                 Data.ChangeGold(5000);
                 Data.GetFruitLandData(1).unlocked = true;
                 UIDialogMenu.openFunctionUI(FunctionUIs.AutoPickUp);
@@ -425,8 +418,7 @@ namespace GameTests
                 Assert.Equal(0, Data.GetGold());
                 Assert.True(DateTimeHelper.GetWorldDate(Data.fruitLand_auto) > DateTime.Now.AddHours(23));
 
-                FacePlot(player);
-                FruitLandMgr.TryClickFruitLand();
+                PressA(player);
                 Until(player, () => Engine.Find(Panels + "Panel_UseItems") != null);
                 player.Click(Panels + "Panel_UseItems/btnItems0");
                 FruitLandData land = Data.GetFruitLandData(1);

@@ -68,8 +68,15 @@ namespace GameTests
 
         static void UntilHere(Player player, Func<bool> done, string what)
         {
-            for (int i = 0; i < 600 && !done(); i++) { player.Frames(1); System.Threading.Thread.Sleep(5); }
+            for (int i = 0; i < 600 && !done(); i++) { player.Frames(1); System.Threading.Thread.Sleep(20); }
             Assert.True(done(), what);
+        }
+
+        /// <summary>A click on a button of one row among rows of the same name.</summary>
+        static void Click(Player player, Component row, string button)
+        {
+            UICamera.Notify(row.transform.Find(button).gameObject, "OnClick", null);
+            player.Frames(5);
         }
 
         static void Accept(Player player)
@@ -107,57 +114,92 @@ namespace GameTests
             return other;
         }
 
-        [Fact]
-        public void TwoPlayersInARoomSeeEachOtherAndAGiftChangesHands()
+        /// <summary>This player makes a room; the other finds it by the UDP search and joins: both see two players.</summary>
+        static Other MeetInARoom(Player player)
         {
             Environment.SetEnvironmentVariable("UNITY_LAN_BROADCAST", "127.0.0.1");
+            ReadyForLan(player);
+            LoadSceneManager.Instance.LoadSceneByName("LanSys");
+            UntilHere(player, () => Engine.Find(Lan + "mainPage/btnMakeRoom") != null, "the LAN system");
+            player.Click(Lan + "mainPage/btnMakeRoom");
+            Accept(player);
+            UntilHere(player, () => Engine.Find(Lan + "room") != null, "the room");
+
+            Other other = StartOther(player);
+            other.Do("click Panel_Lan/root/mainPage/btnRoomList");
+            Until(player, other, "wait 10", s => s.Contains("tabRoomList/prefabRoomItem(Clone)"), "the room found");
+            Until(player, other, "click tabRoomList/prefabRoomItem(Clone)\nwait 10", s => s.Contains("Panel_Lan/root/room/"), "the other in the room");
+            Until(player, other, "wait 5", s => s.Split('\n').Count(l => l.Contains("labNick")) == 2 && RPCInRoom.Instance.GetPlayerNodeSize() == 2, "two players on both sides");
+            return other;
+        }
+
+        [Fact]
+        public void L1_TwoPlayersInARoomSeeEachOtherViewATeamAndAGiftChangesHands()
+        {
             using (var player = new Player())
+            using (Other other = MeetInARoom(player))
             {
-                ReadyForLan(player);
-                LoadSceneManager.Instance.LoadSceneByName("LanSys");
-                UntilHere(player, () => Engine.Find(Lan + "mainPage/btnMakeRoom") != null, "the LAN system");
-                player.Click(Lan + "mainPage/btnMakeRoom");
+                int mine = DataManager.I.currData.GetPokemonSize();
+
+                // view the other's team: a row a Pokemon of theirs
+                UIPlayerNode them = Engine.Find(Lan + "room").GetComponentsInChildren<UIPlayerNode>().Single(n => n.id != Network.player);
+                Click(player, them, "btnLookUp");
+                Until(player, other, "wait 5", _ => Engine.Find(Lan + "lookUp") != null && Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>().Length == mine, "their team");
+                player.Click(Lan + "lookUp/btnExitLookUp");
+
+                // gift the second Pokemon: the other accepts it, it leaves this party and joins theirs
+                them = Engine.Find(Lan + "room").GetComponentsInChildren<UIPlayerNode>().Single(n => n.id != Network.player);
+                PokemonData gift = DataManager.I.currData.GetPokemon(1);
+                Click(player, them, "btnGift");
+                UntilHere(player, () => Engine.Find(Lan + "lookUp") != null, "the gift's choice");
+                Click(player, Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>()[1], "btnGift");
                 Accept(player);
-                UntilHere(player, () => Engine.Find(Lan + "room") != null, "the room");
+                Until(player, other, "wait 5", s => s.Contains("labBody label=\"k5009\""), "the gift offered");
+                Until(player, other, "click pnl_confirmation/root/btnAccept\nwait 90", s => s.Contains("Panel_GetCeleMonsterData"), "the gift taken");
+                Until(player, other, "wait 5", _ => Engine.Find(Box + "labBody") != null && Player.Label(Box + "labBody") == "k8351", "the gift sent");
+                Assert.Equal(mine - 1, DataManager.I.currData.GetPokemonSize());
+                Assert.DoesNotContain(gift, DataManager.I.currData.GetPokemons());
+                player.Click(Box + "btnAccept");
+                Click(player, Engine.Find(Lan + "room").GetComponentsInChildren<UIPlayerNode>().Single(n => n.id != Network.player), "btnLookUp");
+                Until(player, other, "wait 5", _ => Engine.Find(Lan + "lookUp") != null && Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>().Length == mine + 1, "their team with the gift");
+                player.Click(Lan + "lookUp/btnExitLookUp");
 
-                using (Other other = StartOther(player))
-                {
-                    other.Do("click Panel_Lan/root/mainPage/btnRoomList");
-                    Until(player, other, "wait 10", s => s.Contains("tabRoomList/prefabRoomItem(Clone)"), "the room found");
-                    string room = Until(player, other, "click tabRoomList/prefabRoomItem(Clone)\nwait 10", s => s.Contains("Panel_Lan/root/room/"), "the other in the room");
-                    UntilHere(player, () => RPCInRoom.Instance.GetPlayerNodeSize() == 2, "two players here");
-                    Until(player, other, "wait 5", s => s.Split('\n').Count(l => l.Contains("labNick")) == 2, "two players there");
-                    int mine = DataManager.I.currData.GetPokemonSize();
+                // the other leaves the room, then the LAN system: back in Play; this room has one player again
+                Until(player, other, "click Panel_GetCeleMonsterData/root/btnAccept\nwait 10\nclick Panel_Lan/root/room/btnExitRoom\nwait 10\nclick Panel_Lan/root/mainPage/btnExitMainPage\nwait 100", s => s.Contains("hero:"), "the other back in Play");
+                Until(player, other, "wait 5", _ => RPCInRoom.Instance.GetPlayerNodeSize() == 1, "the other gone");
+                Assert.Empty(UnityEngine.Debug.exceptions);
+                Assert.DoesNotContain("Exception", other.errors.ToString());
+            }
+        }
 
-                    // view the other's team: a row a Pokemon of theirs
-                    UIPlayerNode them = Engine.Find(Lan + "room").GetComponentsInChildren<UIPlayerNode>().Single(n => n.id != Network.player);
-                    player.Click(Engine.PathOf(them.gameObject) + "/btnLookUp");
-                    UntilHere(player, () => Engine.Find(Lan + "lookUp") != null && Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>().Length == mine, "their team");
-                    player.Click(Lan + "lookUp/btnExitLookUp");
+        /// <summary>True when a shown "hp/max" is below its max.</summary>
+        static bool Hurt(string shown)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(shown, @"hpValue label=""(\d+)/(\d+)""").Cast<System.Text.RegularExpressions.Match>()
+                .Any(m => int.Parse(m.Groups[1].Value) < int.Parse(m.Groups[2].Value));
+        }
 
-                    // gift the second Pokemon: the other accepts it, it leaves this party and joins theirs
-                    them = Engine.Find(Lan + "room").GetComponentsInChildren<UIPlayerNode>().Single(n => n.id != Network.player);
-                    PokemonData gift = DataManager.I.currData.GetPokemon(1);
-                    player.Click(Engine.PathOf(them.gameObject) + "/btnGift");
-                    UntilHere(player, () => Engine.Find(Lan + "lookUp") != null, "the gift's choice; mine " + MonoSingleton<AchievementTool>.Instance.GetAchiDataByID(5014).isGet + " theirs " + RPCInRoom.Instance.GetPlayerNode(them.id).get5014 + " box: " + (Engine.Find(Box + "labBody") != null ? Player.Label(Box + "labBody") : ""));
-                    player.Click(Engine.PathOf(Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>()[1].gameObject) + "/btnGift");
-                    Accept(player);
-                    Until(player, other, "wait 5", s => s.Contains("labBody label=\"k5009\""), "the gift offered");
-                    Until(player, other, "click pnl_confirmation/root/btnAccept\nwait 90", s => s.Contains("Panel_GetCeleMonsterData"), "the gift taken");
-                    UntilHere(player, () => Engine.Find(Box + "labBody") != null && Player.Label(Box + "labBody") == "k8351", "the gift sent");
-                    Assert.Equal(mine - 1, DataManager.I.currData.GetPokemonSize());
-                    Assert.DoesNotContain(gift, DataManager.I.currData.GetPokemons());
-                    player.Click(Box + "btnAccept");
-                    player.Click(Lan + "room/svPlayerList/tabPlayerList/" + them.name + "/btnLookUp");
-                    UntilHere(player, () => Engine.Find(Lan + "lookUp") != null && Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>().Length == mine + 1, "their team with the gift");
-                    player.Click(Lan + "lookUp/btnExitLookUp");
+        static string HpLabels()
+        {
+            return string.Concat(UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == "hpValue" && l.gameObject.activeInHierarchy).Select(l => "hpValue label=\"" + l.text + "\"\n"));
+        }
 
-                    // the other leaves the room, then the LAN system: back in Play; this room has one player again
-                    string back = Until(player, other, "click Panel_Lan/root/room/btnExitRoom\nwait 10\nclick Panel_Lan/root/mainPage/btnExitMainPage\nwait 100", s => s.Contains("hero:"), "the other back in Play");
-                    UntilHere(player, () => RPCInRoom.Instance.GetPlayerNodeSize() == 1, "the other gone");
-                    Assert.Empty(UnityEngine.Debug.exceptions);
-                    Assert.DoesNotContain("Exception", other.errors.ToString());
-                }
+        [Fact]
+        public void L2_ALanBattleTurnResolvesOnBothSides()
+        {
+            using (var player = new Player())
+            using (Other other = MeetInARoom(player))
+            {
+                Until(player, other, "click Panel_Lan/root/room/btnReady\nwait 5", s => s.Contains("labTips"), "the other ready");
+                player.Click(Lan + "room/btnStartBattle");
+                const string Fight = "FightScenes(Clone)/Panel_Fighting/";
+                Until(player, other, "wait 10", s => s.Contains(Fight + "selectPanel/skillPanel/0") && Engine.Find(Fight + "selectPanel/skillPanel/0") != null, "the battle on both sides");
+
+                // each side uses its first skill: the turn hurts a Pokemon, as both sides' HP bars show
+                player.Click(Fight + "selectPanel/skillPanel/0");
+                Until(player, other, "click " + Fight + "selectPanel/skillPanel/0\nwait 10", s => s.Contains("hpValue") && Hurt(s) && Hurt(HpLabels()), "the turn on both sides");
+                Assert.Empty(UnityEngine.Debug.exceptions);
+                Assert.DoesNotContain("Exception", other.errors.ToString());
             }
         }
     }

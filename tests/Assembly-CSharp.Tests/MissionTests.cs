@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -81,8 +82,6 @@ namespace GameTests
                 player.Click(Fight + "selectPanel/selNodes2");
                 player.Click(Fight + "selectPanel/skillPanel/0", 400);
             }
-            Console.WriteLine("DBG battle lose=" + (Engine.Find(Fight + "losePanel") != null) + " battling=" + battleMgr.battling + " sel=" + (Engine.Find(Fight + "selectPanel") != null) + " fight=" + (Engine.Find("Panel_Fighting") != null));
-            foreach (var e in Debug.exceptions) Console.WriteLine("DBG ex " + e);
             player.Click(Fight + "winPanel/btnWin", 200);
             for (int i = 0; i < 5 && Engine.Find("Panel_LevelUp/btnConfirm") != null; i++) player.Click("Panel_LevelUp/btnConfirm", 100);
             Assert.False(battleMgr.battling);
@@ -95,9 +94,6 @@ namespace GameTests
             {
                 PlayAt(player, GameAreaType.WO_T1, 150, 49, RoleDir.up);
                 GameData gd = DataManager.I.currData;
-                NPCBase q = RoleManager.Instance.GetNPCByNameKey("k10032");
-                Console.WriteLine("DBG q " + (q == null ? "null" : q.tX + "," + q.tY + " " + q.gameObject.activeSelf) + " hero " + PlayerControl.Instance.tX + "," + PlayerControl.Instance.tY);
-                foreach (var e in Debug.exceptions) Console.WriteLine("DBG ex " + e);
                 PressA(player);
                 Assert.Equal("k10032:", Player.Label(Dialog + "leftRoot/labLeftName"));
                 Task(player, 3101);
@@ -125,8 +121,6 @@ namespace GameTests
                 Assert.Equal((int)MissionState.Awarded, M(3101).state);
                 Assert.Equal(gold + 100, gd.GetGold());
                 PressA(player);
-                Console.WriteLine("DBG after " + (Engine.Find(Panels + "pnl_dialog/root") != null) + " " + (Engine.Find(Dialog + "leftRoot/labLeftDialog") != null ? Player.Label(Dialog + "leftRoot/labLeftDialog") : "-"));
-                foreach (var e in Debug.exceptions) Console.WriteLine("DBG ex " + e);
                 Task(player, 3102);
                 Assert.Equal((int)MissionState.Awarded, M(3102).state);
                 Assert.Equal(exp + 50, (int)gd.exp2);
@@ -145,16 +139,11 @@ namespace GameTests
                 Play(player);
                 GameData gd = DataManager.I.currData;
                 Assert.True(MapManager.Instance.CheckTaskEventData(125), "the start's story tile runs M_1_1");
-                PlayerControl hero = PlayerControl.Instance;
-                NPCBase sister0 = RoleManager.Instance.GetNPCByNameKey("k10001");
-                Console.WriteLine("DBG hero " + hero.tX + "," + hero.tY + " sister " + sister0.tX + "," + sister0.tY);
-                for (int f = 0; f < 20; f++) { player.Frames(10); Console.WriteLine("DBG sister " + sister0.tX + "," + sister0.tY); }
+                player.Frames(200);
                 NPCBase sister = RoleManager.Instance.GetNPCByNameKey("k10001");
                 Assert.Equal(new[] { 139, 33 }, new[] { sister.tX, sister.tY });
                 Assert.Contains("dlg_40501_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
                 Next(player);
-                Console.WriteLine("DBG dialog " + (Engine.Find(Dialog) != null));
-                foreach (var e in Debug.exceptions) Console.WriteLine("DBG ex " + e);
                 player.Frames(200);
                 Assert.Equal(new[] { 137, 31 }, new[] { sister.tX, sister.tY });
                 Assert.Equal((int)MissionState.Finished, M(2001).state);
@@ -165,6 +154,195 @@ namespace GameTests
                 Assert.Equal(100, gd.GetGold());
                 Assert.NotNull(Engine.Find(Panels + "Panel_Control"));
                 Assert.False(MapManager.Instance.CheckTaskEventData(125), "done, the tile is quiet");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>The network-time stamp ("0=" + ms since 1970, as the time server answers) of that local time.</summary>
+        static string Stamp(DateTime local)
+        {
+            return ((local - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1))).Ticks / 10000).ToString();
+        }
+
+        /// <summary>The hero enters the Nami cave from outside: the area hooks run (AreaEventMgr, as a transfer runs them).</summary>
+        static void EnterCave(Player player)
+        {
+            bool done = false;
+            AreaEventMgr.OnChange(GameAreaType.WO_T1, GameAreaType.NM_F1_A1, () => done = true);
+            for (int i = 0; i < 600 && !done; i++) { player.Frames(1); System.Threading.Thread.Sleep(2); }
+            Assert.True(done, "the cave's check ended");
+        }
+
+        [Fact]
+        public void Q4_TheNamiCaveTrainersFightAgainAfterEachEightAndEighteenOClockOfTheServersTime()
+        {
+            using (var server = new TestServer())
+            using (var player = new Player())
+            {
+                Play(player);
+                GameData gd = DataManager.I.currData;
+                gd.event_k10098 = true;
+                NPCLoadData trainer = gd.GetNPCLoadData("k12080", GameAreaType.NM_F1_A1);
+                NPCLoadData block = gd.GetNPCLoadData("k10099", GameAreaType.NM_F1_A1);
+                DateTime now = DateTime.Now;
+                DateTime last = now.Hour >= 18 ? now.Date.AddHours(18) : now.Hour >= 8 ? now.Date.AddHours(8) : now.Date.AddHours(-6);
+
+                // beaten before the last 8:00 or 18:00: ready again, the refresh time kept
+                trainer.battleState = NPCBattleState.DoNotBattle;
+                block.ignoreBlock = true;
+                gd.nami_cd = Stamp(last.AddMinutes(-1));
+                EnterCave(player);
+                Assert.Equal(NPCBattleState.BattleAndGetAwards, trainer.battleState);
+                Assert.False(block.ignoreBlock);
+                Assert.InRange((DateTimeHelper.GetWorldDate(gd.nami_cd) - now).TotalSeconds, -5, 60);
+
+                // beaten since: stays beaten until the next one
+                trainer.battleState = NPCBattleState.DoNotBattle;
+                EnterCave(player);
+                Assert.Equal(NPCBattleState.DoNotBattle, trainer.battleState);
+
+                // no network time: nothing changes, the hero is told
+                server.Stop();
+                gd.nami_cd = Stamp(last.AddMinutes(-1));
+                EnterCave(player);
+                Assert.Equal(NPCBattleState.DoNotBattle, trainer.battleState);
+                Assert.Equal("k6162", Player.Label(Box + "labBody"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>A wild battle caught with a diamond ball (item 3004), as the battle screen's catch button does.</summary>
+        static void CatchWild(Player player)
+        {
+            BattlePkm.Clear();
+            BattleMgr battleMgr = MonoSingleton<BattleMgr>.Instance;
+            battleMgr.AddPlayer(BattlePlayer.GenerateSelfPlayer());
+            battleMgr.AddPlayer(BattlePlayer.GenerateAIPlayer(new List<int> { 1001 }, false, false));
+            battleMgr.StartBattle(BattleMode.FieldMonster, FightSceneType.Default);
+            player.Frames(300);
+            player.Click(Fight + "selectPanel/selNodes0");
+            player.Click(Fight + "selectPanel/catchPanel/0", 600);
+            for (int i = 0; i < 100 && battleMgr.battling; i++)
+            {
+                foreach (string ok in new[] { Fight + "winPanel/btnWin", "Panel_GetCeleMonsterData/root/btnAccept" })
+                    if (Engine.Find(ok) != null) player.Click(ok, 30);
+                player.Frames(10);
+            }
+            player.Frames(30);
+        }
+
+        [Fact]
+        public void Q5_TheShopTutorialShowsAfterTheFirstCaptureOnlyEvenAfterASaveAndLoad()
+        {
+            const string Tutorial = Panels + "Panel_tutorial_Learner/root/";
+            using (var player = new Player())
+            {
+                Play(player, d => { Starter(d); d.UpdateItemAmount(3004, 2); });
+                CatchWild(player);
+                Assert.Equal("k8361", Player.Label(Tutorial + "sp_tipsBG/labTips"));
+                player.Click(Tutorial + "ClickPanel", 60);
+                Assert.Equal("k8362", Player.Label(Tutorial + "sp_tipsBG/labTips"));
+                player.Click(Tutorial + "ClickPanel", 60);
+                Assert.Equal("k8363", Player.Label(Tutorial + "sp_tipsBG/labTips"));
+                player.Click(Tutorial + "ClickPanel", 60);
+                player.Frames(30);
+                if (Engine.Find(Tutorial + "ClickPanel") != null) player.Click(Tutorial + "ClickPanel", 30);
+                Assert.Null(Engine.Find(Panels + "Panel_tutorial_Learner"));
+                Assert.True(DataManager.I.currData.IsFirstPlayTutorial_Learner);
+
+                DataManager.I.SaveData("learner");
+                DataManager.I.Init();
+                DataManager.I.LoadData(0);
+                Assert.True(DataManager.I.currData.IsFirstPlayTutorial_Learner);
+                CatchWild(player);
+                Assert.Equal(3, DataManager.I.currData.GetPokemons().Count);
+                Assert.Null(Engine.Find(Panels + "Panel_tutorial_Learner"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>Walks the hero to that tile facing that way (the quest NPC moves between talks).</summary>
+        static void StandAt(int x, int y, RoleDir dir)
+        {
+            PlayerControl.Instance.SetRolePoint(x, y);
+            PlayerControl.Instance.SetDirection(dir);
+        }
+
+        [Fact]
+        public void Q2_S_5_KardsanIsAcceptedFoughtInAStoryBattleAndHandedIn()
+        {
+            using (var player = new Player())
+            {
+                // as M_17_2 opens the side quest: kardsan waits in the field with its first step
+                PlayAt(player, GameAreaType.WO_F1_A1, 182, 69, RoleDir.up, d =>
+                {
+                    NPCLoadData k = d.GetTaskNPCLoadData("k10033") ?? new NPCLoadData { key = "k10033", mapType = MapAreaType.TM_Wood, areaType = GameAreaType.WO_F1_A1, x = 182, y = 70 };
+                    k.loadState = LoadState.LoadAndActive;
+                    k.battleState = NPCBattleState.BattleAndSendMissionParam;
+                    k.missionId = 3013;
+                    d.SetTaskNPCLoadData(k);
+                    d.missions.Add(new MissionData { hashId = 3013, state = 1 });
+                });
+                GameData gd = DataManager.I.currData;
+                NPCBase kardsan = RoleManager.Instance.GetNPCByNameKey("k10033");
+                PressA(player);
+                Assert.Contains("dlg_40521_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Next(player);
+                player.Frames(200);
+                Assert.Equal(new[] { 188, 76 }, new[] { kardsan.tX, kardsan.tY });
+                Assert.Equal((int)MissionState.Finished, M(3013).state);
+                Assert.Equal(3014, gd.GetTaskNPCLoadData("k10033").missionId);
+
+                StandAt(188, 75, RoleDir.up);
+                PressA(player);
+                Next(player);
+                player.Frames(300);
+                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
+                for (int turn = 0; turn < 60 && Engine.Find(Fight + "winPanel") == null; turn++)
+                {
+                    if (Engine.Find(Fight + "selectPanel/selNodes2") == null) { player.Frames(30); continue; }
+                    player.Click(Fight + "selectPanel/selNodes2");
+                    player.Click(Fight + "selectPanel/skillPanel/0", 400);
+                }
+                player.Click(Fight + "winPanel/btnWin", 300);
+                Assert.Equal((int)MissionState.Finished, M(3014).state);
+                Assert.Equal(new[] { 182, 70 }, new[] { kardsan.tX, kardsan.tY });
+                Assert.Equal(3015, gd.GetTaskNPCLoadData("k10033").missionId);
+
+                int gold = gd.GetGold();
+                StandAt(182, 69, RoleDir.up);
+                PressA(player);
+                Next(player);
+                player.Frames(300);
+                Assert.Equal((int)MissionState.Awarded, M(3015).state);
+                Assert.Equal(gold + 200, gd.GetGold());
+                Assert.False(kardsan.gameObject.activeSelf);
+                Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10033").loadState);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void MissionProgressIsSavedAndLoadedAndACachedStateIsAppliedOnLoad()
+        {
+            using (var player = new Player())
+            {
+                Play(player);
+                M(3101).SetState(MissionState.UnFinished);
+                M(3101).AddStep();
+                DataManager.I.SaveData("missions");
+                M(3101).SetState(MissionState.Awarded);
+                MonoSingleton<MissionManager>.Instance.AddCacheState(new IdPairState { id = 3013, toState = MissionState.UnLocked });
+
+                DataManager.I.Init();
+                DataManager.I.LoadData(0);
+                Assert.Equal((int)MissionState.UnFinished, M(3101).state);
+                Assert.Equal(1, M(3101).step);
+                Assert.Equal((int)MissionState.UnLocked, M(2001).state);
+                Assert.Equal((int)MissionState.UnLocked, M(3013).state);
+                Assert.Equal(0, M(3014).state);
                 Assert.Empty(Debug.exceptions);
             }
         }

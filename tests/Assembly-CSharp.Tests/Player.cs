@@ -105,6 +105,7 @@ namespace GameTests
         {
             SceneManager.sceneBuilder = null;
             Engine.Reset();
+            BattlePkm.Clear(); // the game's list of battle Pokemon is static: a test may leave its battle unfinished
             try { Directory.Delete(root, true); } catch (IOException) { }
         }
     }

@@ -117,23 +117,16 @@ namespace GameTests
 
                 // the time-limited goods: by the network time (the server stand-in's, this machine's clock) their end,
                 // 2018-10-11, has passed, so the mall says so and their buy button is disabled
-                string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
-                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "zips"));
-                using (var server = new GameServer.Server(folder, 0, 0, 3, new System.IO.StringWriter()))
+                using (new TestServer())
                 {
-                    Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "www.hko.gov.hk=127.0.0.1:" + server.HttpPort);
-                    try
-                    {
-                        player.Click(Menu + "btnShow", 30);
-                        player.Click(Menu + "verList0", 60);
-                        player.Click(Mall + "btn_CheapGoods");
-                        player.Click(Mall + "btn_Selected4", 30);
-                        UIMallItem offer = Row(Mall + "item_table").GetComponent<UIMallItem>();
-                        Assert.Equal("[b]k900042[/b]", Player.Label(Mall + "timeLbel"));
-                        Assert.Equal("226", offer.btn_buy.GetComponent<UISprite>().spriteName);
-                        Assert.False(offer.btn_buy.GetComponent<Collider>().enabled);
-                    }
-                    finally { Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null); }
+                    player.Click(Menu + "btnShow", 30);
+                    player.Click(Menu + "verList0", 60);
+                    player.Click(Mall + "btn_CheapGoods");
+                    player.Click(Mall + "btn_Selected4", 30);
+                    UIMallItem offer = Row(Mall + "item_table").GetComponent<UIMallItem>();
+                    Assert.Equal("[b]k900042[/b]", Player.Label(Mall + "timeLbel"));
+                    Assert.Equal("226", offer.btn_buy.GetComponent<UISprite>().spriteName);
+                    Assert.False(offer.btn_buy.GetComponent<Collider>().enabled);
                 }
                 Assert.Empty(Debug.exceptions);
             }

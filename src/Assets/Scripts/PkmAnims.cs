@@ -1,8 +1,8 @@
-/// <summary> 联机战斗中精灵正在播放的动画 </summary>
+/// <summary> 联机战斗中精灵正在播放的动画; None and Idle are one state, no animation (LBattleMgr waits for None, LBattlePkm ends each animation on Idle) </summary>
 public enum PkmAnims
 {
     None,
-    Idle,
+    Idle = None,
     Enter,
     Exit,
     Dead,

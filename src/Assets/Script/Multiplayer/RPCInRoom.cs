@@ -471,7 +471,6 @@ public class RPCInRoom : MonoSingleton<RPCInRoom> {
             GetComponent<NetworkView>().RPC("ReceiveGiftFailed", other, 4);
             return;
         }
-        Debug.LogWarning("LANDEBUG " + RoomMgr.state + " " + UISingleton<UIConfirmationBox>.Instance.root.activeSelf + " " + Engine.PathOf(UISingleton<UIConfirmationBox>.Instance.root));
         if (RoomMgr.state == 3 || RoomMgr.state == 2 || UISingleton<UIConfirmationBox>.Instance.root.activeSelf) {
             GetComponent<NetworkView>().RPC("ReceiveGiftFailed", other, 0);
             return;

@@ -395,7 +395,7 @@ public class LBattleAction {
 								killAmt += dmgInfo.dmgAmount;
 
 								if (!killed && killAmt >= targetHealth) {
-									kills[i] = i + 1;
+									kills[i] = j + 1;
 									killed = true;
 								}
 							}

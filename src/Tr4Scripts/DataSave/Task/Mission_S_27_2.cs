@@ -21,7 +21,7 @@ public class Mission_S_27_2 : Mission {
 
         if (state >= 3)
         {
-            UIConfirmationBox.Instance.Show(Localization.Get("k130006"), Step1);
+            UIConfirmationBox.Instance.Show(Localization.Get("k130007"), Step1);
         }
     }
 

@@ -172,23 +172,23 @@ public class LBattleMgr : MonoSingleton<LBattleMgr>
 	private int ClickRecoverBtn(int itemId)
 	{
 		// 检查被点击道具是否是血量道具
-		if (itemId == 3609 && Item.CheckItemType(itemId, ItemMgr.AddHpItem) && !this.pkmList[Panel_Fighting.PkmIndex].deaded)
+		if (itemId == 3609 && Item.CheckItemType(itemId, ItemMgr.AddHpItem) && !this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).deaded)
 		{
-			BattleMsg.Log(string.Format(Localization.Get("k900089"), pkmList[Panel_Fighting.PkmIndex].pkmName));
+			BattleMsg.Log(string.Format(Localization.Get("k900089"), this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).pkmName));
 			return -1;
 
 		}
-		if (itemId != 3609 && Item.CheckItemType(itemId, ItemMgr.AddHpItem) && this.pkmList[Panel_Fighting.PkmIndex].deaded)
+		if (itemId != 3609 && Item.CheckItemType(itemId, ItemMgr.AddHpItem) && this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).deaded)
 		{
-			BattleMsg.Log(string.Format(Localization.Get("k900088"), pkmList[Panel_Fighting.PkmIndex].pkmName));	
+			BattleMsg.Log(string.Format(Localization.Get("k900088"), this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).pkmName));	
 			return -1;
 		}
-		if (Item.CheckItemType(itemId, ItemMgr.AddHpItem) && this.pkmList[Panel_Fighting.PkmIndex].health == this.pkmList[Panel_Fighting.PkmIndex].maxHealth)
+		if (Item.CheckItemType(itemId, ItemMgr.AddHpItem) && this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).health == this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).maxHealth)
 		{
 			BattleMsg.Log(Localization.Get("k5166"));	
 			return -1;
 		}
-		if (Item.CheckItemType(itemId, ItemMgr.AddPPItem) && pkmList[Panel_Fighting.PkmIndex].CheckAllPPIsFull())
+		if (Item.CheckItemType(itemId, ItemMgr.AddPPItem) && this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).CheckAllPPIsFull())
 		{
 			BattleMsg.Log(Localization.Get("k5167"));	
 			return -1;
@@ -207,7 +207,7 @@ public class LBattleMgr : MonoSingleton<LBattleMgr>
 			}
 			case AbnormalState.All:
 			{
-				if (pkmList[Panel_Fighting.PkmIndex].abnormal == AbnormalState.None)
+				if (this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).abnormal == AbnormalState.None)
 				{
 					BattleMsg.Log(string.Format(Localization.Get("k5121")));	
 						
@@ -217,7 +217,7 @@ public class LBattleMgr : MonoSingleton<LBattleMgr>
 			}
 			default:
 			{
-				if (pkmList[Panel_Fighting.PkmIndex].abnormal != state)
+				if (this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).abnormal != state)
 				{
 					BattleMsg.Log(string.Format(Localization.Get("k5122")));	
 					return -1;
@@ -232,7 +232,7 @@ public class LBattleMgr : MonoSingleton<LBattleMgr>
 				new LBattleAction() {
 					mainAction = MainAction.Item,
 					itemId = itemId,
-					actioner = this.pkmList[Panel_Fighting.PkmIndex].GetLeftPairTarget()
+					actioner = this.GetPkmInBag(Network.player, Panel_Fighting.PkmIndex).GetLeftPairTarget()
 				}
 			);
 			this.startActionEnd = null;

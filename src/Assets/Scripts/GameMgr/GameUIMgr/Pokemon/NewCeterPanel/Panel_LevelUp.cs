@@ -19,19 +19,25 @@ public class Panel_LevelUp : MonoBehaviour
 
 	public GameObject btnConfirm;
 
-	public void ShowPanel(PokemonData old, PokemonData now, int oldLv, int exp, Action onEnd)
+	// The name of now, the level and stats of old (at level oldLv) against those of newer, and the exp given.
+	private void Fill(PokemonData now, PokemonData old, PokemonData newer, int oldLv, int exp)
 	{
 		labName.text = now.GetDatabase().GetName();
 		labOldLv.text = oldLv.ToString();
-		labNewLv.text = now.lv.ToString();
+		labNewLv.text = newer.lv.ToString();
 		labExp.text = exp.ToString();
 		PokemonAbility oldAbility = old.GetAbility();
-		PokemonAbility newAbility = now.GetAbility();
+		PokemonAbility newAbility = newer.GetAbility();
 		for (int i = 0; i < labOldAbilities.Count; i++)
 		{
 			labOldAbilities[i].text = oldAbility.GetAbilityParam(i).ToString();
 			labNewAbilities[i].text = newAbility.GetAbilityParam(i).ToString();
 		}
+	}
+
+	public void ShowPanel(PokemonData old, PokemonData now, int oldLv, int exp, Action onEnd)
+	{
+		Fill(now, old, now, oldLv, exp);
 		UIEventListener.Get(btnConfirm).onClick = (go) =>
 		{
 			ResourceMgr<AudioClip, AudioManager>.Instance.ClickPlay(SoundType.Click);
@@ -47,17 +53,7 @@ public class Panel_LevelUp : MonoBehaviour
 	// confirm button runs a, then b, which shows the next step on this same panel (so it is not closed here).
 	public void NewShowPanel(PokemonData old, PokemonData now, PokemonData mid, int lv, int exp, Action a, Action b)
 	{
-		labName.text = now.GetDatabase().GetName();
-		labOldLv.text = lv.ToString();
-		labNewLv.text = mid.lv.ToString();
-		labExp.text = exp.ToString();
-		PokemonAbility oldAbility = old.GetAbility();
-		PokemonAbility midAbility = mid.GetAbility();
-		for (int i = 0; i < labOldAbilities.Count; i++)
-		{
-			labOldAbilities[i].text = oldAbility.GetAbilityParam(i).ToString();
-			labNewAbilities[i].text = midAbility.GetAbilityParam(i).ToString();
-		}
+		Fill(now, old, mid, lv, exp);
 		UIEventListener.Get(btnConfirm).onClick = (go) =>
 		{
 			ResourceMgr<AudioClip, AudioManager>.Instance.ClickPlay(SoundType.Click);

@@ -41,7 +41,7 @@ public class Mission_S_24_1 : Mission {
         SetState(2);
         UIDialogMenu.Instance.PlayTaskTips(true);
         already_count = GetPokeMonCount();
-        if (already_count >= 3)
+        if (already_count >= count)
         {
             Heidi.AddTaskSign(TaskSignType.ContinueS);
         }
