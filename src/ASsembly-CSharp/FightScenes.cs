@@ -54,14 +54,17 @@ public class FightScenes : MonoBehaviour
         ctrl.transform.parent = root;
         ctrl.transform.localPosition = new Vector3(slotSpace * (sceneIndex - (size - 1) * 0.5f), 0, 0);
         List<FightElvesControl> list = left ? ourFightElves : enemyFightElves;
-        list.Insert(Mathf.Min(sceneIndex, list.Count), ctrl);
+        int at = Mathf.Min(sceneIndex, list.Count);
+        if (at < list.Count && !list[at].gameObject.activeSelf) list[at] = ctrl; // a place left by a Pokemon gone off the field (LAN battles keep no cache)
+        else list.Insert(at, ctrl);
         ctrl.Use(tex, data, left, onShown);
         return ctrl;
     }
 
     public FightElvesControl GetElvesControl(int sceneIndex, bool left)
     {
-        return (left ? ourFightElves : enemyFightElves)[sceneIndex];
+        List<FightElvesControl> list = left ? ourFightElves : enemyFightElves;
+        return sceneIndex >= 0 && sceneIndex < list.Count ? list[sceneIndex] : null; // LBattlePkm asks with a bag index and checks for null
     }
 
     public void CatchElves(FightElvesControl ctrl, bool success, Action fl)

@@ -322,6 +322,76 @@ namespace GameTests
             }
         }
 
+        /// <summary>Clicks the dialogs on and waits until the story under way starts a battle.</summary>
+        static void TalkUntilBattle(Player player)
+        {
+            for (int i = 0; i < 30 && !MonoSingleton<BattleMgr>.Instance.battling; i++) { Next(player); player.Frames(60); }
+            Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
+        }
+
+        [Fact]
+        public void Q6_M_1_2_To_M_2_2_TheRivalLeadsToTheAssistantAndTheFirstBattleIsTheTutorial()
+        {
+            using (var player = new Player())
+            {
+                // as M_1_1 leaves it: the rival waits in the town, M_1_2 open
+                PlayAt(player, GameAreaType.WO_T1, 27, 24, RoleDir.left, d =>
+                {
+                    NPCLoadData k = d.GetTaskNPCLoadData("k10004") ?? new NPCLoadData { key = "k10004", mapType = MapAreaType.TM_Wood, areaType = GameAreaType.WO_T1, x = 24, y = 24 };
+                    k.loadState = LoadState.LoadAndActive;
+                    d.SetTaskNPCLoadData(k);
+                });
+                M(2001).SetState(MissionState.Awarded);
+                M(2002).SetState(MissionState.UnLocked);
+                GameData gd = DataManager.I.currData;
+                NPCBase rival = RoleManager.Instance.GetNPCByNameKey("k10004");
+                Assert.True(MapManager.Instance.CheckTaskEventData(126), "M_1_2's story tile");
+                player.Frames(200);
+                Assert.Contains("dlg_40502_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Next(player);
+                player.Frames(200);
+                Assert.Equal(1, M(2002).step);
+
+                StandAt(25, 22, RoleDir.up);
+                Assert.True(MapManager.Instance.CheckTaskEventData(126));
+                player.Frames(200);
+                Assert.Contains("dlg_40503_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Next(player);
+                player.Frames(200);
+                Assert.Equal(2, M(2002).step);
+                Assert.False(rival.gameObject.activeSelf);
+                Assert.Equal(GameAreaType.WO_F1_A1, gd.GetTaskNPCLoadData("k10003").areaType);
+
+                bool there = false;
+                MapManager.Instance.FastTravel(new FastTravelPoint { mapArea = MapAreaType.TM_Wood, gameArea = GameAreaType.WO_F1_A1, roleDir = RoleDir.up, x = 180, y = 58 }, () => there = true);
+                for (int i = 0; i < 600 && !there; i++) player.Frames(1);
+                player.Frames(60);
+                Assert.True(MapManager.Instance.CheckTaskEventData(126), "M_1_2's last step in the field");
+                player.Frames(300);
+                Assert.Contains("dlg_40504_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                // the assistant hands on to M_2_1 and M_2_2 at once; M_2_2 fights the rival as the battle tutorial
+                TalkUntilBattle(player);
+                Assert.Equal((int)MissionState.Finished, M(2002).state);
+                Assert.Equal((int)MissionState.Finished, M(2003).state);
+                Assert.Equal(1, M(2004).step);
+                Assert.NotNull(Engine.Find(Panels + "pnl_battle_tutorial"));
+                for (int turn = 0; turn < 60 && Engine.Find(Fight + "winPanel") == null; turn++)
+                {
+                    if (Engine.Find(Fight + "selectPanel/selNodes2") == null) { player.Frames(30); continue; }
+                    player.Click(Fight + "selectPanel/selNodes2");
+                    player.Click(Fight + "selectPanel/skillPanel/0", 400);
+                }
+                player.Click(Fight + "winPanel/btnWin", 300);
+                Assert.Null(Engine.Find(Panels + "pnl_battle_tutorial"));
+                Assert.Contains("dlg_40508_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Next(player);
+                player.Frames(400);
+                Assert.Equal((int)MissionState.Finished, M(2004).state);
+                Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10004").loadState);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
         // ---- the rules the jobs rest on ----
 
         [Fact]

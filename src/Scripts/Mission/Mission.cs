@@ -63,6 +63,7 @@ public class Mission
         else if (s == (int)MissionState.Finished)
         {
             MonoSingleton<MissionManager>.Instance.SetStates(whenFinished);
+            if (storying == this) storying = null;
             if (mainType == MainType.Main)
             {
                 ApplyAwards();

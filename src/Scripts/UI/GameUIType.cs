@@ -14,5 +14,5 @@ public enum GameUIType
     Panel_tutorial_Save, Panel_tutorial_Tiaohe, panel_Mall, pnl_AddHP_tutorial, pnl_ability, pnl_activities,
     pnl_allotexp_tutorial, pnl_auto_pickup, pnl_autohppp, pnl_bubbing_dialog, pnl_confirmation, pnl_dialog, pnl_elves,
     pnl_fightClub, pnl_fruit_exchange, pnl_help, pnl_mission, pnl_opreation_tutorial, pnl_skill, pnl_store, pnl_timespace,
-    pnl_timespace_layer, pnl_update_notice, pnl_vs_anims, zhiliaoyiqi
+    pnl_timespace_layer, pnl_update_notice, pnl_vs_anims, zhiliaoyiqi, pnl_battle_tutorial, pnl_battle_tutorial2
 }
