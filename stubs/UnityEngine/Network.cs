@@ -245,10 +245,12 @@ namespace UnityEngine
             switch ((string)msg["k"])
             {
                 case "accept":
-                    if (p.isServer) p.clients.Add(link); else link.Close();
+                    if (!p.isServer) link.Close();
+                    else if (!p.clients.Contains(link)) p.clients.Add(link);
                     break;
-                case "hello":   // on the server: a client asks to join
-                    if (!p.clients.Contains(link)) return;
+                case "hello":   // on the server: a client asks to join (the link's reader may bring it before its "accept")
+                    if (!p.isServer) return;
+                    if (!p.clients.Contains(link)) p.clients.Add(link);
                     NetworkConnectionError error = p.password != "" && (string)msg["pw"] != p.password ? NetworkConnectionError.InvalidPassword
                         : p.clients.Count(l => l.index > 0) >= p.maxConnections ? NetworkConnectionError.TooManyConnectedPlayers : NetworkConnectionError.NoError;
                     if (error != NetworkConnectionError.NoError)

@@ -53,10 +53,10 @@ namespace GameTests
         }
 
         /// <summary>This player's frames and the other's, in turns, until the condition holds.</summary>
-        static string Until(Player player, Other other, string commands, Func<string, bool> done, string what)
+        static string Until(Player player, Other other, string commands, Func<string, bool> done, string what, int tries = 150)
         {
             string shown = "";
-            for (int i = 0; i < 150; i++)
+            for (int i = 0; i < tries; i++)
             {
                 player.Frames(5);
                 shown = other.Do(commands);
@@ -185,7 +185,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void L2_ALanBattleTurnResolvesOnBothSides()
+        public void L2_ALanBattleRunsToAResultOnBothSides()
         {
             using (var player = new Player())
             using (Other other = MeetInARoom(player))
@@ -198,6 +198,16 @@ namespace GameTests
                 // each side uses its first skill: the turn hurts a Pokemon, as both sides' HP bars show
                 player.Click(Fight + "selectPanel/skillPanel/0");
                 Until(player, other, "click " + Fight + "selectPanel/skillPanel/0\nwait 10", s => s.Contains("hpValue") && Hurt(s) && Hurt(HpLabels()), "the turn on both sides");
+
+                // each side goes on with its first skill, or sends its next Pokemon in after a knockout, until both show a result
+                Func<string, bool> result = s => s.Contains(Fight + "winPanel") || s.Contains(Fight + "losePanel");
+                string end = Until(player, other, "click " + Fight + "selectPanel/skillPanel/0\nclick " + Fight + "selectPanel/elvesPanel/0\nwait 10", s =>
+                {
+                    foreach (string choice in new[] { "selectPanel/skillPanel/0", "selectPanel/elvesPanel/0" })
+                        if (Engine.Find(Fight + choice) != null) player.Click(Fight + choice);
+                    return result(s) && (Engine.Find(Fight + "winPanel") != null || Engine.Find(Fight + "losePanel") != null);
+                }, "the result on both sides", 600);
+                Assert.NotEqual(Engine.Find(Fight + "winPanel") != null, end.Contains(Fight + "winPanel")); // one side wins, the other loses
                 Assert.Empty(UnityEngine.Debug.exceptions);
                 Assert.DoesNotContain("Exception", other.errors.ToString());
             }
