@@ -279,9 +279,9 @@ namespace GameTests
                     NPCLoadData k = d.GetTaskNPCLoadData("k10033") ?? new NPCLoadData { key = "k10033", mapType = MapAreaType.TM_Wood, areaType = GameAreaType.WO_F1_A1, x = 182, y = 70 };
                     k.loadState = LoadState.LoadAndActive;
                     k.battleState = NPCBattleState.BattleAndSendMissionParam;
-                    k.missionId = 3013;
+                    k.missionId = 30013;
                     d.SetTaskNPCLoadData(k);
-                    d.missions.Add(new MissionData { hashId = 3013, state = 1 });
+                    d.missions.Add(new MissionData { hashId = 30013, state = 1 });
                 });
                 GameData gd = DataManager.I.currData;
                 NPCBase kardsan = RoleManager.Instance.GetNPCByNameKey("k10033");
@@ -290,8 +290,8 @@ namespace GameTests
                 Next(player);
                 player.Frames(200);
                 Assert.Equal(new[] { 188, 76 }, new[] { kardsan.tX, kardsan.tY });
-                Assert.Equal((int)MissionState.Finished, M(3013).state);
-                Assert.Equal(3014, gd.GetTaskNPCLoadData("k10033").missionId);
+                Assert.Equal((int)MissionState.Finished, M(30013).state);
+                Assert.Equal(30014, gd.GetTaskNPCLoadData("k10033").missionId);
 
                 StandAt(188, 75, RoleDir.up);
                 PressA(player);
@@ -305,16 +305,16 @@ namespace GameTests
                     player.Click(Fight + "selectPanel/skillPanel/0", 400);
                 }
                 player.Click(Fight + "winPanel/btnWin", 300);
-                Assert.Equal((int)MissionState.Finished, M(3014).state);
+                Assert.Equal((int)MissionState.Finished, M(30014).state);
                 Assert.Equal(new[] { 182, 70 }, new[] { kardsan.tX, kardsan.tY });
-                Assert.Equal(3015, gd.GetTaskNPCLoadData("k10033").missionId);
+                Assert.Equal(30015, gd.GetTaskNPCLoadData("k10033").missionId);
 
                 int gold = gd.GetGold();
                 StandAt(182, 69, RoleDir.up);
                 PressA(player);
                 Next(player);
                 player.Frames(300);
-                Assert.Equal((int)MissionState.Awarded, M(3015).state);
+                Assert.Equal((int)MissionState.Awarded, M(30015).state);
                 Assert.Equal(gold + 200, gd.GetGold());
                 Assert.False(kardsan.gameObject.activeSelf);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10033").loadState);
@@ -404,15 +404,15 @@ namespace GameTests
                 M(3101).AddStep();
                 DataManager.I.SaveData("missions");
                 M(3101).SetState(MissionState.Awarded);
-                MonoSingleton<MissionManager>.Instance.AddCacheState(new IdPairState { id = 3013, toState = MissionState.UnLocked });
+                MonoSingleton<MissionManager>.Instance.AddCacheState(new IdPairState { id = 30013, toState = MissionState.UnLocked });
 
                 DataManager.I.Init();
                 DataManager.I.LoadData(0);
                 Assert.Equal((int)MissionState.UnFinished, M(3101).state);
                 Assert.Equal(1, M(3101).step);
                 Assert.Equal((int)MissionState.UnLocked, M(2001).state);
-                Assert.Equal((int)MissionState.UnLocked, M(3013).state);
-                Assert.Equal(0, M(3014).state);
+                Assert.Equal((int)MissionState.UnLocked, M(30013).state);
+                Assert.Equal(0, M(30014).state);
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -1,5 +1,5 @@
 // Missions that game actions outside talks report to, by hashId: CountFloor is Mission_S_29_2 (time-space tower floors).
 public enum MissionActionHashID
 {
-    CountFloor = 3292
+    CountFloor = 30102
 }

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>Plays story and side steps as a player does: a saved game placed anywhere, the hero walked next to the
+    /// NPC that carries a step and the A button, then every dialog, box and story battle clicked on.</summary>
+    public static class Story
+    {
+        public const string Panels = "UI Root/panels/";
+        public const string Dialog = Panels + "pnl_dialog/root/";
+        public const string Box = Panels + "pnl_confirmation/root/";
+        public const string Fight = "Panel_Fighting/";
+
+        public static Mission M(int id) { return MonoSingleton<MissionManager>.Instance.GetMission(id); }
+
+        /// <summary>Play entered from a new hero's data (a level 20 starter in the party) and the loading screen gone.</summary>
+        public static void Play(Player player, Action<GameData> data = null)
+        {
+            player.Play(d =>
+            {
+                d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(20));
+                if (data != null) data(d);
+                HandleLoadScene.bLoadSave = true;
+            });
+            for (int i = 0; i < 300 && HandleLoadScene.bLoading; i++) player.Frames(1);
+            player.Frames(5);
+        }
+
+        /// <summary>A saved game at that place, loaded: the hero stands there facing that way.</summary>
+        public static void PlayAt(Player player, MapAreaType map, GameAreaType area, int x, int y, RoleDir dir, Action<GameData> more = null)
+        {
+            Play(player, d =>
+            {
+                d.mapType = map;
+                d.areaType = area; d.x = x; d.y = y; d.direction = dir;
+                if (more != null) more(d);
+            });
+        }
+
+        /// <summary>In a save being made: the steps before (by id) handed in, that step open.</summary>
+        public static void Reached(GameData d, int hashId, params int[] done)
+        {
+            foreach (int id in done) d.missions.Add(new MissionData { hashId = id, state = (int)MissionState.Awarded });
+            d.missions.Add(new MissionData { hashId = hashId, state = (int)MissionState.UnLocked });
+        }
+
+        /// <summary>In a save being made: an NPC placed as a step's code places it, carrying that mission (0: none).</summary>
+        public static NPCLoadData Place(GameData d, string key, MapAreaType map, GameAreaType area, int x, int y, RoleDir dir, int missionId)
+        {
+            NPCLoadData k = d.GetTaskNPCLoadData(key) ?? new NPCLoadData { key = key };
+            k.mapType = map; k.areaType = area; k.x = x; k.y = y; k.dir = dir; k.usePositionSettings = true;
+            k.loadState = LoadState.LoadAndActive;
+            if (missionId != 0)
+            {
+                k.missionId = missionId;
+                k.battleState = NPCBattleState.BattleAndSendMissionParam;
+            }
+            d.SetTaskNPCLoadData(k);
+            return k;
+        }
+
+        /// <summary>The hero moved to that place (another area or map: the game's fast travel), facing that way.</summary>
+        public static void Go(Player player, MapAreaType map, GameAreaType area, int x, int y, RoleDir dir)
+        {
+            GameData gd = DataManager.I.currData;
+            if (gd.mapType != map || gd.areaType != area)
+            {
+                bool there = false;
+                MapManager.Instance.FastTravel(new FastTravelPoint { mapArea = map, gameArea = area, roleDir = dir, x = x, y = y }, () => there = true);
+                for (int i = 0; i < 900 && !there; i++) player.Frames(1);
+                Assert.True(there, "travelled to " + area);
+                player.Frames(60);
+            }
+            PlayerControl.Instance.SetRolePoint(x, y);
+            PlayerControl.Instance.SetDirection(dir);
+            player.Frames(2);
+        }
+
+        /// <summary>Walks next to that NPC (below it, facing up; else the other sides) and presses A.</summary>
+        public static void TalkTo(Player player, string key)
+        {
+            NPCBase npc = RoleManager.Instance.GetNPCByNameKey(key);
+            if (npc == null || !npc.gameObject.activeInHierarchy)
+            {
+                NPCLoadData ld = DataManager.I.currData.GetTaskNPCLoadData(key);
+                Assert.True(ld != null, "no NPC " + key);
+                Go(player, ld.mapType, ld.areaType, ld.x, ld.y - 1, RoleDir.up);
+                npc = RoleManager.Instance.GetNPCByNameKey(key);
+            }
+            Assert.True(npc != null && npc.gameObject.activeInHierarchy, "NPC " + key + " not on the map");
+            Go(player, DataManager.I.currData.mapType, DataManager.I.currData.areaType, npc.tX, npc.tY - 1, RoleDir.up);
+            player.Click(Panels + "Panel_Control/btnA", 60);
+        }
+
+        /// <summary>Clicks on whatever the story shows (dialogs, boxes, level-ups, a story battle fought with the first
+        /// move and won) until nothing has shown for a while.</summary>
+        public static void Settle(Player player, int rounds = 400)
+        {
+            string[] oks =
+            {
+                Box + "btnAccept", Fight + "winPanel/btnWin", "Panel_LevelUp/btnConfirm", Panels + "Panel_GetCeleMonsterData/root/btnAccept",
+                Panels + "Panel_tutorial_Learner/root/ClickPanel"
+            };
+            int quiet = 0;
+            for (int r = 0; r < rounds && quiet < 10; r++)
+            {
+                bool acted = false;
+                if (Engine.Find(Panels + "pnl_dialog/root") != null && Engine.Find(Dialog + "btnNext") != null)
+                {
+                    player.Click(Dialog + "btnNext", 60);
+                    acted = true;
+                }
+                foreach (string ok in oks)
+                {
+                    if (Engine.Find(ok) != null) { player.Click(ok, 60); acted = true; }
+                }
+                if (MonoSingleton<BattleMgr>.Instance.battling && Engine.Find(Fight + "selectPanel/selNodes2") != null)
+                {
+                    player.Click(Fight + "selectPanel/selNodes2");
+                    player.Click(Fight + "selectPanel/skillPanel/0", 400);
+                    acted = true;
+                }
+                if (acted || MonoSingleton<BattleMgr>.Instance.battling) quiet = 0; else quiet++;
+                player.Frames(30);
+            }
+        }
+
+        /// <summary>Runs that step as the game starts it: the NPC whose saved data carries it is talked to, or else its
+        /// story tile is stepped on (as PlayerControl does); then everything is clicked on.</summary>
+        public static void Run(Player player, int hashId)
+        {
+            GameData gd = DataManager.I.currData;
+            NPCLoadData carrier = gd.taskNpcLoadData.Find(n => n.missionId == hashId && n.loadState == LoadState.LoadAndActive);
+            if (carrier != null)
+            {
+                TalkTo(player, carrier.key);
+            }
+            else
+            {
+                Assert.True(MapManager.Instance.CheckTaskEventData(StoryTile(hashId)), "nothing starts " + hashId);
+            }
+            Settle(player);
+        }
+
+        /// <summary>The story tile (TransferDatas.txt taskEventDatas) that names that mission.</summary>
+        public static int StoryTile(int hashId)
+        {
+            var db = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Player.Repo, "Assets", "Resources", "TransferDatas.txt")));
+            foreach (var t in db["taskEventDatas"])
+                if (((Newtonsoft.Json.Linq.JArray)t["missionIds"]).ToObject<List<int>>().Contains(hashId)) return (int)t["eventID"];
+            return -1;
+        }
+
+        /// <summary>Runs each step in turn; after each it is done (state 3 or 4) and nothing threw.</summary>
+        public static void RunAll(Player player, params int[] ids)
+        {
+            foreach (int id in ids)
+            {
+                Assert.True(M(id) != null, "no mission " + id);
+                Run(player, id);
+                Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " " + M(id).GetType().Name + " ended in state " + M(id).state);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+    }
+}
