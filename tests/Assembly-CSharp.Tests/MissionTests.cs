@@ -136,12 +136,13 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Play(player);
+                Play(player, d => d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked }));
                 GameData gd = DataManager.I.currData;
-                Assert.True(MapManager.Instance.CheckTaskEventData(125), "the start's story tile runs M_1_1");
+                Assert.Null(Mission.storying);
+                player.Press(Panels + "Panel_Control/btnMove", 640, 260, 12); // the hero's first step (down) onto the story tile
                 player.Frames(200);
                 NPCBase sister = RoleManager.Instance.GetNPCByNameKey("k10001");
-                Assert.Equal(new[] { 139, 33 }, new[] { sister.tX, sister.tY });
+                Assert.Equal(new[] { PlayerControl.Instance.tX - 1, PlayerControl.Instance.tY }, new[] { sister.tX, sister.tY });
                 Assert.Contains("dlg_40501_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
                 Next(player);
                 player.Frames(200);

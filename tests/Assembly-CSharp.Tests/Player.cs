@@ -63,6 +63,9 @@ namespace GameTests
             DataManager.I.SetDefaultData();
             DataManager.I.InitConfig(PlayerType.Boy, "Ash", "Gary");
             if (data != null) data(DataManager.I.currData);
+            // past the new game's first story step (the start tile's M_1_1), unless the test's save says otherwise
+            if (!DataManager.I.currData.missions.Exists(m => m.hashId == 2001))
+                DataManager.I.currData.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.Awarded });
             LoadSceneManager.Instance.LoadSceneByName("Play");
             for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Play"; i++) Frames(1);
             Frames(10);

@@ -40,7 +40,7 @@ public class Mission_M_19_2 : Mission
     private void Procedure02()
     {
         var mcn = new MoveCtrlNode();
-        mcn.moveDatas.Add(new MoveCtrlData(player.tY > hetty.tY ? RoleDir.up : RoleDir.down, 5));
+        mcn.moveDatas.Add(new MoveCtrlData(player.tY > hetty.tY ? RoleDir.down : RoleDir.up, 5));
         hetty.StartMove(mcn, Procedure03);
     }
 

@@ -8,6 +8,7 @@ public class Mission_M_61_1 : Mission
 {
     public override void HandleParam(MissionParam mp)
     {
+        SetState(MissionState.WaitingForSubmit);
         var missionNew = MissionManager.Instance.GetMission(GetNextMainMissionId());
         missionNew.HandleParam(null);
     }

@@ -39,9 +39,14 @@ public static class UnifiedChange
         return list;
     }
 
-    /// <summary>Save change of version 2.3 (mission M_64_1).</summary>
+    /// <summary>Save change of version 2.3, chapter 2: the Pasai island steps that 2.3 put in (M_58_1..M_64_1) are done
+    /// (M_64_1 calls it), so the story goes on as it did before them: Dr. Halen (k10071) carries M_65_1 (2145).</summary>
     public static void To_V_2_3_C2()
     {
-        throw new NotImplementedException();
+        NPCLoadData ld = DataManager.I.currData.GetTaskNPCLoadData("k10071");
+        ld.loadState = LoadState.LoadAndActive;
+        ld.missionId = 2145;
+        ld.battleState = NPCBattleState.BattleAndSendMissionParam;
+        ld.taskSignType = TaskSignType.AcceptM;
     }
 }

@@ -1,0 +1,148 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>Segment F of the main story: M_55_1 (2127) .. M_68_1 (2148): the Machinery town's tool and the anomaly,
+    /// the Pasai island (TM_Pasai), the TH town, Dr. Halen, mark in WI_T2 and alimu's dig in SO_F1_A1.</summary>
+    public class StoryFTests
+    {
+        static Mission M(int id) { return Story.M(id); }
+
+        /// <summary>Story.Settle, and the speech bubble (pnl_bubbing_dialog) tapped on until it closes.</summary>
+        static void Settle(Player player)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Story.Settle(player);
+                GameObject next = Engine.Find(Story.Panels + "pnl_bubbing_dialog/btnNext");
+                if (next == null || !next.GetComponent<Collider>().enabled) return;
+                while (next != null && next.GetComponent<Collider>().enabled) player.Click(Story.Panels + "pnl_bubbing_dialog/btnNext", 30);
+            }
+        }
+
+        /// <summary>The hero at that story tile, then the step run from it.</summary>
+        static void RunAt(Player player, int hashId, MapAreaType map, GameAreaType area, int x, int y)
+        {
+            Story.Go(player, map, area, x, y, RoleDir.up);
+            Story.Run(player, hashId);
+            Settle(player);
+        }
+
+        static void Done(params int[] ids)
+        {
+            foreach (int id in ids) Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " ended in state " + M(id).state);
+            Assert.Empty(Debug.exceptions);
+        }
+
+        /// <summary>As Mission_M_54_2 leaves the game: potter k10062 in MA_T1 carries M_55_1; M_52_2's NPCs in their houses.</summary>
+        static void AfterM54(GameData d)
+        {
+            Story.Reached(d, 2127, 2125, 2126);
+            NPCLoadData potter = Story.Place(d, "k10062", MapAreaType.TM_Machinery, GameAreaType.MA_T1, 140, 123, RoleDir.down, 2127);
+            potter.taskSignType = TaskSignType.FinishM;
+            Story.Place(d, "k10059", MapAreaType.TM_Machinery, GameAreaType.MA_T1_H2_L1, 137, 217, RoleDir.down, 0);
+            Story.Place(d, "k10057", MapAreaType.TM_Machinery, GameAreaType.MA_T1_H1_L1, 70, 245, RoleDir.down, 0);
+        }
+
+        /// <summary>Story.PlayAt, then the save's mission states applied as a load applies them (GameData.LoadMissions).</summary>
+        static void PlayAt(Player player, MapAreaType map, GameAreaType area, int x, int y, Action<GameData> save)
+        {
+            Story.PlayAt(player, map, area, x, y, RoleDir.up, save);
+            MonoSingleton<MissionManager>.Instance.SetData(DataManager.I.currData.missions, -1);
+        }
+
+        [Fact]
+        public void F_M_55_1_To_M_68_1_TheAnomalyThePasaiIslandAndAlimusDigHandOnToM_68_2()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 140, 121, AfterM54);
+                GameData gd = DataManager.I.currData;
+                Story.Run(player, 2127);
+                Story.Run(player, 2128);
+                Done(2127, 2128);
+                RunAt(player, 2129, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 146, 112); // the blast, then "!"
+                Assert.Equal(new Vector2(146, 118), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
+                Story.Run(player, 2130);
+                Story.Run(player, 2131);
+                Done(2129, 2130, 2131);
+                RunAt(player, 2132, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110); // a battle on the island
+                Story.Run(player, 2133);
+                Story.Run(player, 2134);
+                Done(2132, 2133, 2134);
+                RunAt(player, 2135, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 115, 95); // the wind, the bubble, box k5230
+                Done(2135);
+                Assert.Equal(LoadState.LoadAndActive, gd.GetTaskNPCLoadData("k10069").loadState);
+                RunAt(player, 2136, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 70, 52); // to the fisher, who goes on to M_60_2
+                Done(2136, 2137);
+                RunAt(player, 2138, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 95, 56); // M_61_1 hands straight on to M_61_2's battle
+                Done(2138, 2139);
+                Assert.Null(Mission.storying);
+                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 110, 100, RoleDir.up); // the boatman shows on coming back
+                Story.Run(player, 2140);
+                Assert.Equal(30105, gd.GetTaskNPCLoadData("k14043").missionId);
+                Story.Run(player, 2141);
+                Story.Run(player, 2142); // lani's battle, then M_64_1 at once
+                Done(2140, 2141, 2142, 2143);
+                Story.Run(player, 2145);
+                Story.Run(player, 2146);
+                Story.Run(player, 2147);
+                Done(2145, 2146, 2147);
+                // the dig: the task object alimu revealed, picked up with A
+                MutableObjBase dig = TaskObject(2148);
+                Story.Go(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, dig.defX, dig.defY - 1, RoleDir.up);
+                player.Click(Story.Panels + "Panel_Control/btnA", 60);
+                Settle(player);
+                Done(2148);
+                Assert.Equal((int)MissionState.UnLocked, M(2149).state);
+                NPCLoadData dkl = gd.GetTaskNPCLoadData("k10007");
+                Assert.Equal(GameAreaType.SO_F1_A1, dkl.areaType);
+                Assert.Equal(LoadState.LoadAndInactive, dkl.loadState);
+                Assert.True(Story.StoryTile(2149) >= 125, "M_68_2 has its story tile");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        static MutableObjBase TaskObject(int taskId)
+        {
+            System.Collections.Generic.List<MutableObjData> datas = null;
+            ProjFileManager.Instance.fixedDataMar.GetMutObjData(ref datas);
+            foreach (MutableObjData ma in datas)
+                foreach (MutableObjArea area in ma.areaDatas)
+                    foreach (MutableObjBase mb in area.mutObjList)
+                        if (mb.mType == MutObjType.Task && mb.taskID == taskId) return mb;
+            throw new InvalidOperationException("no task object " + taskId);
+        }
+
+        [Fact]
+        public void F_M_58_1_ALostBattleGivesControlBackAndTheStoryTileFightsAgain()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, d =>
+                {
+                    Story.Reached(d, 2132, 2131);
+                    Story.Place(d, "k10067", MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 114, 118, RoleDir.down, 0);
+                    d.GetPokemon(0).hp = 1;
+                });
+                Assert.True(MapManager.Instance.CheckTaskEventData(Story.StoryTile(2132)), "tile " + Story.StoryTile(2132) + " map " + TransferManager.Instance.currMapArea + " " + TransferManager.Instance.currGameArea + " state " + M(2132).state + " storying " + Mission.storying + " " + string.Join("|", Debug.exceptions));
+                player.Frames(300);
+                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
+                player.Click(Story.Fight + "selectPanel/selNodes2");
+                player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
+                player.Click(Story.Fight + "losePanel/btnLose", 300);
+                Assert.Equal((int)MissionState.UnLocked, M(2132).state);
+                Assert.Null(Mission.storying);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control/btnA") != null, "control is back");
+                // healed, the hero steps on the tile again and wins
+                DataManager.I.currData.ResetAllHpAndPP();
+                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up);
+                Story.Run(player, 2132);
+                Done(2132);
+                Assert.Equal(2133, DataManager.I.currData.GetTaskNPCLoadData("k10067").missionId);
+            }
+        }
+    }
+}
