@@ -411,7 +411,7 @@ namespace GameTests
                 DataManager.I.LoadData(0);
                 Assert.Equal((int)MissionState.UnFinished, M(3101).state);
                 Assert.Equal(1, M(3101).step);
-                Assert.Equal((int)MissionState.UnLocked, M(2001).state);
+                Assert.Equal((int)MissionState.UnLocked, M(3102).state);
                 Assert.Equal((int)MissionState.UnLocked, M(30013).state);
                 Assert.Equal(0, M(30014).state);
                 Assert.Empty(Debug.exceptions);

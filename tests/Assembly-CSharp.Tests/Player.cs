@@ -66,6 +66,8 @@ namespace GameTests
             // past the new game's first story step (the start tile's M_1_1), unless the test's save says otherwise
             if (!DataManager.I.currData.missions.Exists(m => m.hashId == 2001))
                 DataManager.I.currData.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.Awarded });
+            // the missions of the save, as a load's GameData.LoadMissions gives them (the new-game path keeps the table's)
+            MonoSingleton<MissionManager>.Instance.SetData(DataManager.I.currData.missions, -1);
             LoadSceneManager.Instance.LoadSceneByName("Play");
             for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "Play"; i++) Frames(1);
             Frames(10);

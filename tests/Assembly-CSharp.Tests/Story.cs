@@ -65,8 +65,7 @@ namespace GameTests
         /// <summary>The hero moved to that place (another area or map: the game's fast travel), facing that way.</summary>
         public static void Go(Player player, MapAreaType map, GameAreaType area, int x, int y, RoleDir dir)
         {
-            GameData gd = DataManager.I.currData;
-            if (gd.mapType != map || gd.areaType != area)
+            if (TransferManager.Instance.currMapArea != map || TransferManager.Instance.currGameArea != area)
             {
                 bool there = false;
                 MapManager.Instance.FastTravel(new FastTravelPoint { mapArea = map, gameArea = area, roleDir = dir, x = x, y = y }, () => there = true);
@@ -91,13 +90,13 @@ namespace GameTests
                 npc = RoleManager.Instance.GetNPCByNameKey(key);
             }
             Assert.True(npc != null && npc.gameObject.activeInHierarchy, "NPC " + key + " not on the map");
-            Go(player, DataManager.I.currData.mapType, DataManager.I.currData.areaType, npc.tX, npc.tY - 1, RoleDir.up);
+            Go(player, TransferManager.Instance.currMapArea, TransferManager.Instance.currGameArea, npc.tX, npc.tY - 1, RoleDir.up);
             player.Click(Panels + "Panel_Control/btnA", 60);
         }
 
         /// <summary>Clicks on whatever the story shows (dialogs, boxes, level-ups, a story battle fought with the first
-        /// move and won) until nothing has shown for a while.</summary>
-        public static void Settle(Player player, int rounds = 400)
+        /// move and won) until the story has handed the controls back and nothing has shown for a while.</summary>
+        public static void Settle(Player player, int rounds = 300)
         {
             string[] oks =
             {
@@ -123,17 +122,21 @@ namespace GameTests
                     player.Click(Fight + "selectPanel/skillPanel/0", 400);
                     acted = true;
                 }
-                if (acted || MonoSingleton<BattleMgr>.Instance.battling) quiet = 0; else quiet++;
+                // the story holds the controls while its roles walk (GameUIControl.NotAllowControl)
+                bool story = PlayerControl.Instance != null && PlayerControl.Instance.bAutomation;
+                if (acted || story || MonoSingleton<BattleMgr>.Instance.battling) quiet = 0; else quiet++;
                 player.Frames(30);
             }
         }
 
-        /// <summary>Runs that step as the game starts it: the NPC whose saved data carries it is talked to, or else its
-        /// story tile is stepped on (as PlayerControl does); then everything is clicked on.</summary>
+        /// <summary>Runs that step as the game starts it: the NPC whose saved data carries it (and sends it on a talk) is
+        /// talked to, or else its story tile is stepped on where the hero stands (as PlayerControl does: Go there first);
+        /// then everything is clicked on.</summary>
         public static void Run(Player player, int hashId)
         {
             GameData gd = DataManager.I.currData;
-            NPCLoadData carrier = gd.taskNpcLoadData.Find(n => n.missionId == hashId && n.loadState == LoadState.LoadAndActive);
+            NPCLoadData carrier = gd.taskNpcLoadData.Find(n => n.missionId == hashId && n.loadState == LoadState.LoadAndActive
+                && n.battleState == NPCBattleState.BattleAndSendMissionParam);
             if (carrier != null)
             {
                 TalkTo(player, carrier.key);
@@ -160,7 +163,7 @@ namespace GameTests
             foreach (int id in ids)
             {
                 Assert.True(M(id) != null, "no mission " + id);
-                Run(player, id);
+                if (M(id).state < (int)MissionState.Finished) Run(player, id); // else the step before ran it at its end
                 Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " " + M(id).GetType().Name + " ended in state " + M(id).state);
                 Assert.Empty(Debug.exceptions);
             }

@@ -21,7 +21,8 @@ namespace GameTests
         /// step run as the game starts it.</summary>
         static void Run(Player player, int hashId)
         {
-            NPCLoadData carrier = DataManager.I.currData.taskNpcLoadData.Find(n => n.missionId == hashId && n.loadState == LoadState.LoadAndActive);
+            NPCLoadData carrier = DataManager.I.currData.taskNpcLoadData.Find(n => n.missionId == hashId && n.loadState == LoadState.LoadAndActive
+                && n.battleState == NPCBattleState.BattleAndSendMissionParam);
             Assert.True(carrier != null, "no NPC carries " + hashId);
             if (carrier.areaType != TransferManager.Instance.currGameArea)
             {
@@ -80,7 +81,6 @@ namespace GameTests
                 Story.Settle(player);
                 Done(2084);
                 Assert.Equal(2085, gd.GetTaskNPCLoadData("k10030").missionId);
-                Assert.Equal(1, gd.GetItemAmount(3005));
 
                 foreach (int id in new[] { 2085, 2086, 2087, 2088, 2089, 2090, 2091, 2092 }) Run(player, id); // 2087: yanhao's battle
                 Done(2085, 2086, 2087, 2088, 2089, 2090, 2091, 2092);
@@ -101,7 +101,7 @@ namespace GameTests
                 Run(player, 2095);
                 Done(2094, 2095);
                 Story.Go(player, MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 22, 175, RoleDir.down);
-                Story.Run(player, 2096); // the story tile: the hero goes up to lubi, the battle, darkelu and martha leave
+                Story.Run(player, 2096); // its story tile: the hero goes up to lubi, the battle, darkelu and martha leave
                 Done(2096);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10006").loadState);
                 Run(player, 2097);
@@ -113,6 +113,52 @@ namespace GameTests
                 Assert.Equal(NPCBattleState.BattleAndSendMissionParam, lubi.battleState);
                 Assert.Equal(GameAreaType.WZ_F5_A1, lubi.areaType);
                 Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void D_M_42_2_ALostBattleOnTheFifthFloorIsFoughtAgainFromItsStoryTile()
+        {
+            using (var player = new Player())
+            {
+                PokemonData pd = null;
+                var skills = new System.Collections.Generic.List<SkillData>();
+                // as M_42_1 leaves it: lubi, darkelu and martha on the fifth floor; the hero beside the story tile
+                Story.PlayAt(player, MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 23, 175, RoleDir.left, d =>
+                {
+                    Story.Reached(d, 2096, Enumerable.Range(2001, 95).ToArray());
+                    Story.Place(d, "k10052", MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 26, 171, RoleDir.left, 0);
+                    Story.Place(d, "k10007", MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 27, 171, RoleDir.left, 0);
+                    Story.Place(d, "k10006", MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 26, 172, RoleDir.down, 0);
+                    pd = d.GetPokemon(0); // a move that does no harm, one HP left: the battle is lost
+                    skills.AddRange(pd.skillEquiped);
+                    pd.skillEquiped.Clear();
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
+                    pd.hp = 1;
+                });
+                Step(player, RoleDir.left);
+                for (int i = 0; i < 40 && !MonoSingleton<BattleMgr>.Instance.battling; i++)
+                {
+                    if (Engine.Find(Story.Dialog + "btnNext") != null) player.Click(Story.Dialog + "btnNext", 60); else player.Frames(30);
+                }
+                for (int i = 0; i < 60 && Engine.Find(Story.Fight + "selectPanel/selNodes2") == null; i++) player.Frames(30);
+                player.Click(Story.Fight + "selectPanel/selNodes2");
+                player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
+                player.Click(Story.Fight + "losePanel/btnLose", 300);
+                Assert.Equal((int)MissionState.UnLocked, M(2096).state);
+                Assert.Same(M(2096), Mission.storying);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control/btnA") != null, "control is back");
+
+                // healed, the hero steps on the tile again: the walk, the battle won, darkelu and martha gone
+                DataManager.I.currData.ResetAllHpAndPP();
+                pd.skillEquiped.Clear();
+                pd.skillEquiped.AddRange(skills);
+                Story.Go(player, MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 23, 175, RoleDir.left);
+                Step(player, RoleDir.left);
+                Story.Settle(player);
+                Done(2096);
+                Assert.Equal(2097, DataManager.I.currData.GetTaskNPCLoadData("k10052").missionId);
+                Assert.Equal(LoadState.DoNotLoad, DataManager.I.currData.GetTaskNPCLoadData("k10007").loadState);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -46,19 +47,12 @@ namespace GameTests
             Story.Place(d, "k10057", MapAreaType.TM_Machinery, GameAreaType.MA_T1_H1_L1, 70, 245, RoleDir.down, 0);
         }
 
-        /// <summary>Story.PlayAt, then the save's mission states applied as a load applies them (GameData.LoadMissions).</summary>
-        static void PlayAt(Player player, MapAreaType map, GameAreaType area, int x, int y, Action<GameData> save)
-        {
-            Story.PlayAt(player, map, area, x, y, RoleDir.up, save);
-            MonoSingleton<MissionManager>.Instance.SetData(DataManager.I.currData.missions, -1);
-        }
-
         [Fact]
         public void F_M_55_1_To_M_68_1_TheAnomalyThePasaiIslandAndAlimusDigHandOnToM_68_2()
         {
             using (var player = new Player())
             {
-                PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 140, 121, AfterM54);
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 140, 121, RoleDir.up, AfterM54);
                 GameData gd = DataManager.I.currData;
                 Story.Run(player, 2127);
                 Story.Run(player, 2128);
@@ -107,7 +101,7 @@ namespace GameTests
 
         static MutableObjBase TaskObject(int taskId)
         {
-            System.Collections.Generic.List<MutableObjData> datas = null;
+            List<MutableObjData> datas = null;
             ProjFileManager.Instance.fixedDataMar.GetMutObjData(ref datas);
             foreach (MutableObjData ma in datas)
                 foreach (MutableObjArea area in ma.areaDatas)
@@ -121,23 +115,31 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                PlayAt(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, d =>
+                PokemonData pd = null;
+                var skills = new List<SkillData>();
+                Story.PlayAt(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up, d =>
                 {
                     Story.Reached(d, 2132, 2131);
                     Story.Place(d, "k10067", MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 114, 118, RoleDir.down, 0);
-                    d.GetPokemon(0).hp = 1;
+                    pd = d.GetPokemon(0); // a move that does no harm, one HP left: the battle is lost
+                    skills.AddRange(pd.skillEquiped);
+                    pd.skillEquiped.Clear();
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
+                    pd.hp = 1;
                 });
-                Assert.True(MapManager.Instance.CheckTaskEventData(Story.StoryTile(2132)), "tile " + Story.StoryTile(2132) + " map " + TransferManager.Instance.currMapArea + " " + TransferManager.Instance.currGameArea + " state " + M(2132).state + " storying " + Mission.storying + " " + string.Join("|", Debug.exceptions));
+                Assert.True(MapManager.Instance.CheckTaskEventData(Story.StoryTile(2132)), "M_58_1's story tile");
                 player.Frames(300);
-                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
+                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle " + PlayerControl.Instance.tX + "," + PlayerControl.Instance.tY + " " + M(2132).state + " " + string.Join("|", Debug.exceptions) + " " + (Engine.Find(Story.Panels + "pnl_dialog/root") != null));
                 player.Click(Story.Fight + "selectPanel/selNodes2");
                 player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
                 player.Click(Story.Fight + "losePanel/btnLose", 300);
                 Assert.Equal((int)MissionState.UnLocked, M(2132).state);
                 Assert.Null(Mission.storying);
                 Assert.True(Engine.Find(Story.Panels + "Panel_Control/btnA") != null, "control is back");
-                // healed, the hero steps on the tile again and wins
+                // healed and with its moves back, the hero steps on the tile again and wins
                 DataManager.I.currData.ResetAllHpAndPP();
+                pd.skillEquiped.Clear();
+                pd.skillEquiped.AddRange(skills);
                 Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up);
                 Story.Run(player, 2132);
                 Done(2132);

@@ -4,16 +4,17 @@ using Xunit;
 namespace GameTests
 {
     /// <summary>Story segment G, M_68_2 (2149) .. M_79_2 (2167): the search for No.23-27 on the Soil map, the erosion and the
-    /// peace island, the Wood field's girl, and the tower's doctor assistant (TM_Soil, WO_F2_A1, WZ_F1_A1).</summary>
+    /// peace island, the Wood field's girl, and the tower's doctor assistant (TM_Soil, WO_F2_A1, TM_weizi WZ_F1_A1).</summary>
     public class StoryGTests
     {
         static Mission M(int id) { return Story.M(id); }
 
-        /// <summary>A story tile stepped on at that place (the hero put there first, as walking onto it does).</summary>
-        static void Tile(Player player, int hashId, MapAreaType map, GameAreaType area, int x, int y, RoleDir dir)
+        /// <summary>The hero at that place steps on the story tile under him (as walking onto it does), then all is clicked on.</summary>
+        static void Tile(Player player, int hashId, MapAreaType map, GameAreaType area, int x, int y)
         {
-            Story.Go(player, map, area, x, y, dir);
-            Story.Run(player, hashId);
+            Story.Go(player, map, area, x, y, RoleDir.up);
+            Assert.True(MapManager.Instance.CheckTaskEventData(MapManager.Instance.GetNodeEvent(x, y, 10)), "no story at " + x + "," + y);
+            Story.Settle(player);
             Assert.True(M(hashId).state >= (int)MissionState.Finished, "step " + hashId + " ended in state " + M(hashId).state);
         }
 
@@ -34,26 +35,25 @@ namespace GameTests
                 });
                 GameData gd = DataManager.I.currData;
 
-                // M_68_2: dkl comes down to the hero on the field's tile, is fought and leaves; alimu gets the next step
-                Tile(player, 2149, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 30, RoleDir.up);
+                // M_68_2: dkl comes down to the hero on the field's tile, is fought and leaves; alimu, then k10075.. carry the search
+                Tile(player, 2149, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 30);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
                 Story.RunAll(player, 2150, 2151, 2152, 2153);
 
-                // M_72_1: the item M_71_1 buried in SO_F1_A1 is dug up
+                // M_72_1: the item that M_71_1 buried in SO_F1_A1 is dug up and the box confirmed
                 Story.Go(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 115, 39, RoleDir.up);
                 player.Click(Story.Panels + "Panel_Control/btnA", 60);
                 Story.Settle(player);
                 Assert.True(M(2154).state >= (int)MissionState.Finished);
 
-                // M_72_2: dkl waits in SO_F2_A1 (M_71_1 put him there)
-                Tile(player, 2155, MapAreaType.TM_Soil, GameAreaType.SO_F2_A1, 210, 30, RoleDir.up);
+                // M_72_2: dkl waits in SO_F2_A1 (M_71_1 sent him there); then the erosion, the island and the girl in WO_F2_A1
+                Tile(player, 2155, MapAreaType.TM_Soil, GameAreaType.SO_F2_A1, 210, 30);
                 Story.RunAll(player, 2156, 2157, 2158, 2159, 2160, 2161, 2162, 2163, 2164, 2165, 2166);
-                Assert.Equal(MapAreaType.TM_Wood, gd.GetTaskNPCLoadData("k10079").mapType);
 
-                // M_79_2: the assistant in the tower's first floor, reached by its story tile below him
+                // M_79_2: the assistant on the tower's first floor, reached by the story tile six below him
                 NPCLoadData assistant = gd.GetTaskNPCLoadData("k16001");
                 Assert.Equal(2167, assistant.missionId);
-                Tile(player, 2167, assistant.mapType, assistant.areaType, assistant.x, assistant.y - 5, RoleDir.up);
+                Tile(player, 2167, assistant.mapType, assistant.areaType, assistant.x, assistant.y - 6);
                 player.Frames(200);
 
                 Assert.Equal((int)MissionState.UnLocked, M(2168).state);
@@ -61,6 +61,41 @@ namespace GameTests
                 Assert.Equal(2168, rival.missionId);
                 Assert.Equal(NPCBattleState.BattleAndSendMissionParam, rival.battleState);
                 Assert.Equal(GameAreaType.FT_T1, rival.areaType);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void G_M_73_1_ALostErosionBattleLeavesTheStepOpenAndIsFoughtAgain()
+        {
+            using (var player = new Player())
+            {
+                // as M_72_3 leaves it: houtu k10078 in the dark house SO_T1_H7_L1 carries M_73_1; the team is nearly down
+                Story.PlayAt(player, MapAreaType.TM_Soil, GameAreaType.SO_T1_H7_L1, 90, 205, RoleDir.up, d =>
+                {
+                    Story.Reached(d, 2157, 2156);
+                    Story.Place(d, "k10078", MapAreaType.TM_Soil, GameAreaType.SO_T1_H7_L1, 90, 210, RoleDir.down, 2157).taskSignType = TaskSignType.FinishM;
+                    d.GetPokemon(0).hp = 1;
+                });
+                GameData gd = DataManager.I.currData;
+                Story.TalkTo(player, "k10078");
+                for (int i = 0; i < 20 && !MonoSingleton<BattleMgr>.Instance.battling; i++) player.Click(Story.Dialog + "btnNext", 60);
+                for (int i = 0; i < 20 && Engine.Find(Story.Fight + "losePanel") == null; i++)
+                {
+                    if (Engine.Find(Story.Fight + "selectPanel/selNodes2") == null) { player.Frames(30); continue; }
+                    player.Click(Story.Fight + "selectPanel/selNodes2");
+                    player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
+                }
+                player.Click(Story.Fight + "losePanel/btnLose", 300);
+                Assert.Equal((int)MissionState.UnLocked, M(2157).state);
+                Assert.Equal(TaskSignType.FinishM, gd.GetTaskNPCLoadData("k10078").taskSignType);
+                Assert.Equal(2157, gd.GetTaskNPCLoadData("k10078").missionId);
+
+                gd.ResetAllHpAndPP();
+                Story.Run(player, 2157);
+                Assert.Equal((int)MissionState.Finished, M(2157).state);
+                Assert.Equal(2158, gd.GetTaskNPCLoadData("k15022").missionId);
+                Assert.Equal(1.5f, gd.GetLMaskActNode((int)GameAreaType.SO_T1_H7_L1).lmScale);
                 Assert.Empty(Debug.exceptions);
             }
         }

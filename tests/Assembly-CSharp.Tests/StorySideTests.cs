@@ -14,6 +14,21 @@ namespace GameTests
 
         static Mission M(int id) { return Story.M(id); }
 
+        static void Dump(string tag)
+        {
+            Console.WriteLine("== " + tag + " control:" + (Engine.Find(Story.Panels + "Panel_Control") != null));
+            foreach (GameObject r in Engine.Roots) Walk(r.transform, "");
+            foreach (var n in DataManager.I.currData.taskNpcLoadData) if (n.key.StartsWith("npc_ma") || n.key.StartsWith("k100")) Console.WriteLine("  npc " + n.key + " " + n.areaType + " " + n.loadState + " " + n.x + "," + n.y + " m" + n.missionId + " on:" + (RoleManager.Instance.GetNPCByNameKey(n.key) != null));
+        }
+        static void Walk(Transform t, string path)
+        {
+            if (!t.gameObject.activeSelf) return;
+            path = path + "/" + t.name;
+            var lab = t.GetComponent<UILabel>();
+            if (path.Contains("panels") && path.Split('/').Length < 9 && !path.Contains("Panel_Main") && !path.Contains("crosskey")) Console.WriteLine("  " + path + (lab != null ? " = " + lab.text : ""));
+            for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), path);
+        }
+
         /// <summary>A dig-item quest: its giver at that place carrying its first step, its task item at (ix, iy).</summary>
         class Dig
         {
@@ -23,6 +38,11 @@ namespace GameTests
 
         static readonly Dig[] Digs =
         {
+            new Dig { giver = "k10020", first = 30025, map = MapAreaType.TM_Water, area = GameAreaType.WA_T1, x = 195, y = 50, itemArea = GameAreaType.WA_T1, ix = 185, iy = 25 },
+            new Dig { giver = "k10040", first = 30037, map = MapAreaType.TM_Wind, area = GameAreaType.WI_T1, x = 120, y = 200, itemArea = GameAreaType.WI_T1, ix = 135, iy = 215 },
+            new Dig { giver = "k10044", first = 30051, map = MapAreaType.TM_Wind, area = GameAreaType.WI_T2_H5_L1, x = 230, y = 220, itemArea = GameAreaType.WI_T2, ix = 70, iy = 152 },
+            new Dig { giver = "k10047", first = 30065, map = MapAreaType.TM_Fire, area = GameAreaType.FI_T1_H9_L1, x = 180, y = 158, itemArea = GameAreaType.FI_T1, ix = 150, iy = 60 },
+            new Dig { giver = "k12029", first = 30076, map = MapAreaType.TM_Fire, area = GameAreaType.FI_T2, x = 60, y = 210, itemArea = GameAreaType.FI_T2, ix = 30, iy = 190 },
             new Dig { giver = "k10056", first = 30093, map = MapAreaType.TM_Machinery, area = GameAreaType.MA_T1, x = 128, y = 122, itemArea = GameAreaType.MA_T1, ix = 152, iy = 114 },
         };
 
@@ -60,6 +80,147 @@ namespace GameTests
                     Assert.Empty(Debug.exceptions);
                 }
             }
+        }
+    
+
+        /// <summary>Clicks that mission's title in the NPC's task list (when it lists more than one), then everything on.</summary>
+        static void TaskTitle(Player player, int hashId)
+        {
+            GameObject list = Engine.Find(Story.Dialog + "tabLeft");
+            UIDialogTask task = Array.Find(list.GetComponentsInChildren<UIDialogTask>(),
+                t => t.GetComponentInChildren<UILabel>().text == M(hashId).GetTitleWithUnderLine());
+            Assert.True(task != null, "no task " + hashId);
+            UICamera.Notify(task.GetComponentInChildren<UILabel>().gameObject, "OnClick", null);
+            player.Frames(60);
+            Story.Settle(player);
+        }
+
+        [Fact]
+        public void S_28_ALevel50PokemonIsTradedForANewOneOnlyWhenTheRightOneIsGiven()
+        {
+            using (var player = new Player())
+            {
+                // as M_52_2 leaves him: k10061 in the Machinery town carrying 30097
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 139, 118, RoleDir.down, d =>
+                {
+                    Story.Place(d, "k10061", MapAreaType.TM_Machinery, GameAreaType.MA_T1, 131, 122, RoleDir.down, 30097);
+                    Story.Reached(d, 30097);
+                });
+                GameData gd = DataManager.I.currData;
+                Story.Run(player, 30097);
+                Assert.Equal((int)MissionState.UnFinished, M(30097).state);
+                Story.TalkTo(player, "k10061");
+                Assert.Contains("dlg_48072_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+
+                gd.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10016).RandomPokemon(50));
+                Story.TalkTo(player, "k10061");
+                player.Click(Select + "ItemParent/Item0");
+                player.Click(Select + "btnConfirm", 30);
+                Assert.Equal("k5018", Player.Label(Story.Panels + "Panel_GetAwards/root/prefTipsPanel(Clone)/lab_Content"));
+                Assert.Equal(2, gd.pokemons.Count);
+                player.Click(Select + "ItemParent/Item0");
+                player.Click(Select + "ItemParent/Item1");
+                player.Click(Select + "btnConfirm", 60);
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Finished, M(30098).state);
+                Assert.Equal(new[] { 10160, 10128 }, gd.pokemons.ConvertAll(p => p.hashId).ToArray());
+                Assert.Equal((int)MissionState.Awarded, M(30099).state);
+                Assert.Equal((int)MissionState.Finished, M(30097).state);
+                Assert.Equal(NPCBattleState.DoNotBattle, gd.GetTaskNPCLoadData("k10061").battleState);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control") != null);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void S_29_TheTowerGuidesQuestEndsOnTheFifthLayer()
+        {
+            using (var player = new Player())
+            {
+                // the guide's quest taken (his task list offers it: as DialogMission's), the tower climbed to its fourth layer
+                // and that layer cleaned: one step up onto the stairs reaches the fifth
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1_H8_L1, 100, 210, RoleDir.up, d =>
+                {
+                    d.missions.Add(new MissionData { hashId = 30101, state = (int)MissionState.UnFinished });
+                    d.missions.Add(new MissionData { hashId = 30102, state = (int)MissionState.UnFinished });
+                    d.tsLayerData.inLayer = 4;
+                    d.tsLayerData.maxLayer = 4;
+                    d.tsLayerData.lockState = TimeSpaceMgr.Clean;
+                });
+                GameData gd = DataManager.I.currData;
+                player.Frames(60);
+                Steps(player, RoleDir.up, 1);
+                player.Frames(300);
+                Assert.Equal(5, gd.tsLayerData.inLayer);
+                Assert.Equal((int)MissionState.Finished, M(30102).state);
+                int gold = gd.GetGold();
+                // down the stairs out of the tower
+                Story.Go(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1_H8_L1, 103, 207, RoleDir.down);
+                Steps(player, RoleDir.down, 1);
+                Assert.Equal("k5192", Player.Label(Story.Box + "labBody"));
+                Story.Settle(player);
+                Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
+                Story.TalkTo(player, "npc_ma_guide");
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Awarded, M(30102).state);
+                Assert.Equal((int)MissionState.Awarded, M(30101).state);
+                Assert.Equal(gold + 500, gd.GetGold());
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void DialogMissionAndSideFixedAreFinishedByTalkingToTheOtherNpc()
+        {
+            using (var player = new Player())
+            {
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 139, 118, RoleDir.down);
+                GameData gd = DataManager.I.currData;
+                Story.TalkTo(player, "npc_ma_girl");
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.UnFinished, M(30016).state);
+                Story.TalkTo(player, "npc_ma_boy");
+                Assert.Contains("dlg_48114_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Finished, M(30016).state);
+                Assert.Equal((int)MissionState.UnLocked, M(30017).state);
+                Story.TalkTo(player, "npc_ma_girl");
+                TaskTitle(player, 30016);
+                Assert.Equal((int)MissionState.Awarded, M(30016).state);
+
+                Story.TalkTo(player, "npc_ma_boy");
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.UnFinished, M(30017).state);
+                Story.TalkTo(player, "npc_ma_girl");
+                Assert.Contains("dlg_48118_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Finished, M(30017).state);
+                Story.TalkTo(player, "npc_ma_boy");
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Awarded, M(30017).state);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        /// <summary>Holds the stick (as the host's press) until the hero has taken that many steps, or stands still.</summary>
+        static void Steps(Player player, RoleDir dir, int steps)
+        {
+            const string Stick = Story.Panels + "Panel_Control/btnMove";
+            float dx = dir == RoleDir.right ? 100 : dir == RoleDir.left ? -100 : 0;
+            float dy = dir == RoleDir.up ? 100 : dir == RoleDir.down ? -100 : 0;
+            GameObject stick = Engine.Find(Stick);
+            player.Press(Stick, 640 + dx, 360 + dy, 0, false);
+            PlayerControl hero = PlayerControl.Instance;
+            int x = hero.tX, y = hero.tY;
+            for (int idle = 0; steps > 0 && idle < 30; idle++)
+            {
+                player.Frames(1);
+                if (hero.tX != x || hero.tY != y) { steps--; idle = 0; x = hero.tX; y = hero.tY; }
+            }
+            Input.ReleaseTouches();
+            UICamera.Notify(stick, "OnPress", false);
+            player.Frames(12);
         }
     }
 }

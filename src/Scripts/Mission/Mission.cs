@@ -51,7 +51,8 @@ public class Mission
 
     public void SetState(int s)
     {
-        if (state == s)
+        // a step done stays done (some steps set 2 after 3 in the same procedure)
+        if (state == s || (s < state && state >= (int)MissionState.Finished))
         {
             return;
         }

@@ -52,10 +52,12 @@ public class BattleTutorial : MonoSingleton<BattleTutorial>
         return MonoSingleton<BattleMgr>.Instance.battling;
     }
 
+    // the choice is up once both sides' Pokemon are out (their HP boxes in use) and the select panel shows
     static bool ChoiceShown()
     {
         Panel_Fighting p = Panel_Fighting.Instance;
-        return p != null && p.selectPanel.activeInHierarchy && p.skillList != null && p.skillList.Count > 0;
+        return p != null && p.selectPanel.activeInHierarchy && p.skillList != null && p.skillList.Count > 0
+            && p.feMsgNodes.FindAll(n => n.isUse).Count >= 2;
     }
 
     // Normal: the first skill is pointed at until the turn is chosen. Capture: a tap on the guide steps from the skill to

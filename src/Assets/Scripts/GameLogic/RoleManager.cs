@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -162,20 +163,20 @@ public class RoleManager : MonoBehaviour
         {
             foreach (NPCLoadData d in area.loadDatas)
             {
-                if (gd.GetTaskNPCLoadData(d.key) != null)
-                {
-                    continue;
-                }
                 NPCLoadData ld = gd.GetNPCLoadData(d.key, gameArea);
                 if (ld == null)
                 {
                     ld = Clone(d);
                     gd.SetNPCLoadData(ld);
                 }
-                lds.Add(ld);
+                // a task NPC is loaded from its task record (below); its area record is only read by the story steps
+                if (gd.GetTaskNPCLoadData(d.key) == null)
+                {
+                    lds.Add(ld);
+                }
             }
         }
-        lds.AddRange(gd.taskNpcLoadData.FindAll(ld => ld.areaType == gameArea));
+        lds.AddRange(gd.taskNpcLoadData.FindAll(ld => ld.areaType == gameArea && ld.mapType == mapArea));
         lds.RemoveAll(ld => ld.loadState == LoadState.DoNotLoad || GetNPCByNameKey(ld.key) != null);
         StartCoroutine(HandleNPCLoad(lds, mapArea, gameArea, fl));
     }
@@ -214,7 +215,9 @@ public class RoleManager : MonoBehaviour
 
     void LoadNPC(NPCLoadData ld, MapAreaType mapArea, GameAreaType gameArea, Action<NPCBase> fl)
     {
-        NPCCData data = GetNPCDataInArea(ld.key, mapArea, gameArea);
+        // a task NPC that a story step moved into an area that does not list it keeps the data it has elsewhere
+        NPCCData data = GetNPCDataInArea(ld.key, mapArea, gameArea)
+            ?? areaDatas.SelectMany(a => a.npcs).FirstOrDefault(n => n.nameKey == ld.key);
         LoadResourceManager.Instance.LoadNPC((NPCType)data.type, go =>
         {
             DontDestroyOnLoad(go);

@@ -25,6 +25,7 @@ public class Mission_M_71_1 : Mission
 
     void Procedure02()
     {
+        adili.loadData.battleState = NPCBattleState.DoNotBattle;
         NPCLoadData data = DataManager.I.currData.GetTaskNPCLoadData("k10007");
         data.areaType = GameAreaType.SO_F2_A1;
         data.loadState = LoadState.LoadAndInactive;
