@@ -33,7 +33,6 @@ namespace GameTests
                 rival.loadState = LoadState.DoNotLoad;
                 rival.usePositionSettings = false;
             });
-            MonoSingleton<MissionManager>.Instance.SetData(DataManager.I.currData.missions, -1);
         }
 
         /// <summary>A story tile's step: the hero stands on its tile (as walking there would leave him) and it runs.</summary>
@@ -92,14 +91,13 @@ namespace GameTests
                     if (Engine.Find(Dialog + "btnNext") != null) player.Click(Dialog + "btnNext", 30); else player.Frames(30);
                 }
                 int party = gd.GetPokemons().Count;
-                System.Console.WriteLine("DBG battling " + MonoSingleton<BattleMgr>.Instance.battling + " ex " + Debug.exceptions.Count + " msgs " + Object.FindObjectsOfType<FightElvesMsg>().Length + " ctrls " + Object.FindObjectsOfType<FightElvesControl>().Length); foreach (var n in Panel_Fighting.Instance.feMsgNodes) System.Console.WriteLine("DBG node " + n.name + " use " + n.isUse + " bar " + (n.hpBar == null ? "null" : n.hpBar.name + " w " + (n.hpBar.GetComponent<UIWidget>() != null)));
-                for (int i = 0; i < 4; i++) { player.Click(Panels + "pnl_battle_tutorial2/root/container", 10); System.Console.WriteLine("DBG click " + i + " ex " + Debug.exceptions.Count + " sel0 " + (Engine.Find(Fight + "selectPanel/selNodes0/NoChoice") != null) + " ball " + (Engine.Find(Fight + "selectPanel/catchPanel/0") != null)); }
+                for (int i = 0; i < 4; i++) player.Click(Panels + "pnl_battle_tutorial2/root/container", 10); // the tips: skill, HP bar, capture, ball
                 Assert.Null(Engine.Find(Panels + "pnl_battle_tutorial2/root/container"));
+                Random.InitState(1);
                 for (int i = 0; i < 5 && MonoSingleton<BattleMgr>.Instance.battling && Engine.Find(Fight + "selectPanel/selNodes0") != null; i++)
                 {
                     player.Click(Fight + "selectPanel/selNodes0");
                     player.Click(Fight + "selectPanel/catchPanel/0", 600);
-                    System.Console.WriteLine("DBG catch " + i + " balls " + gd.GetItemAmount(3001) + " battling " + MonoSingleton<BattleMgr>.Instance.battling + " party " + gd.GetPokemons().Count + " ex " + Debug.exceptions.Count);
                 }
                 Settle(player);
                 Done(2010);
@@ -128,7 +126,20 @@ namespace GameTests
                 // M_10_1, M_10_2 (cline in area 25), M_11_1 (yasi's grandpa), M_11_2 (yasi), M_12_1, M_12_2 (darkelu), M_12_3
                 Step(player, 2020);
                 Step(player, 2021);
-                Assert.NotNull(Engine.Find(Panels + "pnl_allotexp_tutorial"));
+                Assert.Equal((GameAreaType)25, gd.GetTaskNPCLoadData("k10008").areaType); // where C's M_25_1 finds cline
+                // the allot-experience tutorial M_10_2 opens: two tips, then the menu, the team, the first Pokemon, allot, max, accept
+                const string allot = Panels + "pnl_allotexp_tutorial/root/", details = Panels + "Panel_Details/";
+                gd.exp2 += 10;
+                player.Click(allot + "container", 30);
+                player.Click(allot + "container", 30);
+                foreach (string button in new[] { Panels + "Panel_Main/btnShow", Panels + "Panel_Main/horList1", Panels + "pnl_elves/slots0",
+                    details + "levelAdd", details + "expAllotPanel/maxBtn", details + "expAllotPanel/applyBtn" })
+                {
+                    Assert.NotNull(Engine.Find(Panels + "pnl_allotexp_tutorial/root/finger"));
+                    player.Click(button, 30);
+                }
+                Assert.Null(Engine.Find(Panels + "pnl_allotexp_tutorial"));
+                Assert.Equal(0, (int)gd.exp2);
                 OnTile(player, 2022, 35, 220, 162);
                 OnTile(player, 2023, 40, 128, 106);
                 Step(player, 2024);
@@ -141,7 +152,40 @@ namespace GameTests
                 Assert.Equal(LoadState.LoadAndActive, yasi.loadState);
                 Assert.Equal(NPCBattleState.BattleAndSendMissionParam, yasi.battleState);
                 Assert.Equal((GameAreaType)40, yasi.areaType);
+                Assert.Equal(LoadState.LoadAndActive, gd.GetTaskNPCLoadData("k10011").loadState); // colline beside yasi for M_13_1
+                Assert.Equal((GameAreaType)40, gd.GetTaskNPCLoadData("k10011").areaType);
                 Assert.Empty(Debug.exceptions);
+            }
+        }
+        [Fact]
+        public void M_8_2_AStoryBattleThatCannotBeWonLeavesTheRivalCarryingTheStepAndTheNextTalkFightsAgain()
+        {
+            using (var player = new Player())
+            {
+                // as M_8_1 leaves it: the rival below darkelu carries M_8_2, martha beside darkelu; no Pokemon able to fight
+                PlayAt(player, Wood, (GameAreaType)16, 84, 114, RoleDir.up, d =>
+                {
+                    var done = new System.Collections.Generic.List<int> { 2186 };
+                    for (int id = 2001; id < 2017; id++) done.Add(id);
+                    Reached(d, 2017, done.ToArray());
+                    Place(d, "k10004", Wood, (GameAreaType)16, 80, 119, RoleDir.up, 2017).taskSignType = TaskSignType.FinishM;
+                    Place(d, "k10007", Wood, (GameAreaType)16, 80, 120, RoleDir.left, 0);
+                    Place(d, "k10006", Wood, (GameAreaType)16, 79, 120, RoleDir.right, 0);
+                    d.GetPokemon(0).hp = 0;
+                });
+                Run(player, 2017);
+                GameData gd = DataManager.I.currData;
+                Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.True(M(2017).state < (int)MissionState.Finished, "lost: the step stays open");
+                NPCLoadData rival = gd.GetTaskNPCLoadData("k10004");
+                Assert.Equal(2017, rival.missionId);
+                Assert.Equal(TaskSignType.FinishM, rival.taskSignType);
+
+                gd.ResetAllHpAndPP();
+                Run(player, 2017);
+                Done(2017);
+                Assert.Equal(2018, rival.missionId);
+                Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
             }
         }
     }

@@ -76,7 +76,11 @@ namespace GameTests
                     pd.hp = 1;
                 });
                 Story.TalkTo(player, "k10016");
-                for (int i = 0; i < 20 && !MonoSingleton<BattleMgr>.Instance.battling; i++) player.Click(Story.Dialog + "btnNext", 60);
+                for (int i = 0; i < 30 && !MonoSingleton<BattleMgr>.Instance.battling; i++)
+                {
+                    if (Engine.Find(Story.Dialog + "btnNext") != null) player.Click(Story.Dialog + "btnNext");
+                    player.Frames(60);
+                }
                 for (int i = 0; i < 60 && Engine.Find(Story.Fight + "selectPanel/selNodes2") == null; i++) player.Frames(30);
                 player.Click(Story.Fight + "selectPanel/selNodes2");
                 player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);

@@ -9,18 +9,10 @@ namespace GameTests
     {
         static Mission M(int id) { return Story.M(id); }
 
-        /// <summary>The hero taken into that area (an NPC's saved map is the one it started on, so the story's NPCs moved
-        /// into another map's area are visited from here).</summary>
+        /// <summary>The hero taken into that area first: the steps move NPCs into another map's area by the area alone, so
+        /// their saved map (which Story.TalkTo travels to) is still the one they started on.</summary>
         static void In(Player player, MapAreaType map, int area, int x, int y)
         {
-            TransferManager tm = TransferManager.Instance;
-            if (tm.currMapArea != map || tm.currGameArea != (GameAreaType)area)
-            {
-                bool there = false;
-                MapManager.Instance.FastTravel(new FastTravelPoint { mapArea = map, gameArea = (GameAreaType)area, roleDir = RoleDir.down, x = x, y = y }, () => there = true);
-                for (int i = 0; i < 900 && !there; i++) player.Frames(1);
-                player.Frames(60);
-            }
             Story.Go(player, map, (GameAreaType)area, x, y, RoleDir.down);
         }
 
@@ -65,9 +57,7 @@ namespace GameTests
                 Carries("k10063", GameAreaType.WA_T1, 30103);
 
                 // the rival in 200, then Dr. Cline sends the hero to the wind region (area 300)
-                string dbg = TransferManager.Instance.currGameArea + " " + string.Join(",", ((System.Collections.Generic.List<RoleBase>)typeof(RoleManager).GetField("roles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(RoleManager.Instance)).ConvertAll(n => n == null ? "null" : (n is NPCBase ? ((NPCBase)n).nameKey : n.name) + "@" + n.tX + "," + n.tY + ":" + n.gameObject.activeSelf + (PlayerControl.Instance.henchman == n)));
                 In(player, MapAreaType.TM_Water, 200, 120, 110);
-                { var l = gd.GetTaskNPCLoadData("k10004"); Assert.True(RoleManager.Instance.GetNPCByNameKey("k10004") != null, "DBG " + dbg + " | " + l.areaType + " " + l.loadState + " " + l.mapType + " cur " + TransferManager.Instance.currGameArea + " k10014 " + (RoleManager.Instance.GetNPCByNameKey("k10014") != null) + " ex " + string.Join(";", Debug.exceptions) + " npcs " + string.Join(",", System.Array.ConvertAll(Object.FindObjectsOfType<NPCBase>(), n => n.nameKey + "@" + n.tX + "," + n.tY + ":" + n.gameObject.activeSelf)) + " " + string.Join(",", gd.taskNpcLoadData.FindAll(n => n.areaType == (GameAreaType)200).ConvertAll(n => n.key + ":" + n.loadState))); }
                 Story.RunAll(player, 2057, 2058, 2059);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10004").loadState);
                 Assert.Equal(30107, gd.GetTaskNPCLoadData("k12005").missionId);
@@ -98,6 +88,51 @@ namespace GameTests
                 Carries("k10026", GameAreaType.FI_F1_A1, 2072);
                 Assert.Equal(LoadState.LoadAndActive, gd.GetTaskNPCLoadData("k10026").loadState);
                 Assert.Equal((int)MissionState.UnLocked, M(2072).state);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void C_M_24_2_ALostTrainerBattleIsNotCountedAndABeatenTrainerDoesNotFightAgain()
+        {
+            using (var player = new Player())
+            {
+                PokemonData pd = null;
+                var skills = new System.Collections.Generic.List<SkillData>();
+                // as M_24_1 leaves it: the three trainers of area 217 carry M_24_2
+                Story.PlayAt(player, MapAreaType.TM_Water, (GameAreaType)217, 30, 199, RoleDir.up, d =>
+                {
+                    Story.Reached(d, 2055, 2054);
+                    foreach (string key in new[] { "k11014", "k11033", "k11043" })
+                        Story.Place(d, key, MapAreaType.TM_Water, (GameAreaType)217, key == "k11014" ? 30 : key == "k11033" ? 40 : 50, 200, RoleDir.down, 2055).taskSignType = TaskSignType.ContinueM;
+                    pd = d.GetPokemon(0); // a move that does no harm, one HP left: the battle is lost
+                    skills.AddRange(pd.skillEquiped);
+                    pd.skillEquiped.Clear();
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
+                    pd.hp = 1;
+                });
+                NPCLoadData trainer = DataManager.I.currData.GetTaskNPCLoadData("k11014");
+                Story.TalkTo(player, "k11014");
+                for (int i = 0; i < 60 && Engine.Find(Story.Fight + "selectPanel/selNodes2") == null; i++) player.Frames(30);
+                player.Click(Story.Fight + "selectPanel/selNodes2");
+                player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
+                player.Click(Story.Fight + "losePanel/btnLose", 300);
+                Assert.Equal(0, M(2055).step);
+                Assert.Equal(NPCBattleState.BattleAndSendMissionParam, trainer.battleState);
+                Assert.Equal(TaskSignType.ContinueM, trainer.taskSignType);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control/btnA") != null, "control is back");
+
+                DataManager.I.currData.ResetAllHpAndPP();
+                pd.skillEquiped.Clear();
+                pd.skillEquiped.AddRange(skills);
+                Story.TalkTo(player, "k11014");
+                Story.Settle(player);
+                Assert.Equal(1, M(2055).step);
+                Assert.Equal(NPCBattleState.DoNotBattle, trainer.battleState);
+                Story.TalkTo(player, "k11014");
+                Story.Settle(player);
+                Assert.Equal(1, M(2055).step);
+                Assert.Equal((int)MissionState.UnLocked, M(2055).state);
                 Assert.Empty(Debug.exceptions);
             }
         }

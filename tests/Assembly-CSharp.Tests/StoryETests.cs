@@ -119,6 +119,7 @@ namespace GameTests
                 Story.Run(player, 2120); // manlin, then M_52_1
                 Story.Run(player, 2122); // kim's battle
                 Done(2119, 2120, 2121, 2122);
+                Story.Go(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 155, 122, RoleDir.up); // the rival's record is the Wood's
                 Story.Run(player, 2123); // the rival's battle and walk, then M_53_2
                 Story.Run(player, 2125); // then M_54_2: the rival leads the hero to potter
                 Done(2123, 2124, 2125, 2126);
@@ -130,6 +131,89 @@ namespace GameTests
                 Assert.Equal(LoadState.LoadAndActive, potter.loadState);
                 Assert.Equal(GameAreaType.MA_T1, potter.areaType);
                 Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void E_AWrongFloorSwitchOrAnimalLockIsToldAndTheStepWaitsForAnotherTry()
+        {
+            using (var player = new Player())
+            {
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1_H1_L1, 64, 241, RoleDir.down, d =>
+                {
+                    Story.Reached(d, 2103, Enumerable.Range(2001, 102).ToArray());
+                    d.missions.Add(new MissionData { hashId = 2115, state = (int)MissionState.UnLocked });
+                    Story.Place(d, "k10055", MapAreaType.TM_Fire, GameAreaType.FI_T2, 50, 200, RoleDir.down, 2103).taskSignType = TaskSignType.ContinueM;
+                    Story.Place(d, "k10057", MapAreaType.TM_Machinery, GameAreaType.MA_T1_H1_L1, 70, 245, RoleDir.down, 0);
+                });
+                GameData gd = DataManager.I.currData;
+
+                // taobo's house (M_49_3): the wrong floor switch, then the right one
+                Walk(player, RoleDir.down);
+                player.Frames(60);
+                Assert.EndsWith("dlg_45023_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.UnLocked, M(2115).state);
+                Walk(player, RoleDir.up);
+                Walk(player, RoleDir.right);
+                Walk(player, RoleDir.right);
+                Walk(player, RoleDir.down);
+                Story.Settle(player);
+                Done(2115);
+                Assert.Equal(2116, gd.GetTaskNPCLoadData("k10057").missionId);
+
+                // heidi's animal lock (M_45_2): confirmed as it first shows, then turned right
+                NPCLoadData heidi = gd.GetTaskNPCLoadData("k10055");
+                Story.TalkTo(player, "k10055");
+                Story.Settle(player);
+                player.Click(Lock + "ConfirmBtn", 30); // the four start alike: never lion, rabbit, duck, dog
+                Assert.Null(Engine.Find(Story.Panels + "Panel_AnimalLock"));
+                Assert.EndsWith("dlg_45008_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.UnLocked, M(2103).state);
+                Assert.Equal(TaskSignType.ContinueM, heidi.taskSignType);
+                Assert.Equal(2103, heidi.missionId);
+                Story.TalkTo(player, "k10055");
+                Story.Settle(player);
+                OpenAnimalLock(player);
+                Story.Settle(player);
+                Done(2103);
+            }
+        }
+
+        [Fact]
+        public void E_TheRivalsBattleLostHealsTheTeamAndTheStoryGoesOn()
+        {
+            using (var player = new Player())
+            {
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 155, 122, RoleDir.up, d =>
+                {
+                    PokemonData mine = d.GetPokemon(0);
+                    mine.skillEquiped.Clear();
+                    mine.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData()); // does no damage
+                    mine.hp = 1;
+                    Story.Reached(d, 2123, Enumerable.Range(2001, 122).ToArray());
+                    Story.Place(d, "k10004", MapAreaType.TM_Machinery, GameAreaType.MA_T1, 155, 123, RoleDir.left, 2123).taskSignType = TaskSignType.AcceptM;
+                });
+                GameData gd = DataManager.I.currData;
+                Story.TalkTo(player, "k10004");
+                for (int i = 0; i < 100 && Engine.Find(Story.Fight + "losePanel") == null; i++)
+                {
+                    if (Engine.Find(Story.Dialog + "btnNext") != null) player.Click(Story.Dialog + "btnNext", 60);
+                    else if (Engine.Find(Story.Fight + "selectPanel/selNodes2") != null)
+                    {
+                        player.Click(Story.Fight + "selectPanel/selNodes2");
+                        player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
+                    }
+                    else player.Frames(30);
+                }
+                player.Click(Story.Fight + "losePanel/btnLose", 300);
+                Assert.EndsWith("dlg_45032_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Assert.Equal(gd.GetPokemon(0).GetMaxHealth(), (int)gd.GetPokemon(0).hp);
+                Story.Settle(player);
+                Done(2123, 2124);
+                Assert.Equal(2125, gd.GetTaskNPCLoadData("k10004").missionId);
+                Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
             }
         }
     }

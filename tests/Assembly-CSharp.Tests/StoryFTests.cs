@@ -57,8 +57,8 @@ namespace GameTests
                 Story.Run(player, 2127);
                 Story.Run(player, 2128);
                 Done(2127, 2128);
-                RunAt(player, 2129, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 146, 112); // the blast, then "!"
-                Assert.Equal(new Vector2(146, 118), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
+                RunAt(player, 2129, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 128, 112); // the blast, then "!"
+                Assert.Equal(new Vector2(128, 118), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
                 Story.Run(player, 2130);
                 Story.Run(player, 2131);
                 Done(2129, 2130, 2131);
@@ -94,6 +94,7 @@ namespace GameTests
                 NPCLoadData dkl = gd.GetTaskNPCLoadData("k10007");
                 Assert.Equal(GameAreaType.SO_F1_A1, dkl.areaType);
                 Assert.Equal(LoadState.LoadAndInactive, dkl.loadState);
+                Assert.True(RoleManager.Instance.GetNPCByNameKey("k10007") != null, "M_68_2 finds k10007 in SO_F1_A1");
                 Assert.True(Story.StoryTile(2149) >= 125, "M_68_2 has its story tile");
                 Assert.Empty(Debug.exceptions);
             }
@@ -117,7 +118,7 @@ namespace GameTests
             {
                 PokemonData pd = null;
                 var skills = new List<SkillData>();
-                Story.PlayAt(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up, d =>
+                Story.PlayAt(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 109, RoleDir.up, d =>
                 {
                     Story.Reached(d, 2132, 2131);
                     Story.Place(d, "k10067", MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 114, 118, RoleDir.down, 0);
@@ -127,9 +128,10 @@ namespace GameTests
                     pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
                     pd.hp = 1;
                 });
+                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up);
                 Assert.True(MapManager.Instance.CheckTaskEventData(Story.StoryTile(2132)), "M_58_1's story tile");
                 player.Frames(300);
-                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle " + PlayerControl.Instance.tX + "," + PlayerControl.Instance.tY + " " + M(2132).state + " " + string.Join("|", Debug.exceptions) + " " + (Engine.Find(Story.Panels + "pnl_dialog/root") != null));
+                Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
                 player.Click(Story.Fight + "selectPanel/selNodes2");
                 player.Click(Story.Fight + "selectPanel/skillPanel/0", 400);
                 player.Click(Story.Fight + "losePanel/btnLose", 300);

@@ -14,36 +14,23 @@ namespace GameTests
 
         static Mission M(int id) { return Story.M(id); }
 
-        static void Dump(string tag)
-        {
-            Console.WriteLine("== " + tag + " control:" + (Engine.Find(Story.Panels + "Panel_Control") != null));
-            foreach (GameObject r in Engine.Roots) Walk(r.transform, "");
-            foreach (var n in DataManager.I.currData.taskNpcLoadData) if (n.key.StartsWith("npc_ma") || n.key.StartsWith("k100")) Console.WriteLine("  npc " + n.key + " " + n.areaType + " " + n.loadState + " " + n.x + "," + n.y + " m" + n.missionId + " on:" + (RoleManager.Instance.GetNPCByNameKey(n.key) != null));
-        }
-        static void Walk(Transform t, string path)
-        {
-            if (!t.gameObject.activeSelf) return;
-            path = path + "/" + t.name;
-            var lab = t.GetComponent<UILabel>();
-            if (path.Contains("panels") && path.Split('/').Length < 9 && !path.Contains("Panel_Main") && !path.Contains("crosskey")) Console.WriteLine("  " + path + (lab != null ? " = " + lab.text : ""));
-            for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), path);
-        }
-
-        /// <summary>A dig-item quest: its giver at that place carrying its first step, its task item at (ix, iy).</summary>
+        /// <summary>A dig-item quest: its giver at that place, its task item at (ix, iy). The main step whose end hands the
+        /// giver its first step by its row (whenFinishedNPCs), else the giver carries it as the step's code leaves it;
+        /// moved: that row also places the giver.</summary>
         class Dig
         {
-            public string giver; public int first; public MapAreaType map; public GameAreaType area, itemArea;
-            public int x, y, ix, iy;
+            public string giver; public int first, main; public bool moved; public MapAreaType map; public GameAreaType area, itemArea;
+            public int x, y, ix, iy; public string box;
         }
 
         static readonly Dig[] Digs =
         {
-            new Dig { giver = "k10020", first = 30025, map = MapAreaType.TM_Water, area = GameAreaType.WA_T1, x = 195, y = 50, itemArea = GameAreaType.WA_T1, ix = 185, iy = 25 },
-            new Dig { giver = "k10040", first = 30037, map = MapAreaType.TM_Wind, area = GameAreaType.WI_T1, x = 120, y = 200, itemArea = GameAreaType.WI_T1, ix = 135, iy = 215 },
-            new Dig { giver = "k10044", first = 30051, map = MapAreaType.TM_Wind, area = GameAreaType.WI_T2_H5_L1, x = 230, y = 220, itemArea = GameAreaType.WI_T2, ix = 70, iy = 152 },
-            new Dig { giver = "k10047", first = 30065, map = MapAreaType.TM_Fire, area = GameAreaType.FI_T1_H9_L1, x = 180, y = 158, itemArea = GameAreaType.FI_T1, ix = 150, iy = 60 },
-            new Dig { giver = "k12029", first = 30076, map = MapAreaType.TM_Fire, area = GameAreaType.FI_T2, x = 60, y = 210, itemArea = GameAreaType.FI_T2, ix = 30, iy = 190 },
-            new Dig { giver = "k10056", first = 30093, map = MapAreaType.TM_Machinery, area = GameAreaType.MA_T1, x = 128, y = 122, itemArea = GameAreaType.MA_T1, ix = 152, iy = 114 },
+            new Dig { giver = "k10020", first = 30025, main = 2056, moved = true, box = "k130002", map = MapAreaType.TM_Water, area = GameAreaType.WA_T1, x = 195, y = 50, itemArea = GameAreaType.WA_T1, ix = 185, iy = 25 },
+            new Dig { giver = "k10040", first = 30037, box = "k130003", map = MapAreaType.TM_Wind, area = GameAreaType.WI_T1, x = 120, y = 200, itemArea = GameAreaType.WI_T1, ix = 135, iy = 215 },
+            new Dig { giver = "k10044", first = 30051, main = 2071, box = "k130004", map = MapAreaType.TM_Wind, area = GameAreaType.WI_T2_H5_L1, x = 230, y = 220, itemArea = GameAreaType.WI_T2, ix = 70, iy = 152 },
+            new Dig { giver = "k10047", first = 30065, main = 2087, box = "k130005", map = MapAreaType.TM_Fire, area = GameAreaType.FI_T1_H9_L1, x = 180, y = 158, itemArea = GameAreaType.FI_T1, ix = 150, iy = 60 },
+            new Dig { giver = "k12029", first = 30076, box = "k130006", map = MapAreaType.TM_Fire, area = GameAreaType.FI_T2, x = 60, y = 210, itemArea = GameAreaType.FI_T2, ix = 30, iy = 190 },
+            new Dig { giver = "k10056", first = 30093, main = 2123, box = "k130007", map = MapAreaType.TM_Machinery, area = GameAreaType.MA_T1, x = 128, y = 122, itemArea = GameAreaType.MA_T1, ix = 152, iy = 114 },
         };
 
         [Fact]
@@ -55,11 +42,15 @@ namespace GameTests
                 {
                     foreach (Dig q in Digs)
                     {
-                        Story.Place(d, q.giver, q.map, q.area, q.x, q.y, RoleDir.down, q.first);
+                        if (!q.moved) Story.Place(d, q.giver, q.map, q.area, q.x, q.y, RoleDir.down, q.main == 0 ? q.first : 0);
                         Story.Reached(d, q.first);
                     }
                 });
                 GameData gd = DataManager.I.currData;
+                foreach (Dig q in Digs)
+                {
+                    if (q.main != 0) M(q.main).SetState(MissionState.Finished);
+                }
                 foreach (Dig q in Digs)
                 {
                     Story.Run(player, q.first);
@@ -68,6 +59,7 @@ namespace GameTests
                     Assert.Equal((int)MissionState.UnFinished, M(q.first).state);
                     Story.Go(player, q.map, q.itemArea, q.ix, q.iy - 1, RoleDir.up);
                     player.Click(A, 60);
+                    Assert.Equal(q.box, Player.Label(Story.Box + "labBody"));
                     Story.Settle(player);
                     Assert.Equal((int)MissionState.Finished, M(q.first + 1).state);
                     Assert.Equal((int)MissionState.Finished, M(q.first).state);
@@ -81,7 +73,6 @@ namespace GameTests
                 }
             }
         }
-    
 
         /// <summary>Clicks that mission's title in the NPC's task list (when it lists more than one), then everything on.</summary>
         static void TaskTitle(Player player, int hashId)
@@ -199,6 +190,107 @@ namespace GameTests
                 Story.TalkTo(player, "npc_ma_boy");
                 Story.Settle(player);
                 Assert.Equal((int)MissionState.Awarded, M(30017).state);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void S_24_HeidiTakesTheTwoPokemonCaughtForHerAndGivesANewOne()
+        {
+            using (var player = new Player())
+            {
+                // as M_45_3 leaves her: Heidi in the second fire town carrying 30084; one of the two asked for in the party
+                Story.PlayAt(player, MapAreaType.TM_Fire, GameAreaType.FI_T2, 50, 195, RoleDir.up, d =>
+                {
+                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10016).RandomPokemon(5));
+                    Story.Place(d, "k10055", MapAreaType.TM_Fire, GameAreaType.FI_T2, 50, 200, RoleDir.down, 30084);
+                    Story.Reached(d, 30084);
+                });
+                GameData gd = DataManager.I.currData;
+                Story.Run(player, 30084);
+                Assert.Equal((int)MissionState.UnFinished, M(30084).state);
+                Assert.Equal(1, M(30085).step);
+                Story.TalkTo(player, "k10055");
+                Assert.Contains("dlg_48062_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+
+                gd.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10016).RandomPokemon(5));
+                Assert.Equal((int)MissionState.Finished, M(30085).state);
+                Story.TalkTo(player, "k10055");
+                player.Click(Select + "ItemParent/Item1");
+                player.Click(Select + "ItemParent/Item2");
+                player.Click(Select + "btnConfirm", 60);
+                Story.Settle(player);
+                Assert.Equal(new[] { 10160, 10070 }, gd.pokemons.ConvertAll(p => p.hashId).ToArray());
+                Assert.Equal((int)MissionState.Awarded, M(30086).state);
+                Assert.Equal((int)MissionState.Finished, M(30084).state);
+                Assert.Equal(NPCBattleState.DoNotBattle, gd.GetTaskNPCLoadData("k10055").battleState);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control") != null);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void S_30_YaLiLeadsTheHeroSouthAndTheEliteUnlocksTheBlendingMachine()
+        {
+            using (var player = new Player())
+            {
+                // as M_24_3 leaves him: YaLi in WA_T1 carrying 30103; later (M_62_1) Gloria in TH_T1 carrying 30105
+                Story.PlayAt(player, MapAreaType.TM_Water, GameAreaType.WA_T1, 200, 45, RoleDir.down, d =>
+                {
+                    Story.Place(d, "k10063", MapAreaType.TM_Water, GameAreaType.WA_T1, 210, 40, RoleDir.down, 30103);
+                    Story.Place(d, "k14043", MapAreaType.TM_Pasai, GameAreaType.TH_T1, 165, 170, RoleDir.down, 30105);
+                    Story.Reached(d, 30103);
+                    Story.Reached(d, 30105);
+                });
+                GameData gd = DataManager.I.currData;
+                Story.Run(player, 30103);
+                NPCBase yali = RoleManager.Instance.GetNPCByNameKey("k10063");
+                Assert.Equal(new[] { 209, 24 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
+                Assert.Equal(new[] { 208, 24 }, new[] { yali.tX, yali.tY });
+                Assert.Equal((int)MissionState.Finished, M(30103).state);
+                Assert.Equal((int)MissionState.Finished, M(30104).state);
+                Assert.Equal(NPCBattleState.DoNotBattle, gd.GetTaskNPCLoadData("k10063").battleState);
+                Assert.Equal(30106, gd.GetTaskNPCLoadData("k14025").missionId);
+
+                Story.Run(player, 30105);
+                Assert.Equal((int)MissionState.UnFinished, M(30105).state);
+                Assert.False(gd.isCanClickTiaoheJiqi);
+                Story.Run(player, 30106);
+                Assert.True(gd.isCanClickTiaoheJiqi);
+                Assert.Equal((int)MissionState.Finished, M(30106).state);
+                int gold = gd.GetGold();
+                Story.TalkTo(player, "k14025");
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Awarded, M(30106).state);
+                Assert.Equal(gold + 500, gd.GetGold());
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void S_31_ShuMaiSendsTheHeroToTheFarmerWhoEndsTheQuest()
+        {
+            using (var player = new Player())
+            {
+                // as M_26_2 leaves her: ShuMai in WI_T1 carrying 30107
+                Story.PlayAt(player, MapAreaType.TM_Wind, GameAreaType.WI_T1, 110, 195, RoleDir.up, d =>
+                {
+                    Story.Place(d, "k12005", MapAreaType.TM_Wind, GameAreaType.WI_T1, 110, 200, RoleDir.down, 30107);
+                    Story.Reached(d, 30107);
+                });
+                GameData gd = DataManager.I.currData;
+                Story.Run(player, 30107);
+                Assert.Equal((int)MissionState.UnFinished, M(30107).state);
+                Assert.Equal(NPCBattleState.DoNotBattle, gd.GetTaskNPCLoadData("k12005").battleState);
+                Story.Run(player, 30108);
+                Assert.Equal((int)MissionState.Finished, M(30108).state);
+                Assert.Equal((int)MissionState.Finished, M(30107).state);
+                int gold = gd.GetGold();
+                Story.TalkTo(player, "k11005");
+                Story.Settle(player);
+                Assert.Equal((int)MissionState.Awarded, M(30108).state);
+                Assert.Equal(gold + 300, gd.GetGold());
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -35,6 +35,8 @@ public class Mission
     public bool immediately;
     public List<IdPairState> whenPickUped = new List<IdPairState>();
     public List<IdPairState> whenFinished = new List<IdPairState>();
+    // The NPCs this step moves or hands a mission to when it is done (a quest giver that no step's code names).
+    public List<NPCPairLoadData> whenFinishedNPCs = new List<NPCPairLoadData>();
     public List<int> awardIds = new List<int>();
     public List<int> awardAmounts = new List<int>();
     public StoryBattle storyBattle;
@@ -64,6 +66,7 @@ public class Mission
         else if (s == (int)MissionState.Finished)
         {
             MonoSingleton<MissionManager>.Instance.SetStates(whenFinished);
+            NPCPairLoadData.SetLoadDatas(whenFinishedNPCs);
             if (storying == this) storying = null;
             if (mainType == MainType.Main)
             {

@@ -176,7 +176,10 @@ public class RoleManager : MonoBehaviour
                 }
             }
         }
-        lds.AddRange(gd.taskNpcLoadData.FindAll(ld => ld.areaType == gameArea && ld.mapType == mapArea));
+        // a task NPC of this area: of this map, or one the area lists, or one whose map has no such area (a step moves
+        // an NPC by its area only)
+        lds.AddRange(gd.taskNpcLoadData.FindAll(ld => ld.areaType == gameArea && (ld.mapType == mapArea
+            || GetNPCDataInArea(ld.key, mapArea, gameArea) != null || GetAreaData(ld.mapType, gameArea) == null)));
         lds.RemoveAll(ld => ld.loadState == LoadState.DoNotLoad || GetNPCByNameKey(ld.key) != null);
         StartCoroutine(HandleNPCLoad(lds, mapArea, gameArea, fl));
     }

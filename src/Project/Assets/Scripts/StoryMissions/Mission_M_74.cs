@@ -130,7 +130,6 @@ public class Mission_M_75_1 : Mission
 
         NPCLoadData s_loadData = DataManager.I.currData.GetTaskNPCLoadData("k10054");
         s_loadData.areaType = GameAreaType.SO_HI_H1_L2;
-        s_loadData.mapType = MapAreaType.TM_Soil;
         s_loadData.loadState = LoadState.LoadAndActive;
         s_loadData.missionId = GetNextMainMissionId();
         s_loadData.battleState = NPCBattleState.BattleAndSendMissionParam;
