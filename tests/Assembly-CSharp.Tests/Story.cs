@@ -157,6 +157,23 @@ namespace GameTests
             return -1;
         }
 
+        /// <summary>Those steps are done (state 3 or 4) and nothing threw.</summary>
+        public static void Done(params int[] ids)
+        {
+            foreach (int id in ids)
+                Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " " + M(id).GetType().Name + " ended in state " + M(id).state);
+            Assert.Empty(Debug.exceptions);
+        }
+
+        /// <summary>The hero stands there and the story tile under him runs, as PlayerControl does after a step; then
+        /// everything is clicked on.</summary>
+        public static void Tile(Player player, MapAreaType map, GameAreaType area, int x, int y)
+        {
+            Go(player, map, area, x, y, RoleDir.up);
+            Assert.True(MapManager.Instance.CheckTaskEventData(MapManager.Instance.GetNodeEvent(x, y, 10)), "no story at " + x + "," + y);
+            Settle(player);
+        }
+
         /// <summary>Runs each step in turn; after each it is done (state 3 or 4) and nothing threw.</summary>
         public static void RunAll(Player player, params int[] ids)
         {

@@ -13,13 +13,7 @@ namespace GameTests
         static void Step(Player player, int hashId)
         {
             Run(player, hashId);
-            Done(hashId);
-        }
-
-        static void Done(int hashId)
-        {
-            Assert.True(M(hashId).state >= (int)MissionState.Finished, "step " + hashId + " ended in state " + M(hashId).state);
-            Assert.Empty(Debug.exceptions);
+            Story.Done(hashId);
         }
 
         /// <summary>The save as M_2_2 leaves it: the assistant in the dark field carries M_3_1, the rival gone.</summary>
@@ -40,7 +34,7 @@ namespace GameTests
         {
             Go(player, Wood, (GameAreaType)area, x, y, RoleDir.up);
             Run(player, hashId);
-            Done(hashId);
+            Story.Done(hashId);
         }
 
         [Fact]
@@ -74,7 +68,7 @@ namespace GameTests
                 Assert.Equal(new[] { 212, 27 }, new[] { PlayerControl.Instance.tX, PlayerControl.Instance.tY });
                 player.Click(Panels + "Panel_Control/btnA", 60);
                 Settle(player);
-                Done(2006);
+                Story.Done(2006);
                 Assert.Null(Engine.Find(Panels + "pnl_AddHP_tutorial"));
                 Assert.Equal(gd.GetPokemon(0).GetMaxHealth(), (int)gd.GetPokemon(0).hp);
 
@@ -100,7 +94,7 @@ namespace GameTests
                     player.Click(Fight + "selectPanel/catchPanel/0", 600);
                 }
                 Settle(player);
-                Done(2010);
+                Story.Done(2010);
                 Assert.Equal(party + 1, gd.GetPokemons().Count);
                 Assert.Equal(GameAreaType.WO_T1_H4_L1, TransferManager.Instance.currGameArea);
 
@@ -114,7 +108,7 @@ namespace GameTests
                 rival.SetRolePoint(84, 113);
                 player.Frames(2);
                 Run(player, 2015);
-                Done(2015);
+                Story.Done(2015);
                 Assert.Null(PlayerControl.Instance.henchman);
                 Assert.Equal(new[] { 80, 119 }, new[] { rival.tX, rival.tY });
                 OnTile(player, 2016, 16, 83, 116);
@@ -183,7 +177,7 @@ namespace GameTests
 
                 gd.ResetAllHpAndPP();
                 Run(player, 2017);
-                Done(2017);
+                Story.Done(2017);
                 Assert.Equal(2018, rival.missionId);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
             }

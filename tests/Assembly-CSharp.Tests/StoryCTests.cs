@@ -16,12 +16,6 @@ namespace GameTests
             Story.Go(player, map, (GameAreaType)area, x, y, RoleDir.down);
         }
 
-        static void Done(params int[] ids)
-        {
-            foreach (int id in ids) Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " ended in state " + M(id).state);
-            Assert.Empty(Debug.exceptions);
-        }
-
         static void Carries(string key, GameAreaType area, int missionId)
         {
             NPCLoadData ld = DataManager.I.currData.GetTaskNPCLoadData(key);
@@ -52,7 +46,7 @@ namespace GameTests
                     Story.Settle(player);
                 }
                 Assert.Equal(3, M(2055).step);
-                Done(2055);
+                Story.Done(2055);
                 Story.RunAll(player, 2056);
                 Carries("k10063", GameAreaType.WA_T1, 30103);
 
@@ -68,7 +62,7 @@ namespace GameTests
                 // M_27_2 is the story tile where darkelu and martha wait; after its battle betsy talks on (M_27_3)
                 In(player, MapAreaType.TM_Wind, 300, 125, 34);
                 Story.Run(player, 2062);
-                Done(2062, 2063);
+                Story.Done(2062, 2063);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
 
                 // gena (k10022) in 312, then hetty's battle and borg in 320: the bicycle
@@ -77,7 +71,7 @@ namespace GameTests
                 In(player, MapAreaType.TM_Wind, 320, 110, 115);
                 Story.TalkTo(player, "k10016");
                 Story.Settle(player);
-                Done(2066);
+                Story.Done(2066);
                 Story.RunAll(player, 2067);
                 Assert.True(gd.HasItem(3038), "the bicycle");
                 player.Click(Story.Panels + "Panel_Control/btnY", 30);

@@ -44,12 +44,6 @@ namespace GameTests
             player.Frames(12);
         }
 
-        static void Done(params int[] ids)
-        {
-            foreach (int id in ids) Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " ended in state " + M(id).state);
-            Assert.Empty(Debug.exceptions);
-        }
-
         /// <summary>As Mission_M_31_2 leaves the game: xueli k10026 in FI_F1_A1 carries M_32_1.</summary>
         static void AfterM31(GameData d)
         {
@@ -65,25 +59,25 @@ namespace GameTests
                 Story.PlayAt(player, MapAreaType.TM_Fire, GameAreaType.FI_F1_A1, 40, 38, RoleDir.up, AfterM31);
                 GameData gd = DataManager.I.currData;
                 foreach (int id in new[] { 2072, 2073, 2074, 2075, 2076, 2077, 2078 }) Run(player, id); // 2075: darkelu's battle
-                Done(2072, 2073, 2074, 2075, 2076, 2077, 2078);
+                Story.Done(2072, 2073, 2074, 2075, 2076, 2077, 2078);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
 
                 Run(player, 2079); // kaisi goes in at the door, the hero after him; the chairman then speaks: M_35_2
                 Assert.Equal(GameAreaType.FI_T1_H1_L1, TransferManager.Instance.currGameArea);
-                Done(2079, 2080);
+                Story.Done(2079, 2080);
                 Run(player, 2081);
                 Run(player, 2082);
                 Run(player, 2083); // duke: the item to dig shows in the town
-                Done(2081, 2082, 2083);
+                Story.Done(2081, 2082, 2083);
 
                 Story.Go(player, MapAreaType.TM_Fire, GameAreaType.FI_T1, 140, 59, RoleDir.up);
                 player.Click(Story.Panels + "Panel_Control/btnA", 60);
                 Story.Settle(player);
-                Done(2084);
+                Story.Done(2084);
                 Assert.Equal(2085, gd.GetTaskNPCLoadData("k10030").missionId);
 
                 foreach (int id in new[] { 2085, 2086, 2087, 2088, 2089, 2090, 2091, 2092 }) Run(player, id); // 2087: yanhao's battle
-                Done(2085, 2086, 2087, 2088, 2089, 2090, 2091, 2092);
+                Story.Done(2085, 2086, 2087, 2088, 2089, 2090, 2091, 2092);
                 Assert.Equal((int)MissionState.UnFinished, M(2093).state);
 
                 // sandy's task: two of species 10016 beaten in the fourth floor's grass
@@ -94,18 +88,18 @@ namespace GameTests
                     if (MonoSingleton<BattleMgr>.Instance.battling) Story.Settle(player);
                 }
                 Story.Settle(player);
-                Done(2093);
+                Story.Done(2093);
                 Assert.Equal(2094, gd.GetTaskNPCLoadData("k10053").missionId);
 
                 Run(player, 2094);
                 Run(player, 2095);
-                Done(2094, 2095);
+                Story.Done(2094, 2095);
                 Story.Go(player, MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 22, 175, RoleDir.down);
                 Story.Run(player, 2096); // its story tile: the hero goes up to lubi, the battle, darkelu and martha leave
-                Done(2096);
+                Story.Done(2096);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10006").loadState);
                 Run(player, 2097);
-                Done(2097);
+                Story.Done(2097);
 
                 NPCLoadData lubi = gd.GetTaskNPCLoadData("k10052");
                 Assert.Equal((int)MissionState.UnLocked, M(2098).state);
@@ -156,7 +150,7 @@ namespace GameTests
                 Story.Go(player, MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 23, 175, RoleDir.left);
                 Step(player, RoleDir.left);
                 Story.Settle(player);
-                Done(2096);
+                Story.Done(2096);
                 Assert.Equal(2097, DataManager.I.currData.GetTaskNPCLoadData("k10052").missionId);
                 Assert.Equal(LoadState.DoNotLoad, DataManager.I.currData.GetTaskNPCLoadData("k10007").loadState);
             }

@@ -14,12 +14,6 @@ namespace GameTests
 
         static Mission M(int id) { return Story.M(id); }
 
-        static void Done(params int[] ids)
-        {
-            foreach (int id in ids) Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " " + M(id).GetType().Name + " ended in state " + M(id).state);
-            Assert.Empty(Debug.exceptions);
-        }
-
         /// <summary>As Mission_M_42_3 leaves the game: lubi k10052 on the tower's fifth floor carries M_43_1.</summary>
         static void AfterM42(GameData d)
         {
@@ -68,61 +62,61 @@ namespace GameTests
                 Story.PlayAt(player, MapAreaType.TM_Wind, GameAreaType.WZ_F5_A1, 26, 170, RoleDir.up, AfterM42);
                 GameData gd = DataManager.I.currData;
                 Story.Run(player, 2098);
-                Done(2098);
+                Story.Done(2098);
 
                 // the sixth floor's story tile: sinaike steps aside, the battle, the challenge poster flies the hero to FI_T1
                 Story.Go(player, MapAreaType.TM_Wind, GameAreaType.WZ_F6_A1, 30, 196, RoleDir.up);
                 Tile(player, 2099);
-                Done(2099);
+                Story.Done(2099);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10054").loadState);
                 player.Click(Story.Panels + "Panel_ToChallenge/btnGoto", 200);
                 Assert.Equal(GameAreaType.FI_T1, TransferManager.Instance.currGameArea);
 
                 Story.Run(player, 2100);
                 Story.Run(player, 2101); // heidi, then at once M_45_1
-                Done(2100, 2101, 2102);
+                Story.Done(2100, 2101, 2102);
                 Story.TalkTo(player, "k10055");
                 Story.Settle(player);
                 OpenAnimalLock(player);
                 Story.Settle(player);
-                Done(2103);
+                Story.Done(2103);
 
                 Story.Run(player, 2104); // kevin in the Machinery town, then M_46_1
                 Assert.Equal(30076, gd.GetTaskNPCLoadData("k12029").missionId);
                 Story.Run(player, 2106); // taobo, then M_47_1
                 Story.Run(player, 2108); // youbei
-                Done(2104, 2105, 2106, 2107, 2108);
+                Story.Done(2104, 2105, 2106, 2107, 2108);
                 Story.TalkTo(player, "k10058");
                 Story.Settle(player);
                 EnterNumber(player, "33412");
                 Story.Settle(player);
-                Done(2109);
+                Story.Done(2109);
 
                 // taobo goes in at his door; kevin speaks; the hero goes in after taobo and taobo speaks (M_47_4 .. M_49_2)
                 Story.Run(player, 2110);
-                Done(2110, 2111, 2112, 2113, 2114);
+                Story.Done(2110, 2111, 2112, 2113, 2114);
                 Assert.Equal(GameAreaType.MA_T1_H1_L1, TransferManager.Instance.currGameArea);
                 Story.Go(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1_H1_L1, 66, 241, RoleDir.down);
                 Walk(player, RoleDir.down); // onto the right floor switch
                 Story.Settle(player);
-                Done(2115);
+                Story.Done(2115);
 
                 Story.Run(player, 2116);
                 Story.Run(player, 2117); // kim goes upstairs
-                Done(2116, 2117);
+                Story.Done(2116, 2117);
                 Story.Go(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1_H1_L2, 71, 205, RoleDir.up);
                 Tile(player, 2118); // the story tile: kim's battle, darkelu and martha leave
-                Done(2118);
+                Story.Done(2118);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10006").loadState);
 
                 Story.Run(player, 2119);
                 Story.Run(player, 2120); // manlin, then M_52_1
                 Story.Run(player, 2122); // kim's battle
-                Done(2119, 2120, 2121, 2122);
+                Story.Done(2119, 2120, 2121, 2122);
                 Story.Go(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 155, 122, RoleDir.up); // the rival's record is the Wood's
                 Story.Run(player, 2123); // the rival's battle and walk, then M_53_2
                 Story.Run(player, 2125); // then M_54_2: the rival leads the hero to potter
-                Done(2123, 2124, 2125, 2126);
+                Story.Done(2123, 2124, 2125, 2126);
 
                 NPCLoadData potter = gd.GetTaskNPCLoadData("k10062");
                 Assert.Equal((int)MissionState.UnLocked, M(2127).state);
@@ -159,7 +153,7 @@ namespace GameTests
                 Walk(player, RoleDir.right);
                 Walk(player, RoleDir.down);
                 Story.Settle(player);
-                Done(2115);
+                Story.Done(2115);
                 Assert.Equal(2116, gd.GetTaskNPCLoadData("k10057").missionId);
 
                 // heidi's animal lock (M_45_2): confirmed as it first shows, then turned right
@@ -177,7 +171,7 @@ namespace GameTests
                 Story.Settle(player);
                 OpenAnimalLock(player);
                 Story.Settle(player);
-                Done(2103);
+                Story.Done(2103);
             }
         }
 
@@ -211,7 +205,7 @@ namespace GameTests
                 Assert.EndsWith("dlg_45032_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));
                 Assert.Equal(gd.GetPokemon(0).GetMaxHealth(), (int)gd.GetPokemon(0).hp);
                 Story.Settle(player);
-                Done(2123, 2124);
+                Story.Done(2123, 2124);
                 Assert.Equal(2125, gd.GetTaskNPCLoadData("k10004").missionId);
                 Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
             }

@@ -31,12 +31,6 @@ namespace GameTests
             Settle(player);
         }
 
-        static void Done(params int[] ids)
-        {
-            foreach (int id in ids) Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " ended in state " + M(id).state);
-            Assert.Empty(Debug.exceptions);
-        }
-
         /// <summary>As Mission_M_54_2 leaves the game: potter k10062 in MA_T1 carries M_55_1; M_52_2's NPCs in their houses.</summary>
         static void AfterM54(GameData d)
         {
@@ -56,40 +50,40 @@ namespace GameTests
                 GameData gd = DataManager.I.currData;
                 Story.Run(player, 2127);
                 Story.Run(player, 2128);
-                Done(2127, 2128);
+                Story.Done(2127, 2128);
                 RunAt(player, 2129, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 128, 112); // the blast, then "!"
                 Assert.Equal(new Vector2(128, 118), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
                 Story.Run(player, 2130);
                 Story.Run(player, 2131);
-                Done(2129, 2130, 2131);
+                Story.Done(2129, 2130, 2131);
                 RunAt(player, 2132, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110); // a battle on the island
                 Story.Run(player, 2133);
                 Story.Run(player, 2134);
-                Done(2132, 2133, 2134);
+                Story.Done(2132, 2133, 2134);
                 RunAt(player, 2135, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 115, 95); // the wind, the bubble, box k5230
-                Done(2135);
+                Story.Done(2135);
                 Assert.Equal(LoadState.LoadAndActive, gd.GetTaskNPCLoadData("k10069").loadState);
                 RunAt(player, 2136, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 70, 52); // to the fisher, who goes on to M_60_2
-                Done(2136, 2137);
+                Story.Done(2136, 2137);
                 RunAt(player, 2138, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 95, 56); // M_61_1 hands straight on to M_61_2's battle
-                Done(2138, 2139);
+                Story.Done(2138, 2139);
                 Assert.Null(Mission.storying);
                 Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 110, 100, RoleDir.up); // the boatman shows on coming back
                 Story.Run(player, 2140);
                 Assert.Equal(30105, gd.GetTaskNPCLoadData("k14043").missionId);
                 Story.Run(player, 2141);
                 Story.Run(player, 2142); // lani's battle, then M_64_1 at once
-                Done(2140, 2141, 2142, 2143);
+                Story.Done(2140, 2141, 2142, 2143);
                 Story.Run(player, 2145);
                 Story.Run(player, 2146);
                 Story.Run(player, 2147);
-                Done(2145, 2146, 2147);
+                Story.Done(2145, 2146, 2147);
                 // the dig: the task object alimu revealed, picked up with A
                 MutableObjBase dig = TaskObject(2148);
                 Story.Go(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, dig.defX, dig.defY - 1, RoleDir.up);
                 player.Click(Story.Panels + "Panel_Control/btnA", 60);
                 Settle(player);
-                Done(2148);
+                Story.Done(2148);
                 Assert.Equal((int)MissionState.UnLocked, M(2149).state);
                 NPCLoadData dkl = gd.GetTaskNPCLoadData("k10007");
                 Assert.Equal(GameAreaType.SO_F1_A1, dkl.areaType);
@@ -144,7 +138,7 @@ namespace GameTests
                 pd.skillEquiped.AddRange(skills);
                 Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up);
                 Story.Run(player, 2132);
-                Done(2132);
+                Story.Done(2132);
                 Assert.Equal(2133, DataManager.I.currData.GetTaskNPCLoadData("k10067").missionId);
             }
         }

@@ -9,15 +9,6 @@ namespace GameTests
     {
         static Mission M(int id) { return Story.M(id); }
 
-        /// <summary>The hero at that place steps on the story tile under him (as walking onto it does), then all is clicked on.</summary>
-        static void Tile(Player player, int hashId, MapAreaType map, GameAreaType area, int x, int y)
-        {
-            Story.Go(player, map, area, x, y, RoleDir.up);
-            Assert.True(MapManager.Instance.CheckTaskEventData(MapManager.Instance.GetNodeEvent(x, y, 10)), "no story at " + x + "," + y);
-            Story.Settle(player);
-            Assert.True(M(hashId).state >= (int)MissionState.Finished, "step " + hashId + " ended in state " + M(hashId).state);
-        }
-
         /// <summary>As M_66_1..M_68_1 leave the save (M_66_1's own writes): alimu, k10075 and the hidden dkl (his record
         /// still of another map) in the field SO_F1_A1, the dug item handed in, M_68_2 open.</summary>
         static void AfterM68_1(GameData d)
@@ -66,7 +57,8 @@ namespace GameTests
                 GameData gd = DataManager.I.currData;
 
                 // M_68_2: dkl comes down to the hero on the field's tile, is fought and leaves; alimu, then k10075.. carry the search
-                Tile(player, 2149, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 30);
+                Story.Tile(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 30);
+                Story.Done(2149);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
                 Story.RunAll(player, 2150, 2151, 2152, 2153);
 
@@ -77,7 +69,8 @@ namespace GameTests
                 Assert.True(M(2154).state >= (int)MissionState.Finished);
 
                 // M_72_2: dkl waits in SO_F2_A1 (M_71_1 sent him there); then the erosion, the island and the girl in WO_F2_A1
-                Tile(player, 2155, MapAreaType.TM_Soil, GameAreaType.SO_F2_A1, 210, 30);
+                Story.Tile(player, MapAreaType.TM_Soil, GameAreaType.SO_F2_A1, 210, 30);
+                Story.Done(2155);
                 Story.RunAll(player, 2156, 2157, 2158, 2159, 2160);
                 // sinke k10054 (his record still of the tower's map) waits in the island's house, where the hero walks in
                 Story.Go(player, MapAreaType.TM_Soil, GameAreaType.SO_HI_H1_L2, 120, 205, RoleDir.up);
@@ -86,7 +79,8 @@ namespace GameTests
                 // M_79_2: the assistant on the tower's first floor, reached by the story tile six below him
                 NPCLoadData assistant = gd.GetTaskNPCLoadData("k16001");
                 Assert.Equal(2167, assistant.missionId);
-                Tile(player, 2167, assistant.mapType, assistant.areaType, assistant.x, assistant.y - 6);
+                Story.Tile(player, assistant.mapType, assistant.areaType, assistant.x, assistant.y - 6);
+                Story.Done(2167);
                 player.Frames(200);
 
                 Assert.Equal((int)MissionState.UnLocked, M(2168).state);

@@ -9,27 +9,12 @@ namespace GameTests
     {
         static Mission M(int id) { return Story.M(id); }
 
-        /// <summary>The hero stands there and the story tile under it runs, as PlayerControl does after a step.</summary>
-        static void Tile(Player player, GameAreaType area, int x, int y, int hashId)
-        {
-            Story.Go(player, MapAreaType.TM_Fighting, area, x, y, RoleDir.up);
-            Assert.True(MapManager.Instance.CheckTaskEventData(MapManager.Instance.GetNodeEvent(x, y, 10)), "the tile of " + hashId);
-            Story.Settle(player);
-        }
-
         /// <summary>Talks to the NPC standing next to that place, facing it.</summary>
         static void TalkFrom(Player player, GameAreaType area, int x, int y, RoleDir dir)
         {
             Story.Go(player, MapAreaType.TM_Fighting, area, x, y, dir);
             player.Click(Story.Panels + "Panel_Control/btnA", 60);
             Story.Settle(player);
-        }
-
-        static void Done(params int[] ids)
-        {
-            foreach (int id in ids)
-                Assert.True(M(id).state >= (int)MissionState.Finished, "step " + id + " " + M(id).GetType().Name + " ended in state " + M(id).state);
-            Assert.Empty(Debug.exceptions);
         }
 
         [Fact]
@@ -46,33 +31,33 @@ namespace GameTests
                     d.UpdateItemAmount(3163, 1);
                 });
                 GameData gd = DataManager.I.currData;
-                Tile(player, GameAreaType.FT_T1, 123, 95, 2168);
-                Done(2168);
+                Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1, 123, 95);
+                Story.Done(2168);
                 Assert.Equal(2169, gd.GetTaskNPCLoadData("k16002").missionId);
 
                 Story.Run(player, 2169);               // the gold girl's job: yes
-                Done(2169);
-                Tile(player, GameAreaType.FT_T1_H3_L1, 55, 118, 2170);   // the legion, the rival's battle, then the rival (M_84_1)
-                Done(2170, 2171);
+                Story.Done(2169);
+                Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1_H3_L1, 55, 118);   // the legion, the rival's battle, then the rival (M_84_1)
+                Story.Done(2170, 2171);
                 Story.RunAll(player, 2172);
                 TalkFrom(player, GameAreaType.FT_T1_H8_L1, 50, 60, RoleDir.left);
-                Done(2173);
-                Tile(player, GameAreaType.FT_T1_H8_L6, 180, 36, 2174);  // the legion's elite fights
-                Done(2174);
+                Story.Done(2173);
+                Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1_H8_L6, 180, 36);  // the legion's elite fights
+                Story.Done(2174);
                 Story.RunAll(player, 2175);            // the key 3163 opens the door
-                Tile(player, GameAreaType.FT_T1_H8_L4, 114, 30, 2176);  // the regimen boss seen, then the fight man (M_90_1)
-                Done(2176, 2177);
+                Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1_H8_L4, 114, 30);  // the regimen boss seen, then the fight man (M_90_1)
+                Story.Done(2176, 2177);
                 Assert.Equal(2178, gd.GetTaskNPCLoadData("k14038").missionId);
                 Story.Run(player, 2178);               // the boss's battle, then the fight man leads on (M_91_1)
-                Done(2178, 2179);
+                Story.Done(2178, 2179);
                 Story.Run(player, 2180);               // the regimen doctor's battle
-                Done(2180);
+                Story.Done(2180);
                 TalkFrom(player, GameAreaType.FT_T1_H8_L7, 200, 34, RoleDir.up);
                 TalkFrom(player, GameAreaType.FT_T1_H8_L7, 203, 37, RoleDir.up);
                 Assert.Equal(2, M(2181).step);
                 Assert.True(M(2181).state < (int)MissionState.Finished);
                 TalkFrom(player, GameAreaType.FT_T1_H8_L7, 206, 30, RoleDir.up); // the third: k151016, then the fight man (M_92_1)
-                Done(2181, 2182);
+                Story.Done(2181, 2182);
                 Story.RunAll(player, 2183, 2184);      // Bingshi's battle, then the champion
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k16006").loadState);
             }
@@ -89,7 +74,7 @@ namespace GameTests
                     Story.Reached(d, 2185);
                 });
                 Story.Run(player, 2185);
-                Done(2185);
+                Story.Done(2185);
                 Assert.Equal(2170, DataManager.I.currData.GetTaskNPCLoadData("k16003").missionId);
             }
         }
