@@ -239,6 +239,7 @@ namespace GameTests
             {
                 player.Play(d => { Starter()(d); d.GetPokemon(0).exp = 90; });
                 PokemonData starter = DataManager.I.currData.GetPokemon(0);
+                UnityEngine.Random.InitState(1); // a battle the starter wins (it may lose one)
                 StartWild(player);
                 FightToTheEnd(player);
                 Assert.NotNull(Engine.Find(Fight + "winPanel"));

@@ -190,6 +190,7 @@ namespace GameTests
             using (var player = new Player())
             using (Other other = MeetInARoom(player))
             {
+                UnityEngine.Random.InitState(7); // as the other's UNITY_RANDOM_SEED: the same battle each run
                 Until(player, other, "click Panel_Lan/root/room/btnReady\nwait 5", s => s.Contains("labTips"), "the other ready");
                 player.Click(Lan + "room/btnStartBattle");
                 const string Fight = "FightScenes(Clone)/Panel_Fighting/";

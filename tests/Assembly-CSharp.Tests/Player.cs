@@ -21,6 +21,7 @@ namespace GameTests
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Streaming);
             Engine.Reset();
             UnityEngine.Debug.exceptions.Clear();
+            UnityEngine.Random.InitState(1); // each test the same draws, whichever ran before it
         }
 
         /// <summary>The repository's root, where Assets/ and host/ are.</summary>
