@@ -277,11 +277,7 @@ namespace GameTests
                 // as M_17_2 opens the side quest: kardsan waits in the field with its first step
                 PlayAt(player, GameAreaType.WO_F1_A1, 182, 69, RoleDir.up, d =>
                 {
-                    NPCLoadData k = d.GetTaskNPCLoadData("k10033") ?? new NPCLoadData { key = "k10033", mapType = MapAreaType.TM_Wood, areaType = GameAreaType.WO_F1_A1, x = 182, y = 70 };
-                    k.loadState = LoadState.LoadAndActive;
-                    k.battleState = NPCBattleState.BattleAndSendMissionParam;
-                    k.missionId = 30013;
-                    d.SetTaskNPCLoadData(k);
+                    Story.Place(d, "k10033", MapAreaType.TM_Wood, GameAreaType.WO_F1_A1, 182, 70, RoleDir.down, 30013);
                     d.missions.Add(new MissionData { hashId = 30013, state = 1 });
                 });
                 GameData gd = DataManager.I.currData;
@@ -338,9 +334,7 @@ namespace GameTests
                 // as M_1_1 leaves it: the rival waits in the town, M_1_2 open
                 PlayAt(player, GameAreaType.WO_T1, 27, 24, RoleDir.left, d =>
                 {
-                    NPCLoadData k = d.GetTaskNPCLoadData("k10004") ?? new NPCLoadData { key = "k10004", mapType = MapAreaType.TM_Wood, areaType = GameAreaType.WO_T1, x = 24, y = 24 };
-                    k.loadState = LoadState.LoadAndActive;
-                    d.SetTaskNPCLoadData(k);
+                    Story.Place(d, "k10004", MapAreaType.TM_Wood, GameAreaType.WO_T1, 24, 24, RoleDir.down, 0);
                 });
                 M(2001).SetState(MissionState.Awarded);
                 M(2002).SetState(MissionState.UnLocked);

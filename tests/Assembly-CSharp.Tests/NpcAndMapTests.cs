@@ -264,28 +264,6 @@ namespace GameTests
             }
         }
 
-        const string Stick = Panels + "Panel_Control/btnMove";
-
-        /// <summary>Holds the stick (as the host's press) until the hero has taken that many steps, or stands still.</summary>
-        static void Steps(Player player, RoleDir dir, int steps)
-        {
-            float dx = dir == RoleDir.right ? 100 : dir == RoleDir.left ? -100 : 0;
-            float dy = dir == RoleDir.up ? 100 : dir == RoleDir.down ? -100 : 0;
-            GameObject stick = Engine.Find(Stick);
-            player.Press(Stick, 640 + dx, 360 + dy, 0, false);
-            PlayerControl hero = PlayerControl.Instance;
-            int x = hero.tX, y = hero.tY;
-            for (int idle = 0; steps > 0 && idle < 30; idle++)
-            {
-                player.Frames(1);
-                if (hero.tX != x || hero.tY != y) { steps--; idle = 0; x = hero.tX; y = hero.tY; }
-            }
-            // released as the host's press releases it, though a layer change may have hidden the controls
-            Input.ReleaseTouches();
-            UICamera.Notify(stick, "OnPress", false);
-            player.Frames(12);
-        }
-
         [Fact]
         public void M7_TheTimeSpaceTowerClimbsLayersWithAChestOnTheFifth()
         {
@@ -299,7 +277,7 @@ namespace GameTests
                 player.Click(Panels + "pnl_timespace/grid/5", 200);
                 Assert.Equal(GameAreaType.MA_T1_H8_L1, TransferManager.Instance.currGameArea);
                 Assert.Equal("5", Player.Label(Panels + "pnl_timespace_layer/root/labLayer"));
-                Steps(player, RoleDir.up, 2);
+                Story.Steps(player, RoleDir.up, 2);
                 int gold = data.GetGold();
                 PressA(player);
                 Assert.Equal("k5191", Player.Label(Box + "labBody"));
@@ -307,21 +285,21 @@ namespace GameTests
                 Assert.True(data.GetGold() > gold, "the chest gives its gold");
                 Assert.True(data.tsLayerData.IsCleaned());
 
-                Steps(player, RoleDir.left, 3);
-                Steps(player, RoleDir.up, 2);
+                Story.Steps(player, RoleDir.left, 3);
+                Story.Steps(player, RoleDir.up, 2);
                 Assert.Equal(6, data.tsLayerData.inLayer);
                 player.Frames(200);
                 Assert.Equal(6, data.tsLayerData.maxLayer);
                 Assert.Equal("6", Player.Label(Panels + "pnl_timespace_layer/root/labLayer"));
-                Steps(player, RoleDir.up, 2);
-                Steps(player, RoleDir.left, 3);
-                Steps(player, RoleDir.up, 2);
+                Story.Steps(player, RoleDir.up, 2);
+                Story.Steps(player, RoleDir.left, 3);
+                Story.Steps(player, RoleDir.up, 2);
                 Assert.Equal("k5195", Player.Label(Box + "labBody"));
                 player.Click(Box + "btnAccept");
                 Assert.Equal(6, data.tsLayerData.inLayer);
-                Steps(player, RoleDir.down, 1);
-                Steps(player, RoleDir.right, 3);
-                Steps(player, RoleDir.up, 1);
+                Story.Steps(player, RoleDir.down, 1);
+                Story.Steps(player, RoleDir.right, 3);
+                Story.Steps(player, RoleDir.up, 1);
                 PressA(player);
                 Assert.Equal("k5190", Player.Label(Box + "labBody"));
                 player.Click(Box + "btnAccept", 300);
@@ -338,7 +316,7 @@ namespace GameTests
             using (var player = new Player())
             {
                 PlayAt(player, GameAreaType.WZ_F1_A1, 30, 48, RoleDir.up);
-                Steps(player, RoleDir.up, 2);
+                Story.Steps(player, RoleDir.up, 2);
                 Assert.Equal("1", Player.Label(Wind + "labCurrent"));
                 player.Click(Wind + "grid/3", 150);
                 Assert.Null(Engine.Find(Wind));
@@ -358,7 +336,7 @@ namespace GameTests
             using (var player = new Player())
             {
                 PlayAt(player, GameAreaType.WZ_F1_A1, 30, 48, RoleDir.up);
-                Steps(player, RoleDir.up, 2);
+                Story.Steps(player, RoleDir.up, 2);
                 player.Click(Wind + "btnClose", 60);
                 Assert.Equal(GameAreaType.WZ_F1_A1, TransferManager.Instance.currGameArea);
                 Assert.Equal(49, PlayerControl.Instance.tY);
@@ -380,7 +358,7 @@ namespace GameTests
                 });
                 player.Frames(60);
                 GameData data = DataManager.I.currData;
-                Steps(player, RoleDir.up, 1);
+                Story.Steps(player, RoleDir.up, 1);
                 player.Frames(300);
                 Assert.Equal(0, data.tsLayerData.inLayer);
                 Assert.Equal(30, data.tsLayerData.maxLayer);

@@ -174,6 +174,36 @@ namespace GameTests
             Settle(player);
         }
 
+        /// <summary>The NPC's saved data carries that mission in that area and sends it on a talk.</summary>
+        public static void Carries(string key, GameAreaType area, int missionId)
+        {
+            NPCLoadData ld = DataManager.I.currData.GetTaskNPCLoadData(key);
+            Assert.Equal(area, ld.areaType);
+            Assert.Equal(missionId, ld.missionId);
+            Assert.Equal(NPCBattleState.BattleAndSendMissionParam, ld.battleState);
+        }
+
+        /// <summary>Holds the stick (as the host's press) until the hero has taken that many steps, or stands still.</summary>
+        public static void Steps(Player player, RoleDir dir, int steps)
+        {
+            const string Stick = Panels + "Panel_Control/btnMove";
+            float dx = dir == RoleDir.right ? 100 : dir == RoleDir.left ? -100 : 0;
+            float dy = dir == RoleDir.up ? 100 : dir == RoleDir.down ? -100 : 0;
+            GameObject stick = Engine.Find(Stick);
+            player.Press(Stick, 640 + dx, 360 + dy, 0, false);
+            PlayerControl hero = PlayerControl.Instance;
+            int x = hero.tX, y = hero.tY;
+            for (int idle = 0; steps > 0 && idle < 30; idle++)
+            {
+                player.Frames(1);
+                if (hero.tX != x || hero.tY != y) { steps--; idle = 0; x = hero.tX; y = hero.tY; }
+            }
+            // released as the host's press releases it, though a layer change may have hidden the controls
+            Input.ReleaseTouches();
+            UICamera.Notify(stick, "OnPress", false);
+            player.Frames(12);
+        }
+
         /// <summary>Runs each step in turn; after each it is done (state 3 or 4) and nothing threw.</summary>
         public static void RunAll(Player player, params int[] ids)
         {

@@ -16,14 +16,6 @@ namespace GameTests
             Story.Go(player, map, (GameAreaType)area, x, y, RoleDir.down);
         }
 
-        static void Carries(string key, GameAreaType area, int missionId)
-        {
-            NPCLoadData ld = DataManager.I.currData.GetTaskNPCLoadData(key);
-            Assert.Equal(area, ld.areaType);
-            Assert.Equal(missionId, ld.missionId);
-            Assert.Equal(NPCBattleState.BattleAndSendMissionParam, ld.battleState);
-        }
-
         [Fact]
         public void M_23_1_To_M_31_2_TheWaterAndWindRegionsToTheBicycleAndOnToTheFireIsland()
         {
@@ -48,7 +40,7 @@ namespace GameTests
                 Assert.Equal(3, M(2055).step);
                 Story.Done(2055);
                 Story.RunAll(player, 2056);
-                Carries("k10063", GameAreaType.WA_T1, 30103);
+                Story.Carries("k10063", GameAreaType.WA_T1, 30103);
 
                 // the rival in 200, then Dr. Cline sends the hero to the wind region (area 300)
                 In(player, MapAreaType.TM_Water, 200, 120, 110);
@@ -67,7 +59,7 @@ namespace GameTests
 
                 // gena (k10022) in 312, then hetty's battle and borg in 320: the bicycle
                 Story.RunAll(player, 2064, 2065);
-                Carries("k10040", GameAreaType.WI_T1, 30037);
+                Story.Carries("k10040", GameAreaType.WI_T1, 30037);
                 In(player, MapAreaType.TM_Wind, 320, 110, 115);
                 Story.TalkTo(player, "k10016");
                 Story.Settle(player);
@@ -79,7 +71,7 @@ namespace GameTests
                 player.Click(Story.Panels + "Panel_Control/btnY", 30);
 
                 Story.RunAll(player, 2068, 2069, 2070, 2071);
-                Carries("k10026", GameAreaType.FI_F1_A1, 2072);
+                Story.Carries("k10026", GameAreaType.FI_F1_A1, 2072);
                 Assert.Equal(LoadState.LoadAndActive, gd.GetTaskNPCLoadData("k10026").loadState);
                 Assert.Equal((int)MissionState.UnLocked, M(2072).state);
                 Assert.Empty(Debug.exceptions);

@@ -101,11 +101,8 @@ namespace GameTests
                 Run(player, 2097);
                 Story.Done(2097);
 
-                NPCLoadData lubi = gd.GetTaskNPCLoadData("k10052");
                 Assert.Equal((int)MissionState.UnLocked, M(2098).state);
-                Assert.Equal(2098, lubi.missionId);
-                Assert.Equal(NPCBattleState.BattleAndSendMissionParam, lubi.battleState);
-                Assert.Equal(GameAreaType.WZ_F5_A1, lubi.areaType);
+                Story.Carries("k10052", GameAreaType.WZ_F5_A1, 2098);
                 Assert.Empty(Debug.exceptions);
             }
         }

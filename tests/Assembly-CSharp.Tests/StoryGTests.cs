@@ -84,10 +84,7 @@ namespace GameTests
                 player.Frames(200);
 
                 Assert.Equal((int)MissionState.UnLocked, M(2168).state);
-                NPCLoadData rival = gd.GetTaskNPCLoadData("k10004");
-                Assert.Equal(2168, rival.missionId);
-                Assert.Equal(NPCBattleState.BattleAndSendMissionParam, rival.battleState);
-                Assert.Equal(GameAreaType.FT_T1, rival.areaType);
+                Story.Carries("k10004", GameAreaType.FT_T1, 2168);
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -141,14 +141,14 @@ namespace GameTests
                 });
                 GameData gd = DataManager.I.currData;
                 player.Frames(60);
-                Steps(player, RoleDir.up, 1);
+                Story.Steps(player, RoleDir.up, 1);
                 player.Frames(300);
                 Assert.Equal(5, gd.tsLayerData.inLayer);
                 Assert.Equal((int)MissionState.Finished, M(30102).state);
                 int gold = gd.GetGold();
                 // down the stairs out of the tower
                 Story.Go(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1_H8_L1, 103, 207, RoleDir.down);
-                Steps(player, RoleDir.down, 1);
+                Story.Steps(player, RoleDir.down, 1);
                 Assert.Equal("k5192", Player.Label(Story.Box + "labBody"));
                 Story.Settle(player);
                 Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
@@ -295,24 +295,5 @@ namespace GameTests
             }
         }
 
-        /// <summary>Holds the stick (as the host's press) until the hero has taken that many steps, or stands still.</summary>
-        static void Steps(Player player, RoleDir dir, int steps)
-        {
-            const string Stick = Story.Panels + "Panel_Control/btnMove";
-            float dx = dir == RoleDir.right ? 100 : dir == RoleDir.left ? -100 : 0;
-            float dy = dir == RoleDir.up ? 100 : dir == RoleDir.down ? -100 : 0;
-            GameObject stick = Engine.Find(Stick);
-            player.Press(Stick, 640 + dx, 360 + dy, 0, false);
-            PlayerControl hero = PlayerControl.Instance;
-            int x = hero.tX, y = hero.tY;
-            for (int idle = 0; steps > 0 && idle < 30; idle++)
-            {
-                player.Frames(1);
-                if (hero.tX != x || hero.tY != y) { steps--; idle = 0; x = hero.tX; y = hero.tY; }
-            }
-            Input.ReleaseTouches();
-            UICamera.Notify(stick, "OnPress", false);
-            player.Frames(12);
-        }
     }
 }
