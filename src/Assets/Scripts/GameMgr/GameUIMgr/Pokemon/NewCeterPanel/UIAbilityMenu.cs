@@ -3,7 +3,8 @@ using UnityEngine;
 
 namespace BattleCommand
 {
-	// The ability panel (GameUIType.pnl_ability) of one Pokemon: its six stats, effort and individual values, in Abilities order.
+	// The ability panel (GameUIType.pnl_ability) of one Pokemon: its six stats, effort and individual values, in Abilities order;
+	// closeBtn closes it.
 	public class UIAbilityMenu : UISingleton<UIAbilityMenu>
 	{
 		private static PokemonData current;
@@ -16,9 +17,16 @@ namespace BattleCommand
 
 		public List<UILabel> labIndividual = new List<UILabel>();
 
+		public GameObject closeBtn;
+
 		public static void SetCurrent(PokemonData pd)
 		{
 			current = pd;
+		}
+
+		void Start()
+		{
+			UIEventListener.Get(closeBtn).onClick = (go) => GameUIControl.Instance.DeletePanel(gameObject);
 		}
 
 		public void UpdatePanel()
