@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -235,9 +236,12 @@ namespace GameTests
                 Assert.Equal(new[] { first }, Data.pokemons.ToArray());
                 Assert.NotNull(Engine.Find(Panels + "pnl_elves"));
 
-                // the storage on the map: a stored Pokemon, then the party place it swaps with
-                UIDialogMenu.openFunctionUI(FunctionUIs.PokeStore);
-                player.Frames(5);
+                // the storage, from the town clerk's menu: a stored Pokemon, then the party place it swaps with
+                player.Click(Panels + "pnl_elves/closeBtn");
+                player.Click(Menu + "btnShow", 30);
+                Story.Go(player, MapAreaType.TM_Wood, GameAreaType.WO_T1, 144, 58, RoleDir.right);
+                player.Click(Panels + "Panel_Control/btnA", 60);
+                Story.ClickFunction(player, 3);
                 const string Store = Panels + "pnl_store/";
                 Assert.Equal("pkm_10004", Player.Label(Store + "store/icons/0/labName"));
                 player.Click(Store + "store/icons/0");
@@ -246,6 +250,41 @@ namespace GameTests
                 Assert.Equal(new[] { first }, Data.store.ToArray());
                 Assert.Equal(new[] { second }, Data.pokemons.ToArray());
                 Assert.Equal("pkm_10160", Player.Label(Store + "store/icons/0/labName"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void I4_TheAbilityButtonShowsTheSixStatsWithTheirEffortAndIndividualValues()
+        {
+            using (var player = new Player())
+            {
+                PokemonData pd = null;
+                player.Play(d =>
+                {
+                    pd = PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5);
+                    pd.struggling.speed = 6;
+                    pd.individual.attack = 31;
+                    d.CapturePokemon(pd);
+                });
+                player.Click(Menu + "btnShow", 30);
+                player.Click(Menu + "horList1");
+                player.Click(Panels + "pnl_elves/slots0");
+                player.Click(Panels + "Panel_Details/abilityBtn", 10);
+                const string Ability = Panels + "pnl_ability/root/";
+                Assert.Equal("pkm_10160", Player.Label(Ability + "labName"));
+                string[] stats = Enum.GetNames(typeof(Abilities));
+                Assert.Equal(6, stats.Length);
+                for (int i = 0; i < stats.Length; i++)
+                {
+                    Assert.Equal(pd.GetAbility().GetAbilityParam(i).ToString(), Player.Label(Ability + "stats/" + stats[i] + "/value"));
+                    Assert.Equal(pd.struggling.GetAbilityParam(i).ToString(), Player.Label(Ability + "stats/" + stats[i] + "/effort"));
+                    Assert.Equal(pd.individual.GetAbilityParam(i).ToString(), Player.Label(Ability + "stats/" + stats[i] + "/individual"));
+                }
+                Assert.Equal("6", Player.Label(Ability + "stats/Speed/effort"));
+                Assert.Equal("31", Player.Label(Ability + "stats/Attack/individual"));
+                player.Click(Ability + "closeBtn");
+                Assert.Null(Engine.Find(Panels + "pnl_ability"));
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -273,6 +312,7 @@ namespace GameTests
 
                 player.Click(Book + "nsLeft/1");
                 Assert.Equal("pkm_10161", Player.Label(Panels + "Panel_HBMsg/labName"));
+                Assert.Equal(new[] { "161", "1.1 m", "25.0 kg" }, new[] { "labId", "labHeight", "labWeight" }.Select(l => Player.Label(Panels + "Panel_HBMsg/" + l)));
                 player.Click(Panels + "Panel_HBMsg/btnBack");
                 Assert.Equal("k8015", Player.Label(Book + "title"));
                 player.Click(Book + "btnClose");
@@ -406,9 +446,18 @@ namespace GameTests
             {
                 GoToPlot(player, 3132, 1, 3850, 2);
                 Data.ChangeGold(5000);
-                Data.GetFruitLandData(1).unlocked = true;
-                UIDialogMenu.openFunctionUI(FunctionUIs.AutoPickUp);
-                player.Frames(5);
+                FruitLandData land = Data.GetFruitLandData(1);
+                land.unlocked = true;
+                PressA(player);
+                Until(player, () => Engine.Find(Panels + "Panel_UseItems") != null);
+                player.Click(Panels + "Panel_UseItems/btnItems0");
+                Until(player, () => land.state == FruitLandData.State.Planting);
+
+                // back through the gate to the town's gardener: his menu's auto pick-up
+                Story.Steps(player, RoleDir.down, 2);
+                Until(player, () => TransferManager.Instance.currGameArea == GameAreaType.WO_T1 && !HandleLoadScene.bLoading);
+                Story.TalkTo(player, "npc_wo_gardener");
+                Story.ClickFunction(player, 1);
                 const string Auto = Panels + "pnl_auto_pickup/";
                 Assert.Equal("k_autopick_1", Player.Label(Auto + "sv/tab/prefab(Clone)/labTitle"));
                 player.Click(Auto + "sv/tab/prefab(Clone)/btnBuy");
@@ -418,11 +467,6 @@ namespace GameTests
                 Assert.Equal(0, Data.GetGold());
                 Assert.True(DateTimeHelper.GetWorldDate(Data.fruitLand_auto) > DateTime.Now.AddHours(23));
 
-                PressA(player);
-                Until(player, () => Engine.Find(Panels + "Panel_UseItems") != null);
-                player.Click(Panels + "Panel_UseItems/btnItems0");
-                FruitLandData land = Data.GetFruitLandData(1);
-                Until(player, () => land.state == FruitLandData.State.Planting);
                 HoursPass(3);
                 player.Click(Auto + "btnPickUp");
                 Until(player, () => Engine.Find(Box + "labBody") != null);
@@ -432,9 +476,9 @@ namespace GameTests
                 Assert.Equal(4, Data.GetItemAmount(3850));
                 player.Click(Auto + "btnBack");
 
-                // two fruits for a coin, until the fruits run out
-                UIDialogMenu.openFunctionUI(FunctionUIs.FruitExchange);
-                player.Frames(5);
+                // his fruit exchange: two fruits for a coin, until the fruits run out
+                player.Click(Panels + "Panel_Control/btnA", 60);
+                Story.ClickFunction(player, 0);
                 const string Exchange = Panels + "pnl_fruit_exchange/";
                 Assert.Equal("[b]0[/b]", Player.Label(Exchange + "labFruitNum"));
                 player.Click(Exchange + "sv/tab/prefab(Clone)/btnBuy");

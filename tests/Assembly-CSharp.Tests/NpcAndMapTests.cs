@@ -26,13 +26,6 @@ namespace GameTests
         /// <summary>The A button; the dialog's text typed out.</summary>
         static void PressA(Player player) { player.Click(Panels + "Panel_Control/btnA", 60); }
 
-        static void ClickFunction(Player player, int index)
-        {
-            UIDialogFunc[] funcs = Engine.Find(Dialog + "tabLeft").GetComponentsInChildren<UIDialogFunc>();
-            UICamera.Notify(funcs[index].labTitle.gameObject, "OnClick", null);
-            player.Frames(40);
-        }
-
         [Fact]
         public void M2_ANpcTalksAndItsFunctionMenuOpensEachPanel()
         {
@@ -53,28 +46,28 @@ namespace GameTests
                 PressA(player);
                 Assert.Equal("npc_wo_clerk:", Player.Label(Dialog + "leftRoot/labLeftName"));
                 Assert.Equal("[u]func_OpenShop[/u]", Player.Label(Dialog + "tabLeft/funcPrefab(Clone)/labTitle"));
-                ClickFunction(player, 0);
+                Story.ClickFunction(player, 0);
                 Assert.Null(Engine.Find(Dialog));
                 Assert.True(Engine.Find(Panels + "panel_Mall") != null, "the shop opens");
                 player.Click(Panels + "panel_Mall/btn_back");
 
                 PressA(player);
-                ClickFunction(player, 5);
+                Story.ClickFunction(player, 5);
                 Assert.True(Engine.Find(Panels + "Panel_MonsterExchange/table/0") != null, "the monster exchange lists its offers");
                 player.Click(Panels + "Panel_MonsterExchange/btnClose");
 
                 PressA(player);
-                ClickFunction(player, 2);
+                Story.ClickFunction(player, 2);
                 Assert.True(Engine.Find(Panels + "Panel_ExChangeReward") != null, "the ticket exchange opens");
                 player.Click(Panels + "Panel_ExChangeReward/closeBtn");
 
                 PressA(player);
-                ClickFunction(player, 3);
+                Story.ClickFunction(player, 3);
                 Assert.Equal("k5017", Player.Label(Panels + "pnl_confirmation/root/labBody"));
                 player.Click(Panels + "pnl_confirmation/root/btnAccept");
 
                 PressA(player);
-                ClickFunction(player, 4);
+                Story.ClickFunction(player, 4);
                 Assert.True(Engine.Find(Panels + "pnl_fightClub") != null, "the fight club opens");
                 player.Click(Panels + "pnl_fightClub/btnBack");
                 Assert.True(Engine.Find(Panels + "Panel_Control") != null);
@@ -116,7 +109,7 @@ namespace GameTests
             {
                 PlayAt(player, GameAreaType.MA_T1, 144, 118, RoleDir.right, Starter);
                 PressA(player);
-                ClickFunction(player, 0);
+                Story.ClickFunction(player, 0);
                 player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item0");
                 player.Click(Panels + "Backpack_SelectPanel/selectPanel/btnConfirm", 30);
                 Assert.Equal("k5018", Player.Label(Panels + "Panel_GetAwards/root/prefTipsPanel(Clone)/lab_Content"));
@@ -132,7 +125,7 @@ namespace GameTests
             {
                 PlayAt(player, GameAreaType.WO_T1, 144, 58, RoleDir.right, d => { Starter(d); d.GetPokemon(0).hp = 1; });
                 PressA(player);
-                ClickFunction(player, 1);
+                Story.ClickFunction(player, 1);
                 player.Frames(40);
                 Assert.Equal("k8012", Player.Label(Panels + "pnl_confirmation/root/labBody"));
                 PokemonData pd = DataManager.I.currData.GetPokemon(0);
@@ -150,7 +143,7 @@ namespace GameTests
                 PlayAt(player, GameAreaType.WO_T1, 144, 58, RoleDir.right, d => { Starter(d); d.ChangeGold(1500 - d.GetGold()); });
                 GameData data = DataManager.I.currData;
                 PressA(player);
-                ClickFunction(player, 5);
+                Story.ClickFunction(player, 5);
                 player.Click(Panels + "Panel_MonsterExchange/table/1");
                 Assert.Equal("k5037", Player.Label(Panels + "pnl_confirmation/root/labBody"));
                 player.Click(Panels + "pnl_confirmation/root/btnAccept");

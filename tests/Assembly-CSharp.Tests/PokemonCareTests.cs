@@ -19,10 +19,18 @@ namespace GameTests
 
         static int Count(int item) { return DataManager.I.currData.GetItemAmount(item, false); }
 
-        static void Load(Player player, GameUIType type)
+        /// <summary>A saved game (a level 20 starter and that data), the hero out of the start house's door in the town (140,57).</summary>
+        static void InTown(Player player, Action<GameData> data)
         {
-            GameUIControl.Instance.LoadUINP(type, go => GameUIControl.Instance.NotAllowControl());
-            player.Frames(10);
+            Story.PlayAt(player, MapAreaType.TM_Wood, GameAreaType.WO_T1, 140, 57, RoleDir.down, data);
+        }
+
+        /// <summary>Three steps down, one to that side, and the A button: the tile faced there (209 right, 208 left).</summary>
+        static void WalkToTile(Player player, RoleDir side)
+        {
+            Story.Steps(player, RoleDir.down, 3);
+            Story.Steps(player, side, 1);
+            player.Click(Panels + "Panel_Control/btnA", 10);
         }
 
         [Fact]
@@ -144,7 +152,7 @@ namespace GameTests
             using (var player = new Player())
             {
                 PokemonData legend = null;
-                player.Play(d =>
+                InTown(player, d =>
                 {
                     legend = Pkm(d, 10070, 60);
                     legend.CalFeedExp(100000);
@@ -154,9 +162,8 @@ namespace GameTests
                     d.UpdateItemAmount(3123, 1);
                 });
                 Assert.True(legend.IsMaxFeedLevel());
-                // MapManager.OpenSuperEvolutionPanel (tile event 209) opens it when a candidate exists
-                Assert.Equal(1, MapManager.Instance.CountSuperEvolution());
-                Load(player, GameUIType.Panel_SuperEvolution);
+                // the A button facing the town's tile 209 (142,54) opens it when a candidate exists
+                WalkToTile(player, RoleDir.right);
                 Assert.Equal("Super-evolvable Pokemon: 1", Player.Label(SE + "root/PMCount"));
 
                 // one evolution item of the two it takes: refused, nothing taken
@@ -268,7 +275,7 @@ namespace GameTests
             using (var player = new Player())
             {
                 PokemonData main = null, pair = null, next = null;
-                player.Play(d =>
+                InTown(player, d =>
                 {
                     main = Pkm(d, 10070, 50);
                     pair = Pkm(d, 10016, 50);
@@ -277,11 +284,11 @@ namespace GameTests
                     d.UpdateItemAmount(3109, 15);
                     d.UpdateItemAmount(3112, 2);
                 });
-                // MapManager.OpenCompositionPokemonPanel (tile event 208)
-                Load(player, GameUIType.Panel_pokemonCompositing);
+                // the A button facing the town's tile 208 (138,54); the starter is the party's first
+                WalkToTile(player, RoleDir.left);
                 const string Root = Panels + "Panel_pokemonCompositing/root/";
-                PickForFusion(player, 1, 0);
-                PickForFusion(player, 2, 1);
+                PickForFusion(player, 1, 1);
+                PickForFusion(player, 2, 2);
                 Assert.Same(pair, pokemonUImgr.pairPoke);
                 Assert.Equal("Success rate 80%", Player.Label(Root + "btmUI/go/Lb"));
                 player.Click(Root + "Round floor/round5/jia");
@@ -296,7 +303,7 @@ namespace GameTests
                 Assert.Equal(0, Count(3112));
 
                 // five stones left: a second fusion in the same visit is refused and costs nothing
-                PickForFusion(player, 2, 1);
+                PickForFusion(player, 2, 2);
                 Assert.Same(next, pokemonUImgr.pairPoke);
                 player.Click(Root + "btmUI/go", 150);
                 Assert.Equal("k1051005", Player.Label(Box + "labBody"));
@@ -367,9 +374,11 @@ namespace GameTests
                     d.ChangeGold(6000 - d.GetGold());
                 });
                 int missing = hurt.GetMaxHealth() - 1;
-                // Panel_Recover's button opens it
-                GameUIControl.Instance.LoadUIToPoolNP(GameUIType.pnl_autohppp, go => UISingleton<UiPokemonAutoHPPP>.Instance.RefreshTween());
-                player.Frames(10);
+                // the team's details: Panel_Recover's button opens it
+                player.Click(Menu + "btnShow", 30);
+                player.Click(Menu + "horList1");
+                player.Click(Panels + "pnl_elves/slots0");
+                player.Click(Panels + "Panel_Details/recoverbtn", 10);
                 const string P = Panels + "pnl_autohppp/root/";
                 Assert.Equal("X5000", Player.Label(P + "pay/price"));
                 player.Click(P + "pay/yesBtn");

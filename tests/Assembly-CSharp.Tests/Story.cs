@@ -94,6 +94,14 @@ namespace GameTests
             player.Click(Panels + "Panel_Control/btnA", 60);
         }
 
+        /// <summary>The function of that place in the talking NPC's menu.</summary>
+        public static void ClickFunction(Player player, int index)
+        {
+            UIDialogFunc[] funcs = Engine.Find(Dialog + "tabLeft").GetComponentsInChildren<UIDialogFunc>();
+            UICamera.Notify(funcs[index].labTitle.gameObject, "OnClick", null);
+            player.Frames(40);
+        }
+
         /// <summary>Clicks on whatever the story shows (dialogs, boxes, level-ups, a story battle fought with the first
         /// move and won) until the story has handed the controls back and nothing has shown for a while.</summary>
         public static void Settle(Player player, int rounds = 300)
