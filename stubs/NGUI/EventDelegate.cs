@@ -10,7 +10,7 @@ public class EventDelegate
 
     readonly Callback callback;
     public bool oneShot;
-    /// <summary>As a prefab wires it: a method with no parameter, by name, of a component.</summary>
+    /// <summary>As a prefab wires it: a method, by name, of a component; its parameters get no value set (null).</summary>
     public MonoBehaviour target;
     public string methodName;
 
@@ -22,8 +22,9 @@ public class EventDelegate
     {
         if (callback != null) { callback(); return true; }
         if (target == null || string.IsNullOrEmpty(methodName)) return false;
-        target.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-            | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(target, null);
+        System.Reflection.MethodInfo method = target.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance
+            | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        method.Invoke(target, new object[method.GetParameters().Length]);
         return true;
     }
 

@@ -372,12 +372,19 @@ namespace GameTests
                     hurt = Pkm(d, 10070, 30);
                     hurt.hp = 1;
                     d.ChangeGold(6000 - d.GetGold());
+                    d.UpdateItemAmount(3005, 1);
                 });
-                int missing = hurt.GetMaxHealth() - 1;
-                // the team's details: Panel_Recover's button opens it
+                // the team's details: its healing list uses a potion of the bag (50 HP), then Panel_Recover's button opens the pools
                 player.Click(Menu + "btnShow", 30);
                 player.Click(Menu + "horList1");
                 player.Click(Panels + "pnl_elves/slots0");
+                player.Click(Panels + "Panel_Details/healBtn", 10);
+                player.Click(Panels + "Panel_Details/recoverlist/recover_sv/recover_table/recover_prefab(Clone)/accept");
+                Assert.Equal(0, Count(3005));
+                Assert.Equal(System.Math.Min(51, hurt.GetMaxHealth()), (int)hurt.hp);
+                player.Click(Panels + "Panel_Details/recoverlist/recoverback_btn");
+                hurt.hp = 1;
+                int missing = hurt.GetMaxHealth() - 1;
                 player.Click(Panels + "Panel_Details/recoverbtn", 10);
                 const string P = Panels + "pnl_autohppp/root/";
                 Assert.Equal("X5000", Player.Label(P + "pay/price"));
