@@ -65,7 +65,7 @@ namespace GameTests
                 UseSkill(player, 0);
                 Assert.True(Wild.health < wildHp, "the skill hit");
                 Assert.True(Mine.health < myHp, "the wild Pokemon answered");
-                Assert.Contains("k5086", Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg"));
+                Assert.Contains("Turn 1", Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg"));
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -142,6 +142,7 @@ namespace GameTests
                 player.Click(Select + "recoverPanel/0", 30);
                 player.Click("Backpack_SelectPanel/selectPanel/btnConfirm", 400);
                 Assert.True(Mine.health > hp, "healed");
+                Assert.Contains("pkm_10160 recovered " + (Mine.maxHealth - hp) + " HP.", Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg")); // to full
                 Assert.Equal(1, DataManager.I.currData.GetItemAmount(3005));
                 Assert.Empty(Debug.exceptions);
             }
@@ -189,7 +190,7 @@ namespace GameTests
                 UseSkill(player, 0);
                 player.Click(Select + "selNodes4", 300);
                 Assert.True(MonoSingleton<BattleMgr>.Instance.battling);
-                Assert.Contains("k900018", Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg"));
+                Assert.Contains("Can't escape!", Player.Label(Fight + "msgBoxPanel/mbScrollView/mbMsg"));
                 Assert.Empty(Debug.exceptions);
             }
         }

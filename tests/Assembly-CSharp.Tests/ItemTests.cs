@@ -93,7 +93,7 @@ namespace GameTests
                 PokemonData pkm = Data.pokemons[0];
                 pkm.ChangeHP(-10);
                 OpenBag(player, 1);
-                Assert.Equal(string.Format(Localization.Get("k8240"), "pkm_10160", "item_3005", "pkm_10160", 10), UseOnFirst(player));
+                Assert.Equal("Used item_3005 on pkm_10160: pkm_10160 recovered 10 HP.", UseOnFirst(player));
                 Assert.True(pkm.IsFullHealth());
                 Assert.Equal(1, Data.GetItemAmount(3005));
 

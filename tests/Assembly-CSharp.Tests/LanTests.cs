@@ -154,7 +154,7 @@ namespace GameTests
                 UntilHere(player, () => Engine.Find(Lan + "lookUp") != null, "the gift's choice");
                 Click(player, Engine.Find(Lan + "lookUp").GetComponentsInChildren<UIPkmNode>()[1], "btnGift");
                 Accept(player);
-                Until(player, other, "wait 5", s => s.Contains("labBody label=\"k5009\""), "the gift offered");
+                Until(player, other, "wait 5", s => s.Contains(" offers you pkm_"), "the gift offered");
                 Until(player, other, "click pnl_confirmation/root/btnAccept\nwait 90", s => s.Contains("Panel_GetCeleMonsterData"), "the gift taken");
                 Until(player, other, "wait 5", _ => Engine.Find(Box + "labBody") != null && Player.Label(Box + "labBody") == "k8351", "the gift sent");
                 Assert.Equal(mine - 1, DataManager.I.currData.GetPokemonSize());

@@ -216,7 +216,7 @@ namespace GameTests
                 Assert.Equal("k100002", Player.Label(Map + "areaName"));
                 Assert.Equal("k102002", Player.Label(Map + "areaDes"));
                 player.Click(Map + "btnEnter");
-                Assert.Equal("k111006", Player.Label(Box + "labBody"));
+                Assert.Equal("Travel quickly to k100002?", Player.Label(Box + "labBody"));
                 player.Click(Box + "btnAccept", 200);
                 Assert.Equal(GameAreaType.MA_T1, TransferManager.Instance.currGameArea);
                 PlayerControl hero = PlayerControl.Instance;
@@ -245,7 +245,7 @@ namespace GameTests
                 Assert.True(data.isOpenQuickEnter);
                 Assert.Equal(10, data.GetDiamond());
                 player.Click(Map + "quickEnterSiteItem");
-                Assert.Equal("k111006", Player.Label(Box + "labBody"));
+                Assert.Equal("Travel quickly to k50539?", Player.Label(Box + "labBody"));
                 player.Click(Box + "btnAccept", 200);
                 Assert.Equal(GameAreaType.MA_T1_H8_L1, TransferManager.Instance.currGameArea);
                 Assert.Equal(10, data.GetDiamond());
