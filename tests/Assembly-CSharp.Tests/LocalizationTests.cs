@@ -10,8 +10,8 @@ namespace GameTests
     /// <summary>The messages src/ formats with arguments: each key has a Localization.txt row with a placeholder per argument.</summary>
     public class LocalizationTests
     {
-        /// <summary>The top-level arguments of the call whose "(" ends before i, and the index of its ")".</summary>
-        static List<string> Args(string s, int i, out int end)
+        /// <summary>The top-level arguments of the call whose "(" ends before i.</summary>
+        static List<string> Args(string s, int i)
         {
             var args = new List<string>();
             int depth = 0, start = i;
@@ -23,7 +23,6 @@ namespace GameTests
                 else if ((c == ')' || c == ']' || c == '}') && depth-- == 0) break;
                 else if (c == ',' && depth == 0) { args.Add(s.Substring(start, i - start).Trim()); start = i + 1; }
             }
-            end = i;
             args.Add(s.Substring(start, Math.Min(i, s.Length) - start).Trim());
             return args;
         }
@@ -68,8 +67,7 @@ namespace GameTests
                     string file = File.ReadAllText(path);
                     foreach (Match call in Regex.Matches(file, @"(string\.Format|Localization\.Format)\s*\("))
                     {
-                        int end;
-                        List<string> args = Args(file, call.Index + call.Length, out end);
+                        List<string> args = Args(file, call.Index + call.Length);
                         List<string[]> pieces = Keys(file, args[0], call.Groups[1].Value == "Localization.Format");
                         if (pieces == null) continue;
                         IEnumerable<string> joined = new[] { "" };
