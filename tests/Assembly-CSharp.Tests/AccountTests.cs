@@ -122,7 +122,7 @@ namespace GameTests
                 Type(Signup + "InputPsw2", "abc124");
                 player.Click(Signup + "btnSingUp");
                 Assert.True(Shown(Signup + "warn_email") && Shown(Signup + "warm_psw2"));
-                Assert.Equal("account_email_invalid", Player.Label(Signup + "warn_email")); // its key: the table holds formatted keys only
+                Assert.Equal("The e-mail address is not valid.", Player.Label(Signup + "warn_email"));
                 Assert.Empty(server.Store.Accounts);
 
                 Type(Signup + "inputEmail", Email);
