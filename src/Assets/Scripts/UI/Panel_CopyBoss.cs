@@ -118,7 +118,7 @@ public class Panel_CopyBoss : MonoBehaviour
         FightSceneType fst = FightSceneType.Default;
         var startBattleAction = new System.Action(()=>{
             GameUIControl.Instance.ShowTips(false, string.Empty);
-            mgr.StartBattle(BattleMode.CopyBoss, fst, r => { if (r.leftWinner) IsTheFirstPassToBattle(page); });
+            mgr.StartBattle(BattleMode.CopyBoss, fst, r => { if (r.leftWinner) IsTheFirstPassToBattle(page); Show(true); });
         });
         DataManager.I.currData.guanqia = page;
         GameUIControl.Instance.ShowTips(true, Localization.Get("k5016"));

@@ -4,14 +4,15 @@ using System.Collections.Generic;
 // In a fight-club run (UIFightClub.InfightClub: FightClub.InFight) a club trainer (a row of FightClubDataMgr) fights
 // with its club team, scaled by its row (BattlePlayer.GenerateNPCPlayer2); when the last of the day's trainers is
 // beaten the run is won: the level's trophy (FightClubDataMgr.GetFightItem/GetFightItemNum) is paid and the next
-// level opens.
+// level opens. Lost, the hero is taken to the born point and the team healed there, as a lost wild battle ends
+// (BattleMgr.EndBattle). The battle screen hides and shows the controls itself (FightManager), so a battle that can't
+// start (the team's HP at 0) leaves them as they were.
 public class FightTalk : MonoSingleton<FightTalk>
 {
     const int MaxLayer = 5;
 
     public void AfterFight(NPCBase npc)
     {
-        GameUIControl.Instance.NotAllowControl();
         BattleMgr bMgr = MonoSingleton<BattleMgr>.Instance;
         bMgr.AddPlayer(BattlePlayer.GenerateSelfPlayer());
         int clubRow = GetFightClubRow(npc.nameKey);
@@ -34,7 +35,10 @@ public class FightTalk : MonoSingleton<FightTalk>
                     TryFinishFightClub();
                 }
             }
-            GameUIControl.Instance.AllowControl();
+            else if (!BattleMgr.CanStartBattle())
+            {
+                MapManager.Instance.ForceToBornPoint();
+            }
         });
     }
 
