@@ -84,6 +84,10 @@ namespace GameTests
                 Assert.False(MonoSingleton<BattleMgr>.Instance.battling);
                 Assert.Equal(gold + 500, d.GetGold());
                 Assert.Contains(0, d.isPassToBattleInBossCopyList);
+                // the first clear's card, then the panel the battle hid, with its return to the map
+                player.Click(Panels + "Panel_GetCeleMonsterData/root/btnAccept", 30);
+                player.Click(Boss + "returnBtn", 30);
+                Assert.True(Engine.Find(Menu + "btnShow") != null, "back to the menu it was opened from");
                 Assert.Empty(Debug.exceptions);
             }
         }

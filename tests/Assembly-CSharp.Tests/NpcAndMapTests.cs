@@ -165,7 +165,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void ATrainerFightsWhenTalkedToAndStaysReadyToFightAfterBeatingTheHero()
+        public void ATrainerFightsWhenTalkedToAndStaysReadyToFightAfterBeatingTheHeroWhoWakesAtTheBornPoint()
         {
             using (var player = new Player())
             {
@@ -176,6 +176,10 @@ namespace GameTests
                 Assert.Null(Engine.Find(Dialog));
                 Lose(player);
                 Assert.Equal(NPCBattleState.BattleAndGetAwards, DataManager.I.currData.GetNPCLoadData("npc_wo_trainer", GameAreaType.WO_T1).battleState);
+                // as a lost wild battle ends: at the born point, the team healed there, the controls back
+                Assert.Equal(GameAreaType.WO_T1_H4_L1, TransferManager.Instance.currGameArea);
+                Assert.True(DataManager.I.currData.GetPokemon(0).IsFullHpAndPP());
+                Assert.True(Engine.Find(Panels + "Panel_Control/btnA") != null);
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -365,8 +365,41 @@ namespace GameTests
                 player.Frames(4 * 30 + 10);
                 player.Click(Control + "btnA", 60);
                 Assert.Contains("dlg_6004_0", Player.Label("UI Root/panels/pnl_dialog/root/rightRoot/labRightDialog"));
-                player.Click("UI Root/panels/pnl_dialog/root/btnNext", 30);
+                player.Click("UI Root/panels/pnl_dialog/root/btnNext", 300);
                 Assert.True(MonoSingleton<BattleMgr>.Instance.battling);
+                Assert.True(Engine.Find("Panel_Fighting/selectPanel/selNodes2") != null, "the hooked Pokemon is fought on the battle screen");
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
+        public void M5_Item3048SurfsAcrossThePondAndItem3046BreaksTheRock()
+        {
+            using (var player = new Player())
+            {
+                Continue(player, d =>
+                {
+                    d.areaType = GameAreaType.WO_T1; d.x = 120; d.y = 74; d.direction = RoleDir.left;
+                    d.UpdateItemAmount(3048, 1);
+                });
+                Steps(player, RoleDir.left, 9);
+                Assert.Equal(new[] { 111, 74 }, At());
+                Assert.False(PlayerControl.Instance.bSwim, "ashore on the west bank");
+                Steps(player, RoleDir.down, 5);
+                Steps(player, RoleDir.right, 4);
+                Assert.Equal(new[] { 115, 69 }, At());
+                Steps(player, RoleDir.down, 1);
+                Assert.Equal(new[] { 115, 69 }, At());
+                player.Click(Control + "btnA", 30);
+                Assert.Equal("k111010", Player.Label(Confirm + "labBody"));
+                player.Click(Confirm + "btnAccept");
+                DataManager.I.currData.UpdateItemAmount(3046, 1);
+                player.Click(Control + "btnA", 30);
+                Assert.Equal("k111001", Player.Label(Confirm + "labBody"));
+                player.Click(Confirm + "btnAccept", 60);
+                Assert.Null(MapManager.Instance.GetMutObjCtrlInPoint(115, 68));
+                Steps(player, RoleDir.down, 1);
+                Assert.Equal(new[] { 115, 68 }, At());
                 Assert.Empty(Debug.exceptions);
             }
         }
