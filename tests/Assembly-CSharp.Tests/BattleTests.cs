@@ -184,8 +184,12 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                player.Play(Starter());
-                StartWild(player, 1002); // its only skill, 1203, binds: 3 turns without escape
+                // the town's grass (area 58 of PokemonMgr.json) meets AI 1002, whose only skill, 1203, binds: 3 turns without escape
+                player.Play(d => { Starter()(d); d.areaType = GameAreaType.WO_T1; d.x = 121; d.y = 62; HandleLoadScene.bLoadSave = true; });
+                for (int i = 0; i < 60 && !MonoSingleton<BattleMgr>.Instance.battling; i++) Story.Steps(player, i / 4 % 2 == 0 ? RoleDir.up : RoleDir.down, 1);
+                player.Frames(300);
+                SkillData bind;
+                Assert.True(Wild.GetSkill(1203, out bind), "the foe is AI 1002");
                 UseSkill(player, 0);
                 player.Click(Select + "selNodes4", 300);
                 Assert.True(MonoSingleton<BattleMgr>.Instance.battling);
