@@ -110,17 +110,25 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheMachineryTraderTakesOnlyItsSpeciesForItsTrade()
+        public void TheMachineryTraderTradesOnlyItsSpecies10085For10086()
         {
             using (var player = new Player())
             {
-                PlayAt(player, GameAreaType.MA_T1, 144, 118, RoleDir.right, Starter);
+                PlayAt(player, GameAreaType.MA_T1, 144, 118, RoleDir.right, d =>
+                {
+                    Starter(d);
+                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10085).RandomPokemon(5));
+                });
                 PressA(player);
                 ClickFunction(player, 0);
                 player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item0");
                 player.Click(Panels + "Backpack_SelectPanel/selectPanel/btnConfirm", 30);
                 Assert.Equal("k5018", Player.Label(Panels + "Panel_GetAwards/root/prefTipsPanel(Clone)/lab_Content"));
-                Assert.Equal(10160, Assert.Single(DataManager.I.currData.pokemons).hashId);
+                Assert.Equal(2, DataManager.I.currData.pokemons.Count);
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item0");
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item1");
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/btnConfirm", 30);
+                Assert.Equal(new[] { 10160, 10086 }, DataManager.I.currData.pokemons.ConvertAll(p => p.hashId));
                 Assert.Empty(Debug.exceptions);
             }
         }
