@@ -103,17 +103,25 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheMachineryTraderTakesOnlyItsSpeciesForItsTrade()
+        public void TheMachineryTraderTradesOnlyItsSpecies10085For10086()
         {
             using (var player = new Player())
             {
-                PlayAt(player, GameAreaType.MA_T1, 144, 118, RoleDir.right, Starter);
+                PlayAt(player, GameAreaType.MA_T1, 144, 118, RoleDir.right, d =>
+                {
+                    Starter(d);
+                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10085).RandomPokemon(5));
+                });
                 PressA(player);
                 Story.ClickFunction(player, 0);
                 player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item0");
                 player.Click(Panels + "Backpack_SelectPanel/selectPanel/btnConfirm", 30);
                 Assert.Equal("k5018", Player.Label(Panels + "Panel_GetAwards/root/prefTipsPanel(Clone)/lab_Content"));
-                Assert.Equal(10160, Assert.Single(DataManager.I.currData.pokemons).hashId);
+                Assert.Equal(2, DataManager.I.currData.pokemons.Count);
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item0");
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/ItemParent/Item1");
+                player.Click(Panels + "Backpack_SelectPanel/selectPanel/btnConfirm", 30);
+                Assert.Equal(new[] { 10160, 10086 }, DataManager.I.currData.pokemons.ConvertAll(p => p.hashId));
                 Assert.Empty(Debug.exceptions);
             }
         }
@@ -158,7 +166,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void ATrainerFightsWhenTalkedToAndStaysReadyToFightAfterBeatingTheHero()
+        public void ATrainerFightsWhenTalkedToAndStaysReadyToFightAfterBeatingTheHeroWhoWakesAtTheBornPoint()
         {
             using (var player = new Player())
             {
@@ -169,6 +177,10 @@ namespace GameTests
                 Assert.Null(Engine.Find(Dialog));
                 Lose(player);
                 Assert.Equal(NPCBattleState.BattleAndGetAwards, DataManager.I.currData.GetNPCLoadData("npc_wo_trainer", GameAreaType.WO_T1).battleState);
+                // as a lost wild battle ends: at the born point, the team healed there, the controls back
+                Assert.Equal(GameAreaType.WO_T1_H4_L1, TransferManager.Instance.currGameArea);
+                Assert.True(DataManager.I.currData.GetPokemon(0).IsFullHpAndPP());
+                Assert.True(Engine.Find(Panels + "Panel_Control/btnA") != null);
                 Assert.Empty(Debug.exceptions);
             }
         }
