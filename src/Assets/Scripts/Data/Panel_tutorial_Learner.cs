@@ -40,7 +40,7 @@ public class Panel_tutorial_Learner : MonoBehaviour
         };
 
         System.Func<bool> battleEnd = () => {
-            return !MonoSingleton<BattleMgr>.Instance.battling;
+            return !MonoSingleton<BattleMgr>.Instance.battling && Panel_Main.Instance != null && !Panel_Main.Instance.IsHide();
         };
 
 
@@ -150,7 +150,7 @@ public class Panel_tutorial_Learner : MonoBehaviour
         sp_teachers_head.SetActive(true);
         sp_teachers_head.transform.localPosition = new Vector3(sp_teachers_head.transform.localPosition.x, -205, sp_teachers_head.transform.localPosition.z);
         labTips.text = Localization.Get("k8363");
-        var fox = Panel_Mall.Instance.btn_SelectedExquisiteGoods;
+        var fox = Panel_Mall.Instance.ShowMainPageWhenClose().btn_SelectedExquisiteGoods;
         uifileter.UpdatePanel(fox.GetComponent<UIWidget>());
         bg.SetActive(false);
         uifileter.gameObject.SetActive(true);
