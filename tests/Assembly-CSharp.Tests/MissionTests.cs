@@ -108,7 +108,8 @@ namespace GameTests
                 WinWild(player);
                 Assert.Equal((int)MissionState.Finished, M(3101).state);
                 Assert.Equal("k130009", Player.Label(Box + "labBody"));
-                player.Click(Box + "btnAccept");
+                player.Click(Box + "btnAccept", 60);
+                Assert.Null(Engine.Find(Box + "labBody")); // one box for one finish
 
                 gd.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10016).RandomPokemon(3));
                 Assert.Equal(1, M(3102).step);

@@ -60,6 +60,8 @@ namespace GameTests
                     Story.Go(player, q.map, q.itemArea, q.ix, q.iy - 1, RoleDir.up);
                     player.Click(A, 60);
                     Assert.Equal(q.box, Player.Label(Story.Box + "labBody"));
+                    player.Click(Story.Box + "btnAccept", 60);
+                    Assert.Null(Engine.Find(Story.Box + "labBody")); // one box for one finish: no k130003 after it
                     Story.Settle(player);
                     Assert.Equal((int)MissionState.Finished, M(q.first + 1).state);
                     Assert.Equal((int)MissionState.Finished, M(q.first).state);

@@ -214,32 +214,36 @@ public class MissionManager : MonoSingleton<MissionManager>
         return true;
     }
 
-    // Missions already reported done by DefeatedPkm/CollectItem, so the player is told once.
+    // Missions whose finish has been counted by DefeatedPkm/CollectItem, so the player is told once.
     private HashSet<int> toldFinished = new HashSet<int>();
 
-    // After BattleMgr has told each accepted BattleMission of the defeat: true when a battle mission for this species
-    // has just reached its count (the "you completed a mission" tip).
+    // After BattleMgr has told each accepted BattleMission of the defeat: true when a mission for this species has just
+    // reached its count and its step did not tell it (a BattleMission's HandleParam shows k130009 itself after the battle).
     public bool DefeatedPkm(int pkmId)
     {
-        return NewlyFinished(m => m is BattleMission && ((BattleMission)m).monsterId == pkmId);
+        return NewlyFinished(m => m is BattleMission && ((BattleMission)m).monsterId == pkmId, m => m is BattleMission);
     }
 
-    // After MapManager has sent the picked item to its task: true when that made a mission reach its count.
+    // After MapManager has sent the picked item to its task: true when that made a mission reach its count and its step
+    // did not tell it (a dig quest's step shows its own box, e.g. k130007, as it takes the item).
     public bool CollectItem(int itemId)
     {
-        return NewlyFinished(m => m.mainType != Mission.MainType.Main && !(m is BattleMission) && !(m is CatchMission));
+        return NewlyFinished(m => m.mainType != Mission.MainType.Main && !(m is BattleMission) && !(m is CatchMission),
+            m => UISingleton<UIConfirmationBox>.Instance.opening);
     }
 
-    bool NewlyFinished(Predicate<Mission> kind)
+    // Each mission of that kind just finished is counted once; true when one of them was not told by its step.
+    bool NewlyFinished(Predicate<Mission> kind, Predicate<Mission> toldByStep)
     {
-        bool done = false;
+        bool untold = false;
         foreach (Mission m in missions.Values)
         {
-            if (kind(m) && m.state == (int)MissionState.Finished && m.step >= m.maxStep && toldFinished.Add(m.hashId))
+            if (kind(m) && m.state == (int)MissionState.Finished && m.step >= m.maxStep && toldFinished.Add(m.hashId)
+                && !toldByStep(m))
             {
-                done = true;
+                untold = true;
             }
         }
-        return done;
+        return untold;
     }
 }
