@@ -213,14 +213,12 @@ namespace GameTests
             }
         }
 
-        /// <summary>A wild battle caught with a diamond ball (item 3004), as the battle screen's catch button does.</summary>
+        /// <summary>Walks to and fro in the dark field's grass until a wild battle starts, then catches with a diamond ball
+        /// (item 3004) from the battle screen's catch button.</summary>
         static void CatchWild(Player player)
         {
-            BattlePkm.Clear();
             BattleMgr battleMgr = MonoSingleton<BattleMgr>.Instance;
-            battleMgr.AddPlayer(BattlePlayer.GenerateSelfPlayer());
-            battleMgr.AddPlayer(BattlePlayer.GenerateAIPlayer(new List<int> { 1001 }, false, false));
-            battleMgr.StartBattle(BattleMode.FieldMonster, FightSceneType.Default);
+            for (int steps = 0; steps < 200 && !battleMgr.battling; steps++) Story.Steps(player, steps / 5 % 2 == 0 ? RoleDir.right : RoleDir.left, 1);
             player.Frames(300);
             player.Click(Fight + "selectPanel/selNodes0");
             player.Click(Fight + "selectPanel/catchPanel/0", 600);
@@ -239,18 +237,18 @@ namespace GameTests
             const string Tutorial = Panels + "Panel_tutorial_Learner/root/";
             using (var player = new Player())
             {
-                Play(player, d => { Starter(d); d.UpdateItemAmount(3004, 2); });
+                PlayAt(player, GameAreaType.WO_F1_A1, 180, 60, RoleDir.right, d => d.UpdateItemAmount(3004, 2));
                 CatchWild(player);
-                Assert.Equal("k8361", Player.Label(Tutorial + "sp_tipsBG/labTips"));
-                player.Click(Tutorial + "ClickPanel", 60);
-                Assert.Equal("k8362", Player.Label(Tutorial + "sp_tipsBG/labTips"));
-                player.Click(Tutorial + "ClickPanel", 60);
-                Assert.Equal("k8363", Player.Label(Tutorial + "sp_tipsBG/labTips"));
-                player.Click(Tutorial + "ClickPanel", 60);
-                player.Frames(30);
-                if (Engine.Find(Tutorial + "ClickPanel") != null) player.Click(Tutorial + "ClickPanel", 30);
+                foreach (string tip in new[] { "k8361", "k8362", "k8363", "k8364" }) // the menu, the mall, its boutique, item 3033
+                {
+                    Assert.Equal(tip, Player.Label(Tutorial + "sp_tipsBG/labTips"));
+                    player.Click(Tutorial + "ClickPanel", 60);
+                }
                 Assert.Null(Engine.Find(Panels + "Panel_tutorial_Learner"));
                 Assert.True(DataManager.I.currData.IsFirstPlayTutorial_Learner);
+                player.Click(Panels + "panel_Mall/btn_back", 60); // the mall it opened closed: the menu folded, the stick back
+                Assert.True(Panel_Main.Instance.IsFolding());
+                Assert.NotNull(Engine.Find(Panels + "Panel_Control/btnMove"));
 
                 DataManager.I.SaveData("learner");
                 DataManager.I.Init();
