@@ -116,6 +116,8 @@ namespace GameTests
                 {
                     if (Engine.Find(ok) != null) { player.Click(ok, 60); acted = true; }
                 }
+                // the mall that the shop tutorial opened, closed once its tips are done
+                if (Engine.Find(Panels + "Panel_tutorial_Learner") == null && Engine.Find(Panels + "panel_Mall/btn_back") != null) player.Click(Panels + "panel_Mall/btn_back", 60);
                 if (MonoSingleton<BattleMgr>.Instance.battling && Engine.Find(Fight + "selectPanel/selNodes2") != null)
                 {
                     player.Click(Fight + "selectPanel/selNodes2");
