@@ -39,6 +39,7 @@ namespace GameHost
                 string file = Path.Combine(scenes, name + ".txt");
                 if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
             };
+            StoreCatalogue.Fill();
             SceneManager.Load("Logo");
             Engine.Step();
 
@@ -73,6 +74,8 @@ namespace GameHost
                         path = line.Substring(line.IndexOf(' ') + 1).Trim();
                         GameObject go = Nth(path);
                         if (go == null) Console.WriteLine("no active object at " + path);
+                        // NGUI's ray hits only enabled colliders: a disabled one takes no click
+                        else if (go.GetComponent<Collider>() != null && !go.GetComponent<Collider>().enabled) Console.WriteLine("collider disabled at " + path + ": no click");
                         else UICamera.Notify(go, "OnClick", null);
                         break;
                     }
@@ -134,7 +137,8 @@ namespace GameHost
                 .Where(g => g.activeInHierarchy && ("/" + Engine.PathOf(g)).EndsWith(end)).Skip(n).FirstOrDefault();
         }
 
-        /// <summary>Each active object that shows something or takes a click: its path, label text, sprite, input value.</summary>
+        /// <summary>Each active object that shows something or takes a click: its path, label text, sprite, input value;
+        /// "disabled" where its button or its collider is off (it takes no click).</summary>
         static void Show()
         {
             var sb = new StringBuilder();
@@ -150,7 +154,8 @@ namespace GameHost
                     else if (label != null) info += " label=\"" + label.text + "\"";
                     if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) info += " sprite=" + sprite.spriteName;
                     UIButton button = go.GetComponent<UIButton>();
-                    if (button != null && !button.isEnabled) info += " disabled";
+                    Collider collider = go.GetComponent<Collider>();
+                    if (button != null && !button.isEnabled || collider != null && !collider.enabled) info += " disabled";
                     if (info.Length > 0 || go.GetComponent<UIEventListener>() != null) sb.AppendLine(Engine.PathOf(go) + info);
                 }
             // the map as the screen shows it: where the hero stands

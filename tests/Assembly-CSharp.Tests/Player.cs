@@ -49,6 +49,7 @@ namespace GameTests
                 string file = Path.Combine(Repo, "host", "Scenes", name + ".txt");
                 if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
             };
+            GameHost.StoreCatalogue.Fill();   // the billing stand-in's catalogue, as the host fills it
             SceneManager.Load("Logo");
             Frames(frames);
             // the first start's data install (a frame or so a bundle) ends with the title's buttons
@@ -80,7 +81,14 @@ namespace GameTests
         {
             GameObject go = Engine.Find(path);
             Assert.True(go != null, "no active " + path);
-            UICamera.Notify(go, "OnClick", null);
+            Click(go, frames);
+        }
+
+        /// <summary>The host's click on that object: not delivered where its collider is disabled, as NGUI's ray misses it.</summary>
+        public void Click(GameObject go, int frames = 5)
+        {
+            Collider collider = go.GetComponent<Collider>();
+            if (collider == null || collider.enabled) UICamera.Notify(go, "OnClick", null);
             Frames(frames);
         }
 

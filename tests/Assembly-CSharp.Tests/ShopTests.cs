@@ -21,8 +21,7 @@ namespace GameTests
 
         static void Click(Player player, GameObject go, int frames = 5)
         {
-            UICamera.Notify(go, "OnClick", null);
-            player.Frames(frames);
+            player.Click(go, frames);
         }
 
         [Fact]
