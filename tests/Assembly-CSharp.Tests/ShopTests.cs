@@ -112,6 +112,10 @@ namespace GameTests
                 Assert.Equal(150, data.GetDiamond());
                 Assert.False(data.recharged);
 
+                // the diamond tab, once the store has answered: the catalogue lists the pack each time
+                player.Click(Mall + "btn_CheapGoods");
+                player.Click(Mall + "btn_DiamondRecharge");
+                Assert.Equal("$0.99", Row(Mall + "item_table4").GetComponent<UIMallItem>().lab_forDiamond.text);
                 player.Click(Mall + "btn_back");
 
                 // the time-limited goods: by the network time (the server stand-in's, this machine's clock) their end,
@@ -126,6 +130,10 @@ namespace GameTests
                     Assert.Equal("[b]k900042[/b]", Player.Label(Mall + "timeLbel"));
                     Assert.Equal("226", offer.btn_buy.GetComponent<UISprite>().spriteName);
                     Assert.False(offer.btn_buy.GetComponent<Collider>().enabled);
+                    // a click on the disabled button does not reach it: nothing to confirm, nothing bought
+                    Click(player, offer.btn_buy);
+                    Assert.Null(Engine.Find(Mall + "tipsPanel_Buy"));
+                    Assert.Equal(150, data.GetDiamond());
                 }
                 Assert.Empty(Debug.exceptions);
             }
@@ -197,26 +205,33 @@ namespace GameTests
         }
 
         [Fact]
-        public void E10_ABadgeEarnsAnAchievementThatIsClaimedOnceAndItsPointsOpenAChestOnce()
+        public void E10_ASecondKindOfPokemonEarnsAnAchievementThatIsClaimedOnceAndItsPointsOpenAChestOnce()
         {
             using (var player = new Player())
             {
-                player.Play(d => d.ChangeGold(-d.GetGold()));
+                player.Play(d => { d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5)); d.ChangeGold(-d.GetGold()); d.UpdateItemAmount(3000, 1); });
                 GameData data = DataManager.I.currData;
                 Debug.exceptions.Clear();
                 const string Achi = Panels + "Panel_Achievement/";
-                data.AddItem(new ItemData { hashId = 3029, amount = 1 });   // a gym badge
+                OpenMonsterLottery(player);
+                player.Click(Panels + "Panel_MonsterLottery/root/btn_buy", 10);   // the free draw: a legendary, the second kind
+                player.Click(Panels + "Panel_MonsterLottery/root2/btn_back");
+                player.Click(Panels + "Panel_MonsterLottery/root/btn_return");
+                player.Click(Panels + "Panel_Backpack/btnReturn");
+                player.Click(Menu + "btnShow", 30);
+                // back on the map, the earned achievement shows
+                for (int i = 0; i < 90 && Engine.Find(Panels + "Panel_AchievementTip") == null; i++) player.Frames(1);
                 player.Frames(10);
-                Assert.Equal("achi_5101", Player.Label(Panels + "Panel_AchievementTip/lName"));
+                Assert.Equal("achi_5001", Player.Label(Panels + "Panel_AchievementTip/lName"));
                 Assert.NotNull(Engine.Find(Menu + "achiMark"));
                 player.Frames(60);
                 Assert.Null(Engine.Find(Panels + "Panel_AchievementTip"));
 
                 player.Click(Menu + "btnShow", 30);
                 player.Click(Menu + "verList2");
-                player.Click(Achi + "fightBtn");
+                player.Click(Achi + "pmBtn");
                 AchievementItem[] rows = Engine.Find(Achi + "uiGrid").GetComponentsInChildren<AchievementItem>();
-                Assert.Equal(new[] { "1/1", "1/8" }, rows.Select(r => r.GetComponentsInChildren<UILabel>()[2].text));
+                Assert.Equal(new[] { "2/2" }, rows.Select(r => r.GetComponentsInChildren<UILabel>()[2].text));
                 Click(player, rows[0].transform.Find("btnGet").gameObject);
                 Assert.Equal(1500, data.achiPoint);
                 Assert.Equal(1000, data.GetGold());
@@ -233,7 +248,7 @@ namespace GameTests
                 // closed and opened again, the claimed achievement cannot be claimed twice
                 player.Click(Achi + "closeBtn");
                 player.Click(Menu + "verList2");
-                player.Click(Achi + "fightBtn");
+                player.Click(Achi + "pmBtn");
                 Assert.All(Engine.Find(Achi + "uiGrid").GetComponentsInChildren<AchievementItem>(), r => Assert.Null(Engine.Find(Engine.PathOf(r.gameObject) + "/btnGet")));
                 Assert.Equal(1500, data.achiPoint);
                 Assert.Empty(Debug.exceptions);
@@ -279,11 +294,14 @@ namespace GameTests
             }
         }
 
-        /// <summary>What stepping up to a game-centre machine does (MapManager.GameCenterPlay on the machine's tile).</summary>
-        static void OpenArcade(Player player, GameUIType game)
+        /// <summary>The hero walks up to a machine of the arcade in WO_T1 (TM_Wood_Event layer 8: the slot machine at
+        /// x 150, the five colour bead 152, dig the chest 154; y 76) and presses A.</summary>
+        static void OpenArcade(Player player, int machineX)
         {
-            typeof(MapManager).GetMethod("OpenGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(MapManager.Instance, new object[] { game });
-            player.Frames(10);
+            Story.Go(player, MapAreaType.TM_Wood, GameAreaType.WO_T1, machineX, 72, RoleDir.up);
+            Story.Steps(player, RoleDir.up, 5);
+            Assert.Equal(75, PlayerControl.Instance.tY);
+            player.Click(Panels + "Panel_Control/btnA", 10);
         }
 
         [Fact]
@@ -297,7 +315,7 @@ namespace GameTests
                 Debug.exceptions.Clear();
                 UnityEngine.Random.InitState(3);
                 const string Slot = Panels + "Panel_SlotMachine/";
-                OpenArcade(player, GameUIType.Panel_SlotMachine);
+                OpenArcade(player, 150);
                 Assert.Null(Engine.Find(Panels + "Panel_Main"));
                 // the third machine: 200 gold a play, three equal symbols 65 times in 100
                 int plays = 0;
@@ -322,7 +340,7 @@ namespace GameTests
                 Assert.Null(Engine.Find(Panels + "Panel_SlotMachine"));
                 Assert.NotNull(Engine.Find(Menu + "btnShow"));
                 // the controls are locked again by the next game, and given back when it ends
-                OpenArcade(player, GameUIType.Panel_SlotMachine);
+                OpenArcade(player, 150);
                 Assert.Null(Engine.Find(Panels + "Panel_Main"));
                 player.Click(Slot + "playgame/returnbtn");
                 Assert.NotNull(Engine.Find(Menu + "btnShow"));
@@ -379,6 +397,9 @@ namespace GameTests
                 Assert.Equal("k900084", Player.Label(Act + "btn/Label"));
                 Assert.False(Engine.Find(Act + "btn").GetComponent<BoxCollider>().enabled);
                 Assert.Null(Engine.Find(Act + "root/Sprite/btns/btn3/gantanhao"));
+                player.Click(Act + "btn");   // taken: the click does not reach the button
+                Assert.Equal(5, data.GetItemAmount(3005, false));
+                Assert.Equal(1, data.GetItemAmount(3040, false));
 
                 // the paid gift: the store answers unpaid, so the failure shows and nothing is given
                 player.Click(Act + "root/Sprite/btns/btn2");
@@ -425,8 +446,8 @@ namespace GameTests
                 GameData data = DataManager.I.currData;
                 Debug.exceptions.Clear();
                 const string Rem = Panels + "Panel_RemovStar/";
-                GameUIControl.Instance.LoadUINP(GameUIType.Panel_RemovStar, go => { });   // the water gym's puzzle tile
-                player.Frames(10);
+                Story.Go(player, MapAreaType.TM_Water, GameAreaType.WA_T1, 200, 38, RoleDir.up);
+                Story.Steps(player, RoleDir.up, 2);   // onto the water gym's puzzle tile 200,40
                 Assert.Equal("4", Player.Label(Rem + "stepLabel"));
                 // reset, then cancel: the board still takes a move
                 player.Click(Rem + "resetBtn");
@@ -465,9 +486,8 @@ namespace GameTests
                 GameData data = DataManager.I.currData;
                 Debug.exceptions.Clear();
                 const string Brain = Panels + "Panel_BrainGame/";
-                GameUIControl.Instance.NotAllowControl();   // the fire gym's puzzle tile, as MapManager opens it
-                GameUIControl.Instance.LoadUINP(GameUIType.Panel_BrainGame, go => { });
-                player.Frames(10);
+                Story.Go(player, MapAreaType.TM_Fire, GameAreaType.FI_T1, 100, 68, RoleDir.up);
+                Story.Steps(player, RoleDir.up, 2);   // onto the fire gym's puzzle tile 100,70
                 Assert.Null(Engine.Find(Panels + "Panel_Main"));
                 // a stone that cannot jump stays; one next to the empty stone jumps onto it
                 player.Click(Brain + "blocks/b0");
@@ -539,18 +559,50 @@ namespace GameTests
             }
         }
 
+        /// <summary>The bag's item 3000 (its tab 7) and the use button: the monster lottery.</summary>
+        static void OpenMonsterLottery(Player player)
+        {
+            player.Click(Menu + "btnShow", 30);
+            player.Click(Menu + "horList2");
+            player.Click(Panels + "Panel_Backpack/tabs/6");
+            player.Click(Panels + "Panel_Backpack/nodesParent/0");
+            Assert.Equal("item_3000", Player.Label(Panels + "Panel_Backpack/itemName"));
+            player.Click(Panels + "Panel_Backpack/btnUse", 10);
+        }
+
+        [Fact]
+        public void E4_EachLegendaryOfTheRarePrizeReachesThePartyOrTheStore()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeDiamond(3600 - d.GetDiamond()));
+                GameData data = DataManager.I.currData;
+                Debug.exceptions.Clear();
+                LotteryManager.Instance.GetLotteryAward(3)[0].weight = 0;   // every draw of the diamond box the rare prize
+                const string Lot = Panels + "Panel_lottery/";
+                player.Click(Menu + "btnShow", 30);
+                player.Click(Menu + "verList4");
+                player.Click(Lot + "root/btn_diamond_ten", 30);
+                for (int i = 0; i < 3; i++) player.Click(Lot + "root2/pan2/btn_pan2_again", 30);
+                Assert.Equal(0, data.GetDiamond());
+                int[] got = data.pokemons.Concat(data.store).Select(p => p.hashId).ToArray();
+                Assert.Equal(40, got.Length);
+                Assert.Subset(new System.Collections.Generic.HashSet<int>(got), new System.Collections.Generic.HashSet<int> { 10071, 10072, 10089, 10108, 10127, 10178 });
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
         [Fact]
         public void E5_TheMonsterLotteryGivesALegendaryFreeFirstThenFor500DiamondsAndRefusesLess()
         {
             using (var player = new Player())
             {
-                player.Play(d => d.ChangeDiamond(800 - d.GetDiamond()));
+                player.Play(d => { d.ChangeDiamond(800 - d.GetDiamond()); d.UpdateItemAmount(3000, 1); });
                 GameData data = DataManager.I.currData;
                 int owned = data.GetPokemonSize() + data.GetStoreSize();
                 Debug.exceptions.Clear();
                 const string Mon = Panels + "Panel_MonsterLottery/";
-                GameUIControl.Instance.LoadUIToPoolNP(GameUIType.Panel_MonsterLottery, go => go.GetComponent<Panel_MonsterLottery>().Show());   // using item 3000
-                player.Frames(5);
+                OpenMonsterLottery(player);
                 Assert.NotNull(Engine.Find(Mon + "root/btn_buy/lab_first"));
                 player.Click(Mon + "root/btn_buy", 10);
                 Assert.Equal(800, data.GetDiamond());
@@ -606,7 +658,7 @@ namespace GameTests
                 Debug.exceptions.Clear();
                 UnityEngine.Random.InitState(5);
                 const string Dig = Panels + "Panel_DigTheChest/";
-                OpenArcade(player, GameUIType.Panel_DigTheChest);
+                OpenArcade(player, 154);
                 int digs = 0;
                 for (int g = 0; g < 66 && data.GetGameCenterTicket() == tickets; g++)
                 {
@@ -621,7 +673,7 @@ namespace GameTests
                 Assert.NotNull(Engine.Find(Menu + "btnShow"));
 
                 const string Bead = Panels + "Panel_FiveColorBead/";
-                OpenArcade(player, GameUIType.Panel_FiveColorBead);
+                OpenArcade(player, 152);
                 data.ChangeGold(30 - data.GetGold());
                 player.Click(Bead + "playgame/b0", 30);
                 Assert.Equal(10, data.GetGold());
