@@ -60,6 +60,8 @@ namespace GameTests
                 Story.Done(2181, 2182);
                 Story.RunAll(player, 2183, 2184);      // Bingshi's battle, then the champion
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k16006").loadState);
+                Assert.Equal(1, gd.GetItemAmount(3162, false));   // the Justice gym's badge, won from Bingshi (M_92_2)
+                Assert.Equal(1, AchievementTool.Instance.badgeNum);
             }
         }
 
