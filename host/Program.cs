@@ -10,7 +10,7 @@ namespace GameHost
     /// <summary>
     /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
     /// loads Logo, runs the player loop and reads commands from standard input, one a line:
-    /// click PATH, input PATH TEXT, slide PATH VALUE, press PATH X Y, release PATH (paths without spaces: their end is
+    /// click PATH, drag PATH DX DY, input PATH TEXT, slide PATH VALUE, press PATH X Y, release PATH (paths without spaces: their end is
     /// enough), wait FRAMES, show, scene NAME (LoadSceneManager.LoadSceneByName), quit.
     /// Each command is followed by one frame.
     /// </summary>
@@ -79,6 +79,16 @@ namespace GameHost
                         else UICamera.Notify(go, "OnClick", null);
                         break;
                     }
+                case "drag":
+                    {
+                        // NGUI's drag on the object there by a screen delta (e.g. a match-3 block: drag blockParent/baseBlock(Clone)#11 1 0)
+                        GameObject go = Nth(path);
+                        string[] d = parts.Length > 2 ? parts[2].Split(' ') : new[] { "0", "0" };
+                        if (go == null) Console.WriteLine("no active object at " + path);
+                        else UICamera.Notify(go, "OnDrag", new Vector2(float.Parse(d[0], System.Globalization.CultureInfo.InvariantCulture),
+                            float.Parse(d[1], System.Globalization.CultureInfo.InvariantCulture)));
+                        break;
+                    }
                 case "input":
                     {
                         GameObject go = Engine.Find(path);
@@ -118,7 +128,7 @@ namespace GameHost
                         break;
                     }
                 default:
-                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | scene NAME | quit");
+                    Console.WriteLine("commands: click PATH | drag PATH DX DY | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | scene NAME | quit");
                     return;
             }
             Engine.Step();
