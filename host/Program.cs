@@ -10,7 +10,7 @@ namespace GameHost
     /// <summary>
     /// Does what the Unity player does for this game: sets the engine's paths, builds each scene from host/Scenes/,
     /// loads Logo, runs the player loop and reads commands from standard input, one a line:
-    /// click PATH, input PATH TEXT, slide PATH VALUE, press PATH X Y, release PATH (paths without spaces: their end is
+    /// click PATH, drag PATH DX DY, input PATH TEXT, slide PATH VALUE, press PATH X Y, release PATH (paths without spaces: their end is
     /// enough), wait FRAMES, show, scene NAME (LoadSceneManager.LoadSceneByName), quit.
     /// Each command is followed by one frame.
     /// </summary>
@@ -39,6 +39,7 @@ namespace GameHost
                 string file = Path.Combine(scenes, name + ".txt");
                 if (File.Exists(file)) Engine.Build(File.ReadAllText(file));
             };
+            StoreCatalogue.Fill();
             SceneManager.Load("Logo");
             Engine.Step();
 
@@ -73,7 +74,19 @@ namespace GameHost
                         path = line.Substring(line.IndexOf(' ') + 1).Trim();
                         GameObject go = Nth(path);
                         if (go == null) Console.WriteLine("no active object at " + path);
+                        // NGUI's ray hits only enabled colliders: a disabled one takes no click
+                        else if (go.GetComponent<Collider>() != null && !go.GetComponent<Collider>().enabled) Console.WriteLine("collider disabled at " + path + ": no click");
                         else UICamera.Notify(go, "OnClick", null);
+                        break;
+                    }
+                case "drag":
+                    {
+                        // NGUI's drag on the object there by a screen delta (e.g. a match-3 block: drag blockParent/baseBlock(Clone)#11 1 0)
+                        GameObject go = Nth(path);
+                        string[] d = parts.Length > 2 ? parts[2].Split(' ') : new[] { "0", "0" };
+                        if (go == null) Console.WriteLine("no active object at " + path);
+                        else UICamera.Notify(go, "OnDrag", new Vector2(float.Parse(d[0], System.Globalization.CultureInfo.InvariantCulture),
+                            float.Parse(d[1], System.Globalization.CultureInfo.InvariantCulture)));
                         break;
                     }
                 case "input":
@@ -115,7 +128,7 @@ namespace GameHost
                         break;
                     }
                 default:
-                    Console.WriteLine("commands: click PATH | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | scene NAME | quit");
+                    Console.WriteLine("commands: click PATH | drag PATH DX DY | input PATH TEXT | slide PATH VALUE | press PATH X Y | release PATH | wait FRAMES | show | scene NAME | quit");
                     return;
             }
             Engine.Step();
@@ -134,7 +147,8 @@ namespace GameHost
                 .Where(g => g.activeInHierarchy && ("/" + Engine.PathOf(g)).EndsWith(end)).Skip(n).FirstOrDefault();
         }
 
-        /// <summary>Each active object that shows something or takes a click: its path, label text, sprite, input value.</summary>
+        /// <summary>Each active object that shows something or takes a click: its path, label text, sprite, input value;
+        /// "disabled" where its button or its collider is off (it takes no click).</summary>
         static void Show()
         {
             var sb = new StringBuilder();
@@ -150,7 +164,8 @@ namespace GameHost
                     else if (label != null) info += " label=\"" + label.text + "\"";
                     if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) info += " sprite=" + sprite.spriteName;
                     UIButton button = go.GetComponent<UIButton>();
-                    if (button != null && !button.isEnabled) info += " disabled";
+                    Collider collider = go.GetComponent<Collider>();
+                    if (button != null && !button.isEnabled || collider != null && !collider.enabled) info += " disabled";
                     if (info.Length > 0 || go.GetComponent<UIEventListener>() != null) sb.AppendLine(Engine.PathOf(go) + info);
                 }
             // the map as the screen shows it: where the hero stands
