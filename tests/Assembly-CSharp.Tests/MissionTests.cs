@@ -165,14 +165,26 @@ namespace GameTests
             return ((local - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1))).Ticks / 10000).ToString();
         }
 
-        /// <summary>The hero enters the Nami cave from outside: the area hooks run (AreaEventMgr, as a transfer runs them).</summary>
-        static void EnterCave(Player player)
+        /// <summary>Holds the stick that way for a step, then again on the road tile (its transfer), and waits until the
+        /// hero stands in that area with the controls back (the cave's check, MapManager's changeAreacb, has ended).</summary>
+        static void WalkThroughRoad(Player player, RoleDir dir, GameAreaType to)
         {
-            bool done = false;
-            AreaEventMgr.OnChange(GameAreaType.WO_T1, GameAreaType.NM_F1_A1, () => done = true);
-            for (int i = 0; i < 600 && !done; i++) { player.Frames(1); System.Threading.Thread.Sleep(2); }
-            Assert.True(done, "the cave's check ended");
+            Story.Steps(player, dir, 1);
+            Story.Steps(player, dir, 1);
+            for (int i = 0; i < 900 && (PlayerControl.Instance.bTransfer || TransferManager.Instance.currGameArea != to); i++)
+            {
+                player.Frames(1);
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.Equal(to, TransferManager.Instance.currGameArea);
+            Assert.False(PlayerControl.Instance.bTransfer, "the transfer ended");
         }
+
+        /// <summary>The hero walks from the Machinery town's 126,120 into the Nami cave by its road (125,120, left).</summary>
+        static void EnterCave(Player player) { WalkThroughRoad(player, RoleDir.left, GameAreaType.NM_F1_A1); }
+
+        /// <summary>Out of the cave by its mat (100,10, down): back at 126,120.</summary>
+        static void LeaveCave(Player player) { WalkThroughRoad(player, RoleDir.down, GameAreaType.MA_T1); }
 
         [Fact]
         public void Q4_TheNamiCaveTrainersFightAgainAfterEachEightAndEighteenOClockOfTheServersTime()
@@ -180,7 +192,7 @@ namespace GameTests
             using (var server = new TestServer())
             using (var player = new Player())
             {
-                Play(player);
+                Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 126, 120, RoleDir.left);
                 GameData gd = DataManager.I.currData;
                 gd.event_k10098 = true;
                 NPCLoadData trainer = gd.GetNPCLoadData("k12080", GameAreaType.NM_F1_A1);
@@ -195,16 +207,19 @@ namespace GameTests
                 EnterCave(player);
                 Assert.Equal(NPCBattleState.BattleAndGetAwards, trainer.battleState);
                 Assert.False(block.ignoreBlock);
+                Assert.Same(trainer, RoleManager.Instance.GetNPCByNameKey("k12080").loadData); // the trainer stands in the cave
                 Assert.InRange((DateTimeHelper.GetWorldDate(gd.nami_cd) - now).TotalSeconds, -5, 60);
 
                 // beaten since: stays beaten until the next one
                 trainer.battleState = NPCBattleState.DoNotBattle;
+                LeaveCave(player);
                 EnterCave(player);
                 Assert.Equal(NPCBattleState.DoNotBattle, trainer.battleState);
 
                 // no network time: nothing changes, the hero is told
                 server.Stop();
                 gd.nami_cd = Stamp(last.AddMinutes(-1));
+                LeaveCave(player);
                 EnterCave(player);
                 Assert.Equal(NPCBattleState.DoNotBattle, trainer.battleState);
                 Assert.Equal("k6162", Player.Label(Box + "labBody"));
