@@ -40,7 +40,7 @@ public class Mission_M_93_1 : Mission
         MapManager.Instance.GetExcalmatoryMark().Play(m_LeagueChampion, null);
 
         m_Node = new MoveCtrlNode();
-        m_LeagueChampion.SetRolePoint(126, 120);
+        m_LeagueChampion.SetRolePoint(player.tX + 1, player.tY - 2);
         m_Node.moveDatas.Add(new MoveCtrlData(RoleDir.left, m_LeagueChampion.tX - player.tX));
         m_Node.moveDatas.Add(new MoveCtrlData(RoleDir.up, player.tY - m_LeagueChampion.tY - 1));
 
