@@ -131,31 +131,65 @@ namespace GameTests
             }
         }
 
+        /// <summary>Walks the stick along each leg in turn: a direction, then the x or y to stop at.</summary>
+        static void Walk(Player player, params object[] legs)
+        {
+            for (int i = 0; i < legs.Length; i += 2) Story.WalkTo(player, (RoleDir)legs[i], (int)legs[i + 1]);
+        }
+
         [Fact]
-        public void Q1_M_1_1_TheSisterComesTalksAndOpensTheNextStep()
+        public void Q1_AfterANewGameTheHeroWalksThroughM_1_1ToM_3_1_Insert()
         {
             using (var player = new Player())
             {
-                Play(player, d => d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked }));
-                GameData gd = DataManager.I.currData;
-                Assert.Null(Mission.storying);
-                player.Press(Panels + "Panel_Control/btnMove", 640, 260, 12); // the hero's first step (down) onto the story tile
+                // a new game: the level 5 starter, M_1_1 open, the hero at the start (140,33) in the start house
+                Play(player, d =>
+                {
+                    d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked });
+                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+                });
+                const RoleDir up = RoleDir.up, down = RoleDir.down, left = RoleDir.left, right = RoleDir.right;
+                Story.Steps(player, down, 1); // the first step, onto the story tile ringing the start: the sister comes
                 player.Frames(200);
-                NPCBase sister = RoleManager.Instance.GetNPCByNameKey("k10001");
-                Assert.Equal(new[] { PlayerControl.Instance.tX - 1, PlayerControl.Instance.tY }, new[] { sister.tX, sister.tY });
                 Assert.Contains("dlg_40501_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
-                Next(player);
+                Story.Settle(player);
+                Assert.Equal(100, DataManager.I.currData.GetGold());
+
+                // out of the house and the town's west gate to the rival's pen at 24,24: M_1_2's tile 126 across it
+                Walk(player, down, 28);
+                Story.Steps(player, down, 1);
+                Assert.Equal(GameAreaType.WO_T1, TransferManager.Instance.currGameArea);
+                Walk(player, down, 50, left, 108, up, 60, left, 31, down, 24);
+                Story.Steps(player, left, 3);
                 player.Frames(200);
-                Assert.Equal(new[] { 137, 31 }, new[] { sister.tX, sister.tY });
-                Assert.Equal((int)MissionState.Finished, M(2001).state);
-                Assert.Equal((int)MissionState.UnLocked, M(2002).state);
-                NPCLoadData rival = gd.GetTaskNPCLoadData("k10004");
-                Assert.Equal(GameAreaType.WO_T1, rival.areaType);
-                Assert.Equal(LoadState.LoadAndActive, rival.loadState);
-                Assert.Equal(100, gd.GetGold());
-                Assert.NotNull(Engine.Find(Panels + "Panel_Control"));
-                Assert.False(MapManager.Instance.CheckTaskEventData(125), "done, the tile is quiet");
-                Assert.Empty(Debug.exceptions);
+                Assert.Contains("dlg_40502_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Story.Steps(player, right, 2); // leaving the pen, the rival's second talk
+                player.Frames(200);
+                Assert.Contains("dlg_40503_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Assert.Equal(2, M(2002).step);
+
+                // back through the town to the dark field's pass: the assistant, then M_2_1 and M_2_2's battle tutorial
+                Walk(player, right, 31, up, 60, right, 108, down, 50, right, 112, up, 68, right, 170, down, 60);
+                Story.Steps(player, right, 2);
+                player.Frames(300);
+                Assert.Equal(GameAreaType.WO_F1_A1, TransferManager.Instance.currGameArea);
+                Assert.Contains("dlg_40504_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Story.Done(2001, 2002, 2003, 2004, 2005);
+
+                // M_3_1's save tutorial: "+", Save/Load, the slot; back, and "-" folds the menu to give the stick back
+                for (int i = 0; i < 3; i++) player.Click(Panels + "Panel_tutorial_Save/root/ClickPanel", 60);
+                player.Click(Panels + "Panel_SaveOrLoad/root/btn_Back", 60);
+                player.Click(Panels + "Panel_Main/btnShow", 60);
+
+                // out of the field (round its grass) and the town, west and north to town 2: M_3_1_Insert's tile past its pass
+                Walk(player, right, 191, up, 67, left, 172, down, 60, left, 170, up, 68, left, 112, down, 50, left, 108, up, 60, left, 36, up, 88);
+                Story.Steps(player, up, 2);
+                Assert.Equal(GameAreaType.WO_T2, TransferManager.Instance.currGameArea);
+                Story.Settle(player);
+                Story.Done(2186);
             }
         }
 
@@ -315,74 +349,6 @@ namespace GameTests
                 Assert.Equal(gold + 200, gd.GetGold());
                 Assert.False(kardsan.gameObject.activeSelf);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10033").loadState);
-                Assert.Empty(Debug.exceptions);
-            }
-        }
-
-        /// <summary>Clicks the dialogs on and waits until the story under way starts a battle.</summary>
-        static void TalkUntilBattle(Player player)
-        {
-            for (int i = 0; i < 30 && !MonoSingleton<BattleMgr>.Instance.battling; i++) { Next(player); player.Frames(60); }
-            Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
-        }
-
-        [Fact]
-        public void Q6_M_1_2_To_M_2_2_TheRivalLeadsToTheAssistantAndTheFirstBattleIsTheTutorial()
-        {
-            using (var player = new Player())
-            {
-                // as M_1_1 leaves it: the rival waits in the town, M_1_2 open
-                PlayAt(player, GameAreaType.WO_T1, 27, 24, RoleDir.left, d =>
-                {
-                    Story.Place(d, "k10004", MapAreaType.TM_Wood, GameAreaType.WO_T1, 24, 24, RoleDir.down, 0);
-                });
-                M(2001).SetState(MissionState.Awarded);
-                M(2002).SetState(MissionState.UnLocked);
-                GameData gd = DataManager.I.currData;
-                NPCBase rival = RoleManager.Instance.GetNPCByNameKey("k10004");
-                Assert.True(MapManager.Instance.CheckTaskEventData(126), "M_1_2's story tile");
-                player.Frames(200);
-                Assert.Contains("dlg_40502_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
-                Next(player);
-                player.Frames(200);
-                Assert.Equal(1, M(2002).step);
-
-                StandAt(25, 22, RoleDir.up);
-                Assert.True(MapManager.Instance.CheckTaskEventData(126));
-                player.Frames(200);
-                Assert.Contains("dlg_40503_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
-                Next(player);
-                player.Frames(200);
-                Assert.Equal(2, M(2002).step);
-                Assert.False(rival.gameObject.activeSelf);
-                Assert.Equal(GameAreaType.WO_F1_A1, gd.GetTaskNPCLoadData("k10003").areaType);
-
-                bool there = false;
-                MapManager.Instance.FastTravel(new FastTravelPoint { mapArea = MapAreaType.TM_Wood, gameArea = GameAreaType.WO_F1_A1, roleDir = RoleDir.up, x = 180, y = 58 }, () => there = true);
-                for (int i = 0; i < 600 && !there; i++) player.Frames(1);
-                player.Frames(60);
-                Assert.True(MapManager.Instance.CheckTaskEventData(126), "M_1_2's last step in the field");
-                player.Frames(300);
-                Assert.Contains("dlg_40504_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
-                // the assistant hands on to M_2_1 and M_2_2 at once; M_2_2 fights the rival as the battle tutorial
-                TalkUntilBattle(player);
-                Assert.Equal((int)MissionState.Finished, M(2002).state);
-                Assert.Equal((int)MissionState.Finished, M(2003).state);
-                Assert.Equal(1, M(2004).step);
-                Assert.NotNull(Engine.Find(Panels + "pnl_battle_tutorial"));
-                for (int turn = 0; turn < 60 && Engine.Find(Fight + "winPanel") == null; turn++)
-                {
-                    if (Engine.Find(Fight + "selectPanel/selNodes2") == null) { player.Frames(30); continue; }
-                    player.Click(Fight + "selectPanel/selNodes2");
-                    player.Click(Fight + "selectPanel/skillPanel/0", 400);
-                }
-                player.Click(Fight + "winPanel/btnWin", 300);
-                Assert.Null(Engine.Find(Panels + "pnl_battle_tutorial"));
-                Assert.Contains("dlg_40508_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
-                Next(player);
-                player.Frames(400);
-                Assert.Equal((int)MissionState.Finished, M(2004).state);
-                Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10004").loadState);
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -204,6 +204,21 @@ namespace GameTests
             player.Frames(12);
         }
 
+        /// <summary>Walks with the stick (Steps) until the hero stands on that x (left, right) or y (up, down); a wild
+        /// battle on the way is fought (Settle).</summary>
+        public static void WalkTo(Player player, RoleDir dir, int to)
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                PlayerControl hero = PlayerControl.Instance;
+                int at = dir == RoleDir.left || dir == RoleDir.right ? hero.tX : hero.tY;
+                if (at == to) return;
+                Steps(player, dir, Math.Abs(to - at));
+                if (MonoSingleton<BattleMgr>.Instance.battling) Settle(player);
+            }
+            Assert.True(false, "walked " + dir + " to " + to + ", stopped at " + PlayerControl.Instance.tX + "," + PlayerControl.Instance.tY);
+        }
+
         /// <summary>Runs each step in turn; after each it is done (state 3 or 4) and nothing threw.</summary>
         public static void RunAll(Player player, params int[] ids)
         {
