@@ -176,6 +176,8 @@ namespace GameTests
                 player.Frames(300);
                 Assert.Equal(GameAreaType.WO_F1_A1, TransferManager.Instance.currGameArea);
                 Assert.Contains("dlg_40504_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                for (int i = 0; i < 30 && !MonoSingleton<BattleMgr>.Instance.battling; i++) { Next(player); player.Frames(60); }
+                Assert.NotNull(Engine.Find(Panels + "pnl_battle_tutorial"));
                 Story.Settle(player);
                 Story.Done(2001, 2002, 2003, 2004, 2005);
 
