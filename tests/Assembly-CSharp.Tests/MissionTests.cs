@@ -172,7 +172,7 @@ namespace GameTests
                 Assert.Equal(2, M(2002).step);
 
                 // back through the town to the dark field's pass: the assistant, then M_2_1 and M_2_2's battle tutorial
-                Walk(player, right, 31, up, 60, right, 108, down, 50, right, 112, up, 68, right, 170, down, 60);
+                Walk(player, right, 31, up, 60, right, 108, down, 50, right, 112, up, 67, right, 170, down, 60);
                 Story.Steps(player, right, 2);
                 player.Frames(300);
                 Assert.Equal(GameAreaType.WO_F1_A1, TransferManager.Instance.currGameArea);
@@ -188,7 +188,7 @@ namespace GameTests
                 player.Click(Panels + "Panel_Main/btnShow", 60);
 
                 // out of the field (round its grass) and the town, west and north to town 2: M_3_1_Insert's tile past its pass
-                Walk(player, right, 191, up, 67, left, 172, down, 60, left, 170, up, 68, left, 112, down, 50, left, 108, up, 60, left, 36, up, 88);
+                Walk(player, right, 191, up, 67, left, 172, down, 60, left, 170, up, 67, left, 112, down, 50, left, 108, up, 60, left, 36, up, 88);
                 Story.Steps(player, up, 2);
                 Assert.Equal(GameAreaType.WO_T2, TransferManager.Instance.currGameArea);
                 Story.Settle(player);
