@@ -196,6 +196,39 @@ namespace GameTests
             }
         }
 
+        [Fact]
+        public void Q1_M_1_2_RunsAtTheTownsEastExitWhenTheHeroHeadsForTheDarkFieldFirst()
+        {
+            using (var player = new Player())
+            {
+                Play(player, d =>
+                {
+                    d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked });
+                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+                });
+                Story.Steps(player, RoleDir.down, 1);
+                player.Frames(200);
+                Story.Settle(player);
+                Walk(player, RoleDir.down, 28);
+                Story.Steps(player, RoleDir.down, 1);
+                // past the rival's pen: the town's exit to the dark field (170,60) runs his two talks, then the field the third step
+                Walk(player, RoleDir.right, 169);
+                Story.Steps(player, RoleDir.right, 1);
+                player.Frames(200);
+                Assert.Contains("dlg_40502_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Walk(player, RoleDir.up, 60, RoleDir.right, 169);
+                Story.Steps(player, RoleDir.right, 1);
+                player.Frames(200);
+                Assert.Contains("dlg_40503_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Story.Settle(player);
+                Story.Steps(player, RoleDir.right, 2);
+                player.Frames(300);
+                Assert.Contains("dlg_40504_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
         /// <summary>The network-time stamp ("0=" + ms since 1970, as the time server answers) of that local time.</summary>
         static string Stamp(DateTime local)
         {
