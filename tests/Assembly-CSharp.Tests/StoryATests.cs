@@ -111,7 +111,7 @@ namespace GameTests
                 Story.Done(2015);
                 Assert.Null(PlayerControl.Instance.henchman);
                 Assert.Equal(new[] { 80, 119 }, new[] { rival.tX, rival.tY });
-                OnTile(player, 2016, 16, 83, 116);
+                OnTile(player, 2016, 16, 84, 116);
                 Step(player, 2017);
                 Step(player, 2018);
                 OnTile(player, 2019, 16, 76, 122);
@@ -156,8 +156,8 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                // as M_8_1 leaves it: the rival below darkelu carries M_8_2, martha beside darkelu; no Pokemon able to fight
-                PlayAt(player, Wood, (GameAreaType)16, 84, 114, RoleDir.up, d =>
+                // as M_8_1 leaves it: the hero below martha, the rival below darkelu carries M_8_2; no Pokemon able to fight
+                PlayAt(player, Wood, (GameAreaType)16, 79, 119, RoleDir.up, d =>
                 {
                     var done = new System.Collections.Generic.List<int> { 2186 };
                     for (int id = 2001; id < 2017; id++) done.Add(id);

@@ -51,21 +51,21 @@ namespace GameTests
                 Story.Run(player, 2127);
                 Story.Run(player, 2128);
                 Story.Done(2127, 2128);
-                RunAt(player, 2129, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 128, 112); // the blast, then "!"
-                Assert.Equal(new Vector2(128, 118), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
+                RunAt(player, 2129, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 132, 113); // out of house 2: the blast, then "!"
+                Assert.Equal(new Vector2(132, 119), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
                 Story.Run(player, 2130);
                 Story.Run(player, 2131);
                 Story.Done(2129, 2130, 2131);
-                RunAt(player, 2132, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110); // a battle on the island
+                RunAt(player, 2132, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 123, 100); // a battle on the island
                 Story.Run(player, 2133);
                 Story.Run(player, 2134);
                 Story.Done(2132, 2133, 2134);
-                RunAt(player, 2135, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 115, 95); // the wind, the bubble, box k5230
+                RunAt(player, 2135, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 115, 91); // the wind, the bubble, box k5230
                 Story.Done(2135);
                 Assert.Equal(LoadState.LoadAndActive, gd.GetTaskNPCLoadData("k10069").loadState);
                 RunAt(player, 2136, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 70, 52); // to the fisher, who goes on to M_60_2
                 Story.Done(2136, 2137);
-                RunAt(player, 2138, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 95, 56); // M_61_1 hands straight on to M_61_2's battle
+                RunAt(player, 2138, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 70, 51); // M_61_1 hands straight on to M_61_2's battle
                 Story.Done(2138, 2139);
                 Assert.Null(Mission.storying);
                 Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 110, 100, RoleDir.up); // the boatman shows on coming back
@@ -122,7 +122,7 @@ namespace GameTests
                     pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
                     pd.hp = 1;
                 });
-                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up);
+                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 123, 100, RoleDir.up);
                 Assert.True(MapManager.Instance.CheckTaskEventData(Story.StoryTile(2132)), "M_58_1's story tile");
                 player.Frames(300);
                 Assert.True(MonoSingleton<BattleMgr>.Instance.battling, "the story battle");
@@ -136,7 +136,7 @@ namespace GameTests
                 DataManager.I.currData.ResetAllHpAndPP();
                 pd.skillEquiped.Clear();
                 pd.skillEquiped.AddRange(skills);
-                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 110, RoleDir.up);
+                Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 123, 100, RoleDir.up);
                 Story.Run(player, 2132);
                 Story.Done(2132);
                 Assert.Equal(2133, DataManager.I.currData.GetTaskNPCLoadData("k10067").missionId);

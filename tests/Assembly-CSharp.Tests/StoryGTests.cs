@@ -53,11 +53,11 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Story.PlayAt(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 28, RoleDir.up, AfterM68_1);
+                Story.PlayAt(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 113, 34, RoleDir.up, AfterM68_1);
                 GameData gd = DataManager.I.currData;
 
                 // M_68_2: dkl comes down to the hero on the field's tile, is fought and leaves; alimu, then k10075.. carry the search
-                Story.Tile(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 30);
+                Story.Tile(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 113, 35);
                 Story.Done(2149);
                 Assert.Equal(LoadState.DoNotLoad, gd.GetTaskNPCLoadData("k10007").loadState);
                 Story.RunAll(player, 2150, 2151, 2152, 2153);
@@ -94,10 +94,10 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Story.PlayAt(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 28, RoleDir.up, d => { AfterM68_1(d); Weak(d); });
+                Story.PlayAt(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 113, 34, RoleDir.up, d => { AfterM68_1(d); Weak(d); });
                 GameData gd = DataManager.I.currData;
-                Story.Go(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 130, 30, RoleDir.up);
-                Assert.True(MapManager.Instance.CheckTaskEventData(MapManager.Instance.GetNodeEvent(130, 30, 10)));
+                Story.Go(player, MapAreaType.TM_Soil, GameAreaType.SO_F1_A1, 113, 35, RoleDir.up);
+                Assert.True(MapManager.Instance.CheckTaskEventData(MapManager.Instance.GetNodeEvent(113, 35, 10)));
                 Lose(player);
                 Assert.Equal((int)gd.GetPokemon(0).GetMaxHealth(), (int)gd.GetPokemon(0).hp);
                 Assert.Contains("dlg_47002_0", Player.Label(Story.Dialog + "leftRoot/labLeftDialog"));

@@ -45,7 +45,7 @@ namespace GameTests
                 Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1_H8_L6, 180, 36);  // the legion's elite fights
                 Story.Done(2174);
                 Story.RunAll(player, 2175);            // the key 3163 opens the door
-                Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1_H8_L4, 114, 30);  // the regimen boss seen, then the fight man (M_90_1)
+                Story.Tile(player, MapAreaType.TM_Fighting, GameAreaType.FT_T1_H8_L4, 114, 21);  // the regimen boss seen, then the fight man (M_90_1)
                 Story.Done(2176, 2177);
                 Assert.Equal(2178, gd.GetTaskNPCLoadData("k14038").missionId);
                 Story.Run(player, 2178);               // the boss's battle, then the fight man leads on (M_91_1)
