@@ -138,28 +138,34 @@ namespace GameTests
             for (int i = 0; i < legs.Length; i += 2) Story.WalkTo(player, (RoleDir)legs[i], (int)legs[i + 1]);
         }
 
+        /// <summary>A new game (the level 5 starter, M_1_1 open, the hero at the start 140,33 in the start house): the
+        /// first step, onto the story tile ringing the start, brings the sister (M_1_1); then out of the house into the town.</summary>
+        static void NewGameIntoTheTown(Player player)
+        {
+            Play(player, d =>
+            {
+                d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked });
+                d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
+            });
+            Story.Steps(player, RoleDir.down, 1);
+            player.Frames(200);
+            Assert.Contains("dlg_40501_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
+            Story.Settle(player);
+            Assert.Equal(100, DataManager.I.currData.GetGold());
+            Walk(player, RoleDir.down, 28);
+            Story.Steps(player, RoleDir.down, 1);
+            Assert.Equal(GameAreaType.WO_T1, TransferManager.Instance.currGameArea);
+        }
+
         [Fact]
         public void Q1_AfterANewGameTheHeroWalksThroughM_1_1ToM_3_1_Insert()
         {
             using (var player = new Player())
             {
-                // a new game: the level 5 starter, M_1_1 open, the hero at the start (140,33) in the start house
-                Play(player, d =>
-                {
-                    d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked });
-                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
-                });
+                NewGameIntoTheTown(player);
                 const RoleDir up = RoleDir.up, down = RoleDir.down, left = RoleDir.left, right = RoleDir.right;
-                Story.Steps(player, down, 1); // the first step, onto the story tile ringing the start: the sister comes
-                player.Frames(200);
-                Assert.Contains("dlg_40501_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
-                Story.Settle(player);
-                Assert.Equal(100, DataManager.I.currData.GetGold());
 
-                // out of the house and the town's west gate to the rival's pen at 24,24: M_1_2's tile 126 across it
-                Walk(player, down, 28);
-                Story.Steps(player, down, 1);
-                Assert.Equal(GameAreaType.WO_T1, TransferManager.Instance.currGameArea);
+                // through the town's west gate to the rival's pen at 24,24: M_1_2's tile 126 across it
                 Walk(player, down, 50, left, 108, up, 60, left, 31, down, 24);
                 Story.Steps(player, left, 3);
                 player.Frames(200);
@@ -201,16 +207,7 @@ namespace GameTests
         {
             using (var player = new Player())
             {
-                Play(player, d =>
-                {
-                    d.missions.Add(new MissionData { hashId = 2001, state = (int)MissionState.UnLocked });
-                    d.CapturePokemon(PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(5));
-                });
-                Story.Steps(player, RoleDir.down, 1);
-                player.Frames(200);
-                Story.Settle(player);
-                Walk(player, RoleDir.down, 28);
-                Story.Steps(player, RoleDir.down, 1);
+                NewGameIntoTheTown(player);
                 // past the rival's pen: the town's exit to the dark field (170,60) runs his two talks, then the field the third step
                 Walk(player, RoleDir.right, 169);
                 Story.Steps(player, RoleDir.right, 1);
