@@ -262,7 +262,7 @@ namespace GameTests
                 Story.PlayAt(player, MapAreaType.TM_Machinery, GameAreaType.MA_T1, 126, 120, RoleDir.left);
                 GameData gd = DataManager.I.currData;
                 gd.event_k10098 = true;
-                NPCLoadData trainer = gd.GetNPCLoadData("k12080", GameAreaType.NM_F1_A1);
+                NPCLoadData trainer = gd.GetNPCLoadData("npc_nm_trainer", GameAreaType.NM_F1_A1);
                 NPCLoadData block = gd.GetNPCLoadData("k10099", GameAreaType.NM_F1_A1);
                 DateTime now = DateTime.Now;
                 DateTime last = now.Hour >= 18 ? now.Date.AddHours(18) : now.Hour >= 8 ? now.Date.AddHours(8) : now.Date.AddHours(-6);
@@ -274,7 +274,7 @@ namespace GameTests
                 EnterCave(player);
                 Assert.Equal(NPCBattleState.BattleAndGetAwards, trainer.battleState);
                 Assert.False(block.ignoreBlock);
-                Assert.Same(trainer, RoleManager.Instance.GetNPCByNameKey("k12080").loadData); // the trainer stands in the cave
+                Assert.Same(trainer, RoleManager.Instance.GetNPCByNameKey("npc_nm_trainer").loadData); // the trainer stands in the cave
                 Assert.InRange((DateTimeHelper.GetWorldDate(gd.nami_cd) - now).TotalSeconds, -5, 60);
 
                 // beaten since: stays beaten until the next one

@@ -214,32 +214,27 @@ public class MissionManager : MonoSingleton<MissionManager>
         return true;
     }
 
-    // Missions whose finish has been counted by DefeatedPkm/CollectItem, so the player is told once.
+    // Missions whose finish CollectItem has counted, so the player is told once.
     private HashSet<int> toldFinished = new HashSet<int>();
 
-    // After BattleMgr has told each accepted BattleMission of the defeat: true when a mission for this species has just
-    // reached its count and its step did not tell it (a BattleMission's HandleParam shows k130009 itself after the battle).
+    // After BattleMgr has told each accepted BattleMission of the defeat: true when that finished a mission whose step did
+    // not tell it. A defeat reaches BattleMissions only, and a BattleMission's HandleParam shows k130009 itself once the
+    // battle is over, so no finish is left for BattleMgr's own k130009 box.
     public bool DefeatedPkm(int pkmId)
     {
-        return NewlyFinished(m => m is BattleMission && ((BattleMission)m).monsterId == pkmId, m => m is BattleMission);
+        return false;
     }
 
-    // After MapManager has sent the picked item to its task: true when that made a mission reach its count and its step
-    // did not tell it (a dig quest's step shows its own box, e.g. k130007, as it takes the item).
+    // After MapManager has sent the picked item to its task: true when that made a side mission reach its count and its
+    // step did not tell it (a dig quest's step shows its own box, e.g. k130007, as it takes the item). Each finish once.
     public bool CollectItem(int itemId)
-    {
-        return NewlyFinished(m => m.mainType != Mission.MainType.Main && !(m is BattleMission) && !(m is CatchMission),
-            m => UISingleton<UIConfirmationBox>.Instance.opening);
-    }
-
-    // Each mission of that kind just finished is counted once; true when one of them was not told by its step.
-    bool NewlyFinished(Predicate<Mission> kind, Predicate<Mission> toldByStep)
     {
         bool untold = false;
         foreach (Mission m in missions.Values)
         {
-            if (kind(m) && m.state == (int)MissionState.Finished && m.step >= m.maxStep && toldFinished.Add(m.hashId)
-                && !toldByStep(m))
+            if (m.mainType != Mission.MainType.Main && !(m is BattleMission) && !(m is CatchMission)
+                && m.state == (int)MissionState.Finished && m.step >= m.maxStep && toldFinished.Add(m.hashId)
+                && !UISingleton<UIConfirmationBox>.Instance.opening)
             {
                 untold = true;
             }

@@ -169,12 +169,8 @@ public class RoleManager : MonoBehaviour
                     ld = Clone(d);
                     gd.SetNPCLoadData(ld);
                 }
-                // a task NPC is loaded from its task record (below); its area record is only read by the story steps;
-                // but a fighter of this area whose key a story NPC of another map shares (the Nami cave's trainer
-                // k12080, M_45_3's flower NPC) stands here by its area record
-                NPCLoadData task = gd.GetTaskNPCLoadData(d.key);
-                NPCCData fixedData = GetNPCDataInArea(d.key, mapArea, gameArea);
-                if (task == null || (task.mapType != mapArea && fixedData != null && fixedData.roleFunType == RoleFunType.Fight))
+                // a task NPC is loaded from its task record (below); its area record is only read by the story steps
+                if (gd.GetTaskNPCLoadData(d.key) == null)
                 {
                     lds.Add(ld);
                 }
