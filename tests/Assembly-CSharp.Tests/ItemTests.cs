@@ -305,10 +305,12 @@ namespace GameTests
                 Assert.Equal("2/" + all, Player.Label(Book + "findCount"));
                 player.Click(Book + "bookmark01/2");
                 Assert.Equal("k8015", Player.Label(Book + "title"));
-                Assert.Equal("pkm_10160", Player.Label(Book + "nsLeft/0/elvesName"));
+                Assert.Equal("pkm_10160", Player.Label(Book + "nsLeft/0/elvesIcon/elvesName"));
                 Assert.Equal(1f, Engine.Find(Book + "nsLeft/0/elvesIcon").GetComponent<UISprite>().color.r);
-                Assert.Equal("pkm_10161", Player.Label(Book + "nsLeft/1/elvesName"));
+                Assert.Equal("pkm_10161", Player.Label(Book + "nsLeft/1/elvesIcon/elvesName"));
                 Assert.Equal(0f, Engine.Find(Book + "nsLeft/1/elvesIcon").GetComponent<UISprite>().color.r);
+                // the places past this tab's species show no name (the first tab's were full)
+                Assert.Empty(Engine.Find(Book + "nsRight/11").GetComponentsInChildren<UILabel>());
 
                 player.Click(Book + "nsLeft/1");
                 Assert.Equal("pkm_10161", Player.Label(Panels + "Panel_HBMsg/labName"));

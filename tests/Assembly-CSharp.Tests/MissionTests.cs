@@ -152,6 +152,7 @@ namespace GameTests
             Assert.Contains("dlg_40501_0", Player.Label(Dialog + "leftRoot/labLeftDialog"));
             Story.Settle(player);
             Assert.Equal(100, DataManager.I.currData.GetGold());
+            Assert.Equal(1, MonoSingleton<AchievementTool>.Instance.mainMissionNum); // 5201 at 1/3: one count a main mission
             Walk(player, RoleDir.down, 28);
             Story.Steps(player, RoleDir.down, 1);
             Assert.Equal(GameAreaType.WO_T1, TransferManager.Instance.currGameArea);

@@ -190,6 +190,7 @@ namespace GameTests
                 Assert.Equal(60, (int)evolved.lv);
                 player.Click(Panels + "Panel_GetCeleMonsterData/root/btnAccept", 10);
                 Assert.StartsWith("skill_1103", Player.Label(Panels + "Panel_GetSkill/root/newSkill/lab_SkillName"));
+                Assert.Contains(evolved.skillEquiped, s => s.hashId == 1103);
                 Assert.Empty(Debug.exceptions);
             }
         }

@@ -70,7 +70,6 @@ public class Mission
             if (storying == this) storying = null;
             if (mainType == MainType.Main)
             {
-                AchievementTool.Instance.CompleteMainMission();
                 ApplyAwards();
                 if (mainEnd != null) mainEnd();
             }

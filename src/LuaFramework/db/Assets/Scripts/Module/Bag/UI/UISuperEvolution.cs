@@ -139,7 +139,7 @@ public class UISuperEvolution : UISingleton<UISuperEvolution>
 
     void GetNewSkill()
     {
-        SkillData newSkills = SkillDataMgr.Instance.GetData(se.evoSkillID).GetSkillData();
+        SkillData newSkills; evoPMData.TryLearnSkill(se.evoSkillID, out newSkills);
 
         GameUIControl.Instance.LoadUINP(GameUIType.Panel_GetSkill, delegate (GameObject ui) {
             GetNewSkillUIInfo info = new GetNewSkillUIInfo();
