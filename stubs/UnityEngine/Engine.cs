@@ -1,5 +1,6 @@
 // Stand-in for the Unity player loop: lifecycle messages, coroutines, Invoke, end-of-frame destroy and scene loads.
-// The host calls Engine.Step() once a frame; nothing here draws.
+// The host calls Engine.Step() once a frame; nothing here draws. Frames run as fast as the machine can, but while a
+// WWW request is pending each lasts its real 1/30 s, so the game's network timeouts are of the clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +19,8 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static readonly List<Action> endOfFrame = new List<Action>();
         internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static TimeSpan lastFrame;
 
         /// <summary>True once Application.Quit was called.</summary>
         public static bool quitRequested;
@@ -29,6 +32,7 @@ namespace UnityEngine
         {
             foreach (GameObject g in roots.ToArray()) DestroyNow(g);
             roots.Clear(); coroutines.Clear(); invocations.Clear(); toDestroy.Clear(); endOfFrame.Clear(); operations.Clear();
+            WWW.pending.Clear();
             quitRequested = false;
             Time.Reset();
             Network.Reset();
@@ -373,6 +377,10 @@ namespace UnityEngine
         /// <summary>One frame of the player loop.</summary>
         public static void Step()
         {
+            WWW.pending.RemoveWhere(r => r.IsCompleted);
+            TimeSpan rest = lastFrame + TimeSpan.FromSeconds(Time.FrameStep) - clock.Elapsed;
+            if (WWW.pending.Count > 0 && rest > TimeSpan.Zero) System.Threading.Thread.Sleep(rest);
+            lastFrame = clock.Elapsed;
             Time.Advance();
             Network.Poll();
             foreach (MonoBehaviour mb in Behaviours().ToArray())

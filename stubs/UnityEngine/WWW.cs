@@ -2,7 +2,8 @@
 // through HttpClient (GET, or a multipart POST with a form) while the player loop runs. The setting UNITY_HOST_MAP,
 // e.g. "time.example.com=127.0.0.1:5000;other=127.0.0.1:5001", sends a host name to an address on this machine; any
 // other host than this machine's loopback is not called: the request ends with an error, as when offline.
-// A coroutine yields a WWW until it is done.
+// A coroutine yields a WWW until it is done; while one is pending, the player loop keeps each frame to its real
+// duration (Engine.Step), so a timeout counted in frames is one of the clock, as in the Unity player.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,8 @@ namespace UnityEngine
         byte[] data = new byte[0];
         string failure;
         AssetBundle bundle;
+        /// <summary>The requests not yet answered, of this player (Engine.Reset forgets the ones before).</summary>
+        internal static readonly HashSet<Task<byte[]>> pending = new HashSet<Task<byte[]>>();
 
         public WWW(string url) : this(url, null) { }
 
@@ -37,6 +40,7 @@ namespace UnityEngine
             uri = MapHost(uri);
             if (!uri.IsLoopback) { failure = "Cannot resolve destination host"; return; }
             request = Send(uri, form);
+            pending.Add(request);
         }
 
         static Uri MapHost(Uri uri)

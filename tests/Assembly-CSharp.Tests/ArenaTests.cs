@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -238,10 +237,10 @@ namespace GameTests
             }
         }
 
-        /// <summary>Frames with a little real time between them, for the answer of the time server.</summary>
+        /// <summary>Frames until the answer of the time server (each lasts its real time while the request is pending).</summary>
         static void Until(Player player, Func<bool> done, string what)
         {
-            for (int i = 0; i < 400 && !done(); i++) { player.Frames(1); Thread.Sleep(5); }
+            for (int i = 0; i < 400 && !done(); i++) player.Frames(1);
             Assert.True(done(), what);
         }
 

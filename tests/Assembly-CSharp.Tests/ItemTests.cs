@@ -360,7 +360,7 @@ namespace GameTests
         /// <summary>Frames until the condition holds (a network-time request is answered).</summary>
         static void Until(Player player, Func<bool> done)
         {
-            for (int i = 0; i < 300 && !done(); i++) { player.Frames(1); System.Threading.Thread.Sleep(5); }
+            for (int i = 0; i < 300 && !done(); i++) player.Frames(1);
             Assert.True(done(), "timed out");
             player.Frames(2);
         }

@@ -239,11 +239,7 @@ namespace GameTests
         {
             Story.Steps(player, dir, 1);
             Story.Steps(player, dir, 1);
-            for (int i = 0; i < 900 && (PlayerControl.Instance.bTransfer || TransferManager.Instance.currGameArea != to); i++)
-            {
-                player.Frames(1);
-                System.Threading.Thread.Sleep(2);
-            }
+            for (int i = 0; i < 900 && (PlayerControl.Instance.bTransfer || TransferManager.Instance.currGameArea != to); i++) player.Frames(1);
             Assert.Equal(to, TransferManager.Instance.currGameArea);
             Assert.False(PlayerControl.Instance.bTransfer, "the transfer ended");
         }
