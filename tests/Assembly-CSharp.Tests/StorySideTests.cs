@@ -11,6 +11,8 @@ namespace GameTests
     {
         const string A = Story.Panels + "Panel_Control/btnA";
         const string Select = Story.Panels + "Backpack_SelectPanel/selectPanel/";
+        const string Menu = Story.Panels + "Panel_Main/";
+        const string Bag = Story.Panels + "Panel_Backpack/";
 
         static Mission M(int id) { return Story.M(id); }
 
@@ -258,6 +260,11 @@ namespace GameTests
                 Story.Run(player, 30105);
                 Assert.Equal((int)MissionState.UnFinished, M(30105).state);
                 Assert.False(gd.isCanClickTiaoheJiqi);
+                player.Click(Menu + "btnShow", 30);
+                player.Click(Menu + "verList6");
+                Assert.Equal("k1816", Player.Label(Story.Box + "labBody"));
+                player.Click(Story.Box + "btnAccept");
+                player.Click(Menu + "btnShow", 30);
                 Story.Run(player, 30106);
                 Assert.True(gd.isCanClickTiaoheJiqi);
                 Assert.Equal((int)MissionState.Finished, M(30106).state);
@@ -266,6 +273,19 @@ namespace GameTests
                 Story.Settle(player);
                 Assert.Equal((int)MissionState.Awarded, M(30106).state);
                 Assert.Equal(gold + 500, gd.GetGold());
+
+                // the blending machine (TM_Pasai_Event 30,205, a wall) three tiles right of the elite, faced from below
+                Story.Steps(player, RoleDir.right, 3);
+                Story.Steps(player, RoleDir.up, 1);
+                player.Click(A, 10);
+                Assert.NotNull(Engine.Find(Bag + "root/BG2"));
+                player.Click(Bag + "btnReturn");
+                // its first-time tutorial (k1814, k1815) opens blending once more; then the menu's blending opens it
+                player.Click(Story.Panels + "Panel_tutorial_Tiaohe/root/ClickPanel", 30);
+                player.Click(Story.Panels + "Panel_tutorial_Tiaohe/root/ClickPanel", 10);
+                player.Click(Bag + "btnReturn");
+                player.Click(Menu + "verList6");
+                Assert.NotNull(Engine.Find(Bag + "root/BG2"));
                 Assert.Empty(Debug.exceptions);
             }
         }
