@@ -80,6 +80,7 @@ public class FishingPole : Item {
         {
 			phase = Phase.None;
             // Step3
+            this.SetupBtnAState(false);
             this.ToNormalState(() => {
                 // Step4
                 MonoSingleton<UIDialogMenu>.Instance.Open(fishingNothingDialogId, () =>

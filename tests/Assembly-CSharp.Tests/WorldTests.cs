@@ -338,6 +338,30 @@ namespace GameTests
         }
 
         [Fact]
+        public void M8_ARodThatHooksNothingGivesTheHeroBackEvenWhenAIsPressedAsItComesIn()
+        {
+            using (var player = new Player())
+            {
+                Continue(player, d => { d.areaType = GameAreaType.WO_T1; d.x = 120; d.y = 74; d.direction = RoleDir.left; d.UpdateItemAmount(3042, 1); });
+                MonoSingleton<ItemMgr>.Instance.GetItems<FishingPole>().ForEach(pole => pole.odds = 0f);
+                Steps(player, RoleDir.left, 2);
+                player.Click(Confirm + "btnAccept");
+                player.Click("UI Root/panels/Panel_UseItems/btnItems0");
+                player.Frames(4 * 30 - 5);
+                for (int i = 0; i < 30 && PlayerControl.Instance.playState == PlayState.fishing; i++) player.Frames(1);
+                Assert.Equal(PlayState.fishing_finish, PlayerControl.Instance.playState);
+                GameObject btnA = Engine.Find(Control + "btnA");
+                if (btnA != null) player.Click(btnA, 30); else player.Frames(30); // A pressed while the rod comes in
+                Assert.Contains("dlg_6003_0", Player.Label("UI Root/panels/pnl_dialog/root/rightRoot/labRightDialog"));
+                player.Click("UI Root/panels/pnl_dialog/root/btnNext", 30);
+                Assert.Equal(PlayState.idle, PlayerControl.Instance.playState);
+                Assert.False(PlayerControl.Instance.bFishing);
+                Assert.NotNull(Engine.Find(Control + "btnA"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void M8_TheRodOnTheShoreHooksAPokemonWhenAIsPressedInTimeAndABattleBegins()
         {
             using (var player = new Player())
