@@ -144,7 +144,7 @@ public class AchievementTool : MonoSingleton<AchievementTool>
     private void CheckPMRare(PokemonData pmData)
     {
         PkmRare pmRare = pmData.GetDatabase().rare;
-        int element = pmData.GetDatabase().battleAttribute;
+        int element = pmData.hashId;
         switch (pmRare)      //宝可梦的稀有度
         {
             case PkmRare.HighRare:
