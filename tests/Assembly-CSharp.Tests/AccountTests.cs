@@ -184,6 +184,35 @@ namespace GameTests
         }
 
         [Fact]
+        public void D7_ALargerZipLeftFromAnEarlierTryDoesNotSpoilTheDownload()
+        {
+            using (var server = new TestServer(3, Prepared(true)))
+            {
+                using (Player player = Start())
+                {
+                    DataManager.I.SetDefaultData();
+                    DataManager.I.InitConfig(PlayerType.Girl, "Serena", "Calem");
+                    DataManager.I.SaveData("hero");
+                    LogIn(player, "abc123");
+                    Until(player, () => Shown(Cloud + "lab_purchase") && Player.Label(Cloud + "lab_purchase") == "k2151", "purchased");
+                    player.Click(Cloud + "btnUpload");
+                    Accept(player, "k2134");
+                }
+
+                using (Player player = Start())
+                {
+                    File.WriteAllBytes(Path.Combine(player.Persistent, Email + ".zip"), new byte[1 << 20]);
+                    LogIn(player, "abc123");
+                    Until(player, () => Shown(Cloud + "lab_datetime") && Player.Label(Cloud + "lab_datetime") == server.Store.Records[Email].Uploaded, "upload time");
+                    player.Click(Cloud + "btnDownload");
+                    Accept(player, "k2137");
+                    Accept(player, "k2136");
+                    Assert.False(File.Exists(Path.Combine(player.Persistent, Email + ".zip")));
+                }
+            }
+        }
+
+        [Fact]
         public void D7_ActivateUploadThenDownloadOnAFreshFolderBringsTheSaveBack()
         {
             using (var server = new TestServer(3, Prepared(false)))

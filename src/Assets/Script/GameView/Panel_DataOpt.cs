@@ -357,13 +357,13 @@ public class Panel_DataOpt : UISingleton<Panel_DataOpt>
     {
         WWW www = new WWW(url + filename);
         yield return www;
-        if (www.isDone)
+        if (www.isDone && string.IsNullOrEmpty(www.error))
         {
             Debug.Log("下載完成");
             byte[] res = www.bytes;
             BinaryWriter bw = null;
             string path = Paths.savePath + filename;
-            bw = new BinaryWriter(File.OpenWrite(path));
+            bw = new BinaryWriter(File.Create(path));
             bw.Write(res);
             bw.Flush();
             bw.Close();
