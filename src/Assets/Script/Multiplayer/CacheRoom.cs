@@ -45,10 +45,11 @@ public class CacheRoom {
     }
 
     public static bool operator !=(CacheRoom x, SearchNode y) {
-        return x.IP != y.IP || x.port != y.port;
+        return !(x == y);
     }
 
     public static bool operator ==(CacheRoom x, SearchNode y) {
+        if ((object)x == null || (object)y == null) return (object)x == (object)y;
         return x.IP == y.IP && x.port == y.port;
     }
 }
