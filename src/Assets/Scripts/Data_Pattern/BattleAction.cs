@@ -160,7 +160,7 @@ public class BattleAction
         iteResult = true;
 
         BattlePkm actioner = this.actioner == null ? null : this.actioner.GetBattlePkm();
-        if (itemId != 3609)
+        if (itemId != 3609 || actioner == null)
             if (actioner == null || actioner.deaded)
             {
                 iteResult = false;
@@ -592,7 +592,7 @@ public class BattleAction
                             int health = (int)pkm.health;
                             int damageSum = 0;
                             bool isDead = false;
-                            hitTimess.Add(1);
+                            hitTimess.Add(hitTimes);
                             for (var j = 0; j < hitTimes; j++)
                             {
                                 DmgInfo info = BattleDataMgr.CaculateDamage(actioner, sk, pkm);
