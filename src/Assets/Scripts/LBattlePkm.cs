@@ -363,7 +363,7 @@ public class LBattlePkm : BattlePkmBase {
         if (anim != 0) {
           if (anim < 0 && !modifyRanks.canSubValue) {
             ModifyRanks.ResetModifyRanks(mr, i);
-            break;
+            continue;
           } else {
             d = anim > 0 ? MaskUVDir.Bottom : MaskUVDir.Top;
             s = anim > 0 ? SkillMaskType.AbilityUp : SkillMaskType.AbilityDown;
