@@ -86,6 +86,30 @@ namespace GameTests
         }
 
         [Fact]
+        public void B1_ATwiceUsedSpeedBuffWearsOffBackToTheStageBeforeIt()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d =>
+                {
+                    PokemonData pd = PokemonMgr.Instance.GetPokemonDataInDB(10160).RandomPokemon(20);
+                    pd.skillEquiped.Clear();
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1222).GetSkillData());
+                    pd.skillEquiped.Add(SkillDataMgr.Instance.GetData(1072).GetSkillData());
+                    d.CapturePokemon(pd);
+                });
+                StartWild(player, 1002);
+                Mine.GetModifyRanks().SPE = 1;
+                UseSkill(player, 0);
+                UseSkill(player, 0);
+                Assert.Equal(5, Mine.GetModifyRanks().SPE);
+                for (int turn = 3; turn <= 20 && Mine.GetModifyRanks().SPE == 5; turn++) UseSkill(player, 1);
+                Assert.Equal(1, Mine.GetModifyRanks().SPE);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void B1_TheSpeedBuffLastsSixTurnsThenWearsOff()
         {
             using (var player = new Player())

@@ -48,7 +48,7 @@ public class Buff_SpeedChange : BattleBuff
         }
         else
         {
-            bSpe = bp.GetModifyRanks().SPE;
+            if (mNum == 1) bSpe = bp.GetModifyRanks().SPE;
             bp.ModifyRanksAddValue(modifyRanks);
             befSpe = modifyRanks.SPE;
         }
@@ -119,6 +119,7 @@ public class Buff_SpeedChange : BattleBuff
         }
         else
         {
+            if (mNum == 1) bSpe = bp.GetModifyRanks().SPE;
             bp.ModifyRanksAddValue(modifyRanks);
         }
     }
@@ -165,6 +166,8 @@ public class Buff_SpeedChange : BattleBuff
 
         bf.lifeTime += scRound;
         bf.scRound = scRound;
+        bf.overSpeed = overSpeed;
+        bf.mNum = mNum;
 
         //重新赋值
         bf.LAffect();
