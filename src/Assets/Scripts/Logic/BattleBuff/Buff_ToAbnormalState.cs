@@ -30,7 +30,7 @@ public class Buff_ToAbnormalState : BattleBuff
     {
         BattlePkm bp = Target();
 
-        if (bp.CanToAbnormalState(abnormalState))
+        if (bp != null && bp.CanToAbnormalState(abnormalState))
         {
             bp.SetAbnormalState(abnormalState);
         }
