@@ -56,7 +56,8 @@ public class Buff_UpDMGAndModify : BattleBuff
     {
         BattlePkm bp = Target();
     
-        bp.ModifyRanksAddValue(modifyRanks);
+        if (bp != null)
+            bp.ModifyRanksAddValue(modifyRanks);
 
         if (!isOther)
         {
@@ -108,7 +109,9 @@ public class Buff_UpDMGAndModify : BattleBuff
 
     public override void LAffect()
     {
-        LTarget().ModifyRanksAddValue(modifyRanks);
+        LBattlePkm bp = LTarget();
+        if (bp != null)
+            bp.ModifyRanksAddValue(modifyRanks);
     }
 
     /// <summary>
