@@ -170,7 +170,7 @@ public static class Comparisons
                         {
                             if (xSk.actionAtFirst || xPkm.firstAttack == 1)
                             {
-                                if (ySk.actionAtFirst) //双方都是先制技
+                                if (ySk.actionAtFirst || yPkm.firstAttack == 1) //双方都是先制技
                                 {
                                     //比速度
                                     xMainAction = xPkm.speed;
