@@ -71,6 +71,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void B1_APokemonGuardedAgainstDropsLosesNoStageWhenTwoStatsAreLowered()
+        {
+            using (var player = new Player())
+            {
+                player.Play(Starter());
+                StartWild(player);
+                Wild.GetModifyRanks().canSubValue = false;
+                Wild.ModifyRanksAddValue(new ModifyRanks { ATK = -1, DEF = -1 });
+                Assert.Equal(0, Wild.GetModifyRanks().ATK);
+                Assert.Equal(0, Wild.GetModifyRanks().DEF);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void B1_AStatusAndAStatBuffTakeEffect()
         {
             using (var player = new Player())

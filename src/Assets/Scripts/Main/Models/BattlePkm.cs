@@ -1225,14 +1225,14 @@ public class BattlePkm : BattlePkmBase
         if (isSwitchAble && abs == AbnormalState.Aimless)
         {
             BattleMsg.Log(teamLeft, string.Format("{0}免疫了束縛", pkmName));
-            return false;
+            return true;
         }
         for (int i = 0, count = immuneAbnormal.Count; i < count; i++)
         {
             if (immuneAbnormal[i] == abs)
             {
                 BattleMsg.Log(teamLeft, string.Format(Localization.Get("k5089"), pkmName));
-                return false;
+                return true;
             }
         }
         return false;
@@ -1535,7 +1535,7 @@ public class BattlePkm : BattlePkmBase
                     if (v < 0 && !modifyRanks.canSubValue)
                     {
                         ModifyRanks.ResetModifyRanks(mr, i);
-                        break;
+                        continue;
                     }
                     uvDir = v > 0 ? MaskUVDir.Top : MaskUVDir.Bottom;
                     maskType = v > 0 ? SkillMaskType.AbilityUp : SkillMaskType.AbilityDown;
