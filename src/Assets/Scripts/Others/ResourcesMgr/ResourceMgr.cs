@@ -97,13 +97,14 @@ public class ResourceMgr<T,U> : MonoBehaviour where T : UnityEngine.Object where
 						ab = www.assetBundle;
 					}
 				}
-				while(ab==null){
+				if(ab==null){
 					yield return 1;
 					Debug.LogWarning("[Error] not find assetbundle, resName = "+resName + ", url = "+url);
+					continue;
 				}
 				AssetBundleRequest rq = ab.LoadAssetAsync(resName,typeof(T));
 				yield return rq;
-				while(rq.asset==null){
+				if(rq.asset==null){
 					yield return 1;
 					Debug.LogWarning("[Error] rq not asset in, resName = "+resName + ", url = "+url);
 				}
