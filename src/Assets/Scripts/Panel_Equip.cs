@@ -368,6 +368,7 @@ public class Panel_Equip : MonoBehaviour
                     }
                     pokedata.Remove(pokedata[n]);
                     GetEquipedData(allequip, pokedata, pkdata_in_store);
+                    return;
                 }
             }
         }
