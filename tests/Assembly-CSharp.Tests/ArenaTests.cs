@@ -92,6 +92,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void B7_TheLastBlowMessageFadesAfterThePlayersNextChoice()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => { FireHero(d); InTown(d, 128); });
+                AtTile(player, 128);
+                player.Click(Panels + "Panel_CelestialMonstersChallange/btnChallange", 10);
+                player.Frames(400);
+                Panel_Fighting.Instance.ShowDieingMessage();   // as the machine monster's turn-15 skill 1160 (BattlePlayer.ApplySkill_1160)
+                Assert.NotNull(Engine.Find(Fight + "dieingMessage"));
+                player.Click(Fight + "selectPanel/selNodes2");
+                player.Click(Fight + "selectPanel/skillPanel/0", 250);   // a skill within the 5 s, then past the fade
+                Assert.Null(Engine.Find(Fight + "dieingMessage"));
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void B7_BeatingTheWoodCelestialMonsterCatchesIt()
         {
             using (var player = new Player())

@@ -94,6 +94,7 @@ public class Panel_Fighting : MonoBehaviour{
 	bool isLoadRecoverTex = false;
 	bool isLoadElvesTex = false;
 	bool isLoadCatchTex = false;
+	Coroutine orderTimeRoutine;
 	void Awake(){
 		Instance = this;
 		UnifiedChange.ResetShader(ps.gameObject.GetComponentInParent<Transform>());
@@ -275,7 +276,14 @@ public class Panel_Fighting : MonoBehaviour{
 	public void PlayOrderTimeAnim(int time){
 		if(time < 0 || time > 99)
 			return;
-		StartCoroutine(PlayOrderTimeAnimIn(time));
+		orderTimeRoutine = StartCoroutine(PlayOrderTimeAnimIn(time));
+	}
+
+	void StopOrderTimeAnim(){
+		if(orderTimeRoutine != null){
+			StopCoroutine(orderTimeRoutine);
+			orderTimeRoutine = null;
+		}
 	}
 	
 	IEnumerator PlayOrderTimeAnimIn(int time){
@@ -384,7 +392,7 @@ public class Panel_Fighting : MonoBehaviour{
 	void HandleRunawayBtn(GameObject go){
 		if(selNodes[4].bUse && runawayClick != null){
 			selectPanel.SetActive(false);
-			StopAllCoroutines();
+			StopOrderTimeAnim();
 			cdTimePanel.SetActive(false);
 			runawayClick();
 		}
@@ -402,7 +410,7 @@ public class Panel_Fighting : MonoBehaviour{
 	                return;
 	            }
 				selectPanel.SetActive(false);
-				StopAllCoroutines();
+				StopOrderTimeAnim();
 				cdTimePanel.SetActive(false);
 			}
 		}
@@ -473,7 +481,7 @@ public class Panel_Fighting : MonoBehaviour{
 			currFECNodes = info.selectLeft ? fs.ourFightElves : fs.enemyFightElves;
 			isAtkOur = info.selectLeft;
 			currSkill = skillData;
-			StopAllCoroutines();
+			StopOrderTimeAnim();
 			cdTimePanel.SetActive(false);
 			var preNode = selElvesNodes[0];
 			for(int i=1,_i=selElvesNodes.Count;i<_i;i++){
@@ -509,7 +517,7 @@ public class Panel_Fighting : MonoBehaviour{
 			selectBox.gameObject.SetActive(false);
 			if(skillClick != null){
 				selectPanel.SetActive(false);
-				StopAllCoroutines();
+				StopOrderTimeAnim();
 				cdTimePanel.SetActive(false);
 				skillClick(skillData.hashId,damageTarget == AffectTarget.Member? true:false,0);
 			}
@@ -532,7 +540,7 @@ public class Panel_Fighting : MonoBehaviour{
 			var node = elvesList[index];
 			if(!node.bDie && node.bUse){
 				selectPanel.SetActive(false);
-				StopAllCoroutines();
+				StopOrderTimeAnim();
 				cdTimePanel.SetActive(false);
 				elvesClick(pkmDataList[index].inBagIndex);
 			}
@@ -545,7 +553,7 @@ public class Panel_Fighting : MonoBehaviour{
 			var node = catchList[index];
 			if(node.bUse){
 				selectPanel.SetActive(false);
-				StopAllCoroutines();
+				StopOrderTimeAnim();
 				cdTimePanel.SetActive(false);
 				currEBallTex = node.itemIcon.mainTexture;
 				catchClick(cathDataList[index].hashId);
