@@ -386,7 +386,7 @@ public class LBattleAction {
 							int targetHealth = (int)enemy.health;
 							int killAmt = 0;
 							bool killed = false;
-							kills.Add(1);
+							kills.Add(hitTimes);
 
 							for (int j = 0; j < hitTimes; j++) {
 								DmgInfo dmgInfo = BattleDataMgr.LCaculateDamage(actioner, skill, enemy);
