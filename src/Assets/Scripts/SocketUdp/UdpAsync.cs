@@ -37,6 +37,8 @@ namespace SocketUdp
         {
             if (instance == null)
             {
+                remoteHost = "www.game-server.example";
+                remotePort = 8022;
                 IPAddress[] IpList = Dns.GetHostAddresses(remoteHost);
                 foreach (var item in IpList)
                 {
@@ -44,7 +46,7 @@ namespace SocketUdp
                     ipaddress = item;
                 }
                 AddressFamily Af;
-                if (IpList[0].AddressFamily == AddressFamily.InterNetworkV6)
+                if (ipaddress.AddressFamily == AddressFamily.InterNetworkV6)
                 {
                     Debug.Log("Connect InterNetworkV6");
                     Af = AddressFamily.InterNetworkV6;
@@ -56,9 +58,6 @@ namespace SocketUdp
                 }
                 
               
-                remoteHost = "www.game-server.example";
-                remotePort = 8022;
-
                 instance = new UdpAsync(Af, remoteHost, remotePort);
 
 
@@ -87,7 +86,9 @@ namespace SocketUdp
 
             if (null != onRecMsg)
             {
-                onRecMsg(buffer);
+                byte[] msg = new byte[num];
+                Array.Copy(buffer, msg, num);
+                onRecMsg(msg);
             }
         }
 
