@@ -11,6 +11,7 @@ public class UDPHandler : MonoBehaviour
    private static UDPHandler instance;
    private UdpAsync socket;
     private const float BH_Time = 10f;//心跳时间
+    private volatile bool receiving = false;
    private UDPHandler() { }
     public static UDPHandler GetInstance
     {
@@ -59,7 +60,11 @@ public class UDPHandler : MonoBehaviour
     }
     void Update()
     {
-        socket.AsynRecive();
+        if (!receiving)
+        {
+            receiving = true;
+            socket.AsynRecive();
+        }
     }
 
     //程序退出前关闭连接
@@ -71,6 +76,7 @@ public class UDPHandler : MonoBehaviour
 
     private void OnRecMsg(byte[] msg)
     {
+        receiving = false;
         Debug.Log("msg.Length=" + msg.Length);
         string str7 = System.Text.Encoding.UTF8.GetString(msg);
         Debug.Log("data=" + str7);
