@@ -151,6 +151,7 @@ public class Panel_CopyBoss : MonoBehaviour
         if (dataMgr == null)
         {
             SetPokemonTexture();
+            return;
         }else{
             SetPokemonTexture(dataMgr.bossNameList[dataMgr.bossNameList.Count - 1], dataMgr.bossImageList[dataMgr.bossImageList.Count - 1], dataMgr.bossPropertyList[dataMgr.bossPropertyList.Count - 1]);
             DeleteAwardIcon();
