@@ -42,6 +42,7 @@ public class Panel_MonsterLottery : MonoBehaviour {
     private Lottery_box currentbox; //当前金币宝箱
     private Lottery_box box3; //砖石宝箱
     private int cost_diamonds = 500;
+    private bool awardFailed;
     private AudioManager audioMgr;
     private int RamdomGodPkmId()
     {
@@ -196,8 +197,19 @@ public class Panel_MonsterLottery : MonoBehaviour {
                             currentAward = new LotteryAward { hashId = RamdomGodPkmId(), amount = 1, boxAwardId = 4 };
                         }
                     }
+                    bool wasFirst = DataManager.I.currData.isTheFirstLottery;
                     DataManager.I.currData.isTheFirstLottery = false;
+                    awardFailed = false;
                     SetAwards(litem_pan1, currentAward.hashId, currentAward.amount, false, 1);
+                    if (awardFailed)
+                    {
+                        DataManager.I.currData.isTheFirstLottery = wasFirst;
+                        if (!wasFirst)
+                        {
+                            DataManager.I.currData.ChangeDiamond(cost_diamonds);
+                        }
+                        ShowDiamond(lab_PayNum);
+                    }
                 }
             }
             else
@@ -261,6 +273,7 @@ public class Panel_MonsterLottery : MonoBehaviour {
                     root2.SetActive(false);
 
                     Debug.LogWarning("获得精灵失败");
+                    awardFailed = true;
                     return;
                 }
 
