@@ -1023,7 +1023,7 @@ public class UILanSystem : UISingleton<UILanSystem> {
             if (otherP == null) {
                 System.Action forceError = delegate () {
                     box.Show(Localization.Get("k5007"), delegate () {
-                        UpdatePlayers(rpc.GetPlayerNodes());
+                        backToPrevPage();
                     });
                 };
                 LogicHelper.WaitOneFrame(forceError);
