@@ -266,7 +266,7 @@ public class PokemonAreaSettings
     private int WeightPM(List<int> aiSi, List<int> aiSiWeight)
     {
         int totalLength = 0;
-        for (int i = 0; i < aiSiWeight.Count - dateCount; i++)
+        for (int i = 0; i < aiSiWeight.Count; i++)
         {
             totalLength += aiSiWeight[i];
         }
