@@ -193,7 +193,8 @@ public class PokemonMgr : ScriptableObject
 
     public static bool IsGod(int hashID)
     {
-        return _instance.GetPokemonDataInDB(hashID).rare == PkmRare.UltraRare;
+        PokemonDataInDB data = Instance.GetPokemonDataInDB(hashID);
+        return data != null && data.rare == PkmRare.UltraRare;
     }
 
     /// <summary> 获得此地图中最高的AI pkm等级 </summary>
