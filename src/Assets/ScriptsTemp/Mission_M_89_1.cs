@@ -131,7 +131,10 @@ public class Mission_M_89_1 : Mission
                 
                 NPCBase npcBase = RoleManager.Instance.GetNPCByNameKey(npcCData[i].nameKey);
                 
-                npcBase.gameObject.SetActive(false);
+                if (npcBase != null)
+                {
+                    npcBase.gameObject.SetActive(false);
+                }
             }
             
             if (i == npcCData.Count-1)
