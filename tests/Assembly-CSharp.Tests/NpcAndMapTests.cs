@@ -127,6 +127,20 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheHealingMachineRefusedLeavesThePartyAsItWas()
+        {
+            using (var player = new Player())
+            {
+                PlayAt(player, GameAreaType.WO_T2_H4_L1, 212, 27, RoleDir.up, d => { Starter(d); d.GetPokemon(0).hp = 1; });
+                PressA(player);
+                Assert.Equal(Localization.Get("k8296"), Player.Label(Box + "labBody"));
+                player.Click(Box + "btnCancel", 30);
+                Assert.Equal(1, (int)DataManager.I.currData.GetPokemon(0).hp);
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void TheHealFunctionRestoresThePartyAndSaysSo()
         {
             using (var player = new Player())

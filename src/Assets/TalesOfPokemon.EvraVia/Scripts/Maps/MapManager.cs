@@ -1359,12 +1359,6 @@ public class MapManager : MonoBehaviour
             GameUIControl.Instance.AllowControl();
         };
         UISingleton<UIConfirmationBox>.Instance.Show(Localization.Get("k8296"), func, func2);
-        GameData data = DataManager.I != null ? DataManager.I.currData : null;
-        if (data == null)
-        {
-            return;
-        }
-        data.ResetAllHpAndPP();
     }
     #endregion
 
@@ -2011,6 +2005,7 @@ public class MapManager : MonoBehaviour
         else
         {
             Debug.LogWarning("[Error] find nearest born point failed...");
+            GameUIControl.Instance.AllowControl();
         }
     }
 
