@@ -233,7 +233,7 @@ public abstract class SkillFxAnim : MonoBehaviour
             case ElvesPos.top: psDD.transform.position = fxAnimInfo.user.GetControl().GetElvesTopPos(); break;
             default: break;
         }
-        var targetList = GetTarget();
+        var targetList = GetTarget() ?? new List<LeftPairTarget>();
             psDDList = new List<ParticleSystem>();
             psDDList.Add(psDD);
             for (int i = 1; i < targetList.Count; i++)
@@ -287,7 +287,7 @@ public abstract class SkillFxAnim : MonoBehaviour
     }
     protected void SetPsThree()
     {
-        var targetList = GetTarget();
+        var targetList = GetTarget() ?? new List<LeftPairTarget>();
         psSJList = new List<ParticleSystem>();
         psSJList.Add(psSJ);
         for (int i = 1; i < targetList.Count; i++)
