@@ -11,7 +11,7 @@ public static class SkillTypeData
         }
         else
         {
-            return skillData[skillNum];
+            return BattleProp.None;
         }
         
     }
