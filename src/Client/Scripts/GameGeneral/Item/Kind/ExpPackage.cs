@@ -42,6 +42,6 @@ public class ExpPackage : Item
 
     public override void ApplyUsingInLottery(int amount)
     {
-        EndSelect(new ICount());
+        DataManager.I.currData.exp2 += GetExpCount() * amount;
     }
 }
