@@ -180,6 +180,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void E4_AnAgainClickWhileTheTenDrawRunsIsIgnored()
+        {
+            using (var player = new Player())
+            {
+                player.Play(d => d.ChangeDiamond(1800 - d.GetDiamond()));
+                GameData data = DataManager.I.currData;
+                Debug.exceptions.Clear();
+                const string Lot = Panels + "Panel_lottery/";
+                player.Click(Menu + "btnShow", 30);
+                player.Click(Menu + "verList4");
+                player.Click(Lot + "root/btn_diamond_ten", 1);
+                player.Click(Lot + "root2/pan2/btn_pan2_again", 30);
+                Assert.Equal(900, data.GetDiamond());
+                Assert.Empty(Debug.exceptions);
+            }
+        }
+
+        [Fact]
         public void E4_ADiamondTenDrawWithoutARarePrizeRaisesTheRareWeightOfTheNextAndEachGivesTenPrizes()
         {
             using (var player = new Player())

@@ -97,6 +97,7 @@ public class Panel_lottery : MonoBehaviour
     private LotteryPayType currpaytype;
     private LotteryAward currentAward;
     private List<LotteryAward> currentList;
+    private bool isDrawingTen = false;
     public const int groupid = 10086;
     private int balanceWeight = 0;
     private Lottery_box currentbox;
@@ -424,6 +425,11 @@ public class Panel_lottery : MonoBehaviour
     }
     void LotteryTen(Lottery_box box, LotteryPayType type)
     {
+        if (isDrawingTen)
+        {
+            return;
+        }
+        isDrawingTen = true;
         StartCoroutine(setTime1(box, type));
     }
     IEnumerator setTime0(Lottery_box box, LotteryPayType type)
@@ -705,6 +711,7 @@ public class Panel_lottery : MonoBehaviour
         {
             Debug.LogWarning("获取宝箱失败");
         }
+        isDrawingTen = false;
         yield return new WaitForSeconds(0.1f);
 
     }
@@ -847,6 +854,10 @@ public class Panel_lottery : MonoBehaviour
             int currentAmount = DataManager.I.currData.GetDiamond();
             lab_Num.text = currentAmount + "/" + currentbox.amount;
         }
+    }
+    void OnDisable()
+    {
+        isDrawingTen = false;
     }
     void OnDestroy()
     {
