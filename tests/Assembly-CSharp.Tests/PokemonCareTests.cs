@@ -34,6 +34,16 @@ namespace GameTests
         }
 
         [Fact]
+        public void ACloneKeepsTheHeldItemAndTheFeedLevel()
+        {
+            var p = new PokemonData { hashId = 10160, itemId = 3092, fLv = 3, fExp = 40 };
+            PokemonData c = p.Clone();
+            Assert.Equal(3092, c.itemId);
+            Assert.Equal(3, (int)c.fLv);
+            Assert.Equal(40, (int)c.fExp);
+        }
+
+        [Fact]
         public void I8_FeedingALegendaryPaysAFruitAndGoldAndMovesItsFeedingExp()
         {
             using (var player = new Player())

@@ -944,6 +944,12 @@ public class PokemonData
         other.struggling = this.struggling.Clone();
         other.individual = this.individual.Clone();
         other.battleAttribute2 = this.battleAttribute2;
+        other.itemId = this.itemId;
+        other.feedLevel = this.feedLevel;
+        other.fLv = this.fLv;
+        other.fExp = this.fExp;
+        other.feedExp = this.feedExp;
+        other.SuperPokemon = this.SuperPokemon;
 
         for(int i = 0, count = skillLearned.Count; i < count; i++)
         {
