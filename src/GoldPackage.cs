@@ -54,6 +54,6 @@ public class GoldPackage:Item
 
 	public override void ApplyUsingInLottery(int amount)
 	{
-		EndSelect(new ICount());
+		DataManager.I.currData.ChangeGold(GetGoldCount() * amount);
 	}
 }
