@@ -66,6 +66,7 @@ namespace GameTests
                 RunAt(player, 2136, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 80, 52); // to the fisher, who goes on to M_60_2
                 Story.Done(2136, 2137);
                 RunAt(player, 2138, MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 81, 52); // M_61_1 hands straight on to M_61_2's battle
+                Assert.Equal(new Vector2(111, 64), new Vector2(PlayerControl.Instance.tX, PlayerControl.Instance.tY));
                 Story.Done(2138, 2139);
                 Assert.Null(Mission.storying);
                 Story.Go(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 110, 100, RoleDir.up); // the boatman shows on coming back

@@ -23,7 +23,7 @@ public class Mission_M_61_2 : Mission
         var mcn = new MoveCtrlNode();
         mcn.moveDatas.Add(new MoveCtrlData(RoleDir.right, 3));
         mcn.moveDatas.Add(new MoveCtrlData(RoleDir.up, toNpcY - player.tY));
-        mcn.moveDatas.Add(new MoveCtrlData(RoleDir.right, toNpcX - player.tX));
+        mcn.moveDatas.Add(new MoveCtrlData(RoleDir.right, toNpcX - player.tX - 3));
         player.StartMove(mcn, Procedure02);
     }
 
