@@ -163,6 +163,9 @@ public class Panel_NoviceGuide : MonoBehaviour
         }
         LoadTexs();
 
+        dialogid = 30001;
+        dialogindex = 0;
+        preindex = nowindex = stateindex = 0;
         for (int i = 0; i < 10; i++)
         {
             if (i == 4)
