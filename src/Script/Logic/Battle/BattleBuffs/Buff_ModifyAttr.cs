@@ -38,7 +38,7 @@ public class Buff_ModifyFilterAttr : BattleBuff
     public override void Affect(Action callback)
     {
         BattlePkm targetPkm = Target();
-        if (targetPkm.attribute == (int)this.battleProp && UnityEngine.Random.value <= buffOdds)
+        if (targetPkm != null && targetPkm.attribute == (int)this.battleProp && UnityEngine.Random.value <= buffOdds)
         {
             targetPkm.ModifyRanksAddValue(modifyRanks);
         }
@@ -49,7 +49,7 @@ public class Buff_ModifyFilterAttr : BattleBuff
     public override void LAffect()
     {
         LBattlePkm targetPkm = LTarget();
-        if (targetPkm.attribute == (int)this.battleProp && UnityEngine.Random.value <= buffOdds)
+        if (targetPkm != null && targetPkm.attribute == (int)this.battleProp && UnityEngine.Random.value <= buffOdds)
         {
             targetPkm.ModifyRanksAddValue(modifyRanks);
         }
