@@ -55,6 +55,6 @@ public class Buff_RanksModifierSS : BattleBuff
             lifeTime = 0;
             return;
         }
-        targetPkm.ModifyRanksAddValue(RightPkmRanks);
+        targetPkm.ModifyRanksAddValue(modifyRanks);
     }
 }
