@@ -57,7 +57,11 @@ public class Buff_ReturnDamBlock : BattleBuff
         LBattlePkm self = RPCInBattle.Instance.GetLastSkillActioner();
         if (self != null)
         {
-            int dmg = Mathf.CeilToInt(totalDmgs * this.dmgScale);
+            //--------减伤
+            float battleAttrbute = BattleDataMgr.Instance.GetBADS(5, self.attribute);
+            float battleNO2Attrbute = BattleDataMgr.Instance.GetBADS(5, self.attribute2);
+            //--------减伤
+            int dmg = Mathf.CeilToInt((totalDmgs / 0.6f) * this.dmgScale * battleAttrbute * battleNO2Attrbute);
             if (self.health - 1 > 0)
             {
                 dmg = Mathf.Clamp(dmg, 0, (int)self.health - 1);
