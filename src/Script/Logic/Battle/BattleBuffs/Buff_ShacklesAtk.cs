@@ -55,6 +55,7 @@ public class Buff_ShacklesAtk : BattleBuff
         else
         {
             Debug.Log("名子：" +target0.pkmName);
+            target0.switchAble = false;
             dmg = Mathf.FloorToInt(target0.maxHealth * 1f / scale);
             if (dmg < 1)
             {
