@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class ativeMgrdata :MonoSingleton<ItemCompositionDataMgr>
+public class ativeMgrdata :MonoSingleton<ativeMgrdata>
 
 {
 
