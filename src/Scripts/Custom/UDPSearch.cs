@@ -17,7 +17,7 @@ public class UDPSearch : MonoBehaviour
     {
         get
         {
-            return searchNodeList.ToArray();
+            lock (searchNodeList) return searchNodeList.ToArray();
         }
     }
 
@@ -64,7 +64,7 @@ public class UDPSearch : MonoBehaviour
 
     public void SearchOfGame()
     {
-        searchNodeList.Clear();
+        lock (searchNodeList) searchNodeList.Clear();
 
         StartCoroutine(HandleSearch("SearchGame"));
     }
@@ -196,7 +196,7 @@ public class UDPSearch : MonoBehaviour
                         {
                             Debug.LogWarning("[Info] 客戶端接收到房間信息, extraMsg:[" + node.extraMsg + "]");
                         }
-                        searchNodeList.Add(node);
+                        lock (searchNodeList) searchNodeList.Add(node);
                     }
 
 
@@ -212,7 +212,7 @@ public class UDPSearch : MonoBehaviour
 
     bool ReceiveMsgCheck(string ip, int port)
     {
-        foreach (var node in searchNodeList)
+        lock (searchNodeList) foreach (var node in searchNodeList)
         {
             if (node.IP == ip && node.port == port)
             {
@@ -274,7 +274,7 @@ public class UDPSearch : MonoBehaviour
     public void CloseSearch()
     {
         ClearUDPClient();
-        searchNodeList.Clear();
+        lock (searchNodeList) searchNodeList.Clear();
         StopAllCoroutines();
     }
 }
