@@ -273,6 +273,20 @@ namespace GameTests
         }
 
         [Fact]
+        public void B10_AClubTrainersTeamDrawsFromAllItsCandidates()
+        {
+            using (var player = new Player())
+            {
+                player.Play(Hero);
+                FightClubDataMgr fc = MonoSingleton<FightClubDataMgr>.Instance;
+                fc.InitList();
+                var seen = new HashSet<int>();
+                for (int i = 0; i < 60; i++) seen.UnionWith(fc.GetNpcPkm()[0]);   // npc_fc_1: one of 5001, 5002
+                Assert.Equal(new HashSet<int> { 5001, 5002 }, seen);
+            }
+        }
+
+        [Fact]
         public void B10_AFightClubRunBeatsTheDaysTrainersAndPaysTheTrophy()
         {
             using (new TestServer())

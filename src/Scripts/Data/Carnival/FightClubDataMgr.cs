@@ -76,7 +76,7 @@ public class FightClubDataMgr : MonoSingleton<FightClubDataMgr>
                 //第一隻為隻數 其.餘隨機生成
                 for (int j = 1; j < pkm.Length; j++)
                 {
-                    int r = UnityEngine.Random.Range(1, pkm.Length-1);
+                    int r = UnityEngine.Random.Range(1, pkm.Length);
                     s.Add(int.Parse(pkm[r]));
                     //當精靈數量等於規定數量則新增至list
                     if (s.Count ==pkmNum[i])
