@@ -264,7 +264,6 @@ public class Buff_ForCountHp : BattleBuff
 
     private void LGetSelfHalfHp()
     {
-        percentNum=0.5f;
         LGetSelfHpForTenTurn();
     }
 
