@@ -132,7 +132,8 @@ public class Buff_ForceSwitchPkm : BattleBuff
         if(lifeTime< 0)
         {
             m_Self.skilllapse = false;
-            m_TargetPkmList.Clear();
+            if (m_TargetPkmList != null)
+                m_TargetPkmList.Clear();
             m_TargetPkmList = null;
         }
         base.Tick(callback);
