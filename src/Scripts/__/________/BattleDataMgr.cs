@@ -1306,7 +1306,7 @@ public class BattleDataMgr : ScriptableObject
                 break;
             case Skill_1270:
                 attacker.numForSkill1270++;
-                ApplySkillAffect_1246(ref dmg, attacker.numForSkill1270, skill.hashId, true);
+                ApplySkillAffect_1270(ref dmg, attacker.numForSkill1270);
                 break;
             default:
                 break;
@@ -1456,6 +1456,8 @@ public class BattleDataMgr : ScriptableObject
         // - 大范围伤害随机修正 - 随机时为 1 ~ 0.85 （0.85 ~ 1）
         ApplyDamageScale_Random(ref dmg);
 
+        LApplyDamageScale_Skillfx(ref dmg, attacker, defencer);
+
         /// - 技能效果影响到威力、会心率、伤害值等等
         switch (skill.hashId)
         {
@@ -1476,7 +1478,7 @@ public class BattleDataMgr : ScriptableObject
                 break;
             case Skill_1270:
                 attacker.numForSkill1270++;
-                LApplySkillAffect_1246(ref dmg, attacker.numForSkill1270, skill.hashId, true);
+                ApplySkillAffect_1270(ref dmg, attacker.numForSkill1270);
                 break;
             default:
                 break;
