@@ -94,7 +94,7 @@ public class UIBattleTutorial2 : UISingleton<UIBattleTutorial2>
         }
 
         // 4 steps to step each tips
-        if (steps >= 0 && steps < 4)
+        if (steps >= 0 && steps < 4 && ui != null)
         {
             filter.gameObject.SetActive(true);
             filtered();
