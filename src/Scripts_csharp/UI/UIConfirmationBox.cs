@@ -156,11 +156,12 @@ public class UIConfirmationBox : UISingleton<UIConfirmationBox>
 
     void ClickBtnCancel(GameObject go)
     {
-        if (_onCancel != null)
-        {
-            _onCancel();
-        }
+        Action cancel = _onCancel;
         ReleaseAndClose();
+        if (cancel != null)
+        {
+            cancel();
+        }
     }
 
     void OnDestroy()
