@@ -375,13 +375,14 @@ public class BrainGame : MonoBehaviour
         PlayerControl player = PlayerControl.Instance;   
         if (DataManager.I.currData.isPassFireCity)
         {
-            node.moveDatas.Add(new MoveCtrlData(player.roleDir, 1, 0.1f));
+            if (player != null)
+                node.moveDatas.Add(new MoveCtrlData(player.roleDir, 1, 0.1f));
             if (StoneAnim.Instance != null)
             {
                 StoneAnim.Instance.CloseStone();
             }
         }
-        else
+        else if (player != null)
         {
             node.moveDatas.Add(new MoveCtrlData(RoleBase.DirectionReverse(player.roleDir), 1, 0.1f));
         }
