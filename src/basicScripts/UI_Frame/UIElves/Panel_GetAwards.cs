@@ -200,6 +200,11 @@ public class Panel_GetAwards : MonoBehaviour {
 
         tp.AddOnFinished(new EventDelegate(()=> {
             isBeginCoroutine = false;
+            if(callBack != null) {
+                Action cb = callBack;
+                callBack = null;
+                cb();
+            }
         }));
         needShowCount = 0;
 
