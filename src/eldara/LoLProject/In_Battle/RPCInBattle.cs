@@ -327,7 +327,7 @@ public class RPCInBattle : MonoSingleton<RPCInBattle> {
 	void ReceiveAction(NetworkPlayer id, LBattleAction ba) {
 		ba.SetPlayer(id);
 
-		if(this.tmpDic.ContainsKey(id)){
+		if(id != Network.player && this.tmpDic.ContainsKey(id)){
 			LBattleActionTemp bat = this.tmpDic[id];
 
 			if (ba.actioner != null){
