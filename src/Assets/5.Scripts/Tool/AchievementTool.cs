@@ -144,23 +144,23 @@ public class AchievementTool : MonoSingleton<AchievementTool>
     private void CheckPMRare(PokemonData pmData)
     {
         PkmRare pmRare = pmData.GetDatabase().rare;
-        int element = pmData.hashId;
+        int pmId = pmData.hashId;
         switch (pmRare)      //宝可梦的稀有度
         {
             case PkmRare.HighRare:
-                if (highList.IndexOf(element) == -1)
+                if (highList.IndexOf(pmId) == -1)
                 {
                     highNum++;
-                    highList.Add(element);
+                    highList.Add(pmId);
 
                     ProcessAchi(AchievementMan.Instance.highList, highNum);
                 }
                 break;
             case PkmRare.SuperRare:
-                if (superList.IndexOf(element) == -1)
+                if (superList.IndexOf(pmId) == -1)
                 {
                     superNum++;
-                    superList.Add(element);
+                    superList.Add(pmId);
 
                     ProcessAchi(AchievementMan.Instance.superList, superNum);
                 }
