@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GameTests
 {
-    /// <summary>Issue 12: the mall, lotteries, gifts, arcade, exchanges, achievements, gym puzzles and the profile,
+    /// <summary>The mall, lotteries, gifts, arcade, exchanges, achievements, gym puzzles and the profile,
     /// played from the Play scene's main menu as the host plays them.</summary>
     public class ShopTests
     {
