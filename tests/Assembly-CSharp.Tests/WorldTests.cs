@@ -338,7 +338,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void M8_ARodThatHooksNothingGivesTheHeroBackEvenWhenAIsPressedAsItComesIn()
+        public void M8_ARodThatHooksNothingHidesAAsItComesInThenGivesTheHeroBack()
         {
             using (var player = new Player())
             {
@@ -350,8 +350,8 @@ namespace GameTests
                 player.Frames(4 * 30 - 5);
                 for (int i = 0; i < 30 && PlayerControl.Instance.playState == PlayState.fishing; i++) player.Frames(1);
                 Assert.Equal(PlayState.fishing_finish, PlayerControl.Instance.playState);
-                GameObject btnA = Engine.Find(Control + "btnA");
-                if (btnA != null) player.Click(btnA, 30); else player.Frames(30); // A pressed while the rod comes in
+                Assert.Null(Engine.Find(Control + "btnA")); // no A to press while the rod comes in
+                player.Frames(30);
                 Assert.Contains("dlg_6003_0", Player.Label("UI Root/panels/pnl_dialog/root/rightRoot/labRightDialog"));
                 player.Click("UI Root/panels/pnl_dialog/root/btnNext", 30);
                 Assert.Equal(PlayState.idle, PlayerControl.Instance.playState);
