@@ -493,6 +493,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void AnExchangeThatNamesPokemonTakesThemFromTheBagAndGivesItsOwn()
+        {
+            using (var player = new Player())
+            {
+                Play(player);
+                Exchange ech = new Exchange();
+                ech.input.pkmIds.Add(10160);
+                ech.input.pkmAmounts.Add(1);
+                ech.output.pkmIds.Add(10085);
+                ech.output.pkmAmounts.Add(1);
+                Assert.True(ech.HasEnoughInput());
+                ech.PayAndGet();
+                Assert.Equal(0, Data.GetPkmAmountInBag(10160));
+                Assert.Equal(1, Data.GetPkmAmountInBag(10085));
+                Assert.False(ech.HasEnoughInput());
+            }
+        }
+
+        [Fact]
         public void FruitGrowsOneStepAnHourKeepingTheSecondsLeftOver()
         {
             using (var player = new Player())

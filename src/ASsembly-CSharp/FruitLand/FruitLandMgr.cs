@@ -604,6 +604,13 @@ public class Exchange
         {
             data.UpdateItemAmount(input.itemIds[i], -input.itemAmounts[i]);
         }
+        for (int i = 0, len = input.pkmIds.Count; i < len; i++)
+        {
+            for (int n = 0; n < input.pkmAmounts[i]; n++)
+            {
+                data.BagRemovePokemon(data.pokemons.Find(p => p.hashId == input.pkmIds[i]));
+            }
+        }
 
         if (output.gold > 0)
         {
@@ -635,6 +642,20 @@ public class Exchange
 
             data.UpdateItemAmount(output.itemIds[i], output.itemAmounts[i]);
             MonoSingleton<GetAwardsManager>.Instance.SetAwardsItem(output.itemAmounts[i], item.database.icon, item.GetName(), 0);
+        }
+        for (int i = 0, len = output.pkmIds.Count; i < len; i++)
+        {
+            PokemonDataInDB db = PokemonMgr.Instance.GetPokemonDataInDB(output.pkmIds[i]);
+            if (db == null)
+            {
+                continue;
+            }
+
+            for (int n = 0; n < output.pkmAmounts[i]; n++)
+            {
+                data.CapturePokemon(db.RandomPokemon(1));
+            }
+            MonoSingleton<GetAwardsManager>.Instance.SetAwardsItem(output.pkmAmounts[i], db.image, db.GetName(), 0);
         }
     }
 
