@@ -48,10 +48,10 @@ public class Mission_M_58_1: Mission
             if(npc!=null)
             {
                 npc.SetTaskSign(TaskSignType.FinishM);
-                SetState(MissionState.WaitingForSubmit);
-                GameUIControl.Instance.AllowControl();
-                return;
             }
+            SetState(MissionState.WaitingForSubmit);
+            GameUIControl.Instance.AllowControl();
+            return;
         }
         Debug.LogWarning("[Error] Not found task npc load data, key = k10067");
     }

@@ -32,10 +32,10 @@ public class Mission_M_58_2 : Mission
                 if (k10068 != null)
                 {
                     k10068.SetTaskSign(TaskSignType.FinishM);
-                    SetState(MissionState.WaitingForSubmit);
-                    GameUIControl.Instance.AllowControl();
-                    return;
                 }
+                SetState(MissionState.WaitingForSubmit);
+                GameUIControl.Instance.AllowControl();
+                return;
             }
             Debug.LogWarning("[Error] Not found task npc load data, key = k10068");
 

@@ -107,6 +107,27 @@ namespace GameTests
         }
 
         [Fact]
+        public void F_M_58_1_And_M_58_2_EndAndGiveControlBackWhenTheNextNPCIsInAnotherArea()
+        {
+            using (var player = new Player())
+            {
+                Story.PlayAt(player, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 106, 109, RoleDir.up, d =>
+                {
+                    Story.Reached(d, 2132, 2131);
+                    Story.Place(d, "k10067", MapAreaType.TM_Pasai, GameAreaType.PS_F1_A1, 80, 53, RoleDir.down, 0);
+                    Story.Place(d, "k10068", MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 115, 103, RoleDir.down, 0);
+                });
+                RunAt(player, 2132, MapAreaType.TM_Pasai, GameAreaType.PS_F3_A1, 123, 100); // k10067 waits in PS_F1_A1
+                Story.Done(2132);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control/btnA") != null, "control is back");
+                Story.Run(player, 2133); // talked to in PS_F1_A1, k10068 is sent on in PS_F3_A1
+                Story.Done(2132, 2133);
+                Assert.Equal(2134, DataManager.I.currData.GetTaskNPCLoadData("k10068").missionId);
+                Assert.True(Engine.Find(Story.Panels + "Panel_Control/btnA") != null, "control is back");
+            }
+        }
+
+        [Fact]
         public void F_M_58_1_ALostBattleGivesControlBackAndTheStoryTileFightsAgain()
         {
             using (var player = new Player())

@@ -690,10 +690,10 @@ public class Mission_M_54_2 : Mission
             if(potter != null)
             {
                 potter.SetTaskSign(TaskSignType.FinishM);
-                SetState(3);
-                GameUIControl.Instance.AllowControl();
-                return;
             }
+            SetState(3);
+            GameUIControl.Instance.AllowControl();
+            return;
         }
         Debug.LogWarning("[Error] Not find task npc load data, key = k10062");
     }
