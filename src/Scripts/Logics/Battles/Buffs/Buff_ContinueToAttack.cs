@@ -61,7 +61,7 @@ public class Buff_ContinueToAttack : BattleBuff
             if (mDmg > 0)
             {
                 BattleMsg.Log(string.Format(Localization.Get("k5049"), defer.pkmName, SkillDataMgr.Instance.GetData(hashId).GetName(), mDmg));
-                DmgInfo info = BattleDataMgr.CaculateDamage(BattlePkm.GetPkmInTeam(mPlayerId, mTeamLeft, bagIndex), useData, defer);
+                DmgInfo info = new DmgInfo { dmgAmount = mDmg };
                 defer.ApplyDamage(info);
             }
         }
