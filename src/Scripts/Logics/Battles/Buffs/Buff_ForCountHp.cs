@@ -295,7 +295,7 @@ public class Buff_ForCountHp : BattleBuff
             return;
         }
 
-        hpUp = Mathf.RoundToInt(BattleMgr.Instance.GetLastSkillTotalDmgs() * percentNum);
+        hpUp = Mathf.RoundToInt(MonoSingleton<LBattleMgr>.Instance.lastTotalDmgs * percentNum);
         if (hpUp < 1)
         {
             hpUp = 1;
