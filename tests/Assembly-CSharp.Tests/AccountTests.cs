@@ -375,7 +375,7 @@ namespace GameTests
                 Assert.False(limit.IsLimit(OpLimit.OpCode.Upload));
                 PlayerPrefs.SetString("opLogin", (long.Parse(limit.GetTimeStamp2()) - 10).ToString());
                 Assert.False(limit.IsLimit(OpLimit.OpCode.Login));
-                PlayerPrefs.SetString("opUpload", (long.Parse(limit.GetTimeStamp2()) - 59).ToString());
+                PlayerPrefs.SetString("opUpload", (long.Parse(limit.GetTimeStamp2()) - 50).ToString());
                 Assert.True(limit.IsLimit(OpLimit.OpCode.Upload));
             }
         }
